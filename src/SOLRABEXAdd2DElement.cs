@@ -28,7 +28,7 @@ public class SOLRABEXAdd2DElement : MonoBehaviour
 		if(obj.constructionType == SOLRABEXDetailData.ConstructionType.Layers2D)
 		{
 			System.Collections.ArrayList list = new System.Collections.ArrayList(obj.layers.ToArray());
-			GameDrawEditor.MeshUtils.Triangulate(list,ref m,false,false);
+			GameDraw.MeshUtil.Triangulate(list,ref m,false,false);
 		}
 		else if(obj.constructionType == SOLRABEXDetailData.ConstructionType.Plane3D)
 		{
@@ -36,11 +36,11 @@ public class SOLRABEXAdd2DElement : MonoBehaviour
 			
 			var mesh_1 = new UnityEngine.Mesh();
 			var list = new System.Collections.ArrayList(obj.layers.ToArray());
-			GameDrawEditor.MeshUtils.Triangulate(list,ref mesh_1,false,true);
+			GameDraw.MeshUtil.Triangulate(list,ref mesh_1,false,true);
 			
 			var mesh_2 = new UnityEngine.Mesh();
 			
-			GameDrawEditor.MeshUtils.Triangulate(list,ref mesh_2,false,true, obj.extrudeAmount);
+			GameDraw.MeshUtil.Triangulate(list,ref mesh_2,false,true, obj.extrudeAmount);
 			
 			Vector3[] vertices = new Vector3[mesh_1.vertexCount + mesh_2.vertexCount];
 			List<int> triangles = new List<int>();

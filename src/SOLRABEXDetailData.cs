@@ -15,7 +15,7 @@ public class SOLRABEXDetailData : ScriptableObject {
 	public string[] tags;
 	public float extrudeAmount = 1.0f;
 	
-	public enum ConstructionType { Layers3D, Layers2D, Sprites };
+	public enum ConstructionType { Layers3D, Layers2D, Sprites, LayersMultiple2D3D, Plane3D = Layers3D };
 
 	
 	

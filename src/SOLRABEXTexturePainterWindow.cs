@@ -65,7 +65,7 @@ public class SOLRABEXTexturePainterWindow : EditorWindow
 
     public void OnSceneGUI(SceneView view)
     {
-        if (PainterEditor.mode == PainterEditor.Mode.Draw)
+        if (PainterEditor.mode == PainterEditor.PaintMode.Object)
         {
             // A passive default control stops scene-view clicks from selecting objects while
             // drawing.

@@ -90,7 +90,7 @@ public class SOLRABEXUpdateElement : MonoBehaviour
 			MeshUtil.Triangulate(intersectionArray, ref newMesh, false, true);
 			
 			Mesh extruded = new Mesh();
-			MeshUtils.Triangulate(intersectionArray, ref extruded, false, true, obj.extrudeAmount);
+			MeshUtil.Triangulate(intersectionArray, ref extruded, false, true, obj.extrudeAmount);
 						
 			// Extruded vertices follow the cap's, so extruded indices are shifted by
 			// newMesh.vertexCount; e.g. with 4 cap vertices, extruded index 0 becomes 4.
@@ -144,7 +144,7 @@ public class SOLRABEXUpdateElement : MonoBehaviour
 			m.subMeshCount = obj.layers.Count+ 1;
 			Mesh newMesh = new Mesh();
 			ArrayList intersectionArray = new ArrayList(obj.layers[0].points.ToArray());
-			MeshUtils.Triangulate(intersectionArray, ref newMesh, false, true);
+			MeshUtil.Triangulate(intersectionArray, ref newMesh, false, true);
 			
 			List<Vector3> vertices = new List<Vector3>();
 			List<int> triangles = new List<int>();
@@ -165,7 +165,7 @@ public class SOLRABEXUpdateElement : MonoBehaviour
 				DetailDataLayer layer = obj.layers[i];
 				Mesh layerMesh = new Mesh();
 				intersectionArray = new ArrayList(obj.layers[i].points.ToArray());
-				MeshUtils.Triangulate(intersectionArray, ref layerMesh, false, true, layer.height);
+				MeshUtil.Triangulate(intersectionArray, ref layerMesh, false, true, layer.height);
 				
 				foreach( Vector3 v in layerMesh.vertices)
 				{vertices.Add(v);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEditor;
 using System;
 using GameDraw;
-using poly2tri;
 using ClipperLib;
 using GameDrawEditor;
 

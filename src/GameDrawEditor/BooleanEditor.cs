@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using poly2tri;
 using ClipperLib;
 using UnityEditor;
 

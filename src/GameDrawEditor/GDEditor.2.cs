@@ -659,19 +659,6 @@ namespace GameDrawEditor
                 }
             }
         }
-        /// <summary>
-        /// A half-open index range [start, end) into the selection list.
-        /// </summary>
-        struct ThreadData
-        {
-            public int start, end;
-            public ThreadData(int start, int end)
-            {
-                this.start = start;
-                this.end = end;
-            }
-        }
-
         public static void DrawTransformGUI()
         {
             if (tool == Tool.Move)

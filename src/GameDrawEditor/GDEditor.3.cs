@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEditor;
 using System.Collections.Generic;
-using GameDraw.GDMesh;
+using static GameDraw.GDMesh;
 using GameDraw;
 
 namespace GameDrawEditor
@@ -226,7 +226,6 @@ namespace GameDrawEditor
             // changed it, later calls keep returning true until it is cleared somewhere else.
             return transformed;
         }
-        private static int i = 0;
 		/// <summary>
 		/// Average position, in mesh-local space, of all vertices touched by the selection. As a
 		/// side effect it drops IDs that no longer exist and sets the position offset to zero.

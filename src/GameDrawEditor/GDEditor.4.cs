@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using GameDraw.GDMesh;
+using static GameDraw.GDMesh;
 using UnityEngine;
 
 namespace GameDrawEditor

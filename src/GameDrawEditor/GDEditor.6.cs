@@ -314,7 +314,6 @@ namespace GameDrawEditor{
 					filter = Controller.referencedFilter;
 					if(filter!=null){
 						RenleDex.CompressionManager.SaveMesh(path, filter);
-						ObjExporter.MeshToFile(Controller.mesh, Controller.objectRenderer.sharedMaterials, path, true);
 						AssetDatabase.Refresh();
 					}
 				}
@@ -330,8 +329,6 @@ namespace GameDrawEditor{
 						Controller._gdmesh = null;
 						Controller.GDMesh.isBuilt = false;
 						Controller.built = false;
-						ObjExporter.MeshToFile(Controller.mesh, Controller.objectRenderer.sharedMaterials, path, true);
-						
 						AssetDatabase.Refresh();
 					}
 				}

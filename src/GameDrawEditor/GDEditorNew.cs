@@ -2,13 +2,10 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEditor;
-using GameDraw.Assets.GameDraw.Draw.Misc;
 using GameDraw;
-using GameDraw.GDMesh;
+using static GameDraw.GDMesh;
 using ClipperLib;
 using Poly2Tri;
-using GameDraw.MeshOptimizer;
-using GameDraw.Warehouse;
 
 namespace GameDrawEditor {
 	/**

@@ -66,7 +66,7 @@ namespace GameDrawEditor
 					// Child mode builds separate objects and leaves m untouched, so only the
 					// combined mesh gets unique vertices and a recentred pivot.
 					if (!generateAsChildObjects) {
-						MeshUtils.MakeVerticesUnique(ref m);
+						MeshUtil.MakeVerticesUnique(ref m);
 						PivotManager.CenterObjectPivot(((Transform)target).gameObject);
 					}
 				}
@@ -312,7 +312,7 @@ namespace GameDrawEditor
 								MeshUtil.Triangulate(vertices,ref mesh,false,true);
 								
 								Mesh msh2 = new Mesh();
-								MeshUtils.Triangulate(vertices,ref msh2,false,true,obj.extrudeAmount);
+								MeshUtil.Triangulate(vertices,ref msh2,false,true,obj.extrudeAmount);
 								// Vertex layout of the solid: [cap copy A | cap copy B | extruded
 								// copy A | extruded copy B]; e.g. a 4-point cap and 4-point
 								// extruded face give 16 slots, with each block of 4 at offsets 0,
@@ -360,7 +360,7 @@ namespace GameDrawEditor
 								mesh.RecalculateBounds();
 								// Splitting shared vertices gives each triangle its own corners,
 								// so the per-triangle UV2 below has one UV per vertex to fill.
-								MeshUtils.MakeVerticesUnique(ref mesh);
+								MeshUtil.MakeVerticesUnique(ref mesh);
 								Vector2[] uvs5 = UnityEditor.Unwrapping.GeneratePerTriangleUV(mesh);
 								UnityEditor.MeshUtility.SetPerTriangleUV2(mesh,uvs5);
 								PivotManager.CenterObjectPivot(go);
@@ -374,7 +374,7 @@ namespace GameDrawEditor
 								MeshUtil.Triangulate(vertices,ref msh,false,true);
 								
 								Mesh msh2 = new Mesh();
-								MeshUtils.Triangulate(vertices,ref msh2,false,true,obj.extrudeAmount);
+								MeshUtil.Triangulate(vertices,ref msh2,false,true,obj.extrudeAmount);
 								Vector3[] vecArr = new Vector3[(msh.vertexCount*2+msh2.vertexCount*2)];
 								List<int> trisArr = new List<int>();
 								int vCounter = 0;
@@ -470,7 +470,7 @@ namespace GameDrawEditor
 				}
 				else
 				{
-					tempEdges.Add(hash1,new GameDrawEditor.BoundingEdge(selection[i],selection[i+1]));
+					tempEdges.Add(hash1,new BoundingEdge(selection[i],selection[i+1]));
 				}
 				int hash2 = BoundingEdge.GetHashCode(selection[i+1],selection[i+2]);
 				if (tempEdges.ContainsKey(hash2))
@@ -479,7 +479,7 @@ namespace GameDrawEditor
 				}
 				else
 				{
-					tempEdges.Add(hash2,new GameDrawEditor.BoundingEdge(selection[i+1],selection[i+2]));
+					tempEdges.Add(hash2,new BoundingEdge(selection[i+1],selection[i+2]));
 				}
 				int hash3 = BoundingEdge.GetHashCode(selection[i+2],selection[i]);
 				if (tempEdges.ContainsKey(hash3))
@@ -488,7 +488,7 @@ namespace GameDrawEditor
 				}
 				else
 				{
-					tempEdges.Add(hash3,new GameDrawEditor.BoundingEdge(selection[i+2],selection[i]));
+					tempEdges.Add(hash3,new BoundingEdge(selection[i+2],selection[i]));
 				}
 			}
 			// An interior edge is shared by two triangles and ends with count 2; only count 1

@@ -46,11 +46,11 @@ namespace GameDrawEditor
         {
             if (handler != null)
             {
-                // Compares each entry of a multicast delegate with the handler; a null handler
-                // means nothing is registered.
+                // Compares the method and target of each entry of a multicast delegate, so a method
+                // group of another delegate type still matches; a null handler means nothing is registered.
                 foreach (Delegate existingHandler in handler.GetInvocationList())
                 {
-                    if (existingHandler == prospectiveHandler)
+                    if (existingHandler.Method == prospectiveHandler.Method && existingHandler.Target == prospectiveHandler.Target)
                     {
                         return true;
                     }

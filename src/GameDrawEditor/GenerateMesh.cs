@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Poly2Tri;
-using UnityTrace;
 using UnityEditor;
 using UnityEngine;
 using GameDraw;
@@ -51,7 +50,7 @@ namespace GameDrawEditor
             curves.TrimToSize();
             List<List<Vector2>> allpolygons = updatePoints(curves, scriptedSprite);
 
-            GameObject retObject = BuildObjects(allpolygons, GameDraw.DrawPad.extrudeWidth, objectArea);
+            GameObject retObject = BuildObjects(allpolygons, DrawPad.extrudeWidth, objectArea);
 
             return retObject;
         }
@@ -83,8 +82,8 @@ namespace GameDrawEditor
             List<List<Vector2>> allpolygons = updatePoints(curves, scriptedSprite);
             // Must happen before BuildObjects, which reads DrawPad.texture when it creates each
             // material.
-            GameDraw.DrawPad.texture = null;
-            GameObject retObject = BuildObjects(allpolygons, GameDraw.DrawPad.extrudeWidth, objectArea);
+            DrawPad.texture = null;
+            GameObject retObject = BuildObjects(allpolygons, DrawPad.extrudeWidth, objectArea);
 
             return retObject;
         }
@@ -107,10 +106,10 @@ namespace GameDrawEditor
                 GameObject obj = new GameObject("Layer_0", typeof( MeshFilter), typeof( MeshRenderer));
                 obj.transform.parent = retObject.transform;
                 obj.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
-                obj.GetComponent<MeshRenderer>().sharedMaterial.color = GameDraw.DrawPad.col;
-                if (GameDraw.DrawPad.texture)
+                obj.GetComponent<MeshRenderer>().sharedMaterial.color = DrawPad.col;
+                if (DrawPad.texture)
                 {
-                    obj.GetComponent<MeshRenderer>().sharedMaterial.mainTexture = GameDraw.DrawPad.texture;
+                    obj.GetComponent<MeshRenderer>().sharedMaterial.mainTexture = DrawPad.texture;
                 }
                 // Every generated child goes on layer 8.
                 obj.layer = 8;
@@ -120,7 +119,7 @@ namespace GameDrawEditor
                 MeshUtil.Triangulate(pointsToBeTriangulatedWithHoles, ref m, false, true);
 
                 Mesh extruded = new Mesh();
-                MeshUtils.Triangulate(pointsToBeTriangulatedWithHoles, ref extruded, false, true, extrudeAmount);
+                MeshUtil.Triangulate(pointsToBeTriangulatedWithHoles, ref extruded, false, true, extrudeAmount);
 
                 // Vertex buffer layout: front face twice, then extruded face twice. Offsets below
                 // depend on this order; e.g. 10 front and 10 extruded vertices give front at 0 and
@@ -180,7 +179,7 @@ namespace GameDrawEditor
                 // separate normals and UVs.
                 MeshUtil.MakeVerticesUnique(ref m);
                 MakePlanar(m);
-                if (GameDraw.DrawPad.isStaticObject)
+                if (DrawPad.isStaticObject)
                 {
                     obj.isStatic = true;
                 }
@@ -189,15 +188,15 @@ namespace GameDrawEditor
                     obj.isStatic = false;
                 }
 
-                if (GameDraw.DrawPad.hasCollider)
+                if (DrawPad.hasCollider)
                 {
                     MeshCollider coll = obj.AddComponent<MeshCollider>();
-                    if (GameDraw.DrawPad.isConvex)
+                    if (DrawPad.isConvex)
                     {
                         coll.convex = true;
                     }
 
-                    if (GameDraw.DrawPad.hasRigid)
+                    if (DrawPad.hasRigid)
                     {
                         Rigidbody rig = obj.AddComponent<Rigidbody>();
                         // Zero sleep thresholds keep the body from falling asleep while it is
@@ -231,10 +230,10 @@ namespace GameDrawEditor
                 GameObject obj = new GameObject("layer_" + i.ToString(), typeof(MeshFilter), typeof(MeshRenderer));
                 obj.transform.parent = retObject.transform;
                 obj.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
-                obj.GetComponent<MeshRenderer>().sharedMaterial.color =GameDraw. DrawPad.col;
-                if (GameDraw.DrawPad.texture)
+                obj.GetComponent<MeshRenderer>().sharedMaterial.color =DrawPad.col;
+                if (DrawPad.texture)
                 {
-                    obj.GetComponent<MeshRenderer>().sharedMaterial.mainTexture = GameDraw.DrawPad.texture;
+                    obj.GetComponent<MeshRenderer>().sharedMaterial.mainTexture = DrawPad.texture;
                 }
                 obj.layer = 8;
 
@@ -294,8 +293,8 @@ namespace GameDrawEditor
                 MeshUtil.MakeVerticesUnique(ref m);
                 // With a texture, UVs are scaled to the texture size; without one, raw x and z are
                 // used.
-                MakePlanar(m, GameDraw.DrawPad.texture);
-                if (GameDraw.DrawPad.isStaticObject)
+                MakePlanar(m, DrawPad.texture);
+                if (DrawPad.isStaticObject)
                 {
                     obj.isStatic = true;
                 }
@@ -304,15 +303,15 @@ namespace GameDrawEditor
                     obj.isStatic = false;
                 }
 
-                if (GameDraw.DrawPad.hasCollider)
+                if (DrawPad.hasCollider)
                 {
                     MeshCollider coll = obj.AddComponent<MeshCollider>();
-                    if (GameDraw.DrawPad.isConvex)
+                    if (DrawPad.isConvex)
                     {
                         coll.convex = true;
                     }
 
-                    if (GameDraw.DrawPad.hasRigid)
+                    if (DrawPad.hasRigid)
                     {
                         Rigidbody rig = obj.AddComponent<Rigidbody>();
                         rig.sleepVelocity = 0.0f;
@@ -345,10 +344,10 @@ namespace GameDrawEditor
                 GameObject obj = new GameObject("Layer_0", typeof( MeshFilter), typeof( MeshRenderer));
                 obj.transform.parent = retObject.transform;
                 obj.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
-                obj.GetComponent<MeshRenderer>().sharedMaterial.color = GameDraw.DrawPad.col;
-                if (GameDraw.DrawPad.texture)
+                obj.GetComponent<MeshRenderer>().sharedMaterial.color = DrawPad.col;
+                if (DrawPad.texture)
                 {
-                    obj.GetComponent<MeshRenderer>().sharedMaterial.mainTexture = GameDraw.DrawPad.texture;
+                    obj.GetComponent<MeshRenderer>().sharedMaterial.mainTexture = DrawPad.texture;
                 }
                 obj.layer = 8;
 
@@ -360,7 +359,7 @@ namespace GameDrawEditor
                 MeshUtil.Triangulate(pointsToBeTriangulatedWithHoles, ref m, false, true);
 
                 Mesh extruded = new Mesh();
-                MeshUtils.Triangulate(pointsToBeTriangulatedWithHoles, ref extruded, false, true, extrudeAmount);
+                MeshUtil.Triangulate(pointsToBeTriangulatedWithHoles, ref extruded, false, true, extrudeAmount);
 
                 Vector3[] all = new Vector3[m.vertexCount * 2 + extruded.vertexCount *2];
                 List<int> alltriangles = new List<int>();
@@ -414,7 +413,7 @@ namespace GameDrawEditor
                 GDUVEditor.UnwrapMesh(m);
                 
 
-                if (GameDraw.DrawPad.isStaticObject)
+                if (DrawPad.isStaticObject)
                 {
                     obj.isStatic = true;
                 }
@@ -423,15 +422,15 @@ namespace GameDrawEditor
                     obj.isStatic = false;
                 }
 
-                if (GameDraw.DrawPad.hasCollider)
+                if (DrawPad.hasCollider)
                 {
                     MeshCollider coll = obj.AddComponent<MeshCollider>();
-                    if (GameDraw.DrawPad.isConvex)
+                    if (DrawPad.isConvex)
                     {
                         coll.convex = true;
                     }
 
-                    if (GameDraw.DrawPad.hasRigid)
+                    if (DrawPad.hasRigid)
                     {
                         Rigidbody rig = obj.AddComponent<Rigidbody>();
                         rig.sleepVelocity = 0.0f;
@@ -456,10 +455,10 @@ namespace GameDrawEditor
                     GameObject obj = new GameObject("layer_" + i.ToString(), typeof( MeshFilter), typeof( MeshRenderer));
                     obj.transform.parent = retObject.transform;
                     obj.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
-                    obj.GetComponent<MeshRenderer>().sharedMaterial.color = GameDraw.DrawPad.col;
-                    if (GameDraw.DrawPad.texture)
+                    obj.GetComponent<MeshRenderer>().sharedMaterial.color = DrawPad.col;
+                    if (DrawPad.texture)
                     {
-                        obj.GetComponent<MeshRenderer>().sharedMaterial.mainTexture = GameDraw.DrawPad.texture;
+                        obj.GetComponent<MeshRenderer>().sharedMaterial.mainTexture = DrawPad.texture;
                     }
                     obj.layer = 8;
 
@@ -469,7 +468,7 @@ namespace GameDrawEditor
                     MeshUtil.Triangulate(pointsToBeTriangulatedWithHoles, ref m, false, true);
                     m.RecalculateNormals();
                     Mesh extruded = new Mesh();
-                    MeshUtils.Triangulate(pointsToBeTriangulatedWithHoles, ref extruded, false, true, extrudeAmount);
+                    MeshUtil.Triangulate(pointsToBeTriangulatedWithHoles, ref extruded, false, true, extrudeAmount);
 
                     Vector3[] all = new Vector3[m.vertexCount * 2 + extruded.vertexCount * 2];
                     List<int> alltriangles = new List<int>();
@@ -519,7 +518,7 @@ namespace GameDrawEditor
                     MeshUtil.MakeVerticesUnique(ref m);
                     m.RecalculateNormals();
                     GDUVEditor.UnwrapMesh(m);                  
-                    if (GameDraw.DrawPad.isStaticObject)
+                    if (DrawPad.isStaticObject)
                     {
                         obj.isStatic = true;
                     }
@@ -528,15 +527,15 @@ namespace GameDrawEditor
                         obj.isStatic = false;
                     }
 
-                    if (GameDraw.DrawPad.hasCollider)
+                    if (DrawPad.hasCollider)
                     {
                         MeshCollider coll = obj.AddComponent<MeshCollider>();
-                        if (GameDraw.DrawPad.isConvex)
+                        if (DrawPad.isConvex)
                         {
                             coll.convex = true;
                         }
 
-                        if (GameDraw.DrawPad.hasRigid)
+                        if (DrawPad.hasRigid)
                         {
                             Rigidbody rig = obj.AddComponent<Rigidbody>();
                             rig.sleepVelocity = 0.0f;

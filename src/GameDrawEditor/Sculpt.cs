@@ -87,7 +87,7 @@ namespace GameDrawEditor {
 		/// that DeformMesh sets.
 		/// </summary>
 		void DeformVertices(object num) {
-			MeshBuildThreaded.ThreadData data = num as MeshBuildThreaded.ThreadData;
+			GDEditor.ThreadData data = num as GDEditor.ThreadData;
 			
 			for (int i = data.start; i < data.end; i++) {
 				float sqrMagnitude = (vertices[i] - this.pos).sqrMagnitude;
@@ -128,7 +128,7 @@ namespace GameDrawEditor {
 		/// Worker for one vertex slice that adds linearly weighted normals into averageNormal.
 		/// </summary>
 		void CalculateAverageNormal(object num) {
-			MeshBuildThreaded.ThreadData data = num as MeshBuildThreaded.ThreadData;
+			GDEditor.ThreadData data = num as GDEditor.ThreadData;
 				
 			for (int i = data.start; i < data.end; i++) {
 				float sqrMagnitude = (vertices[i] - this.pos).sqrMagnitude;

@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace GameDraw
+{
+	// The decimation session of one controller.
+	[Serializable]
+	public class DecimatedMeshBuffer
+	{
+		public Mesh sMesh;
+		public Mesh tmpMesh;
+		public string tmpMeshName;
+		public float ratio = 1f;
+		public float smoothAngle = 60f;
+		public List<Vector3> selectedPos = new List<Vector3>();
+		public bool isPreview;
+		public bool isCalculated;
+	}
+
+	// The image slots of a TraceLayer.
+	public enum TraceSides { Front, Side, Top }
+
+	// One images-to-3D layer: front, side and optional top silhouettes and the voxel settings.
+	[Serializable]
+	public class TraceLayer
+	{
+		public enum CornerType { Smooth, Sharp }
+
+		public Texture2D[] sideTextures = new Texture2D[3];
+		public int resolution = 32;
+		public bool optimize;
+		public CornerType corners;
+		public float size = 1f;
+		public float isoLevel = 0.5f;
+		public Bounds bounds = new Bounds(Vector3.zero, Vector3.one);
+	}
+
+	// Scene component that builds a voxel model from its layers.
+	public class Visualizer : MonoBehaviour
+	{
+		public List<TraceLayer> layers = new List<TraceLayer>();
+
+		public void execute() { throw new NotImplementedException(); }
+	}
+}

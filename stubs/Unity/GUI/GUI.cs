@@ -1,0 +1,243 @@
+// Stand-in for Unity's immediate-mode GUI: GUI, GUILayout, GUIUtility, GUILayoutUtility (the host, Unity, cannot run here).
+using System;
+using UnityEditor;
+
+namespace UnityEngine
+{
+	// Shared control logic: drawing does nothing; a control returns its value unless HostScript scripted its label.
+	internal static class ControlInput
+	{
+		// Text of the last label drawn: a field drawn without a label of its own (GUI.Label("Name") then GUI.TextField(name)) answers to it.
+		internal static string lastLabel;
+
+		internal static void Label(string text) { lastLabel = text; }
+
+		static string TakeLabel(string label)
+		{
+			string l = label ?? lastLabel;
+			lastLabel = null;
+			return l;
+		}
+
+		internal static bool Button(string text, string tooltip)
+		{
+			lastLabel = null;
+			return HostScript.Pressed(text, tooltip);
+		}
+
+		internal static bool Button(GUIContent c) { return Button(c == null ? null : c.text, c == null ? null : c.tooltip); }
+
+		internal static bool Toggle(bool value, string text, string tooltip)
+		{
+			bool r = value;
+			string set;
+			if (HostScript.Pressed(text, tooltip)) r = !value;
+			else if (HostScript.TryGetSet(text, out set)) r = (bool)HostScript.Parse(set, typeof(bool), value);
+			lastLabel = null;
+			if (r != value) GUI.changed = true;
+			return r;
+		}
+
+		internal static T Field<T>(string label, T value)
+		{
+			return (T)Field(label, value, typeof(T));
+		}
+
+		internal static object Field(string label, object value, Type type)
+		{
+			string set;
+			if (!HostScript.TryGetSet(TakeLabel(label), out set)) return value;
+			object r = HostScript.Parse(set, type, value);
+			if (!Equals(r, value)) GUI.changed = true;
+			return r;
+		}
+
+		internal static float Slider(string label, float value, float min, float max)
+		{
+			float r = Field(label, value);
+			if (r != value) r = Mathf.Clamp(r, Mathf.Min(min, max), Mathf.Max(min, max));
+			return r;
+		}
+
+		// A toolbar or grid: pressing one of its items (text or tooltip) selects that item.
+		internal static int Grid(int selected, string[] texts, string[] tooltips)
+		{
+			lastLabel = null;
+			for (int i = 0; i < texts.Length; i++)
+				if (HostScript.Pressed(texts[i], tooltips == null ? null : tooltips[i]))
+				{
+					if (i != selected) GUI.changed = true;
+					return i;
+				}
+			return selected;
+		}
+
+		internal static int Grid(int selected, GUIContent[] items)
+		{
+			string[] t = new string[items.Length], tt = new string[items.Length];
+			for (int i = 0; i < items.Length; i++) if (items[i] != null) { t[i] = items[i].text; tt[i] = items[i].tooltip; }
+			return Grid(selected, t, tt);
+		}
+
+		internal static Rect Window(int id, Rect rect, GUI.WindowFunction func)
+		{
+			lastLabel = null;
+			func(id);
+			lastLabel = null;
+			return rect;
+		}
+	}
+
+	public class GUI
+	{
+		public delegate void WindowFunction(int id);
+
+		static GUISkin s_Skin;
+
+		public static GUISkin skin
+		{
+			get { if (s_Skin == null) s_Skin = ScriptableObject.CreateInstance<GUISkin>(); return s_Skin; }
+			set { s_Skin = value; }
+		}
+
+		public static bool changed;
+		public static bool enabled = true;
+		public static string tooltip = "";
+
+		public static void Label(Rect position, string text) { ControlInput.Label(text); }
+		public static void Label(Rect position, string text, GUIStyle style) { ControlInput.Label(text); }
+
+		public static void Box(Rect position, string text) {}
+		public static void Box(Rect position, string text, GUIStyle style) {}
+
+		public static void DrawTexture(Rect position, Texture image) {}
+		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) {}
+
+		public static bool Button(Rect position, string text) { return ControlInput.Button(text, null); }
+		public static bool Button(Rect position, GUIContent content) { return ControlInput.Button(content); }
+		public static bool Button(Rect position, Texture image) { return ControlInput.Button(null, null); }
+
+		public static bool Toggle(Rect position, bool value, string text) { return ControlInput.Toggle(value, text, null); }
+
+		public static string TextField(Rect position, string text) { return ControlInput.Field(null, text); }
+		public static string TextArea(Rect position, string text, GUIStyle style) { return ControlInput.Field(null, text); }
+
+		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return ControlInput.Slider(null, value, leftValue, rightValue); }
+
+		public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount) { return ControlInput.Grid(selected, texts, null); }
+		public static int SelectionGrid(Rect position, int selected, GUIContent[] content, int xCount) { return ControlInput.Grid(selected, content); }
+
+		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
+		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical) { return scrollPosition; }
+		public static void EndScrollView() {}
+
+		public static void BeginGroup(Rect position) {}
+		public static void EndGroup() {}
+
+		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return ControlInput.Window(id, clientRect, func); }
+
+		public static void DragWindow() {}
+	}
+
+	public class GUILayout
+	{
+		public static GUILayoutOption Width(float width) { return new GUILayoutOption(GUILayoutOption.Kind.Width, width); }
+		public static GUILayoutOption Height(float height) { return new GUILayoutOption(GUILayoutOption.Kind.Height, height); }
+		public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption(GUILayoutOption.Kind.MinWidth, minWidth); }
+		public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption(GUILayoutOption.Kind.MaxWidth, maxWidth); }
+		public static GUILayoutOption MinHeight(float minHeight) { return new GUILayoutOption(GUILayoutOption.Kind.MinHeight, minHeight); }
+		public static GUILayoutOption MaxHeight(float maxHeight) { return new GUILayoutOption(GUILayoutOption.Kind.MaxHeight, maxHeight); }
+		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(GUILayoutOption.Kind.ExpandWidth, expand ? 1 : 0); }
+		public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(GUILayoutOption.Kind.ExpandHeight, expand ? 1 : 0); }
+
+		public static void Label(string text, params GUILayoutOption[] options) { ControlInput.Label(text); }
+		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { ControlInput.Label(text); }
+
+		public static void Box(string text, params GUILayoutOption[] options) {}
+		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) {}
+		public static void Box(GUIContent content, params GUILayoutOption[] options) {}
+		public static void Box(Texture image, params GUILayoutOption[] options) {}
+
+		public static bool Button(string text, params GUILayoutOption[] options) { return ControlInput.Button(text, null); }
+		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return ControlInput.Button(text, null); }
+		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return ControlInput.Button(content); }
+		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return ControlInput.Button(content); }
+		public static bool Button(Texture image, params GUILayoutOption[] options) { return ControlInput.Button(null, null); }
+
+		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return ControlInput.Toggle(value, text, null); }
+
+		public static string TextField(string text, params GUILayoutOption[] options) { return ControlInput.Field(null, text); }
+		public static string TextArea(string text, params GUILayoutOption[] options) { return ControlInput.Field(null, text); }
+		public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options) { return ControlInput.Field(null, text); }
+
+		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return ControlInput.Slider(null, value, leftValue, rightValue); }
+
+		public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return ControlInput.Grid(selected, texts, null); }
+		public static int SelectionGrid(int selected, GUIContent[] content, int xCount, params GUILayoutOption[] options) { return ControlInput.Grid(selected, content); }
+
+		public static void Space(float pixels) {}
+
+		public static void BeginHorizontal(params GUILayoutOption[] options) {}
+		public static void EndHorizontal() {}
+		public static void BeginVertical(params GUILayoutOption[] options) {}
+		public static void EndVertical() {}
+		public static void BeginArea(Rect screenRect) {}
+		public static void EndArea() {}
+
+		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
+		public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) { return scrollPosition; }
+		public static void EndScrollView() {}
+
+		public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text, GUIStyle style, params GUILayoutOption[] options) { return ControlInput.Window(id, screenRect, func); }
+		public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, GUIContent content, params GUILayoutOption[] options) { return ControlInput.Window(id, screenRect, func); }
+	}
+
+	public class GUIUtility
+	{
+		static int s_NextID = 1;
+
+		public static int hotControl;
+		public static int keyboardControl;
+
+		// Ids restart with each event, so one control keeps its id through the events of a frame; GUI state starts afresh, as in Unity.
+		internal static void BeginEvent()
+		{
+			GUI.changed = false;
+			GUI.enabled = true;
+			UnityEditor.Handles.color = Color.white;
+			UnityEditor.Handles.matrix = Matrix4x4.identity;
+			s_NextID = 1;
+			GUILayoutUtility.s_Cursor = 0;
+			ControlInput.lastLabel = null;
+			GUI.tooltip = "";
+		}
+
+		public static int GetControlID(FocusType focus) { return s_NextID++; }
+		public static int GetControlID(int hint, FocusType focus) { return s_NextID++; }
+		public static int GetControlID(int hint, FocusType focus, Rect position) { return s_NextID++; }
+
+		public static Vector2 GUIToScreenPoint(Vector2 guiPoint) { return guiPoint; }
+		public static Vector2 ScreenToGUIPoint(Vector2 screenPoint) { return screenPoint; }
+	}
+
+	public class GUILayoutUtility
+	{
+		internal static float s_Cursor;
+		static Rect s_Last = new Rect(0, 0, 1, 1);
+
+		// A plain top-to-bottom layout: each rect is stacked under the last one of this event.
+		public static Rect GetRect(float width, float height, params GUILayoutOption[] options)
+		{
+			foreach (GUILayoutOption o in options)
+			{
+				if (o.kind == GUILayoutOption.Kind.Width) width = o.value;
+				else if (o.kind == GUILayoutOption.Kind.Height) height = o.value;
+			}
+			s_Last = new Rect(0, s_Cursor, width, height);
+			s_Cursor += height;
+			return s_Last;
+		}
+
+		public static Rect GetLastRect() { return s_Last; }
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for Unity's UnityEditorInternal namespace: Macros (to reach the editor assembly) and the console's LogEntries (the host, Unity, cannot run here).
+namespace UnityEditorInternal
+{
+	public sealed class Macros
+	{
+	}
+
+	public sealed class LogEntries
+	{
+		public static int clears;
+
+		public static void Clear() { clears++; }
+	}
+}

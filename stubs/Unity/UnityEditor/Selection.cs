@@ -1,0 +1,115 @@
+// Stand-in for Unity's UnityEditor.Selection, Undo, DragAndDrop and Tools (the host, Unity, cannot run here).
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace UnityEditor
+{
+	[Flags]
+	public enum SelectionMode { Unfiltered = 0, TopLevel = 1, Deep = 2, ExcludePrefab = 4, Editable = 8, Assets = 16, DeepAssets = 32 }
+
+	public static class Selection
+	{
+		static Object[] selected = new Object[0];
+		static Object active;
+
+		public static Object activeObject
+		{
+			get { return active; }
+			set { active = value; selected = value == null ? new Object[0] : new Object[] { value }; }
+		}
+
+		public static Object[] objects
+		{
+			get { return (Object[])selected.Clone(); }
+			set
+			{
+				List<Object> list = new List<Object>();
+				if (value != null) foreach (Object o in value) if (o != null) list.Add(o);
+				selected = list.ToArray();
+				if (active == null || Array.IndexOf(selected, active) < 0) active = selected.Length > 0 ? selected[0] : null;
+			}
+		}
+
+		public static GameObject activeGameObject
+		{
+			get { return active as GameObject; }
+			set { activeObject = value; }
+		}
+
+		public static Transform activeTransform
+		{
+			get { GameObject go = active as GameObject; return go == null ? null : go.transform; }
+			set { activeObject = value == null ? null : value.gameObject; }
+		}
+
+		public static GameObject[] gameObjects
+		{
+			get
+			{
+				List<GameObject> list = new List<GameObject>();
+				foreach (Object o in selected) if (o is GameObject) list.Add((GameObject)o);
+				return list.ToArray();
+			}
+		}
+
+		public static Object[] GetFiltered(Type type, SelectionMode mode)
+		{
+			List<Object> start = new List<Object>(selected);
+			if ((mode & SelectionMode.TopLevel) != 0)
+				start.RemoveAll(o => o is GameObject && HasSelectedAncestor(((GameObject)o).transform));
+			if ((mode & (SelectionMode.Assets | SelectionMode.DeepAssets)) != 0)
+				start.RemoveAll(o => !AssetDatabase.Contains(o));
+			List<Object> all = new List<Object>();
+			HashSet<Object> seen = new HashSet<Object>();
+			foreach (Object o in start)
+			{
+				if (o is GameObject && (mode & (SelectionMode.Deep | SelectionMode.DeepAssets)) != 0) AddDeep(((GameObject)o).transform, all, seen);
+				else if (seen.Add(o)) all.Add(o);
+			}
+			List<Object> result = new List<Object>();
+			foreach (Object o in all)
+			{
+				if (type.IsInstanceOfType(o)) result.Add(o);
+				else if (o is GameObject && typeof(Component).IsAssignableFrom(type))
+					foreach (Component c in ((GameObject)o).GetComponents<Component>()) if (type.IsInstanceOfType(c)) result.Add(c);
+			}
+			return result.ToArray();
+		}
+
+		static bool HasSelectedAncestor(Transform t)
+		{
+			for (Transform p = t.parent; p != null; p = p.parent) if (Array.IndexOf(selected, p.gameObject) >= 0) return true;
+			return false;
+		}
+
+		static void AddDeep(Transform t, List<Object> all, HashSet<Object> seen)
+		{
+			if (seen.Add(t.gameObject)) all.Add(t.gameObject);
+			for (int i = 0; i < t.childCount; i++) AddDeep(t.GetChild(i), all, seen);
+		}
+	}
+
+	public static class Undo
+	{
+		public static List<string> history = new List<string>();
+
+		public static void RegisterSceneUndo(string name) { history.Add(name); }
+		public static void RegisterUndo(Object objectToUndo, string name) { history.Add(name); }
+		public static void RegisterUndo(Object[] objectsToUndo, string name) { history.Add(name); }
+	}
+
+	public static class DragAndDrop
+	{
+		public static Object[] objectReferences = new Object[0];
+		public static string[] paths = new string[0];
+	}
+
+	public enum Tool { View = 0, Move = 1, Rotate = 2, Scale = 3, None = -1 }
+
+	public static class Tools
+	{
+		public static Tool current = Tool.Move;
+	}
+}

@@ -1,0 +1,295 @@
+// Stand-in for Unity's UnityEngine.GameObject, Component, Behaviour, MonoBehaviour and ScriptableObject (the host, Unity, cannot run here).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
+
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> m_Components = new List<Component>();
+		internal bool m_ActiveSelf = true;
+		Transform m_Transform;
+		public int layer;
+		public string tag = "Untagged";
+		public bool isStatic;
+
+		public GameObject() : this("New Game Object", true) { }
+		public GameObject(string name) : this(name, true) { }
+		public GameObject(string name, params Type[] components) : this(name, true)
+		{
+			foreach (Type t in components) AddComponent(t);
+		}
+		internal GameObject(string name, bool withTransform)
+		{
+			this.name = name;
+			if (withTransform) { Transform t = new Transform(); t.m_GameObject = this; m_Components.Add(t); }
+			lock (HostScene.All) HostScene.All.Add(this);
+		}
+
+		public Transform transform { get { if (m_Transform == null) m_Transform = (Transform)m_Components[0]; return m_Transform; } }
+		public GameObject gameObject { get { return this; } }
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public Collider collider { get { return GetComponent<Collider>(); } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+
+		public bool activeSelf { get { return m_ActiveSelf; } }
+		public bool activeInHierarchy
+		{
+			get
+			{
+				if (!m_ActiveSelf) return false;
+				Transform p = transform.m_Parent;
+				return p == null || p.gameObject.activeInHierarchy;
+			}
+		}
+		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+
+		public void SetActive(bool value)
+		{
+			if (m_ActiveSelf == value) return;
+			List<GameObject> tree = new List<GameObject>();
+			Collect(transform, tree);
+			bool[] before = tree.Select(g => g.activeInHierarchy).ToArray();
+			m_ActiveSelf = value;
+			for (int i = 0; i < tree.Count; i++)
+			{
+				bool now = tree[i].activeInHierarchy;
+				if (now == before[i]) continue;
+				foreach (Component c in tree[i].m_Components.ToArray())
+					if (!(c is Behaviour) || ((Behaviour)c).enabled) SendEditModeMessage(c, now ? "OnEnable" : "OnDisable");
+			}
+		}
+
+		static void Collect(Transform t, List<GameObject> list)
+		{
+			list.Add(t.gameObject);
+			foreach (Transform c in t.m_Children) Collect(c, list);
+		}
+
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(Type componentType)
+		{
+			if (componentType == typeof(Transform)) return transform;
+			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type r in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+					if (r != null && !r.IsAbstract && GetComponent(r) == null) AddComponent(r);
+			foreach (Type single in new Type[] { typeof(MeshFilter), typeof(Renderer), typeof(Rigidbody), typeof(Camera) })
+				if (single.IsAssignableFrom(componentType) && GetComponent(single) != null)
+				{
+					Debug.LogError("Can't add component '" + componentType.Name + "' to " + name + " because such a component is already added to the game object!");
+					return null;
+				}
+			Component c = (Component)Activator.CreateInstance(componentType, true);
+			c.m_GameObject = this;
+			m_Components.Add(c);
+			c.OnAdded();
+			SendEditModeMessage(c, "Awake");
+			if (activeInHierarchy && (!(c is Behaviour) || ((Behaviour)c).enabled)) SendEditModeMessage(c, "OnEnable");
+			return c;
+		}
+
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in m_Components) if (type.IsInstanceOfType(c)) return c;
+			return null;
+		}
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in m_Components) if (c.GetType().Name == type) return c;
+			return null;
+		}
+		public Component[] GetComponents(Type type) { return m_Components.Where(c => type.IsInstanceOfType(c)).ToArray(); }
+		public T[] GetComponents<T>() { return m_Components.OfType<T>().ToArray(); }
+
+		public Component GetComponentInChildren(Type type)
+		{
+			Component[] all = GetComponentsInChildren(type, false);
+			return all.Length > 0 ? all[0] : null;
+		}
+		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
+		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			List<Component> result = new List<Component>();
+			CollectComponents(transform, type, includeInactive, result);
+			return result.ToArray();
+		}
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
+		public Component GetComponentInParent(Type type)
+		{
+			for (Transform t = transform; t != null; t = t.m_Parent)
+				if (t.gameObject.activeInHierarchy) { Component c = t.gameObject.GetComponent(type); if (c != null) return c; }
+			return null;
+		}
+		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
+
+		static void CollectComponents(Transform t, Type type, bool includeInactive, List<Component> result)
+		{
+			if (!includeInactive && !t.gameObject.activeInHierarchy) return;
+			foreach (Component c in t.gameObject.m_Components) if (type.IsInstanceOfType(c)) result.Add(c);
+			foreach (Transform child in t.m_Children) CollectComponents(child, type, includeInactive, result);
+		}
+
+		public bool CompareTag(string tag) { return this.tag == tag; }
+
+		public static GameObject Find(string name)
+		{
+			GameObject[] all;
+			lock (HostScene.All) all = HostScene.All.ToArray();
+			if (!name.Contains("/"))
+				return all.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+			bool rooted = name.StartsWith("/");
+			string[] parts = name.Trim('/').Split(new char[] { '/' }, 2);
+			foreach (GameObject g in all)
+			{
+				if (g.name != parts[0] || !g.activeInHierarchy || (rooted && g.transform.parent != null)) continue;
+				if (parts.Length == 1) return g;
+				Transform t = g.transform.Find(parts[1]);
+				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+			}
+			return null;
+		}
+
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			GameObject go = new GameObject(type.ToString());
+			go.AddComponent<MeshFilter>().sharedMesh = PrimitiveMeshes.Get(type);
+			go.AddComponent<MeshRenderer>().sharedMaterial = Material.DefaultDiffuse;
+			switch (type)
+			{
+				case PrimitiveType.Cube: go.AddComponent<BoxCollider>(); break;
+				case PrimitiveType.Sphere: go.AddComponent<SphereCollider>(); break;
+				case PrimitiveType.Capsule:
+				case PrimitiveType.Cylinder: go.AddComponent<CapsuleCollider>(); break;
+				default: go.AddComponent<MeshCollider>(); break;
+			}
+			return go;
+		}
+
+		internal override void DestroyObject()
+		{
+			foreach (Transform child in transform.m_Children.ToArray()) child.gameObject.DestroyObject();
+			for (int i = m_Components.Count - 1; i >= 1; i--) m_Components[i].DestroyComponent();
+			Transform t = transform;
+			if (t.m_Parent != null) t.m_Parent.m_Children.Remove(t);
+			t.m_Parent = null;
+			lock (HostScene.All) HostScene.All.Remove(this);
+			t.MarkDestroyed();
+			base.DestroyObject();
+		}
+	}
+
+	public class Component : Object
+	{
+		internal GameObject m_GameObject;
+
+		public GameObject gameObject { get { return m_GameObject; } }
+		public Transform transform { get { return m_GameObject.transform; } }
+		internal override string GetName() { return m_GameObject != null ? m_GameObject.name : base.GetName(); }
+		internal override void SetName(string value) { if (m_GameObject != null) m_GameObject.name = value; else base.SetName(value); }
+		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+		public Renderer renderer { get { return m_GameObject.GetComponent<Renderer>(); } }
+		public Collider collider { get { return m_GameObject.GetComponent<Collider>(); } }
+		public Camera camera { get { return m_GameObject.GetComponent<Camera>(); } }
+		public Rigidbody rigidbody { get { return m_GameObject.GetComponent<Rigidbody>(); } }
+
+		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
+		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
+		public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
+		public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
+		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
+		public Component GetComponentInChildren(Type type) { return m_GameObject.GetComponentInChildren(type); }
+		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
+		public Component[] GetComponentsInChildren(Type type) { return m_GameObject.GetComponentsInChildren(type); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return m_GameObject.GetComponentsInChildren(type, includeInactive); }
+		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
+		public Component GetComponentInParent(Type type) { return m_GameObject.GetComponentInParent(type); }
+		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
+		public bool CompareTag(string tag) { return m_GameObject.tag == tag; }
+
+		internal virtual void OnAdded() { }
+
+		internal virtual Component CloneComponent(GameObject owner)
+		{
+			Component c = (Component)MemberwiseClone();
+			c.Register();
+			c.m_GameObject = owner;
+			c.OnCloned();
+			return c;
+		}
+		internal virtual void OnCloned() { }
+
+		internal void DestroyComponent()
+		{
+			if (m_Destroyed) return;
+			if (m_GameObject.activeInHierarchy && (!(this is Behaviour) || ((Behaviour)this).enabled)) SendEditModeMessage(this, "OnDisable");
+			SendEditModeMessage(this, "OnDestroy");
+			m_GameObject.m_Components.Remove(this);
+			base.DestroyObject();
+		}
+		internal void MarkDestroyed() { base.DestroyObject(); }
+
+		internal override void DestroyObject()
+		{
+			if (this is Transform) { Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead."); return; }
+			DestroyComponent();
+		}
+	}
+
+	public class Behaviour : Component
+	{
+		bool m_Enabled = true;
+		public bool enabled
+		{
+			get { return m_Enabled; }
+			set
+			{
+				if (m_Enabled == value) return;
+				m_Enabled = value;
+				if (m_GameObject != null && m_GameObject.activeInHierarchy) SendEditModeMessage(this, value ? "OnEnable" : "OnDisable");
+			}
+		}
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		public static void print(object message) { Debug.Log(message); }
+	}
+
+	public class ScriptableObject : Object
+	{
+		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+		public static ScriptableObject CreateInstance(Type type)
+		{
+			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+			SendMessageTo(so, "Awake");
+			SendMessageTo(so, "OnEnable");
+			return so;
+		}
+
+		internal override Object CloneAsset()
+		{
+			Object copy = base.CloneAsset();
+			Cloner.CopyFields(copy, typeof(ScriptableObject), null);
+			SendMessageTo(copy, "Awake");
+			SendMessageTo(copy, "OnEnable");
+			return copy;
+		}
+
+		internal override void DestroyObject()
+		{
+			SendMessageTo(this, "OnDisable");
+			SendMessageTo(this, "OnDestroy");
+			base.DestroyObject();
+		}
+	}
+}

@@ -1,0 +1,226 @@
+// Stand-in for Unity's UnityEngine.MeshFilter, Renderer, MeshRenderer, SkinnedMeshRenderer, Material and Shader (the host, Unity, cannot run here).
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+
+namespace UnityEngine
+{
+	public sealed class MeshFilter : Component
+	{
+		public Mesh sharedMesh;
+		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
+	}
+
+	public class Renderer : Component
+	{
+		Material[] m_Materials = new Material[0];
+		public bool enabled = true;
+		public bool castShadows = true;
+		public bool receiveShadows = true;
+		public int lightmapIndex = -1;
+		public Vector4 lightmapTilingOffset = new Vector4(1f, 1f, 0f, 0f);
+
+		internal override void OnCloned() { m_Materials = (Material[])m_Materials.Clone(); }
+
+		public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); } }
+		public Material sharedMaterial
+		{
+			get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
+			set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
+		}
+		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
+		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
+
+		internal virtual Mesh BoundsMesh { get { MeshFilter f = GetComponent<MeshFilter>(); return f != null ? f.sharedMesh : null; } }
+
+		// World-space axis-aligned box around the mesh bounds.
+		public Bounds bounds
+		{
+			get
+			{
+				Mesh m = BoundsMesh;
+				if (m == null) return new Bounds(transform.position, Vector3.zero);
+				return TransformBounds(m.bounds, transform.localToWorldMatrix);
+			}
+		}
+
+		internal static Bounds TransformBounds(Bounds b, Matrix4x4 m)
+		{
+			Vector3 c = m.MultiplyPoint3x4(b.center), e = b.extents;
+			Vector3 ext = new Vector3(
+				Mathf.Abs(m.m00) * e.x + Mathf.Abs(m.m01) * e.y + Mathf.Abs(m.m02) * e.z,
+				Mathf.Abs(m.m10) * e.x + Mathf.Abs(m.m11) * e.y + Mathf.Abs(m.m12) * e.z,
+				Mathf.Abs(m.m20) * e.x + Mathf.Abs(m.m21) * e.y + Mathf.Abs(m.m22) * e.z);
+			return new Bounds(c, ext * 2f);
+		}
+	}
+
+	public class MeshRenderer : Renderer { }
+
+	public class SkinnedMeshRenderer : Renderer
+	{
+		public Mesh sharedMesh;
+		public Transform[] bones = new Transform[0];
+		public Transform rootBone;
+		internal override Mesh BoundsMesh { get { return sharedMesh; } }
+		internal override void OnCloned() { base.OnCloned(); bones = (Transform[])bones.Clone(); }
+
+		// No bones are animated here, so the baked pose is the bind pose.
+		public void BakeMesh(Mesh mesh)
+		{
+			mesh.Clear();
+			if (sharedMesh == null) return;
+			mesh.vertices = sharedMesh.vertices;
+			mesh.normals = sharedMesh.normals;
+			mesh.tangents = sharedMesh.tangents;
+			mesh.uv = sharedMesh.uv;
+			mesh.uv2 = sharedMesh.uv2;
+			mesh.colors = sharedMesh.colors;
+			mesh.subMeshCount = sharedMesh.subMeshCount;
+			for (int i = 0; i < sharedMesh.subMeshCount; i++) mesh.SetTriangles(sharedMesh.GetTriangles(i), i);
+		}
+	}
+
+	public sealed class Shader : Object
+	{
+		static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
+		internal readonly Dictionary<string, object> m_Defaults = new Dictionary<string, object>();
+
+		Shader(string name)
+		{
+			this.name = name;
+			m_Defaults["_Color"] = Color.white;
+			m_Defaults["_MainTex"] = null;
+		}
+
+		public bool isSupported { get { return true; } }
+
+		// No renderer: any name gives a named shader (the same one each time), with _Color and _MainTex.
+		public static Shader Find(string name)
+		{
+			lock (s_Shaders)
+			{
+				Shader s;
+				if (!s_Shaders.TryGetValue(name, out s) || s == null) { s = new Shader(name); s_Shaders[name] = s; }
+				return s;
+			}
+		}
+
+		// Shader source (Unity 4's new Material(string)): the name and the Properties block's declarations.
+		internal static Shader FromSource(string source)
+		{
+			Match nm = Regex.Match(source, "Shader\\s*\"([^\"]*)\"");
+			Shader s = new Shader(nm.Success ? nm.Groups[1].Value : "");
+			s.m_Defaults.Clear();
+			int p = source.IndexOf("Properties");
+			if (p >= 0)
+			{
+				int open = source.IndexOf('{', p), depth = 0, end = open;
+				for (; end < source.Length; end++) { if (source[end] == '{') depth++; else if (source[end] == '}' && --depth == 0) break; }
+				string block = source.Substring(open + 1, end - open - 1);
+				foreach (Match m in Regex.Matches(block, "(\\w+)\\s*\\(\\s*\"[^\"]*\"\\s*,\\s*(\\w+)\\s*(\\([^)]*\\))?\\s*\\)\\s*=\\s*([^\\r\\n]*)"))
+				{
+					string kind = m.Groups[2].Value, val = m.Groups[4].Value.Trim();
+					float[] nums = Regex.Matches(val, "-?[0-9]*\\.?[0-9]+").Cast<Match>().Select(x => float.Parse(x.Value, CultureInfo.InvariantCulture)).ToArray();
+					if (kind == "Color") s.m_Defaults[m.Groups[1].Value] = nums.Length >= 4 ? new Color(nums[0], nums[1], nums[2], nums[3]) : Color.white;
+					else if (kind == "Vector") s.m_Defaults[m.Groups[1].Value] = nums.Length >= 4 ? new Vector4(nums[0], nums[1], nums[2], nums[3]) : Vector4.zero;
+					else if (kind == "Float" || kind == "Range") s.m_Defaults[m.Groups[1].Value] = nums.Length > 0 ? nums[nums.Length - 1] : 0f;
+					else s.m_Defaults[m.Groups[1].Value] = null;
+				}
+			}
+			return s;
+		}
+	}
+
+	public class Material : Object
+	{
+		Shader m_Shader;
+		Dictionary<string, object> m_Props = new Dictionary<string, object>();
+		Dictionary<string, Vector4> m_TexST = new Dictionary<string, Vector4>();
+		public int renderQueue = -1;
+
+		static Material s_DefaultDiffuse;
+		internal static Material DefaultDiffuse
+		{
+			get
+			{
+				if (s_DefaultDiffuse == null) { s_DefaultDiffuse = new Material(Shader.Find("Diffuse")); s_DefaultDiffuse.name = "Default-Diffuse"; }
+				return s_DefaultDiffuse;
+			}
+		}
+
+		public Material(Shader shader) { m_Shader = shader; }
+		public Material(Material source)
+		{
+			m_Shader = source.m_Shader;
+			name = source.name;
+			CopyPropertiesFromMaterial(source);
+		}
+		public Material(string contents) { m_Shader = Shader.FromSource(contents); }
+
+		internal override Object CloneAsset()
+		{
+			Material m = (Material)base.CloneAsset();
+			m.m_Props = new Dictionary<string, object>(m_Props);
+			m.m_TexST = new Dictionary<string, Vector4>(m_TexST);
+			return m;
+		}
+
+		public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
+
+		public bool HasProperty(string propertyName)
+		{
+			return m_Props.ContainsKey(propertyName) || (m_Shader != null && m_Shader.m_Defaults.ContainsKey(propertyName));
+		}
+
+		object Get(string propertyName)
+		{
+			object v;
+			if (m_Props.TryGetValue(propertyName, out v)) return v;
+			if (m_Shader != null && m_Shader.m_Defaults.TryGetValue(propertyName, out v)) return v;
+			return null;
+		}
+
+		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
+		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
+
+		public void SetColor(string propertyName, Color color) { m_Props[propertyName] = color; }
+		public Color GetColor(string propertyName)
+		{
+			object v = Get(propertyName);
+			return v is Color ? (Color)v : v is Vector4 ? (Color)(Vector4)v : new Color(0f, 0f, 0f, 0f);
+		}
+		public void SetVector(string propertyName, Vector4 vector) { m_Props[propertyName] = vector; }
+		public Vector4 GetVector(string propertyName)
+		{
+			object v = Get(propertyName);
+			return v is Vector4 ? (Vector4)v : v is Color ? (Vector4)(Color)v : Vector4.zero;
+		}
+		public void SetFloat(string propertyName, float value) { m_Props[propertyName] = value; }
+		public float GetFloat(string propertyName) { object v = Get(propertyName); return v is float ? (float)v : 0f; }
+		public void SetInt(string propertyName, int value) { SetFloat(propertyName, value); }
+		public int GetInt(string propertyName) { return (int)GetFloat(propertyName); }
+		public void SetTexture(string propertyName, Texture texture) { m_Props[propertyName] = texture; }
+		public Texture GetTexture(string propertyName) { return Get(propertyName) as Texture; }
+
+		Vector4 ST(string propertyName) { Vector4 st; return m_TexST.TryGetValue(propertyName, out st) ? st : new Vector4(1f, 1f, 0f, 0f); }
+		public void SetTextureOffset(string propertyName, Vector2 offset) { Vector4 st = ST(propertyName); m_TexST[propertyName] = new Vector4(st.x, st.y, offset.x, offset.y); }
+		public Vector2 GetTextureOffset(string propertyName) { Vector4 st = ST(propertyName); return new Vector2(st.z, st.w); }
+		public void SetTextureScale(string propertyName, Vector2 scale) { Vector4 st = ST(propertyName); m_TexST[propertyName] = new Vector4(scale.x, scale.y, st.z, st.w); }
+		public Vector2 GetTextureScale(string propertyName) { Vector4 st = ST(propertyName); return new Vector2(st.x, st.y); }
+
+		public void CopyPropertiesFromMaterial(Material mat)
+		{
+			m_Props = new Dictionary<string, object>(mat.m_Props);
+			m_TexST = new Dictionary<string, Vector4>(mat.m_TexST);
+			renderQueue = mat.renderQueue;
+		}
+
+		// Drawing does nothing here; the pass is always available.
+		public bool SetPass(int pass) { return true; }
+		public int passCount { get { return 1; } }
+	}
+}
