@@ -128,6 +128,7 @@ public static class EditorHost
 	}
 
 	// A Wavefront OBJ: v, vt, vn, f (polygons fanned into triangles) and usemtl (one submesh each).
+	// As Unity's importer does, x is negated to turn the right-handed file into Unity's left-handed space.
 	static GameObject LoadObj(string path)
 	{
 		var positions = new List<Vector3>(); var uvs = new List<Vector2>(); var normals = new List<Vector3>();
@@ -140,9 +141,9 @@ public static class EditorHost
 			if (p.Length == 0) continue;
 			switch (p[0])
 			{
-				case "v": positions.Add(new Vector3(F(p[1]), F(p[2]), F(p[3]))); break;
+				case "v": positions.Add(new Vector3(-F(p[1]), F(p[2]), F(p[3]))); break;
 				case "vt": uvs.Add(new Vector2(F(p[1]), F(p[2]))); break;
-				case "vn": normals.Add(new Vector3(F(p[1]), F(p[2]), F(p[3]))); break;
+				case "vn": normals.Add(new Vector3(-F(p[1]), F(p[2]), F(p[3]))); break;
 				case "usemtl": materials.Add(p[1]); submeshes.Add(new List<int>()); break;
 				case "f":
 					if (submeshes.Count == 0) { materials.Add("Default"); submeshes.Add(new List<int>()); }
@@ -242,11 +243,19 @@ public static class EditorHost
 			if (HostEditors.Windows.Contains(w)) Call(w, "OnGUI");
 		foreach (Editor e in HostEditors.Editors.ToArray())
 			e.OnInspectorGUI();
+		// The scene view: a Layout pass, then the frame's event, whose GUI windows take it first.
 		SceneView view = SceneView.lastActiveSceneView;
-		Event.current = sceneEvent ?? new Event { type = EventType.Repaint };
-		foreach (Editor e in HostEditors.Editors.ToArray())
-			Call(e, "OnSceneGUI");
-		SceneView.onSceneGUIDelegate?.Invoke(view);
+		Camera.current = view.camera;
+		HostScript.ForgetWindows();
+		foreach (Event e in new[] { new Event { type = EventType.Layout }, sceneEvent ?? new Event { type = EventType.Repaint } })
+		{
+			Event.current = e;
+			if (e.type != EventType.Layout) HostScript.RunWindowsFirst();
+			foreach (Editor editor in HostEditors.Editors.ToArray())
+				Call(editor, "OnSceneGUI");
+			SceneView.onSceneGUIDelegate?.Invoke(view);
+		}
+		Camera.current = null;
 		HostScript.EndFrame();
 	}
 
@@ -272,9 +281,13 @@ public static class EditorHost
 		Frame(Mouse(EventType.MouseUp, x2, y2));
 	}
 
+	// Keys the scene view leaves unused pick Unity's tool: Q view, W move, E rotate, R scale.
 	static void Key(KeyCode key)
 	{
-		Frame(new Event { type = EventType.KeyDown, keyCode = key });
+		var down = new Event { type = EventType.KeyDown, keyCode = key };
+		Frame(down);
+		int tool = Array.IndexOf(new[] { KeyCode.Q, KeyCode.W, KeyCode.E, KeyCode.R }, key);
+		if (down.type != EventType.Used && tool >= 0) Tools.current = (Tool)tool;
 		Frame(new Event { type = EventType.KeyUp, keyCode = key });
 	}
 
@@ -300,6 +313,13 @@ public static class EditorHost
 			if ((go.hideFlags & HideFlags.HideInHierarchy) == 0) DumpObject(go.transform, 1);
 		Console.WriteLine("windows: " + string.Join(", ", HostEditors.Windows.Select(w => w.GetType().Name)));
 		Console.WriteLine("selection: " + string.Join(", ", Selection.objects.Select(o => o.name)));
+		GameDraw.GDController controller = GameDraw.GDManager.activeController;
+		if (controller != null && controller.selection != null)
+		{
+			GameDraw.MeshSelection s = controller.selection;
+			Console.WriteLine("sub-selection of " + controller.referencedGO.name + ": " + s.selectionType + " vertices [" + string.Join(",", s.selectedVerticesIDs)
+				+ "] edges [" + string.Join(",", s.selectedEdges) + "] triangles [" + string.Join(",", s.selectedTriangles) + "] elements [" + string.Join(",", s.selectedElements) + "]");
+		}
 		Console.WriteLine("assets written:");
 		foreach (string file in Directory.GetFiles("Assets", "*", SearchOption.AllDirectories).OrderBy(f => f))
 			if (File.GetLastWriteTime(file) >= started) Console.WriteLine("  " + file.Replace('\\', '/'));
@@ -317,6 +337,8 @@ public static class EditorHost
 			Mesh m = filter.sharedMesh;
 			Console.WriteLine(pad + "  mesh '" + m.name + "' vertices " + m.vertexCount + " triangles " + m.triangles.Length / 3
 				+ " submeshes " + m.subMeshCount + " bounds " + V(m.bounds.min) + ".." + V(m.bounds.max));
+			if (m.vertexCount <= 24)
+				Console.WriteLine(pad + "  positions " + string.Join(" ", m.vertices.Select(V).Distinct()));
 		}
 		Renderer r = go.GetComponent<Renderer>();
 		if (r != null)

@@ -169,7 +169,7 @@ public class DetailDataEditorWindow : EditorWindow {
                 tempVec = uvs[i];
                 windowRects[i] = new Rect(uvs[i].x, uvs[i].y , 2, 2);
                 Rect position = GUILayout.Window (i, windowRects[i], DoWindow, "", style);
-                if (position.x != uvs[i].x && position.y != uvs[i].y) {
+                if (position.x != uvs[i].x || position.y != uvs[i].y) {
                     var diff = new Vector2(position.x, position.y) - new Vector2(windowRects[i].x, windowRects[i].y); 
                     uvs[i] = new Vector2(uvs[i].x, uvs[i].y) + diff;
                     int val = 0;

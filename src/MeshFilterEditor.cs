@@ -550,6 +550,9 @@ public class MeshFilterEditor : Editor
         if (controller == null || controller.mesh == null )
         {
             UpdateReferences();
+            // A filter without a mesh gets no controller; there is nothing to draw for it.
+            if (controller == null)
+                return;
             controller.built = false;
         }
 

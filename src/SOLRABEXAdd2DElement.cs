@@ -27,7 +27,7 @@ public class SOLRABEXAdd2DElement : MonoBehaviour
 	{
 		if(obj.constructionType == SOLRABEXDetailData.ConstructionType.Layers2D)
 		{
-			System.Collections.ArrayList list = new System.Collections.ArrayList(obj.layers.ToArray());
+			System.Collections.ArrayList list = new System.Collections.ArrayList(obj.layers[0].points.ToArray());
 			GameDraw.MeshUtil.Triangulate(list,ref m,false,false);
 		}
 		else if(obj.constructionType == SOLRABEXDetailData.ConstructionType.Plane3D)
@@ -35,7 +35,7 @@ public class SOLRABEXAdd2DElement : MonoBehaviour
 			m.subMeshCount = 2;
 			
 			var mesh_1 = new UnityEngine.Mesh();
-			var list = new System.Collections.ArrayList(obj.layers.ToArray());
+			var list = new System.Collections.ArrayList(obj.layers[0].points.ToArray());
 			GameDraw.MeshUtil.Triangulate(list,ref mesh_1,false,true);
 			
 			var mesh_2 = new UnityEngine.Mesh();
@@ -157,13 +157,13 @@ public class SOLRABEXAdd2DElement : MonoBehaviour
 			BoundingEdge edge1 = list1[i];
 			BoundingEdge edge2 = list2[i];
 			
-			// Each pair of edges forms a quad as two triangles, (a1, a2, b1) and (b1, b2, a1),
+			// Each pair of edges forms a quad as two triangles, (a1, a2, b2) and (b2, b1, a1),
 			// with the second cap's indices shifted by offset.
 			ret.Add(edge1.p1);
 			ret.Add(edge1.p2);
-			ret.Add(edge2.p1 + offset);
-			ret.Add(edge2.p1 + offset);
 			ret.Add(edge2.p2 + offset);
+			ret.Add(edge2.p2 + offset);
+			ret.Add(edge2.p1 + offset);
 			ret.Add(edge1.p1);	
 		}
 		
@@ -187,11 +187,11 @@ public class BoundingEdge {
 	}
 	
 	/// <summary>
-	/// The key joins both indices as decimal text, so order matters: (1,2) gives "12" and (2,1)
-	/// gives "21".
+	/// The key packs both indices into 16 bits each (a mesh holds under 65536 vertices), so it is
+	/// unique and order matters: (1,2) and (2,1) differ.
 	/// </summary>
 	public static int GetHashCode(int p1, int p2) {
-		return (p1.ToString() + p2.ToString()).GetHashCode();	
+		return (p1 << 16) | (p2 & 0xFFFF);
 	}
 	
 	public override bool Equals (object obj) {
@@ -202,6 +202,6 @@ public class BoundingEdge {
 	
 	public override int GetHashCode() 
 	{
-		return (p1.ToString() + p2.ToString()).GetHashCode();
+		return GetHashCode(p1, p2);
 	}
 }

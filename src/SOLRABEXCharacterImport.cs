@@ -27,6 +27,8 @@ public class SOLRABEXCharacterImport : Editor
                 foreach (var s in child.PART_STATES)
                 {
                     indexCounter = 0;
+                    // Each state is compared on its own, so the per-vertex flags start clear.
+                    System.Array.Clear(keepChecking, 0, keepChecking.Length);
                     foreach (var index in child.VERTEX_INDEXES)
                     {
                         // buffer[0] is the first imported vertex related to this part vertex

@@ -244,7 +244,7 @@ public class SOLRABEXUpdateElement : MonoBehaviour
 	
 	/// <summary>
 	/// Two triangles per edge pair form a quad between the lists; e.g. edges (0,1) and (0,1) with
-	/// offset 4 give (0,1,4) and (4,5,0). Returns null when the lengths differ.
+	/// offset 4 give (0,1,5) and (5,4,0). Returns null when the lengths differ.
 	/// </summary>
 	public int[] triangulateBorder(BoundingEdge[] list1, BoundingEdge[] list2,int offset)
 	{
@@ -260,10 +260,10 @@ public class SOLRABEXUpdateElement : MonoBehaviour
 			
 			outputTriangles.Add(bEdge1.p1);
 			outputTriangles.Add(bEdge1.p2);
-			outputTriangles.Add(bEdge2.p1 + offset);
-			
-			outputTriangles.Add(bEdge2.p1 + offset);
 			outputTriangles.Add(bEdge2.p2 + offset);
+			
+			outputTriangles.Add(bEdge2.p2 + offset);
+			outputTriangles.Add(bEdge2.p1 + offset);
 			outputTriangles.Add(bEdge1.p1);
 		}
 		return outputTriangles.ToArray();

@@ -6,7 +6,7 @@ using UnityEngine;
 namespace GameDraw
 {
 	// Whole-mesh helpers (also known to some callers as GameDrawEditor.MeshUtils).
-	public static class MeshUtil
+	public static partial class MeshUtil
 	{
 		// A separate copy of every channel and submesh, under the same name.
 		public static Mesh CloneMesh(Mesh mesh)
@@ -22,10 +22,6 @@ namespace GameDraw
 		public static void SmoothNormalsByAngle(Mesh mesh, int degrees) { throw new NotImplementedException(); }
 		public static Mesh FlipMesh(Mesh mesh, Vector3 axisSigns) { throw new NotImplementedException(); }
 		public static float triangleSize(Vector3 a, Vector3 b, Vector3 c) { throw new NotImplementedException(); }
-
-		public static void Triangulate(ArrayList points, ref Mesh mesh, bool flip, bool twoSided = false, float height = 0f) { throw new NotImplementedException(); }
-		public static void TriangulateWithHoles(ArrayList points, List<ArrayList> holes, ref Mesh mesh, bool flip, bool twoSided, float height = 0f) { throw new NotImplementedException(); }
-		public static void MakeVerticesUnique(ref Mesh mesh) { throw new NotImplementedException(); }
 	}
 
 	public static class Subdivide

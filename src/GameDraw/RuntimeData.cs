@@ -36,11 +36,17 @@ namespace GameDraw
 		public Bounds bounds = new Bounds(Vector3.zero, Vector3.one);
 	}
 
-	// Scene component that builds a voxel model from its layers.
+	// Scene component that builds a voxel model from its layers, under itself, with the inst3D utility.
 	public class Visualizer : MonoBehaviour
 	{
 		public List<TraceLayer> layers = new List<TraceLayer>();
 
-		public void execute() { throw new NotImplementedException(); }
+		public void execute()
+		{
+			var tool = new GameDrawEditor.inst3D();
+			tool.layers = layers;
+			tool.target = transform;
+			tool.execute();
+		}
 	}
 }

@@ -92,8 +92,8 @@ namespace GameDrawEditor
 				int dif = objsA.Count - count;
 				if (dif > 0)
 				{
-					objsA.RemoveRange(objsA.Count - dif-1, dif);
-					objsB.RemoveRange(objsB.Count - dif-1, dif);
+					objsA.RemoveRange(objsA.Count - dif, dif);
+					objsB.RemoveRange(objsB.Count - dif, dif);
 				}
 				else if (dif < 0)
 				{
@@ -157,12 +157,12 @@ namespace GameDrawEditor
 							{
 								firstVersion = BSP.fromMesh(mf.sharedMesh, objsA[i-1],i-1,0);
 								mats.AddRange(objsA[i - 1].GetComponent<Renderer>().sharedMaterials);
-								// Material IDs are offset by the material count of earlier
-								// operands. For example, if the first object has 2 materials and
-								// the second has 3, the second starts at ID 2 and a third object
-								// starts at 5.
-								materialID += objsA[i - 1].GetComponent<Renderer>().sharedMaterials.Length;
 							}
+							// Material IDs are offset by the material count of the earlier
+							// operands taken in. For example, if the first object has 2 materials
+							// and the second has 3, the second starts at ID 2 and a third object
+							// starts at 5.
+							materialID = mats.Count;
 							BSP secondVersion = BSP.fromMesh(mf2.sharedMesh, objsA[i],i,materialID);
 							mats.AddRange(objsA[i].GetComponent<Renderer>().sharedMaterials);
 							if (objsB[i - 1] == BooleanType.Intersection)
@@ -178,10 +178,6 @@ namespace GameDrawEditor
 								firstVersion.Union(secondVersion);
 							}
 						}
-					}
-					if (objsA[i] != null)
-					{
-						materialID += objsA[i].GetComponent<Renderer>().sharedMaterials.Length;
 					}
 				}
 
@@ -244,6 +240,8 @@ namespace GameDrawEditor
                     }
 
                     int counter2 = 0;
+                    // Each kept submesh takes the material of its material ID.
+                    List<Material> usedMats = new List<Material>();
                     // Set before SetTriangles, since each submesh index must be below
                     // subMeshCount.
                     g1.sharedMesh.subMeshCount = counter;
@@ -253,6 +251,7 @@ namespace GameDrawEditor
                         if (subm != null && subm.Count > 0)
                         {
                             mesh.SetTriangles(subm.ToArray(), counter2);
+                            usedMats.Add(mats[i]);
                             counter2++;
                         }
                     }
@@ -262,7 +261,7 @@ namespace GameDrawEditor
 					g1.sharedMesh.RecalculateNormals();
 					g1.sharedMesh.RecalculateBounds();
 
-					go.GetComponent<Renderer>().sharedMaterials = mats.ToArray();
+					go.GetComponent<Renderer>().sharedMaterials = usedMats.ToArray();
 
 					PivotManager.CenterObjectPivot(go);
 					// Lightmap UVs are generated per triangle and written to the mesh's second UV

@@ -19,6 +19,7 @@ namespace GameDrawEditor
 
 		public static bool DrawBrushMenu=false;
 		public static Vector3[]originalVerts;
+		static Mesh originalMesh;
 
 
 		public static GUIStyle Text;
@@ -175,6 +176,7 @@ namespace GameDrawEditor
 						foreach(int k in controller.GDMesh.relatedVertices[vert.Traits.hashCode].buffer)
 						{
 							verts[k] = Vector3.Lerp(originalVerts[k], ps.VERTEX_VALUES[index], ps.PartStateValue/100.0f);
+							vert.Traits.position = verts[k];
 						}
 						}
 						index++;
@@ -246,9 +248,14 @@ namespace GameDrawEditor
 
 			var customizer = controller.characterCustomizer;
 
-			// This captures the mesh's current vertex array as the base pose. Randomize and the
-			// state sliders lerp from it, so it must run before DrawMenus is used.
-			originalVerts = controller.mesh.vertices;
+			// This captures the mesh's vertex array as the base pose, once per mesh (again when its
+			// vertex count changes), so vertices moved to make a state do not become the base.
+			// Randomize and the state sliders lerp from it, so it must run before DrawMenus is used.
+			if (originalVerts == null || originalMesh != controller.mesh || originalVerts.Length != controller.mesh.vertexCount)
+			{
+				originalVerts = controller.mesh.vertices;
+				originalMesh = controller.mesh;
+			}
 			if (customizer.reference == null)
 			{
 				MeshFilter mesh_filter = controller.transform.GetComponent<MeshFilter>(); 

@@ -243,7 +243,6 @@ namespace GameDrawEditor
 					// Verts
 					if(Controller.selection.selectionType == MeshSelection.SelectionType.vertex)
 					{
-						int index = 0;
 						// The list is walked backwards so that removing entries during the loop
 						// does not skip the items still to be visited.
 						for(int j=Controller.selection.selectedVertices.Count-1; j>=0; j--)
@@ -258,13 +257,10 @@ namespace GameDrawEditor
 							{
 								// The bounds check stops a failed removal at a position past the
 								// end of the parallel ID list.
-								if(Controller.selection.selectedVerticesIDs.Count > index)
-								{
-									Controller.selection.selectedVerticesIDs.RemoveAt(index);
-								    Controller.selection.selectedVertices.RemoveAt(index);
-								}
+								if(Controller.selection.selectedVerticesIDs.Count > j)
+									Controller.selection.selectedVerticesIDs.RemoveAt(j);
+								Controller.selection.selectedVertices.RemoveAt(j);
 							}
-							index++;
 						}
 					}
 					else if(Controller.selection.selectionType == MeshSelection.SelectionType.triangle)
@@ -273,7 +269,6 @@ namespace GameDrawEditor
 						{
 							int faceID = Controller.selection.selectedTriangles[j];
 							
-							int index2 = 0;
 							if(Controller.GDMesh.faces.Count > faceID)
 							{
 								f = Controller.GDMesh.Faces[faceID];
@@ -286,9 +281,8 @@ namespace GameDrawEditor
 								}
 							}else
 							{
-								Controller.selection.selectedTriangles.RemoveAt(index2);
+								Controller.selection.selectedTriangles.RemoveAt(j);
 							}
-							index2++;
 						}
 				}
 				else if(Controller.selection.selectionType == MeshSelection.SelectionType.element)
@@ -309,15 +303,12 @@ namespace GameDrawEditor
 								}
 							}
 						}else{
-							// Removal is by value, so this removes the first occurrence of the
-							// missing element ID.
-							Controller.selection.selectedElements.Remove(elementID);
+							Controller.selection.selectedElements.RemoveAt(j);
 						}
 					}
 				}
 				else if(Controller.selection.selectionType == MeshSelection.SelectionType.edge)
 				{
-					int index3 = 0;
 					for(int j=Controller.selection.selectedEdges.Count-1; j>=0; j--)
 					{
 						int edgeID = Controller.selection.selectedEdges[j];
@@ -328,10 +319,9 @@ namespace GameDrawEditor
 							// adds its own midpoint with equal weight.
 							center += edge.Vertex0.Traits.pos+edge.Vertex1.Traits.pos;
 							i += 2;
-						} else if(Controller.selection.selectedEdges.Count > index3){
-							Controller.selection.selectedEdges.RemoveAt(index3);
+						} else {
+							Controller.selection.selectedEdges.RemoveAt(j);
 						}
-						index3++;
 					}
 				}
 				positionOffset = Vector3.zero;
@@ -380,6 +370,7 @@ namespace GameDrawEditor
 		{
 			gui.selectionNum = 0;
 			Controller.selection.selectedVertices.Clear();
+			Controller.selection.selectedVerticesIDs.Clear();
             Controller.selection.selectionType = MeshSelection.SelectionType.vertex;
 			forceRepaint = true;
 		}
@@ -739,6 +730,7 @@ namespace GameDrawEditor
                 // The selection list is replaced only after the loop, because changing it inside
                 // the foreach would break the enumeration.
                 Controller.selection.selectedVertices = newSelection;
+                Controller.selection.selectedVerticesIDs = newSelection.ConvertAll(h => Controller.GDMesh.relatedVertices[h].vert.Traits.ID);
             }
             else if (Controller.selection.selectionType == MeshSelection.SelectionType.edge)
             {
@@ -793,6 +785,7 @@ namespace GameDrawEditor
 					newSelection.Remove(tile);
 				}
 				Controller.selection.selectedVertices = newSelection;
+				Controller.selection.selectedVerticesIDs = newSelection.ConvertAll(h => Controller.GDMesh.relatedVertices[h].vert.Traits.ID);
 			}
             else if (Controller.selection.selectionType == MeshSelection.SelectionType.triangle)
             {

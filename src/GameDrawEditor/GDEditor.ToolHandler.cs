@@ -84,7 +84,8 @@ namespace GameDrawEditor
         public static bool isShift = false;
         public static bool isControl = false;
 
-        public static List<GameDrawUtility> utils = new List<GameDrawUtility>();
+        // Left null: the Create tab's Utilities page loads the list on first draw.
+        public static List<GameDrawUtility> utils;
 
         static Texture2D tempCapColor = new Texture2D(1, 1, TextureFormat.ARGB32, false);
         static GUIStyle capStyle;

@@ -518,10 +518,10 @@ namespace GameDrawEditor
 				pnts.Add(_b1.p2+offset);
 				// With cap count 4 and extruded count 4, an extruded index 1 maps to 1 + 8 + 4 =
 				// 13, which lies in the second extruded copy.
-				pnts.Add(_b2.p1+(offset*2)+offset2);
-				
-				pnts.Add(_b2.p1+(offset*2)+offset2);
 				pnts.Add(_b2.p2+(offset*2)+offset2);
+				
+				pnts.Add(_b2.p2+(offset*2)+offset2);
+				pnts.Add(_b2.p1+(offset*2)+offset2);
 				pnts.Add(_b1.p1+offset);
 			}
 			return pnts.ToArray();

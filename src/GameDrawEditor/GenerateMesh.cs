@@ -561,9 +561,8 @@ namespace GameDrawEditor
             for (int i = 0; i < selection.Length; i += 3)
             {
 
-                // The count check treats an edge as the same whether given as (a,b) or (b,a) only
-                // if BoundingEdge.GetHashCode ignores the order of its two points; distinct edges
-                // that hash alike would also be merged.
+                // BoundingEdge.GetHashCode keeps the order of its two points, so (a,b) and (b,a)
+                // count apart; a two-sided face gives each inner edge twice in each order.
                 int hash = BoundingEdge.GetHashCode(selection[i], selection[i + 1]);
                 if (edges.ContainsKey(hash))
                 {
@@ -628,9 +627,9 @@ namespace GameDrawEditor
                 BoundingEdge extrudedPoints = list2[pointIndex];
                 TriangulatedPoints.Add(orginalPoints.p1 + offset);
                 TriangulatedPoints.Add(orginalPoints.p2 + offset);
-                TriangulatedPoints.Add(extrudedPoints.p1 + offset * 2 + offset2);
-                TriangulatedPoints.Add(extrudedPoints.p1 + offset * 2 + offset2);
                 TriangulatedPoints.Add(extrudedPoints.p2 + offset * 2 + offset2);
+                TriangulatedPoints.Add(extrudedPoints.p2 + offset * 2 + offset2);
+                TriangulatedPoints.Add(extrudedPoints.p1 + offset * 2 + offset2);
                 TriangulatedPoints.Add(orginalPoints.p1 + offset);
             }
             return TriangulatedPoints.ToArray();

@@ -148,6 +148,7 @@ namespace GameDrawEditor
                 editedTexture.SetPixels(colors);
                 editedTexture.Apply();
             }
+            System.Console.WriteLine("DBG draw mode=" + mode + " tex=" + (editedTexture == null ? "null" : editedTexture.width + "x" + editedTexture.height) + " ev=" + Event.current.type + " en=" + GUI.enabled);
             if (GUILayout.Button("Save"))
             {
                 var path = EditorUtility.SaveFilePanelInProject("Save Texture", editedTexture.name, "png", "Please selected the location you want to save your file to.");
@@ -487,24 +488,32 @@ namespace GameDrawEditor
 			{
 				if (undoList.Count > 0)
 				{
+					// The current pixels go on the redo stack, so Redo brings back the undone edit.
+					redoList.Push(Snapshot());
 					var tex = undoList.Pop();
 					editedTexture.SetPixels(tex.GetPixels());
 					editedTexture.Apply();
-					redoList.Push(tex);
 				}
 			}
 			if (GUILayout.Button("Redo"))
 			{
 				if (redoList.Count > 0)
 				{
+					undoList.Push(Snapshot());
 					var tex = redoList.Pop();
 					editedTexture.SetPixels(tex.GetPixels());
 					editedTexture.Apply();
-					undoList.Push(tex);
 				}
 			}
 		}
 		#region Painter
+		private static Texture2D Snapshot()
+		{
+			var copy = new Texture2D(editedTexture.width, editedTexture.height);
+			copy.SetPixels(editedTexture.GetPixels());
+			copy.Apply();
+			return copy;
+		}
 		/// <summary>
 		/// Pushes a pixel copy of editedTexture taken before an edit. Call it before changing
 		/// pixels, or the change cannot be undone.
@@ -513,9 +522,7 @@ namespace GameDrawEditor
 		{
 			if (editedTexture != null)
 			{
-				var undoTexture = new Texture2D(editedTexture.width, editedTexture.height);
-				undoTexture.SetPixels(editedTexture.GetPixels());
-				undoTexture.Apply();
+				var undoTexture = Snapshot();
 				// At 20 entries the oldest snapshot is dropped. ToArray lists the newest first, so
 				// the last array element is the oldest. Pushing from Length-2 down to 0 rebuilds
 				// the stack in its original order without that element. For example, [s20..s1]

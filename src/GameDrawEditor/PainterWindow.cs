@@ -1,11 +1,28 @@
-using System;
 using UnityEditor;
 
 namespace GameDrawEditor
 {
+	// The paint options window of paint mode; its body is DrawPad.DrawWindowGUI.
 	public class PainterWindow : EditorWindow
 	{
-		public static void Init() { throw new NotImplementedException(); }
-		public static void CloseWindow() { throw new NotImplementedException(); }
+		static PainterWindow window;
+
+		public static void Init()
+		{
+			window = (PainterWindow)EditorWindow.GetWindow(typeof(PainterWindow));
+			window.title = "Painter";
+			window.Show();
+		}
+
+		public static void CloseWindow()
+		{
+			if (window != null) window.Close();
+			window = null;
+		}
+
+		void OnGUI()
+		{
+			DrawPad.DrawWindowGUI();
+		}
 	}
 }

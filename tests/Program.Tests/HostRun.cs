@@ -51,7 +51,7 @@ namespace Program.Tests
 			return Output;
 		}
 
-		// A unit cube centred at the origin, one quad (two triangles) per face with its own vertices.
+		// A cube centred at the origin, as a right-handed OBJ (counter-clockwise faces), one quad per face with its own vertices.
 		public static string CubeObj(float size = 1f, string name = "cube")
 		{
 			var sb = new StringBuilder("o " + name + "\n");
@@ -59,7 +59,7 @@ namespace Program.Tests
 			foreach (var v in new[] { "-h -h -h", "h -h -h", "h h -h", "-h h -h", "-h -h h", "h -h h", "h h h", "-h h h" })
 				sb.Append("v " + v.Replace("-h", (-h).ToString(System.Globalization.CultureInfo.InvariantCulture)).Replace("h", h.ToString(System.Globalization.CultureInfo.InvariantCulture)) + "\n");
 			sb.Append("vt 0 0\nvt 1 0\nvt 1 1\nvt 0 1\nvn 0 0 -1\nvn 0 0 1\nvn 0 -1 0\nvn 0 1 0\nvn -1 0 0\nvn 1 0 0\n");
-			string[] faces = { "1 4 3 2", "5 6 7 8", "1 2 6 5", "4 8 7 3", "1 5 8 4", "2 3 7 6" };
+			string[] faces = { "2 3 4 1", "8 7 6 5", "5 6 2 1", "3 7 8 4", "4 8 5 1", "6 7 3 2" };
 			int f = 0;
 			foreach (string face in faces)
 			{

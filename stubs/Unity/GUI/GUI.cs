@@ -1,5 +1,6 @@
 // Stand-in for Unity's immediate-mode GUI: GUI, GUILayout, GUIUtility, GUILayoutUtility (the host, Unity, cannot run here).
 using System;
+using System.Collections.Generic;
 using UnityEditor;
 
 namespace UnityEngine
@@ -25,7 +26,9 @@ namespace UnityEngine
 			return HostScript.Pressed(text, tooltip);
 		}
 
-		internal static bool Button(GUIContent c) { return Button(c == null ? null : c.text, c == null ? null : c.tooltip); }
+		internal static bool Button(GUIContent c) { return Button(c == null ? null : string.IsNullOrEmpty(c.text) ? Name(c.image) : c.text, c == null ? null : c.tooltip); }
+		// An icon answers to its image's name (the icon file's name), as the user sees it.
+		internal static string Name(Texture image) { return image == null ? null : image.name; }
 
 		internal static bool Toggle(bool value, string text, string tooltip)
 		{
@@ -75,16 +78,38 @@ namespace UnityEngine
 		internal static int Grid(int selected, GUIContent[] items)
 		{
 			string[] t = new string[items.Length], tt = new string[items.Length];
-			for (int i = 0; i < items.Length; i++) if (items[i] != null) { t[i] = items[i].text; tt[i] = items[i].tooltip; }
+			for (int i = 0; i < items.Length; i++) if (items[i] != null) { t[i] = string.IsNullOrEmpty(items[i].text) ? Name(items[i].image) : items[i].text; tt[i] = items[i].tooltip; }
 			return Grid(selected, t, tt);
 		}
 
+		// As in Unity, windows take input before the rest of the GUI: a window met in a Layout pass is
+		// remembered, and for the next input event the host runs it first (RunWindowsFirst); in that
+		// event's own pass its call then does nothing.
+		static readonly List<KeyValuePair<int, GUI.WindowFunction>> windows = new List<KeyValuePair<int, GUI.WindowFunction>>();
+		static bool windowsRun;
+
 		internal static Rect Window(int id, Rect rect, GUI.WindowFunction func)
+		{
+			EventType type = Event.current == null ? EventType.Layout : Event.current.type;
+			if (type == EventType.Layout) windows.Add(new KeyValuePair<int, GUI.WindowFunction>(id, func));
+			else if (windowsRun) return rect;
+			Run(id, func);
+			return rect;
+		}
+
+		static void Run(int id, GUI.WindowFunction func)
 		{
 			lastLabel = null;
 			func(id);
 			lastLabel = null;
-			return rect;
+		}
+
+		public static void ForgetWindows() { windows.Clear(); windowsRun = false; }
+
+		public static void RunWindowsFirst()
+		{
+			foreach (var w in windows.ToArray()) Run(w.Key, w.Value);
+			windowsRun = windows.Count > 0;
 		}
 	}
 
@@ -115,7 +140,7 @@ namespace UnityEngine
 
 		public static bool Button(Rect position, string text) { return ControlInput.Button(text, null); }
 		public static bool Button(Rect position, GUIContent content) { return ControlInput.Button(content); }
-		public static bool Button(Rect position, Texture image) { return ControlInput.Button(null, null); }
+		public static bool Button(Rect position, Texture image) { return ControlInput.Button(ControlInput.Name(image), null); }
 
 		public static bool Toggle(Rect position, bool value, string text) { return ControlInput.Toggle(value, text, null); }
 
@@ -162,7 +187,7 @@ namespace UnityEngine
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return ControlInput.Button(text, null); }
 		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return ControlInput.Button(content); }
 		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return ControlInput.Button(content); }
-		public static bool Button(Texture image, params GUILayoutOption[] options) { return ControlInput.Button(null, null); }
+		public static bool Button(Texture image, params GUILayoutOption[] options) { return ControlInput.Button(ControlInput.Name(image), null); }
 
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return ControlInput.Toggle(value, text, null); }
 

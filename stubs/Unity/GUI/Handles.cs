@@ -31,11 +31,13 @@ namespace UnityEditor
 		public static void Label(Vector3 position, string text) {}
 
 		// A handle is moved by the host with `set PositionHandle x,y,z` (likewise FreeMoveHandle, ScaleHandle, and
-		// RotationHandle as Euler angles): every handle of that kind returns that value in that frame, in the space it was given.
+		// RotationHandle as Euler angles): every handle of that kind returns that value in that frame's input or repaint
+		// pass (never in Layout, as in Unity), in the space it was given.
 		static T Scripted<T>(string name, T value)
 		{
 			GUIUtility.GetControlID(FocusType.Passive);
 			string set;
+			if (Event.current != null && Event.current.type == EventType.Layout) return value;
 			if (!HostScript.TryGetSet(name, out set)) return value;
 			T r = (T)HostScript.Parse(set, typeof(T), value);
 			if (!r.Equals(value)) GUI.changed = true;

@@ -33,6 +33,10 @@ namespace UnityEditor
 			return true;
 		}
 
+		// The scene view's GUI windows take an input event before the rest of its GUI (see ControlInput.Window).
+		public static void ForgetWindows() { ControlInput.ForgetWindows(); }
+		public static void RunWindowsFirst() { ControlInput.RunWindowsFirst(); }
+
 		public static void EndFrame()
 		{
 			foreach (string label in s_UsedSets) Sets.Remove(label);

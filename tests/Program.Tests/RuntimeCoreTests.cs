@@ -1,0 +1,109 @@
+using System.Linq;
+using GameDraw;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+	public class RuntimeCoreTests
+	{
+		static readonly string[] Enable = { "load Assets/cube.obj", "select cube", "frame", "press Enable/Disable GameDraw", "frame", "press Edit your mesh", "frame" };
+
+		static string Run(params string[] script)
+		{
+			var host = new HostRun();
+			host.Write("Assets/cube.obj", HostRun.CubeObj());
+			string output = host.Run(Enable.Concat(script).ToArray());
+			Assert.True(host.ExitCode == 0, output);
+			return output;
+		}
+
+		[Fact]
+		public void EnablingTheToolsBuildsTheControllerAndRebuildKeepsIt()
+		{
+			string output = Run("menu GameDraw/Modelling/Selection/Triangle", "click 400 300", "press B", "frame", "dump");
+			Assert.Contains("sub-selection of cube: triangle vertices [] edges [] triangles [0]", output);
+			Assert.Contains("mesh 'cube' vertices 24 triangles 12", output);
+		}
+
+		[Fact]
+		public void ClicksSelectInEachModeWithShiftAddingAndABoxDrag()
+		{
+			string output = Run("menu GameDraw/Modelling/Selection/Vertex", "click 426 274", "dump",
+				"menu GameDraw/Modelling/Selection/Triangle", "click 400 300", "click 390 310 shift", "dump",
+				"menu GameDraw/Modelling/Selection/Edge", "click 400 273", "dump",
+				"menu GameDraw/Modelling/Selection/Element", "click 400 300", "dump",
+				"menu GameDraw/Modelling/Selection/Vertex", "drag 350 250 450 350", "dump",
+				"menu GameDraw/Modelling/Selection/Modify/Shrink", "frame", "dump");
+			Assert.Contains("vertex vertices [2] edges []", output);
+			Assert.Contains("triangle vertices [2] edges [] triangles [0,1]", output);
+			Assert.Contains("edge vertices [2] edges [1] triangles [0,1]", output);
+			Assert.Contains("elements [0]", output);
+			Assert.Contains("vertex vertices [0,1,2,3,4,5,6,7]", output);
+			// On a closed cube no selected vertex has an unselected neighbour, so Shrink keeps all eight.
+			Assert.Equal(2, output.Split("vertex vertices [0,1,2,3,4,5,6,7]").Length - 1);
+		}
+
+		[Fact]
+		public void MoveScaleRotateAndHandlesChangeEverySplitCopy()
+		{
+			string output = Run("menu GameDraw/Modelling/Selection/Triangle", "click 400 300", "click 390 310 shift",
+				"key R", "set Scale 2,2,1", "frame 2", "dump",
+				"key E", "set Rotation 0,0,45", "frame 2", "dump",
+				"key W", "set PositionHandle 0,0,-1.5", "frame 2", "dump");
+			Assert.Contains("bounds (-1, -1, -0.5)..(1, 1, 0.5)", output);
+			Assert.Contains("bounds (-1.414, -1.414, -0.5)..(1.414, 1.414, 0.5)", output);
+			Assert.Contains("bounds (-1.414, -1.414, -1.5)..(1.414, 1.414, 0.5)", output);
+			// The face's corners were split with the side faces, yet the cube stays closed: 8 distinct positions.
+			string positions = output.Split('\n').Last(l => l.Contains("positions"));
+			Assert.Equal(8, positions.Split(") (").Length);
+		}
+
+		[Fact]
+		public void SoftSelectionMovesGrownNeighboursByTheirWeight()
+		{
+			string output = Run("menu GameDraw/Modelling/Selection/Vertex", "click 426 274", "press Use Soft Selection", "frame",
+				"menu GameDraw/Modelling/Selection/Modify/Grow", "set Translate 0.5,1.5,-0.5", "frame 2", "dump");
+			Assert.Contains("vertex vertices [2,1,0,3,4,7]", output);
+			Assert.Contains("(0.5, 1.5, -0.5)", output);
+			Assert.Contains("(-0.5, 1.25, -0.5)", output);
+			Assert.Contains("(-0.5, 0.5, 0.5)", output);
+		}
+
+		static Mesh Quad(int submeshes)
+		{
+			var mesh = new Mesh();
+			mesh.vertices = new[] { new Vector3(0, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 1, 0), new Vector3(1, 0, 0), new Vector3(1, 1, 0) };
+			mesh.subMeshCount = submeshes;
+			if (submeshes == 1) mesh.SetTriangles(new[] { 0, 1, 2, 0, 4, 3 }, 0);
+			else { mesh.SetTriangles(new[] { 0, 1, 2 }, 0); mesh.SetTriangles(new[] { 0, 4, 3 }, 1); }
+			return mesh;
+		}
+
+		[Fact]
+		public void TopologyMergesSharedPositionsAndPairsQuads()
+		{
+			var gd = new GDMesh(Quad(1));
+			Assert.Equal(4, gd.vertices.Count);
+			Assert.Equal(5, gd.edges.Count);
+			Assert.Equal(new[] { 2, 4 }, gd.relatedVertices[gd.faces[0].Vertices[2].Traits.hashCode].ToArray());
+			Assert.Equal(1, gd.faces[0].quadMatch);
+			Assert.Equal(0, gd.faces[1].quadMatch);
+			GDMesh.Edge diagonal = gd.edges.Single(e => e.Faces.Count == 2);
+			Assert.False(diagonal.isBoundary);
+			Assert.Equal(4, gd.edges.Count(e => e.isBoundary));
+			Assert.True(gd.vertices.All(v => v.OnBoundary));
+			Assert.Equal(Enumerable.Range(0, gd.edges.Count), gd.edges.Select(e => e.Index));
+		}
+
+		[Fact]
+		public void TrianglesOfTwoSubmeshesAreTwoElementsAndNoQuad()
+		{
+			var gd = new GDMesh(Quad(2));
+			Assert.Equal(2, gd.elements.Count);
+			Assert.Equal(1, gd.faces[1].Element.Index);
+			Assert.Equal(1, gd.faces[1].Traits.ID);
+			Assert.Equal(-1, gd.faces[0].quadMatch);
+		}
+	}
+}
