@@ -89,12 +89,13 @@ public static class EditorHost
 		{
 			case "load": Load(rest); break;
 			case "select": Select(t.Skip(1)); break;
+			case "add": AddComponent(t[1]); break;
 			case "menu": Menu(rest); break;
 			case "frame": for (int n = t.Count > 1 ? int.Parse(t[1]) : 1; n > 0; n--) Frame(null); break;
 			case "press": HostScript.Presses.Add(rest.Trim('"')); break;
 			case "set": HostScript.Sets[t[1]] = string.Join(" ", t.Skip(2)); break;
-			case "click": Click(F(t[1]), F(t[2]), t.Contains("shift"), t.Contains("ctrl")); break;
-			case "drag": Drag(F(t[1]), F(t[2]), F(t[3]), F(t[4])); break;
+			case "click": toWindow = t.Contains("window"); Click(F(t[1]), F(t[2]), t.Contains("shift"), t.Contains("ctrl")); toWindow = false; break;
+			case "drag": toWindow = t.Contains("window"); Drag(F(t[1]), F(t[2]), F(t[3]), F(t[4])); toWindow = false; break;
 			case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), t[1], true)); break;
 			case "drop": Drop(t.Skip(1).ToArray()); break;
 			case "answer": HostScript.Answers.Enqueue(t[1]); break;
@@ -204,6 +205,14 @@ public static class EditorHost
 				HostEditors.OpenEditor(editor, asset);
 	}
 
+	// Component > Add: the named component on each selected object, whose inspector then opens.
+	static void AddComponent(string name)
+	{
+		Type type = EditorTypes().Concat(typeof(GameObject).Assembly.GetTypes()).First(ty => ty.Name == name && typeof(Component).IsAssignableFrom(ty));
+		foreach (GameObject go in Selection.gameObjects) go.AddComponent(type);
+		Select(Selection.objects.Select(o => o.name).ToArray());
+	}
+
 	static void Menu(string path)
 	{
 		foreach (MethodInfo m in EditorTypes().SelectMany(ty => ty.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
@@ -232,17 +241,33 @@ public static class EditorHost
 		if (m != null) m.Invoke(target, args);
 	}
 
+	// Mouse events go to the scene view, or with "window" to the last opened window (in its own GUI points).
+	static bool toWindow;
+
 	// One editor frame: update callbacks, the windows' and inspectors' GUI, then the scene view with sceneEvent.
 	static void Frame(Event sceneEvent)
 	{
 		EditorApplication.update?.Invoke();
 		foreach (EditorWindow w in HostEditors.Windows.ToArray())
 			Call(w, "Update");
+		foreach (GameObject go in HostScene.All.Where(g => g && g.activeInHierarchy).ToArray())
+			foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>())
+				if (b.enabled && b.GetType().IsDefined(typeof(ExecuteInEditMode), true)) Call(b, "Update");
 		Event.current = new Event { type = EventType.Layout };
 		foreach (EditorWindow w in HostEditors.Windows.ToArray())
-			if (HostEditors.Windows.Contains(w)) Call(w, "OnGUI");
+			if (HostEditors.Windows.Contains(w)) { GUI.enabled = true; Call(w, "OnGUI"); }
 		foreach (Editor e in HostEditors.Editors.ToArray())
+		{
+			GUI.enabled = true;
 			e.OnInspectorGUI();
+		}
+		if (toWindow && sceneEvent != null && HostEditors.Windows.Count > 0)
+		{
+			Event.current = sceneEvent;
+			GUI.enabled = true;
+			Call(HostEditors.Windows[HostEditors.Windows.Count - 1], "OnGUI");
+			sceneEvent = null;
+		}
 		// The scene view: a Layout pass, then the frame's event, whose GUI windows take it first.
 		SceneView view = SceneView.lastActiveSceneView;
 		Camera.current = view.camera;
@@ -250,6 +275,7 @@ public static class EditorHost
 		foreach (Event e in new[] { new Event { type = EventType.Layout }, sceneEvent ?? new Event { type = EventType.Repaint } })
 		{
 			Event.current = e;
+			GUI.enabled = true;
 			if (e.type != EventType.Layout) HostScript.RunWindowsFirst();
 			foreach (Editor editor in HostEditors.Editors.ToArray())
 				Call(editor, "OnSceneGUI");

@@ -126,67 +126,84 @@ public class GDUVEditor : EditorWindow {
 	}
 
 	/// <summary>
-	/// Takes a full copy of the selection lists and both UV sets. It has to be called before the
-	/// mesh is changed, since undo restores exactly this copy. The redo stacks are not cleared
-	/// here.
+	/// Takes a full copy of the selection lists and of the mesh: both UV sets and, since an unwrap
+	/// splits the vertices per triangle corner, the vertex layout too. It has to be called before
+	/// the mesh is changed, since undo restores exactly this copy. A new edit clears the redo
+	/// stacks, as the states there no longer follow from this one.
 	/// </summary>
 	public void RegisterUndoUV(){
-		undoVerts.Push(new List<int>(vertices));
-		undoTris.Push(new List<int>(triangles));
-		undoEdges.Push(new List<int>(edges));
-		undoUV.Push(new List<Vector2>(referencedMesh.uv));
-		undoUV2.Push(new List<Vector2>(referencedMesh.uv2));
+		PushState(undoVerts, undoTris, undoEdges, undoMesh);
+		redoVerts.Clear();
+		redoTris.Clear();
+		redoEdges.Clear();
+		redoMesh.Clear();
 	}
 
 	Stack<List<int>> undoVerts = new Stack<List<int>>();
 	Stack<List<int>> undoTris = new Stack<List<int>>();
 	Stack<List<int>> undoEdges = new Stack<List<int>>();
-	Stack<List<Vector2>> undoUV = new Stack<List<Vector2>>();
-	Stack<List<Vector2>> undoUV2 = new Stack<List<Vector2>>();
+	Stack<Mesh> undoMesh = new Stack<Mesh>();
 
 	Stack<List<int>> redoVerts = new Stack<List<int>>();
 	Stack<List<int>> redoTris = new Stack<List<int>>();
 	Stack<List<int>> redoEdges = new Stack<List<int>>();
-	Stack<List<Vector2>> redoUV = new Stack<List<Vector2>>();
-	Stack<List<Vector2>> redoUV2 = new Stack<List<Vector2>>();
+	Stack<Mesh> redoMesh = new Stack<Mesh>();
+
+	void PushState(Stack<List<int>> verts, Stack<List<int>> tris, Stack<List<int>> edgs, Stack<Mesh> meshes){
+		verts.Push(new List<int>(vertices));
+		tris.Push(new List<int>(triangles));
+		edgs.Push(new List<int>(edges));
+		meshes.Push((Mesh)Instantiate(referencedMesh));
+	}
 
 	/// <summary>
-	/// The five undo stacks and the five redo stacks always move together, so each pair stays the
-	/// same depth. Undo moves the top snapshot over to redo and then applies that snapshot. The
-	/// snapshot is the state saved by RegisterUndoUV before the edit.
+	/// Brings back a saved state. The mesh is written into the referenced mesh in place, so
+	/// everything that holds that mesh sees the change. A mesh with no uv2 is saved with none,
+	/// and assigning the empty array leaves it without one.
+	/// </summary>
+	void PopState(Stack<List<int>> verts, Stack<List<int>> tris, Stack<List<int>> edgs, Stack<Mesh> meshes){
+		vertices = verts.Pop();
+		triangles = tris.Pop();
+		edges = edgs.Pop();
+		vertCheck = new Dictionary<int, bool>();
+		foreach(var i in vertices) vertCheck[i] = true;
+		triCheck = new Dictionary<int, bool>();
+		foreach(var i in triangles) triCheck[i] = true;
+		edgeCheck = new Dictionary<int, bool>();
+		foreach(var i in edges) edgeCheck[i] = true;
+		Mesh saved = meshes.Pop();
+		Mesh mesh = referencedMesh;
+		mesh.Clear();
+		mesh.vertices = saved.vertices;
+		mesh.normals = saved.normals;
+		mesh.tangents = saved.tangents;
+		mesh.colors = saved.colors;
+		mesh.uv = saved.uv;
+		mesh.uv2 = saved.uv2;
+		mesh.subMeshCount = saved.subMeshCount;
+		for(int i = 0; i < saved.subMeshCount; i++){
+			mesh.SetTriangles(saved.GetTriangles(i), i);
+		}
+		mesh.RecalculateBounds();
+		RecalculateBounds();
+	}
+
+	/// <summary>
+	/// The undo and redo stacks always move together, so each set stays the same depth. Undo
+	/// saves the present state on the redo stacks and then brings back the state saved by
+	/// RegisterUndoUV before the edit; Redo does the same the other way round, so an undone edit
+	/// comes back.
 	/// </summary>
 	public void UndoUV(){
 		if(undoVerts.Count > 0){
-			redoVerts.Push(undoVerts.Pop());
-			redoTris.Push(undoTris.Pop());
-			redoEdges.Push(undoEdges.Pop());
-			redoUV.Push(undoUV.Pop());
-			redoUV2.Push(undoUV2.Pop());
-			vertices = redoVerts.Peek();
-			triangles = redoTris.Peek();
-			edges = redoEdges.Peek();
-			referencedMesh.uv = redoUV.Peek().ToArray();
-			// A mesh with no uv2 is saved as an empty list, and then it is left alone instead of
-			// assigning an empty array.
-			if(redoUV2.Peek().Count > 0){
-				referencedMesh.uv2 = redoUV2.Peek().ToArray();
-			}
+			PushState(redoVerts, redoTris, redoEdges, redoMesh);
+			PopState(undoVerts, undoTris, undoEdges, undoMesh);
 		}
 	}
 	public void RedoUV(){
 		if(redoVerts.Count > 0){
-			undoVerts.Push(redoVerts.Pop());
-			undoTris.Push(redoTris.Pop());
-			undoEdges.Push(redoEdges.Pop());
-			undoUV.Push(redoUV.Pop());
-			undoUV2.Push(redoUV2.Pop());
-			vertices = undoVerts.Peek();
-			triangles = undoTris.Peek();
-			edges = undoEdges.Peek();
-			referencedMesh.uv = undoUV.Peek().ToArray();
-			if(undoUV2.Peek().Count > 0){
-				referencedMesh.uv2 = undoUV2.Peek().ToArray();
-			}
+			PushState(undoVerts, undoTris, undoEdges, undoMesh);
+			PopState(redoVerts, redoTris, redoEdges, redoMesh);
 		}
 	}
 
@@ -2174,7 +2191,9 @@ public class GDUVEditor : EditorWindow {
 				GUI.DrawTexture(new Rect(gridCanvas.x + gridCanvas.width/2, gridCanvas.y, gridCanvas.width/2, gridCanvas.height/2), GUIHelper.uvEditorContent[4].image);
 			}
 		}
-		if(matSettings == null){
+		// The settings are rebuilt when the renderer's material count changed (for example after
+		// duplicate materials were merged), since they are indexed by material and submesh.
+		if(matSettings == null || matSettings.Count != renderer.sharedMaterials.Length){
 			matSettings = new List<MaterialSettings>(renderer.sharedMaterials.Length);
 			foreach(var mat in renderer.sharedMaterials){
 				var newSettings = new MaterialSettings();

@@ -340,6 +340,7 @@ public class MeshFilterEditor : Editor
                      
                         bool disabled =
                             EditorGUILayout.Toggle("Toggle GameDraw", controller.disabled);
+                        GDEditor.useOldGUI = EditorGUILayout.Toggle("Use Old GUI", GDEditor.useOldGUI);
 
                         // Enabling opens the welcome screen and logs the change; the new value is
                         // stored whether or not it changed.

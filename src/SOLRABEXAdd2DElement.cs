@@ -20,8 +20,9 @@ public class SOLRABEXAdd2DElement : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Layers2D gives one flat triangulation. Plane3D builds two triangulations, the second using
-	/// extrudeAmount, and merges them with side walls joining their borders.
+	/// Layers2D gives one flat triangulation of the first layer's outline. Plane3D builds two
+	/// triangulations of it, the second using extrudeAmount, and merges them with side walls
+	/// joining their borders.
 	/// </summary>
 	public void CreateMesh(SOLRABEXDetailData obj, ref Mesh m)
 	{

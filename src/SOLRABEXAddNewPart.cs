@@ -43,6 +43,7 @@ public class SOLRABEXAddNewPart : EditorWindow
             PartTag = PartTag.Trim();
             // Empty entries are dropped, so "a,,b" gives two tags and an empty field gives none.
             string[] parttags = PartTag.Split(new string[] { "," }, System.StringSplitOptions.RemoveEmptyEntries);
+            int partsBefore = controller.characterCustomizer.selected.Child.Count;
             // Each selection mode becomes a flat list of vertex IDs before AddPart. An empty
             // selection shows a warning instead.
             if (controller.selection.selectionType == GameDraw.MeshSelection.SelectionType.Part)
@@ -140,9 +141,10 @@ public class SOLRABEXAddNewPart : EditorWindow
                     EditorUtility.DisplayDialog("Warnning", "You should first select the part on the current mesh", "Ok");
                 }
             }
-            // Runs after every branch and moves the selection to the last child of the current
-            // node.
-            controller.characterCustomizer.selected = controller.characterCustomizer.selected.Child[controller.characterCustomizer.selected.Child.Count - 1];
+            // Moves the selection to the part just added. After the warning nothing was added, so the
+            // selection stays.
+            if (controller.characterCustomizer.selected.Child.Count > partsBefore)
+                controller.characterCustomizer.selected = controller.characterCustomizer.selected.Child[controller.characterCustomizer.selected.Child.Count - 1];
             this.Close();
         }
     }

@@ -166,6 +166,8 @@ public class SOLRABEXUpdateElement : MonoBehaviour
 				Mesh layerMesh = new Mesh();
 				intersectionArray = new ArrayList(obj.layers[i].points.ToArray());
 				MeshUtil.Triangulate(intersectionArray, ref layerMesh, false, true, layer.height);
+				// Each layer's vertices follow all earlier layers', so its indices shift by their count.
+				int offset = vertices.Count;
 				
 				foreach( Vector3 v in layerMesh.vertices)
 				{vertices.Add(v);
@@ -173,14 +175,14 @@ public class SOLRABEXUpdateElement : MonoBehaviour
 				}
 				
 				foreach( int triangleIndex in layerMesh.triangles)
-				{triangles.Add(triangleIndex+ bottomMesh.vertexCount);
+				{triangles.Add(triangleIndex+ offset);
 					counter ++;
 				}
 				//Get and Triangulate Empty Edges
 			BoundingEdge[] bEdges = GetBoundingEdges(bottomMesh.triangles);
 			BoundingEdge[] bEdges2 = GetBoundingEdges(layerMesh.triangles);
 		
-			int[] triFaceTris = triangulateBorder(bEdges,bEdges2,newMesh.vertexCount);//triangulation
+			int[] triFaceTris = triangulateBorder(bEdges,bEdges2,offset);//triangulation
 			triangles.AddRange(triFaceTris);
 			}
 			

@@ -9,7 +9,7 @@ namespace GameDraw
 	// mesh.triangles order, so a face index is a RaycastHit.triangleIndex), one Edge per pair of
 	// joined positions and one Element per submesh.
 	[Serializable]
-	public class GDMesh
+	public partial class GDMesh
 	{
 		[Serializable]
 		public class VertexTraits
@@ -168,7 +168,8 @@ namespace GameDraw
 			isBuilt = false;
 			if (mesh == null) return;
 
-			// Vertices: exact positions are merged, and hashCode is the place in vertices.
+			// Vertices: exact positions are merged. hashCode and ID are both the place in vertices, which the
+			// editor code indexes with selected IDs; relatedVertices[hashCode] holds the Unity indices.
 			Vector3[] positions = mesh.vertices;
 			Vertex[] byIndex = new Vertex[positions.Length];
 			var byPosition = new Dictionary<(float, float, float), Vertex>();
@@ -179,7 +180,7 @@ namespace GameDraw
 				if (!byPosition.TryGetValue(key, out v))
 				{
 					v = new Vertex();
-					v.Traits.ID = i;
+					v.Traits.ID = vertices.Count;
 					v.Traits.hashCode = vertices.Count;
 					v.Traits.pos = positions[i];
 					byPosition.Add(key, v);
@@ -260,38 +261,6 @@ namespace GameDraw
 			foreach (Edge e in f.Edges)
 				if (e.Length > longest.Length) longest = e;
 			return longest;
-		}
-
-		public void Cap(GDController controller, int materialID)
-		{
-			throw new NotImplementedException();
-		}
-
-		public void SplitEdge(List<int> edges, GDController controller)
-		{
-			throw new NotImplementedException();
-		}
-
-		public void Slice(ref List<Edge> edges, ref List<Vector3> localPoints, GDController controller)
-		{
-			throw new NotImplementedException();
-		}
-
-		public static class GDMeshUtils
-		{
-			public enum WeldType { center }
-
-			public static void AssignMaterial(GDController controller, List<int> faces, Material material) { throw new NotImplementedException(); }
-			public static GDMesh DeleteFaces(GDController controller, List<int> faces) { throw new NotImplementedException(); }
-			public static GDMesh DeleteVertices(GDController controller, List<int> vertexHashCodes) { throw new NotImplementedException(); }
-			public static GDMesh extrude(GDController controller, List<int> faces) { throw new NotImplementedException(); }
-			public static void Weld(GDController controller, float threshold, Vector3 center, WeldType type, bool selectionOnly) { throw new NotImplementedException(); }
-			public static void Clone(GDController controller) { throw new NotImplementedException(); }
-			public static void detach(GDController controller) { throw new NotImplementedException(); }
-			public static void MirrorMesh(GDController controller, Vector3 axisSigns) { throw new NotImplementedException(); }
-			public static void laplacianFilter(GDController controller) { throw new NotImplementedException(); }
-			public static void SmoothNormals(GDController controller) { throw new NotImplementedException(); }
-			public static void RefreshTriangleList(GDController controller) { throw new NotImplementedException(); }
 		}
 	}
 }

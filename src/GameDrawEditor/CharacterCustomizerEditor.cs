@@ -264,9 +264,12 @@ namespace GameDrawEditor
 				if(path!="")
 				{
 
-					// For a path like "Assets/Body.fbx" this gives "Assets/Body.asset". The cut is
-					// at the first '.', so a dot in a folder name shortens the path there.
-					string file_name = path.Remove(path.IndexOf("."))+".asset";
+					// For a path like "Assets/Body.fbx" this gives "Assets/Body.asset", beside the
+					// model. A mesh that is itself "Assets/Body.asset" gets "Assets/Body Morph.asset",
+					// so the mesh asset is not replaced.
+					string file_name = path.Remove(path.LastIndexOf("."))+".asset";
+					if(file_name==path)
+						file_name = path.Remove(path.LastIndexOf("."))+" Morph.asset";
 					//check if exist
 
 					var assetMeshMorf=(MeshMorph)AssetDatabase.LoadAssetAtPath(file_name,typeof(MeshMorph));

@@ -183,7 +183,7 @@ namespace GameDrawEditor
 				if (GUILayout.Button("Initialize"))
 				{
 					// Loops so that after the user merges materials the submesh count is checked
-					// again; only Cancel, or a successful run, leaves the loop.
+					// again; No, Cancel, or a successful run leaves the loop.
 					while (true)
 					{
 						if (GDManager.activeController.referencedMesh.subMeshCount <= 1)
@@ -241,7 +241,8 @@ namespace GameDrawEditor
 							                                                "Cancel");
 
 							// Result 0 is Yes, 1 is No, 2 is Cancel. Both Yes and No register an
-							// undo and refresh the buffer; only Yes merges materials.
+							// undo and refresh the buffer; only Yes merges materials, and No leaves
+							// the loop as Cancel does (the mesh keeps its submeshes).
 							if (result == 0 || result == 1)
 							{
 								Undo.RegisterSceneUndo("Optimize with combine");
@@ -251,6 +252,8 @@ namespace GameDrawEditor
 								{
 									MaterialOptimizer.OptimizeMaterials(GDManager.activeController.referencedGO, null, false);
 								}
+								else
+									break;
 							}
 							else
 								break;

@@ -596,6 +596,10 @@ namespace GameDrawEditor
 			isSlicing = false;
 		}
 		[MenuItem("GameDraw/Modelling/Cap %#p", false, 13)]
+		static void CapMenu()
+		{
+			Cap(-1);
+		}
 		static void Cap(int materialID = -1)
 		{
 			Controller.locked = true;

@@ -157,6 +157,20 @@ namespace GameDrawEditor
 			UnityEngine.GUILayout.EndHorizontal();
 		}
 		
+		// Puts meshes[selectedMesh] on the object and rebuilds its topology.
+		static void ShowSelectedVariant()
+		{
+			Controller.mesh = Controller.meshes[Controller.selectedMesh];
+			if (Controller.isSkinned)
+				Controller.referencedRenderer.sharedMesh = Controller.mesh;
+			else if (Controller.referencedFilter != null)
+				Controller.referencedFilter.sharedMesh = Controller.mesh;
+			Controller.selection.Clear();
+			highlightTris.Clear();
+			Controller.built = false;
+			Controller.CheckAndBuild(false);
+		}
+
 		/// <summary>
 		/// General page: name, mesh statistics, manager visibility, primitive library entry,
 		/// save/export/import and the variant list controls.
@@ -358,6 +372,8 @@ namespace GameDrawEditor
 							// itself can never be removed.
 							Controller.selectedMesh-=1;
 							Controller.meshes.RemoveAt(Controller.selectedMesh + 1);
+							// The object then shows the slot now selected instead of the removed mesh.
+							ShowSelectedVariant();
 						}
 						
 					} else {

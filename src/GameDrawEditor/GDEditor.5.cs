@@ -14,7 +14,8 @@ namespace GameDrawEditor
 
 			// No control is being dragged, so the next drag starts a new undo step. In instant
 			// mode the fields also reset to identity and the current UVs are kept as the baseline,
-			// so each drag applies its values from a fresh zero.
+			// so each drag applies its values from a fresh zero. Out of instant mode there is no
+			// baseline, so Apply and the buttons act on the current UVs.
 			if(GUIUtility.hotControl==0)
 			{
 				lastHandleID=0;
@@ -26,6 +27,10 @@ namespace GameDrawEditor
 					UV.scale=Vector2.one;
 
 					UV.UVUntransformed=Controller.mesh.uv;
+				}
+				else
+				{
+					UV.UVUntransformed=null;
 				}
 			}
 

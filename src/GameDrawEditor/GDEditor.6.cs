@@ -53,6 +53,8 @@ namespace GameDrawEditor{
 						// shrinks, e.g. selected 2 of 3 becomes 1 and entry 2 is removed.
 						Controller.selectedMesh--;
 						Controller.meshes.RemoveAt(Controller.selectedMesh + 1);
+						// The object then shows the slot now selected instead of the removed mesh.
+						ShowSelectedVariant();
 					}
 				}else{
 					EditorUtility.DisplayDialog("Error Deletion", "It is not allowed to delete the Original Mesh.", "Ok");

@@ -399,9 +399,8 @@ namespace GameDrawEditor
 
                     var _v0 = Controller.transform.TransformPoint(v0);
                     var _v1 = Controller.transform.TransformPoint(v1);
-                    // Negating both points does not change whether they sit on the same side of
-                    // the plane, so this is true only when the edge crosses it.
-                    if (!plane.SameSide(_v0 * -1f, _v1 * -1f))
+                    // The edge crosses the plane when its two ends lie on different sides.
+                    if (!plane.SameSide(_v0, _v1))
                     {
                         Vector3 intersection;
                         Mathfx.LinePlaneIntersection(out intersection, _v1, _v0 - _v1, plane.normal, Controller.transform.TransformPoint(slicer.position));

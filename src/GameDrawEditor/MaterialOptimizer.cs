@@ -113,8 +113,8 @@ namespace GameDrawEditor
                 else
                     mr.sharedMaterials = newMaterials.ToArray();
             }
-            // Children are visited only when optimizeLeafs is set, whatever traverseChilds says.
-            if(optimizeLeafs == true) {foreach(Transform T in root.transform)
+            // Children are visited when traverseChilds is set (the deep menus, and the tab's Deep toggle).
+            if(traverseChilds == true) {foreach(Transform T in root.transform)
                 OptimizeMaterials(T.gameObject, targetShaders, true);
             }
             // Runs after each call, children included.
@@ -242,9 +242,10 @@ namespace GameDrawEditor
                     // materials are then left unchanged.
                     if(atlas == null) return null;
                     mat2.SetTexture(o.Key, (Texture)atlas);
-                    // The material asset path is derived from the atlas path by text replacement,
-                    // so an unsaved atlas gives an empty path here.
+                    // The material asset path is derived from the atlas path by text replacement;
+                    // an unsaved atlas has no path, and its material stays in memory.
                     string assetPath = AssetDatabase.GetAssetPath(atlas).Replace("png", "asset");
+                    if (assetPath == "") continue;
                     Material temp = AssetDatabase.LoadAssetAtPath(assetPath, typeof(Material)) as Material;
                     Debug.Log(assetPath);
                     if (temp != null)

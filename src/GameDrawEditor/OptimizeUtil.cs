@@ -173,7 +173,8 @@ namespace GameDrawEditor {
 	            filter.sharedMesh = new Mesh();
 	            filter.sharedMesh.name = "Combined";
                 filter.sharedMesh.CombineMeshes(combine);
-	            rend.sharedMaterials = mats.ToArray();
+	            // The meshes are merged into one submesh, drawn with the first source's material.
+	            rend.sharedMaterials = mats.Count > 0 ? new Material[] { mats[0] } : mats.ToArray();
 	            target.gameObject.active = true;
                 target.transform.position = Vector3.zero;
                 PivotManager.CenterObjectPivot(target);

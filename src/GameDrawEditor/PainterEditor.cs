@@ -148,7 +148,6 @@ namespace GameDrawEditor
                 editedTexture.SetPixels(colors);
                 editedTexture.Apply();
             }
-            System.Console.WriteLine("DBG draw mode=" + mode + " tex=" + (editedTexture == null ? "null" : editedTexture.width + "x" + editedTexture.height) + " ev=" + Event.current.type + " en=" + GUI.enabled);
             if (GUILayout.Button("Save"))
             {
                 var path = EditorUtility.SaveFilePanelInProject("Save Texture", editedTexture.name, "png", "Please selected the location you want to save your file to.");
@@ -374,6 +373,10 @@ namespace GameDrawEditor
                 painter.poly = false;
                 painter.circle = false;
                 painter.rect = false;
+                painter.triangle = false;
+                // The polygon tool leaves drag set, which would make the next shape commit on its
+                // first click.
+                painter.drag = false;
                 painter.count = 0;
 				// These strings must match the painter.func values compared in CanvasEventHandling
 				// and DrawGL exactly, including case ("FloodFill").

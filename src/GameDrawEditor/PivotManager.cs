@@ -1,11 +1,45 @@
 using System;
 using UnityEngine;
+using UnityEditor;
 
 namespace GameDrawEditor
 {
 	public static class PivotManager
 	{
-		public static void MoveObjectPivot(Vector3 localOffset, GameObject go) { throw new NotImplementedException(); }
+		// Moves the pivot to the local point -localOffset (the vertices shift by localOffset and
+		// the transform moves the other way), so the mesh and any child stay where they are in the
+		// world.
+		public static void MoveObjectPivot(Vector3 localOffset, GameObject go)
+		{
+			MeshFilter mf = go.GetComponent<MeshFilter>();
+			if (mf == null || mf.sharedMesh == null || localOffset == Vector3.zero)
+				return;
+			Mesh mesh = mf.sharedMesh;
+			Vector3[] vertices = mesh.vertices;
+			for (int i = 0; i < vertices.Length; i++)
+				vertices[i] += localOffset;
+			mesh.vertices = vertices;
+			mesh.RecalculateBounds();
+			Transform t = go.transform;
+			Vector3[] children = new Vector3[t.childCount];
+			for (int i = 0; i < children.Length; i++)
+				children[i] = t.GetChild(i).position;
+			t.position = t.TransformPoint(-localOffset);
+			for (int i = 0; i < children.Length; i++)
+				t.GetChild(i).position = children[i];
+			Rebuild(go);
+		}
+
+		// The controller of an edited object reads its vertices again.
+		static void Rebuild(GameObject go)
+		{
+			GameDraw.GDManager manager = GameDraw.GDManager.manager;
+			int i = manager != null ? manager.objects.IndexOf(go) : -1;
+			if (i < 0 || manager.controllers[i] == null)
+				return;
+			manager.controllers[i].built = false;
+			manager.controllers[i].CheckAndBuild(false);
+		}
 		// Moves the pivot to the centre of the mesh's bounds: the vertices shift by minus the centre and
 		// the transform moves by it, so the mesh (and any child) stays where it is in the world.
 		public static void CenterObjectPivot(GameObject go)
@@ -29,6 +63,14 @@ namespace GameDrawEditor
 			for (int i = 0; i < children.Length; i++)
 				t.GetChild(i).position = children[i];
 		}
-		public static void CenterPivot() { throw new NotImplementedException(); }
+		// Centres the pivot of the active object.
+		public static void CenterPivot()
+		{
+			GameObject go = Selection.activeGameObject;
+			if (go == null)
+				return;
+			CenterObjectPivot(go);
+			Rebuild(go);
+		}
 	}
 }

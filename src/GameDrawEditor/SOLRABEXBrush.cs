@@ -138,6 +138,12 @@ namespace GameDrawEditor
 
                 return custom;
             }
+            // Saves the custom texture as a brush asset in the Brushes folder, where the grid
+            // above lists it from the next pass on.
+            if (custom != null && GUILayout.Button("Create New Brush", GUILayout.Height(20)))
+            {
+                CreateNewBrush(custom, custom.name);
+            }
 
             GUILayout.EndVertical();
             GUILayout.EndHorizontal();
@@ -162,11 +168,9 @@ namespace GameDrawEditor
             m.opacity = 100;
             m.strenght = 60;
             // Creates the Brushes folder on disk so that CreateAsset can write into it.
-            string myPath = GUIHelper.GetGameDrawPath() + "\\Brushes";
-            myPath = myPath.Replace(@"/", @"\");
+            string myPath = GUIHelper.GetGameDrawPath() + "/Brushes";
             if (!System.IO.Directory.Exists(myPath))
                 System.IO.Directory.CreateDirectory(myPath);
-            myPath = myPath.Replace(@"\", @"/");
             AssetDatabase.CreateAsset(m, GUIHelper.GetGameDrawPath() + "/Brushes/" + n + ".asset");
             return m;
         }

@@ -48,29 +48,35 @@ namespace GameDrawEditor
             }
         }
 
+        // The endpoints are floored to whole pixels once, and the line runs on those integers.
+        // Truncating with (int) as it stepped made -0.5 and 0.5 the same pixel, so a line with an
+        // endpoint between -1 and 0 never met its end. Pixels outside the image wrap with
+        // SetPixel, as the texture repeats.
         private static void DrawLine(Vector2 Point1, Vector2 Point2, Texture2D img, Color c)
         {
-            int dx = Mathf.Abs((int)Point2.x - (int)Point1.x);
-            int dy = Mathf.Abs((int)Point2.y - (int)Point1.y);
-            int sx = (int)Point1.x < (int)Point2.x ? 1 : -1;
-            int sy = (int)Point1.y < (int)Point2.y ? 1 : -1;
+            int x0 = Mathf.FloorToInt(Point1.x), y0 = Mathf.FloorToInt(Point1.y);
+            int x1 = Mathf.FloorToInt(Point2.x), y1 = Mathf.FloorToInt(Point2.y);
+            int dx = Mathf.Abs(x1 - x0);
+            int dy = Mathf.Abs(y1 - y0);
+            int sx = x0 < x1 ? 1 : -1;
+            int sy = y0 < y1 ? 1 : -1;
             int err = dx - dy;
-            img.SetPixel((int)Point2.x, (int)Point2.y, c);
+            img.SetPixel(x1, y1, c);
 
-            while ((int)Point1.x != (int)Point2.x || (int)Point1.y != (int)Point2.y)
+            while (x0 != x1 || y0 != y1)
             {
-                img.SetPixel((int)Point1.x, (int)Point1.y, c);
+                img.SetPixel(x0, y0, c);
 
                 int e2 = err * 2;
                 if (e2 > -dy)
                 {
                     err -= dy;
-                    Point1.x += sx;
+                    x0 += sx;
                 }
                 if (e2 < dx)
                 {
                     err += dx;
-                    Point1.y += sy;
+                    y0 += sy;
                 }
 
             }

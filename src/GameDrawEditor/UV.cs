@@ -39,7 +39,8 @@ namespace GameDrawEditor
 		}
 		/// <summary>
 		/// Expands the current selection mode into mesh vertex indices, including every related
-		/// copy. Indices can repeat, for example where faces share a vertex.
+		/// copy. Each index is listed once, even where selected faces share a vertex, so no UV is
+		/// transformed twice.
 		/// </summary>
 		private  static  List<int> RetrieveSelection()
 		{
@@ -119,7 +120,7 @@ namespace GameDrawEditor
 				}
 			}
 
-			return indices;
+			return indices.Distinct().ToList();
 		}
 		public static void RotateUV(Mesh mesh,float Anglex,float Angley,float Anglez){
 
@@ -128,10 +129,11 @@ namespace GameDrawEditor
 
 			Vector2[] uvs = mesh.uv;
 			// A stored untransformed UV set takes priority, so the rotation is applied to that
-			// base rather than accumulating onto the mesh's current UVs.
+			// base rather than accumulating onto the mesh's current UVs. It is copied, so the base
+			// itself stays untouched for the next step of the same drag.
 			if(UVUntransformed!=null&&UVUntransformed.Length>=mesh.vertexCount)
 			{
-				uvs=UVUntransformed;
+				uvs=(Vector2[])UVUntransformed.Clone();
 			}
 			
 			if(uvs==null||uvs.Length<mesh.vertexCount)
@@ -172,10 +174,10 @@ namespace GameDrawEditor
 			}
 
 			// This check comes after the size check. A stored base set therefore replaces uvs even
-			// when mesh.uv was missing or short.
+			// when mesh.uv was missing or short. It is copied, so the base stays untouched.
 			if(UVUntransformed!=null&&UVUntransformed.Length>=mesh.vertexCount)
 			{
-				uvs=UVUntransformed;
+				uvs=(Vector2[])UVUntransformed.Clone();
 			}
 
 
@@ -208,10 +210,11 @@ namespace GameDrawEditor
 			}
 			
 			// Unlike rotate and translate, this takes the stored set with no length check. Scale
-			// multiplies each component, so (2,1) doubles u only.
+			// multiplies each component, so (2,1) doubles u only. It is copied, so the base stays
+			// untouched.
 			if(UVUntransformed!=null)
 			{
-				uvs=UVUntransformed;
+				uvs=(Vector2[])UVUntransformed.Clone();
 			}
 
 			if (indices.Count == 0) {

@@ -224,9 +224,9 @@ namespace GameDrawEditor
                         // With scale 400, UV (0.25, 0.75) gives a 5x5 rect at (100, 100).
                         windowRects[idx] = new Rect(uv[idx].x * scale, (1f - uv[idx].y) * scale, 5f, 5f);
                         // GUILayout.Window returns the rect after any drag this event, so
-                        // comparing it with the rect passed in detects a move.
+                        // comparing it with the rect passed in detects a move, along x, y or both.
                         Rect rect = GUILayout.Window(idx, windowRects[idx], DoWindow, "", style);
-                        if (rect.x != windowRects[idx].x && rect.y != windowRects[idx].y)
+                        if (rect.x != windowRects[idx].x || rect.y != windowRects[idx].y)
                         {
                         // Pixel delta with y flipped: dragging a point 40 px down at scale 400
                         // gives a v change of -0.1 once divided by scale.

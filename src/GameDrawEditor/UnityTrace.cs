@@ -65,10 +65,11 @@ namespace GameDrawEditor
 
 			List<Loop> outers = new List<Loop>();
 			List<Loop> holes = new List<Loop>();
-			// Walks start at corners that are not saddles (every outline has one).
+			// Walks start at corners that are not saddles, then at saddles for outlines made only of those.
+			for (int pass = 0; pass < 2; pass++)
 			for (int start = 0; start < outgoing.Length; start++)
 			{
-				if (outgoing[start] != 0 && !Saddle(bitmap, start % stride, start / stride))
+				while (outgoing[start] != 0 && (pass == 1 || !Saddle(bitmap, start % stride, start / stride)))
 				{
 					Loop loop = Follow(bitmap, outgoing, stride, start);
 					if (Math.Abs(loop.area) <= turdsize) continue;
@@ -111,7 +112,9 @@ namespace GameDrawEditor
 			int firstDir = dir;
 			int at = start;
 			int x = start % stride, y = start / stride;
+			bool startSaddle = Saddle(bitmap, x, y);
 			loop.inside = new Vector2(x + 0.5f * DX[dir] + 0.5f * DY[dir], y + 0.5f * DY[dir] - 0.5f * DX[dir]);
+			bool end;
 			do
 			{
 				outgoing[at] &= ~(1 << dir);
@@ -120,8 +123,9 @@ namespace GameDrawEditor
 				at = y * stride + x;
 				int bits = outgoing[at];
 				bool saddle = Saddle(bitmap, x, y);
+				end = at == start && (!startSaddle || (dir + 1) % 4 == firstDir);
 				int next;
-				if (at == start) next = firstDir;
+				if (end) next = firstDir;
 				else if (saddle) next = (dir + 1) % 4;
 				else next = FirstBit(bits);
 				if (next != dir)
@@ -132,7 +136,7 @@ namespace GameDrawEditor
 				}
 				dir = next;
 			}
-			while (at != start);
+			while (!end);
 			loop.area = Area(loop.points);
 			return loop;
 		}

@@ -1,11 +1,20 @@
-using System;
+using System.Text.RegularExpressions;
 using UnityEditor;
 
 namespace GameDrawEditor
 {
+	// The window shown when GameDraw is switched on; the warehouse uses its address check.
 	public class WelcomeScreen : EditorWindow
 	{
-		public static void Init() { throw new NotImplementedException(); }
-		public static bool IsEmail(string email) { throw new NotImplementedException(); }
+		public static void Init()
+		{
+			EditorWindow.GetWindow<WelcomeScreen>("Welcome to GameDraw");
+		}
+
+		// name@domain.tld: letters, digits and ._%+- before the @, dotted labels after it, no spaces.
+		public static bool IsEmail(string email)
+		{
+			return email != null && Regex.IsMatch(email, @"^[A-Za-z0-9._%+\-]+@[A-Za-z0-9\-]+(\.[A-Za-z0-9\-]+)*\.[A-Za-z]{2,}$");
+		}
 	}
 }

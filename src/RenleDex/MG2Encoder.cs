@@ -10,18 +10,8 @@ namespace RenleDex
 		public const float STANDARD_NORMAL_PRECISION = 1f / 256f;
 		private static readonly int MG2_TAG = CtmFileReader.getTagInt("MG2\0");
 
-		public readonly float vertexPrecision;
-		public readonly float normalPrecision;
-
-		public MG2Encoder() : this(STANDARD_VERTEX_PRECISION, STANDARD_NORMAL_PRECISION)
-		{
-		}
-
-		public MG2Encoder(float vertexPrecision, float normalPrecision)
-		{
-			this.vertexPrecision = vertexPrecision;
-			this.normalPrecision = normalPrecision;
-		}
+		public readonly float vertexPrecision = STANDARD_VERTEX_PRECISION;
+		public readonly float normalPrecision = STANDARD_NORMAL_PRECISION;
 
 		public int getTag()
 		{

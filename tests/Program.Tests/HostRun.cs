@@ -3,6 +3,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 
+// Some tests run the host in this process, where the scene, the editor state and the current directory are shared.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Program.Tests
 {
 	// Runs the editor host (example/) on a script in a fresh project folder, as the README does.

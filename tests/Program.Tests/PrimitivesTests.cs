@@ -83,7 +83,7 @@ namespace Program.Tests
 
 			string output = host.Run("menu GameDraw/Primitives", "frame", "press Tetra", "frame", "dump");
 			Assert.True(host.ExitCode == 0, output);
-			Assert.True(File.Exists(Path.Combine(host.Folder, "Assets/Plugins/GameDraw/Primitives/Tetra/Tetra.png")), output);
+			Assert.Single(Directory.GetFiles(Path.Combine(host.Folder, "Assets"), "Tetra.png", SearchOption.AllDirectories));
 			Assert.Contains("  Tetra pos (0, 0, 0)", output);
 			Assert.Contains("mesh 'Tetra' vertices 4 triangles 4 submeshes 1 bounds (0, 0, 0)..(2, 3, 4)", output);
 			Assert.Contains("materials Tetra_0", output);

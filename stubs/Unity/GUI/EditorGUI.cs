@@ -84,8 +84,7 @@ namespace UnityEditor
 		public static Bounds BoundsField(string label, Bounds value, params GUILayoutOption[] options) { return ControlInput.Field(label, value); }
 		public static AnimationCurve CurveField(string label, AnimationCurve value, params GUILayoutOption[] options) { ControlInput.lastLabel = null; return value; }
 
-		// Without a label the popup answers to the value it shows.
-		public static Enum EnumPopup(Enum selected, params GUILayoutOption[] options) { return (Enum)ControlInput.Field(ControlInput.lastLabel ?? selected.ToString(), selected, selected.GetType()); }
+		public static Enum EnumPopup(Enum selected, params GUILayoutOption[] options) { return (Enum)ControlInput.Field(null, selected, selected.GetType()); }
 		public static Enum EnumPopup(string label, Enum selected, params GUILayoutOption[] options) { return (Enum)ControlInput.Field(label, selected, selected.GetType()); }
 
 		public static UnityEngine.Object ObjectField(UnityEngine.Object obj, Type objType, params GUILayoutOption[] options) { return (UnityEngine.Object)ControlInput.Field(null, obj, objType); }

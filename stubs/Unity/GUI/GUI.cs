@@ -15,7 +15,8 @@ namespace UnityEngine
 
 		static string TakeLabel(string label)
 		{
-			string l = label ?? lastLabel;
+			// An empty label is no label: the field answers to the label drawn before it.
+			string l = string.IsNullOrEmpty(label) ? lastLabel : label;
 			lastLabel = null;
 			return l;
 		}
@@ -46,10 +47,14 @@ namespace UnityEngine
 			return (T)Field(label, value, typeof(T));
 		}
 
+		// A field with no label at all answers to its type's name (a colour swatch to "Color").
 		internal static object Field(string label, object value, Type type)
 		{
 			string set;
-			if (!HostScript.TryGetSet(TakeLabel(label), out set)) return value;
+			string name = TakeLabel(label) ?? type.Name;
+			if (!HostScript.TryGetSet(name, out set)) return value;
+			// A scripted value is a drag on the field: it holds hotControl through the frames that go on setting it.
+			GUIUtility.hotControl = HostScript.heldControl = (name.GetHashCode() & 0x3fffffff) + 1000000;
 			object r = HostScript.Parse(set, type, value);
 			if (!Equals(r, value)) GUI.changed = true;
 			return r;
@@ -88,8 +93,15 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<int, GUI.WindowFunction>> windows = new List<KeyValuePair<int, GUI.WindowFunction>>();
 		static bool windowsRun;
 
+		// A window is dragged by the host with `set "Window ID" x,y` (its new top-left corner).
 		internal static Rect Window(int id, Rect rect, GUI.WindowFunction func)
 		{
+			string set;
+			if (HostScript.TryGetSet("Window " + id, out set))
+			{
+				Vector2 p = (Vector2)HostScript.Parse(set, typeof(Vector2), new Vector2(rect.x, rect.y));
+				rect = new Rect(p.x, p.y, rect.width, rect.height);
+			}
 			EventType type = Event.current == null ? EventType.Layout : Event.current.type;
 			if (type == EventType.Layout) windows.Add(new KeyValuePair<int, GUI.WindowFunction>(id, func));
 			else if (windowsRun) return rect;
@@ -152,9 +164,23 @@ namespace UnityEngine
 		public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount) { return ControlInput.Grid(selected, texts, null); }
 		public static int SelectionGrid(Rect position, int selected, GUIContent[] content, int xCount) { return ControlInput.Grid(selected, content); }
 
-		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
-		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical) { return scrollPosition; }
-		public static void EndScrollView() {}
+		// As in Unity, the mouse position inside a scroll view is in the view's content coordinates;
+		// EndScrollView gives back the exact position it had.
+		static readonly Stack<KeyValuePair<Event, Vector2>> s_ScrollMouse = new Stack<KeyValuePair<Event, Vector2>>();
+		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect)
+		{
+			Event e = Event.current;
+			s_ScrollMouse.Push(new KeyValuePair<Event, Vector2>(e, e == null ? Vector2.zero : e.mousePosition));
+			if (e != null) e.mousePosition += scrollPosition - new Vector2(position.x, position.y);
+			return scrollPosition;
+		}
+		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical) { return BeginScrollView(position, scrollPosition, viewRect); }
+		public static void EndScrollView()
+		{
+			if (s_ScrollMouse.Count == 0) return;
+			KeyValuePair<Event, Vector2> saved = s_ScrollMouse.Pop();
+			if (saved.Key != null) saved.Key.mousePosition = saved.Value;
+		}
 
 		public static void BeginGroup(Rect position) {}
 		public static void EndGroup() {}

@@ -15,13 +15,24 @@ namespace UnityEditor
 
 		static HashSet<string> s_UsedSets = new HashSet<string>();
 
-		// A press is one click: the first control with that text or tooltip takes it.
+		static Dictionary<string, int> s_Drawn = new Dictionary<string, int>();
+
+		// A press is one click: the first control with that text or tooltip takes it. "NAME#N" is the N-th control
+		// drawn with that name in the frame (controls that share a name, such as two buttons with one icon).
 		public static bool Pressed(string text, string tooltip)
 		{
 			if (!GUI.enabled) return false;
-			if (!string.IsNullOrEmpty(text) && Presses.Remove(text)) return true;
-			if (!string.IsNullOrEmpty(tooltip) && Presses.Remove(tooltip)) return true;
-			return false;
+			return Take(text) || Take(tooltip);
+		}
+
+		static bool Take(string name)
+		{
+			if (string.IsNullOrEmpty(name)) return false;
+			if (Presses.Remove(name)) return true;
+			int n;
+			s_Drawn.TryGetValue(name, out n);
+			s_Drawn[name] = ++n;
+			return Presses.Remove(name + "#" + n);
 		}
 
 		// A set holds for the whole frame (the field may be drawn for several events); EndFrame drops it once used.
@@ -37,10 +48,19 @@ namespace UnityEditor
 		public static void ForgetWindows() { ControlInput.ForgetWindows(); }
 		public static void RunWindowsFirst() { ControlInput.RunWindowsFirst(); }
 
+		// The control a scripted set holds (see ControlInput.Field); a frame that sets nothing lets it go.
+		internal static int heldControl;
+
 		public static void EndFrame()
 		{
+			if (s_UsedSets.Count == 0 && heldControl != 0)
+			{
+				if (GUIUtility.hotControl == heldControl) GUIUtility.hotControl = 0;
+				heldControl = 0;
+			}
 			foreach (string label in s_UsedSets) Sets.Remove(label);
 			s_UsedSets.Clear();
+			s_Drawn.Clear();
 		}
 
 		static float[] Floats(string text, int count, float[] current)

@@ -12,6 +12,9 @@ namespace UnityEditor
 {
 	public enum ImportAssetOptions { Default = 0, ForceUpdate = 1 }
 
+	// Unity's asset object for a file it imports as nothing more specific (here: a .prefab, which the stand-in cannot read).
+	public class DefaultAsset : Object { }
+
 	public static class AssetDatabase
 	{
 		static readonly Dictionary<string, Object> byPath = new Dictionary<string, Object>();
@@ -87,8 +90,9 @@ namespace UnityEditor
 		{
 			foreach (KeyValuePair<string, Object> kv in new List<KeyValuePair<string, Object>>(byPath))
 			{
-				if (kv.Value == null || IsImage(kv.Key)) continue;
+				if (kv.Value == null || IsImage(kv.Key) || kv.Value is DefaultAsset) continue;
 				string full = FullPath(kv.Key);
+				if (!Directory.Exists(Path.GetDirectoryName(full))) continue;
 				string text = AssetSerializer.Save(kv.Value);
 				if (!File.Exists(full) || File.ReadAllText(full) != text)
 				{
@@ -129,6 +133,13 @@ namespace UnityEditor
 				return tex;
 			}
 			string ext = Path.GetExtension(path).ToLowerInvariant();
+			if (ext == ".prefab")
+			{
+				DefaultAsset file = new DefaultAsset();
+				file.name = Path.GetFileNameWithoutExtension(path);
+				Register(path, file);
+				return file;
+			}
 			if (ext != ".asset" && ext != ".mat") return null;
 			return AssetSerializer.Load(File.ReadAllText(full), null, o => Register(path, o));
 		}
@@ -141,7 +152,7 @@ namespace UnityEditor
 			string full = FullPath(path);
 			if (!File.Exists(full)) return;
 			if (o is Texture2D && IsImage(path)) ((Texture2D)o).LoadImage(File.ReadAllBytes(full));
-			else AssetSerializer.Load(File.ReadAllText(full), o, null);
+			else if (!(o is DefaultAsset)) AssetSerializer.Load(File.ReadAllText(full), o, null);
 			stamp[path] = File.GetLastWriteTimeUtc(full);
 		}
 

@@ -13,6 +13,7 @@ namespace UnityEditor
 		static string NextAnswer(string title, string message)
 		{
 			lastDialog = title + ": " + message;
+			System.Console.WriteLine("Dialog: " + lastDialog);
 			return HostScript.Answers.Count > 0 ? HostScript.Answers.Dequeue() : null;
 		}
 

@@ -97,9 +97,12 @@ namespace UnityEditor
 			HostEditors.Invoke(this, "OnFocus");
 		}
 		public void Repaint() { repaintCount++; }
+		// The host's console shows a notification once, when it appears or its text changes.
 		public void ShowNotification(GUIContent notification)
 		{
-			lastNotification = notification == null ? null : notification.text;
+			string text = notification == null ? null : notification.text;
+			if (!notificationShown || text != lastNotification) Console.WriteLine("Notification: " + text);
+			lastNotification = text;
 			notificationShown = true;
 		}
 		public void RemoveNotification() { notificationShown = false; }

@@ -80,7 +80,9 @@ namespace UnityEngine
 		{
 			get
 			{
+				// Named after the file the URL asks for (after its last '/' or '='), so the host can press a button showing it.
 				Texture2D t = new Texture2D(2, 2);
+				t.name = url.Substring(Math.Max(url.LastIndexOf('/'), url.LastIndexOf('=')) + 1);
 				LoadImageIntoTexture(t);
 				return t;
 			}

@@ -1,0 +1,285 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GameDraw;
+using GameDrawEditor;
+using UnityEditor;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+	public class TwoDTo3DTests
+	{
+		// A 48 x 48 PNG with an opaque blue shape on transparent pixels: "L", "ring" or "square".
+		static byte[] Png(string shape)
+		{
+			var t = new Texture2D(48, 48);
+			for (int y = 0; y < 48; y++)
+				for (int x = 0; x < 48; x++)
+				{
+					bool on = shape == "L" ? (x >= 8 && x < 20 && y >= 8 && y < 42) || (x >= 8 && x < 40 && y >= 8 && y < 18)
+						: x >= 8 && x < 40 && y >= 8 && y < 40 && !(shape == "ring" && x >= 18 && x < 30 && y >= 18 && y < 30);
+					t.SetPixel(x, y, on ? new Color(0.1f, 0.2f, 0.8f, 1f) : new Color(0, 0, 0, 0));
+				}
+			return t.EncodeToPNG();
+		}
+
+		static HostRun Host(string shape)
+		{
+			var host = new HostRun();
+			File.WriteAllBytes(Path.Combine(host.Folder, "Assets/shape.png"), Png(shape));
+			return host;
+		}
+
+		static int Count(string text, string part) { return text.Split(part).Length - 1; }
+
+		[Fact]
+		public void PaintModeTurnsAStrokeIntoAnExtrudedObject()
+		{
+			var host = Host("square");
+			string output = host.Run("menu GameDraw/GameDraw 2D/Enable-Disable Paint", "frame", "press \"Not Rigid\"", "set Width 12", "frame",
+				"drag 300 300 450 320", "dump", "press \"Exit Paint Mode\"", "frame", "drag 300 300 450 320", "dump",
+				"menu GameDraw/GameDraw 2D/Enable-Disable Paint", "frame", "dump", "menu GameDraw/GameDraw 2D/Enable-Disable Paint", "dump");
+			Assert.True(host.ExitCode == 0, output);
+			string[] dumps = output.Split("scene:");
+			// A stroke 150 px long with a brush of radius 10: cap, back 12 deep and walls, with collider and rigidbody.
+			Assert.Contains("Layer_0 pos", dumps[1]);
+			Assert.Contains("MeshCollider, Rigidbody]", dumps[1]);
+			Assert.Contains("..(167.5, 12, 40.5)", dumps[1]);
+			Assert.Contains("windows: PainterWindow", dumps[1]);
+			Assert.Equal(1, Count(dumps[2], "Parent pos"));
+			Assert.Contains("windows: \n", dumps[2].Replace("\r", ""));
+			Assert.Contains("windows: PainterWindow", dumps[3]);
+			Assert.Contains("windows: \n", dumps[4].Replace("\r", ""));
+		}
+
+		[Fact]
+		public void PaintOptionsAndUprightShape()
+		{
+			var tex = new Texture2D(200, 200);
+			tex.SetPixels(new Color[200 * 200]);
+			// A stroke rising to the right, painted as DrawPad paints it (pixel rows count up).
+			MeshDrawing.PaintLine(new Vector2(40, 40), new Vector2(150, 150), 10, Color.red, 10, tex, null);
+			var image = new Texture2D(4, 4);
+			DrawPad.col = Color.red; DrawPad.texture = image; DrawPad.isStaticObject = false; DrawPad.hasCollider = true;
+			DrawPad.isConvex = true; DrawPad.hasRigid = false; DrawPad.extrudeWidth = 5;
+			Rect bounds;
+			GameObject parent = GenerateMesh.generateObject(tex, out bounds);
+			GameObject layer = parent.transform.GetChild(0).gameObject;
+			Material mat = layer.GetComponent<MeshRenderer>().sharedMaterial;
+			Assert.Equal(Color.red, mat.color);
+			Assert.Same(image, mat.mainTexture);
+			Assert.False(layer.isStatic);
+			Assert.True(layer.GetComponent<MeshCollider>().convex);
+			Assert.Null(layer.GetComponent<Rigidbody>());
+			// Laid flat and turned 90 degrees about x as DrawPad does, the right end is the high end.
+			parent.transform.Rotate(90, 0, 0, Space.World);
+			Vector3[] world = layer.GetComponent<MeshFilter>().sharedMesh.vertices.Select(v => layer.transform.TransformPoint(v)).ToArray();
+			Vector3 left = world.OrderBy(v => v.x).First(), right = world.OrderBy(v => v.x).Last();
+			Assert.True(right.y > left.y + 80, left + " " + right);
+			DrawPad.texture = null;
+		}
+
+		[Fact]
+		public void DragModeDropsATextureAsASprite()
+		{
+			var host = Host("L");
+			string output = host.Run("load Assets/shape.png", "menu GameDraw/GameDraw 2D/Enable-Disable Drag", "drop Assets/shape.png", "dump",
+				"menu GameDraw/GameDraw 2D/Enable-Disable Drag", "drop Assets/shape.png", "dump");
+			Assert.True(host.ExitCode == 0, output);
+			string[] dumps = output.Split("scene:");
+			// The L has 6 corners: 4 cap and 4 back triangles, two-sided, and 6 two-sided wall quads.
+			Assert.Contains("mesh 'Layer_0' vertices 120 triangles 40", dumps[1]);
+			Assert.Contains(", 1, ", dumps[1]);
+			Assert.Equal(1, Count(dumps[2], "Parent pos"));
+		}
+
+		[Fact]
+		public void CreateTwoDObjectTracesMovesAPointAndBuildsTheMesh()
+		{
+			var host = Host("ring");
+			string output = host.Run("load Assets/shape.png", "file Assets/Element.asset", "menu GameDraw/GameDraw 2D/Trace 2D to 3D/Create 2D Object", "frame",
+				"press Trace", "frame", "set Texture2D Assets/shape.png", "press Trace", "frame",
+				"set \"Window 0\" 5,5", "frame", "press \"Create Mesh\"", "frame", "dump");
+			Assert.True(host.ExitCode == 0, output);
+			Assert.Contains("Assets/Element.asset", output);
+			// The ring gives two layers: its outline (32 px, one corner dragged out to 5,5) and its hole (12 px), at scale 0.01.
+			Assert.Contains("mesh 'Layer_0' vertices 72 triangles 24 submeshes 1 bounds (-0.168, -0.5, -0.183)..(0.168, 0.5, 0.183)", output);
+			Assert.Contains("mesh 'Layer_1' vertices 72 triangles 24 submeshes 1 bounds (-0.06, -0.5, -0.06)..(0.06, 0.5, 0.06)", output);
+		}
+
+		static SOLRABEXDetailData Square(float size, params float[] heights)
+		{
+			var data = ScriptableObject.CreateInstance<SOLRABEXDetailData>();
+			data.name = "square";
+			foreach (float h in heights)
+			{
+				var layer = new DetailDataLayer();
+				layer.points = new List<Vector2> { new Vector2(0, 0), new Vector2(size, 0), new Vector2(size, size), new Vector2(0, size) };
+				layer.height = h;
+				data.layers.Add(layer);
+			}
+			return data;
+		}
+
+		[Fact]
+		public void UpdateElementRebuildsEachConstructionType()
+		{
+			// The host has no command to add a component, so the element is made here and its inspector run in-process.
+			var go = new GameObject("element");
+			var element = go.AddComponent<SOLRABEXUpdateElement>();
+			element.detailObj = Square(2, 0, 3, 5);
+			Editor editor = HostEditors.OpenEditor(typeof(UpdateElementEditor), element);
+			var counts = new List<string>();
+			foreach (var type in new[] { SOLRABEXDetailData.ConstructionType.Layers2D, SOLRABEXDetailData.ConstructionType.Layers3D, SOLRABEXDetailData.ConstructionType.LayersMultiple2D3D })
+			{
+				element.detailObj.constructionType = type;
+				HostScript.Presses.Add("Update");
+				editor.OnInspectorGUI();
+				HostScript.EndFrame();
+				Assert.True(element.update);
+				typeof(SOLRABEXUpdateElement).GetMethod("Update", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(element, null);
+				Mesh m = go.GetComponent<MeshFilter>().sharedMesh;
+				counts.Add(type + " " + m.vertexCount + " " + m.triangles.Length / 3 + " " + m.bounds.size);
+			}
+			HostEditors.CloseEditors();
+			// Three flat layers combined; the first as a solid 1 deep; three layers at heights 0, 3 and 5, each
+			// two-sided (4 triangles) and the upper two joined to the first by two-sided walls (16 triangles each).
+			Assert.Equal("Layers2D 12 6 (2.0, 0.0, 2.0)", counts[0]);
+			Assert.Equal("Layers3D 8 24 (2.0, 1.0, 2.0)", counts[1]);
+			Assert.Equal("LayersMultiple2D3D 12 44 (2.0, 5.0, 2.0)", counts[2]);
+			UnityEngine.Object.DestroyImmediate(go);
+		}
+
+		[Fact]
+		public void WallsJoinEveryOutlineCornerToItsCopy()
+		{
+			// Plane3D builds what Layers3D builds: every corner of the cap has a wall edge to the same corner of the back.
+			Assert.Equal(SOLRABEXDetailData.ConstructionType.Layers3D, SOLRABEXDetailData.ConstructionType.Plane3D);
+			var go = new GameObject("adder");
+			var adder = go.AddComponent<SOLRABEXAdd2DElement>();
+			Mesh m = new Mesh();
+			SOLRABEXDetailData data = Square(2, 0);
+			data.constructionType = SOLRABEXDetailData.ConstructionType.Plane3D;
+			adder.CreateMesh(data, ref m);
+			Vector3[] v = m.vertices;
+			int[] t = m.triangles;
+			var edges = new HashSet<string>();
+			for (int i = 0; i < t.Length; i += 3)
+				for (int k = 0; k < 3; k++)
+				{
+					Vector3 a = v[t[i + k]], b = v[t[i + (k + 1) % 3]];
+					edges.Add(a + "-" + b);
+					edges.Add(b + "-" + a);
+				}
+			foreach (Vector2 p in data.layers[0].points)
+				Assert.Contains(new Vector3(p.x, 0, p.y) + "-" + new Vector3(p.x, 1, p.y), edges);
+			// The edge key is unique: (1,23) and (12,3) are two edges.
+			Assert.NotEqual(BoundingEdge.GetHashCode(1, 23), BoundingEdge.GetHashCode(12, 3));
+			UnityEngine.Object.DestroyImmediate(go);
+		}
+
+		[Fact]
+		public void Add2DElementPlacesANewObjectWhereTheClickHits()
+		{
+			var ground = new GameObject("ground");
+			Mesh quad = new Mesh();
+			quad.vertices = new[] { new Vector3(-5, -5, -5), new Vector3(-5, 5, -5), new Vector3(5, 5, -5), new Vector3(5, -5, -5) };
+			quad.triangles = new[] { 0, 1, 2, 0, 2, 3 };
+			quad.RecalculateBounds();
+			ground.AddComponent<MeshCollider>().sharedMesh = quad;
+			var go = new GameObject("adder2d");
+			var adder = go.AddComponent<SOLRABEXAdd2DElement>();
+			adder.detailObj = Square(1, 0);
+			adder.detailObj.constructionType = SOLRABEXDetailData.ConstructionType.Plane3D;
+			Editor editor = HostEditors.OpenEditor(typeof(AddElementEditor), adder);
+			Event.current = new Event { type = EventType.MouseUp, mousePosition = new Vector2(400, 300), button = 0 };
+			typeof(AddElementEditor).GetMethod("OnSceneGUI").Invoke(editor, null);
+			HostEditors.CloseEditors();
+			GameObject made = HostScene.All.Last(g => g && g.name == "New");
+			Assert.True((made.transform.position - new Vector3(0, 0, -5)).magnitude < 1e-3f, made.transform.position.ToString());
+			Assert.Equal(24, made.GetComponent<MeshFilter>().sharedMesh.triangles.Length / 3);
+			UnityEngine.Object.DestroyImmediate(made);
+			UnityEngine.Object.DestroyImmediate(go);
+			UnityEngine.Object.DestroyImmediate(ground);
+		}
+
+		[Fact]
+		public void SpriteSplineHandlesMoveCurvePoints()
+		{
+			var go = new GameObject("spline");
+			go.transform.position = new Vector3(10, 0, 5);
+			var spline = go.AddComponent<SOLRABEXSpriteSpline>();
+			var curve = new SOLRABEX_Curve(CurveKind.Line, new SOLRABEX_dPoint(0, 0), new SOLRABEX_dPoint(0, 0), new SOLRABEX_dPoint(1, 0), new SOLRABEX_dPoint(1, 0));
+			spline.curves = new List<CurveContainer> { new CurveContainer { curveList = new List<CurveContainerList> { new CurveContainerList { curves = new[] { curve } } } } };
+			Editor editor = HostEditors.OpenEditor(typeof(SpriteSplineEditor), spline);
+			HostScript.Sets["FreeMoveHandle"] = "12,0,8";
+			typeof(SpriteSplineEditor).GetMethod("OnSceneGUI", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(editor, null);
+			HostScript.EndFrame();
+			HostEditors.CloseEditors();
+			Assert.Equal(2f, curve.A.x);
+			Assert.Equal(3f, curve.A.y);
+			Assert.Equal(2f, curve.B.x);
+			UnityEngine.Object.DestroyImmediate(go);
+		}
+
+		static ArrayList Trace(bool[,] bitmap)
+		{
+			var groups = new ArrayList();
+			UnityTrace.turdsize = 2;
+			UnityTrace.curveoptimizing = false;
+			UnityTrace.UnityTrace_trace(bitmap, groups);
+			return groups;
+		}
+
+		static bool[,] Bitmap(int size, Func<int, int, bool> on)
+		{
+			var b = new bool[size, size];
+			for (int x = 0; x < size; x++) for (int y = 0; y < size; y++) b[x, y] = on(x, y);
+			return b;
+		}
+
+		[Fact]
+		public void TracerFindsOutlinesHolesAndDropsSpecks()
+		{
+			ArrayList square = Trace(Bitmap(10, (x, y) => x >= 2 && x < 7 && y >= 3 && y < 9));
+			Assert.Single(square);
+			Curve[] outline = (Curve[])((ArrayList)square[0])[0];
+			Assert.Equal(4, outline.Length);
+			Assert.Contains(outline, c => c.A.x == 2 && c.A.y == 3);
+			Assert.Contains(outline, c => c.A.x == 7 && c.A.y == 9);
+
+			ArrayList ring = Trace(Bitmap(12, (x, y) => x >= 1 && x < 11 && y >= 1 && y < 11 && !(x >= 4 && x < 8 && y >= 4 && y < 8)));
+			Assert.Single(ring);
+			Assert.Equal(2, ((ArrayList)ring[0]).Count);
+
+			ArrayList speck = Trace(Bitmap(12, (x, y) => (x >= 1 && x < 6 && y >= 1 && y < 6) || (x == 9 && y == 9)));
+			Assert.Single(speck);
+			Assert.Equal(4, ((Curve[])((ArrayList)speck[0])[0]).Length);
+		}
+
+		[Fact]
+		public void TriangulationOfAPolygonWithAHole()
+		{
+			var outer = new ArrayList { new Vector2(0, 0), new Vector2(10, 0), new Vector2(10, 10), new Vector2(0, 10) };
+			var hole = new ArrayList { new Vector2(3, 3), new Vector2(7, 3), new Vector2(7, 7), new Vector2(3, 7) };
+			Mesh m = new Mesh();
+			MeshUtil.TriangulateWithHoles(outer, new List<ArrayList> { hole }, ref m, false, false);
+			Vector3[] v = m.vertices;
+			int[] t = m.triangles;
+			float area = 0;
+			for (int i = 0; i < t.Length; i += 3)
+			{
+				Vector3 n = Vector3.Cross(v[t[i + 1]] - v[t[i]], v[t[i + 2]] - v[t[i]]);
+				Assert.True(n.y > 0);
+				area += n.magnitude / 2;
+			}
+			Assert.Equal(8, t.Length / 3);
+			Assert.Equal(84f, area, 3);
+		}
+	}
+}

@@ -1,0 +1,216 @@
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using GameDrawEditor;
+using UnityEditor;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+	// UV editing (issue 8) through the host. UVs are read back from the mesh saved with "Save Mesh".
+	public class UVEditingTests
+	{
+		static readonly string[] UVTab = { "load Assets/cube.obj", "select cube", "frame", "press Enable/Disable GameDraw", "frame", "press Edit mesh UV", "frame" };
+
+		internal static string[] Save(string asset)
+		{
+			return new[] { "press General information about your mesh", "frame", "press Save Mesh", "file Assets/" + asset, "frame" };
+		}
+
+		internal static HostRun Run(params string[] script)
+		{
+			var host = new HostRun();
+			host.Write("Assets/cube.obj", HostRun.CubeObj());
+			string output = host.Run(script);
+			Assert.True(host.ExitCode == 0 && !output.Contains("Error"), output);
+			return host;
+		}
+
+		internal static Vector2[] UVs(HostRun host, string asset, string channel = "m_UV")
+		{
+			JsonArray items = JsonNode.Parse(File.ReadAllText(Path.Combine(host.Folder, "Assets", asset)))[channel]?["$items"] as JsonArray;
+			return items == null ? new Vector2[0] : items.Select(p => new Vector2(p["x"].GetValue<float>(), p["y"].GetValue<float>())).ToArray();
+		}
+
+		internal static void Near(Vector2 expected, Vector2 actual)
+		{
+			Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + " got " + actual);
+		}
+
+		// The cube's faces each have UVs (0,0) (1,0) (1,1) (0,1) on their four vertices.
+		static readonly Vector2[] Quad = { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1) };
+
+		static void EachFace(Vector2[] uv, System.Func<Vector2, Vector2> f)
+		{
+			Assert.Equal(24, uv.Length);
+			for (int i = 0; i < 24; i++) Near(f(Quad[i % 4]), uv[i]);
+		}
+
+		static Vector2 Rot(Vector2 p, float degrees)
+		{
+			float a = degrees * Mathf.Deg2Rad;
+			return new Vector2(p.x * Mathf.Cos(a) - p.y * Mathf.Sin(a), p.x * Mathf.Sin(a) + p.y * Mathf.Cos(a));
+		}
+
+		[Fact]
+		public void UVTabTransformsLiveFromTheBaseAndWithApply()
+		{
+			// One live drag of the rotate field through 10 then 20 degrees ends at 20, not 30; a later
+			// drag starts from there. Then Apply translates (100 x 0.01) and scales.
+			HostRun host = Run(UVTab.Concat(new[] { "set \"Rotate UV\" 0,0,10", "frame", "set \"Rotate UV\" 0,0,20", "frame", "frame" }).Concat(Save("a.asset"))
+				.Concat(new[] { "press Edit mesh UV", "frame", "set \"Scale UV\" 2,1", "frame", "set \"Scale UV\" 3,1", "frame", "frame" }).Concat(Save("b.asset"))
+				.Concat(new[] { "press Edit mesh UV", "frame", "set \"Instant Update\" false", "frame",
+					"set \"Translate UV\" 100,0", "frame", "press Translate", "frame",
+					"set \"Scale UV\" 1,2", "frame", "press Scale", "frame" }).Concat(Save("c.asset")).ToArray());
+			EachFace(UVs(host, "a.asset"), p => Rot(p, 20));
+			EachFace(UVs(host, "b.asset"), p => Vector2.Scale(Rot(p, 20), new Vector2(3, 1)));
+			EachFace(UVs(host, "c.asset"), p => Vector2.Scale(Vector2.Scale(Rot(p, 20), new Vector2(3, 1)) + new Vector2(1, 0), new Vector2(1, 2)));
+		}
+
+		[Fact]
+		public void UVTabRotate90AndFlips()
+		{
+			HostRun host = Run(UVTab.Concat(new[] { "press Rotate 90", "frame" }).Concat(Save("r.asset"))
+				.Concat(new[] { "press Edit mesh UV", "frame", "press Flip X", "frame" }).Concat(Save("x.asset"))
+				.Concat(new[] { "press Edit mesh UV", "frame", "press Flip Y", "frame" }).Concat(Save("y.asset")).ToArray());
+			EachFace(UVs(host, "r.asset"), p => new Vector2(-p.y, p.x));
+			EachFace(UVs(host, "x.asset"), p => new Vector2(-p.y, -p.x));
+			EachFace(UVs(host, "y.asset"), p => new Vector2(p.y, -p.x));
+		}
+
+		[Fact]
+		public void UVTabProjectionsOnKnownVertices()
+		{
+			HostRun host = Run(UVTab.Concat(new[] { "press Make Planar", "frame" }).Concat(Save("p.asset"))
+				.Concat(new[] { "press Edit mesh UV", "frame", "set \"Cubic Map (Size)\" 2,2,2", "frame", "press Make Cubic", "frame" }).Concat(Save("c.asset"))
+				.Concat(new[] { "press Edit mesh UV", "frame", "press Make Spherical", "frame" }).Concat(Save("s.asset")).ToArray());
+			// Vertex 2 of the cube is (0.5, 0.5, -0.5) on the -z face; vertex 12 (-0.5, 0.5, -0.5) is on the top face.
+			Near(new Vector2(1, 0), UVs(host, "p.asset")[2]);
+			Near(new Vector2(0.75f, 0.75f), UVs(host, "c.asset")[2]);
+			Near(new Vector2(0.25f, 0.25f), UVs(host, "c.asset")[12]);
+			float v = Mathf.Acos(0.5f) / Mathf.PI;
+			Near(new Vector2(Mathf.Atan2(-0.5f, 0.5f) / Mathf.PI / 2 + 0.5f, v), UVs(host, "s.asset")[2]);
+		}
+
+		[Fact]
+		public void UVTabWorksOnTheSelectionAndGeneratesLightmapUVs()
+		{
+			HostRun host = Run(UVTab.Concat(new[] { "press Edit your mesh", "frame", "menu GameDraw/Modelling/Selection/Triangle", "click 400 300",
+				"press Edit mesh UV", "frame", "set \"Instant Update\" false", "frame", "set \"Translate UV\" 0,50", "frame", "press Translate", "frame" })
+				.Concat(Save("t.asset")).Concat(new[] { "press Edit mesh UV", "frame", "press Generate Lightmap UVs", "frame" }).Concat(Save("l.asset")).ToArray());
+			// Triangle 0 is vertices 0, 1 and 2; their copies at the same corners on other faces move too, vertex 3 does not.
+			Vector2[] uv = UVs(host, "t.asset");
+			Near(new Vector2(0, 0.5f), uv[0]);
+			Near(new Vector2(1, 1.5f), uv[2]);
+			Near(new Vector2(0, 1), uv[3]);
+			Vector2[] uv2 = UVs(host, "l.asset", "m_UV2");
+			Assert.Equal(36, uv2.Length);
+			Assert.All(uv2, p => Assert.True(p.x >= 0 && p.x <= 1 && p.y >= 0 && p.y <= 1));
+		}
+
+		[Fact]
+		public void UVEditorWindowUnwrapsUndoesRedoesAndSavesPng()
+		{
+			HostRun host = Run("load Assets/cube.obj", "select cube", "menu GameDraw/UV Editor", "frame",
+				"press Unwrap", "frame", "dump", "press Undo", "frame", "dump", "press Redo", "frame", "dump",
+				"press Unwrap UVs", "frame", "set \"Pack Margin\" 0.25", "press Unwrap#2", "frame",
+				"press Save Texture", "frame", "set \"Size (px)\" 64,32", "file Assets/uv.png", "press Save PNG", "frame", "dump");
+			string[] counts = host.Output.Split('\n').Where(l => l.Contains("mesh 'cube'")).Select(l => l.Split(" triangles")[0].Trim()).ToArray();
+			Assert.Equal(new[] { "mesh 'cube' vertices 36", "mesh 'cube' vertices 24", "mesh 'cube' vertices 36", "mesh 'cube' vertices 36" }, counts);
+			Assert.Contains("windows: GDUVEditor", host.Output);
+			var png = new Texture2D(1, 1);
+			Assert.True(png.LoadImage(File.ReadAllBytes(Path.Combine(host.Folder, "Assets/uv.png"))));
+			Assert.Equal(64, png.width);
+			Assert.Equal(32, png.height);
+			// Twelve triangles take cells 0.25 wide; the margin is held to half a cell, so the first
+			// triangle's long edge runs along v = 0.0625 (y = 2) from u = 0.0625 to 0.1875 (x = 4 to 12).
+			Assert.Equal(Color.cyan, png.GetPixel(6, 2));
+			Assert.Equal(0f, png.GetPixel(6, 6).a);
+		}
+
+		[Fact]
+		public void UVEditorWindowMaterialsPanelAndPaintTexture()
+		{
+			var host = new HostRun();
+			host.Write("Assets/cube.obj", HostRun.CubeObj());
+			host.Write("Assets/red.mat", "{\"$t\":\"UnityEngine.Material, UnityStandIn\",\"$name\":\"red\",\"$id\":0}");
+			string output = host.Run("load Assets/cube.obj", "select cube", "menu GameDraw/UV Editor", "frame",
+				"set Material Assets/red.mat", "frame", "press Paint Texture", "frame", "dump");
+			Assert.True(host.ExitCode == 0, output);
+			Assert.Contains("materials red", output);
+			Assert.Contains("windows: GDUVEditor, SOLRABEXTexturePainterWindow", output);
+		}
+
+		[Fact]
+		public void SavePngEndsOnNegativeUVs()
+		{
+			// Flipped and turned 30 degrees, lines start between -1 and 0 px and run to the right.
+			HostRun host = Run(UVTab.Concat(new[] { "press Flip X", "frame", "set \"Rotate UV\" 0,0,30", "frame", "frame",
+				"menu GameDraw/UV Editor", "frame", "press Save Texture", "frame", "set \"Size (px)\" 32,32", "file Assets/flip.png", "press Save PNG", "frame" }).ToArray());
+			var png = new Texture2D(1, 1);
+			Assert.True(png.LoadImage(File.ReadAllBytes(Path.Combine(host.Folder, "Assets/flip.png"))));
+			Assert.Equal(32, png.width);
+		}
+
+		[Fact]
+		public void BetaUVEditorDragsPointsAlongOneAxisWritesUV2AndUnwraps()
+		{
+			string[] enable = { "frame", "press Enable/Disable GameDraw", "frame" };
+			// The window is 800 wide, so UV 2 at (1, 1) is the point window at (800, 0); moving it to x 400 gives u 0.5.
+			HostRun host = Run(new[] { "load Assets/cube.obj", "select cube", "menu Window/UV Editor", "frame", "set \"Window 2\" 400,0", "frame",
+				"press Unwrap", "frame 2", "press UV2", "frame", "set \"Window 5\" 0,800", "frame" }.Concat(enable).Concat(Save("w.asset")).ToArray());
+			Assert.Equal(36, UVs(host, "w.asset").Length);
+			Vector2[] uv2 = UVs(host, "w.asset", "m_UV2");
+			Near(new Vector2(0, 0), uv2[5]);
+			Near(UVs(host, "w.asset")[4], uv2[4]);
+
+			host = Run(new[] { "load Assets/cube.obj", "select cube", "menu Window/UV Editor", "frame", "set \"Window 2\" 400,0", "frame" }.Concat(enable).Concat(Save("x.asset")).ToArray());
+			Near(new Vector2(0.5f, 1), UVs(host, "x.asset")[2]);
+		}
+
+		[Fact]
+		public void UnwrapLayoutStaysInUnitSquareWithoutOverlaps()
+		{
+			// A bumpy 6 x 6 grid of quads: 72 triangles of different shapes.
+			var verts = new System.Collections.Generic.List<Vector3>();
+			var tris = new System.Collections.Generic.List<int>();
+			for (int y = 0; y <= 6; y++)
+				for (int x = 0; x <= 6; x++) verts.Add(new Vector3(x, Mathf.Sin(x * 1.3f + y * 0.7f), y * 1.5f));
+			for (int y = 0; y < 6; y++)
+				for (int x = 0; x < 6; x++) tris.AddRange(new[] { y * 7 + x, (y + 1) * 7 + x, y * 7 + x + 1, y * 7 + x + 1, (y + 1) * 7 + x, (y + 1) * 7 + x + 1 });
+			var mesh = new Mesh();
+			mesh.vertices = verts.ToArray();
+			mesh.triangles = tris.ToArray();
+			int n = mesh.triangles.Length / 3;
+			float margin = 0.25f / Mathf.Ceil(Mathf.Sqrt(n));
+			UnwrapParam p;
+			UnwrapParam.SetDefaults(out p);
+			p.packMargin = margin;
+			Vector2[] uv = Unwrapping.GeneratePerTriangleUV(mesh, p);
+			Assert.Equal(n * 3, uv.Length);
+			Assert.All(uv, q => Assert.True(q.x >= 0 && q.x <= 1 && q.y >= 0 && q.y <= 1));
+			// No two triangles' boxes come closer than the margin.
+			var boxes = Enumerable.Range(0, n).Select(t => Rect.MinMaxRect(uv.Skip(t * 3).Take(3).Min(q => q.x), uv.Skip(t * 3).Take(3).Min(q => q.y),
+				uv.Skip(t * 3).Take(3).Max(q => q.x), uv.Skip(t * 3).Take(3).Max(q => q.y))).ToArray();
+			float m = margin * 0.99f;
+			for (int a = 0; a < n; a++)
+				for (int b = a + 1; b < n; b++)
+					Assert.False(new Rect(boxes[a].x - m, boxes[a].y - m, boxes[a].width + 2 * m, boxes[a].height + 2 * m).Overlaps(boxes[b]), a + " overlaps " + b);
+		}
+
+		[Fact]
+		public void UVPngHasTheSizeAndTheWireframe()
+		{
+			Vector2[] uv = { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(-0.01f, 0.5f) };
+			Texture2D img = SaveUVTexture.buildUVTexture(16, 8, Color.red, uv, new[] { 0, 1, 2, 0, 3, 2 });
+			Assert.Equal(16, img.width);
+			Assert.Equal(8, img.height);
+			Assert.Equal(Color.red, img.GetPixel(8, 0));
+			Assert.Equal(Color.red, img.GetPixel(8, 4));
+			Assert.Equal(Color.clear, img.GetPixel(3, 4));
+			// The corner at u = -0.01 lies in the column left of 0, which wraps to the last column.
+			Assert.Equal(Color.red, img.GetPixel(15, 4));
+		}
+	}
+}

@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using GameDrawEditor;
+using UnityEditor;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+	// The asset warehouse against the stand-in server on a free loopback port; the window's host name reaches it
+	// through the HTTP proxy setting, which the host process inherits.
+	public class WarehouseTests
+	{
+		// The host runs frames back to back: this many give the loopback server time to answer.
+		const string Wait = "frame 200000";
+
+		static WarehouseServer.Server Serve(HostRun host)
+		{
+			string store = Path.Combine(host.Folder, "store");
+			Directory.CreateDirectory(Path.Combine(store, "Crate", "Crate"));
+			File.WriteAllText(Path.Combine(store, "Crate", "Crate", "crate.obj"), HostRun.CubeObj(1f, "crate"));
+			File.WriteAllBytes(Path.Combine(store, "Crate.jpg"), new Texture2D(4, 4).EncodeToPNG());
+			WarehouseServer.Server server = WarehouseServer.Server.Start(store, 0);
+			Environment.SetEnvironmentVariable("http_proxy", server.Url);
+			return server;
+		}
+
+		[Fact]
+		public void BadEmailUnknownLoginAndRegistrationAreRefused()
+		{
+			var host = new HostRun();
+			using (Serve(host))
+			{
+				string output = host.Run("menu GameDraw/Warehouse", "frame",
+					"set E-mail not-an-address", "press Login#2", "frame",
+					"set E-mail nobody@example.org", "press Login#2", "frame", Wait,
+					"press Register", "frame", "set Name Ann", "set E-mail ann@example.org", "set Invoice 12345", "press \"Register Now\"", "frame", Wait,
+					"press Login", "frame", "set E-mail ann@example.org", "press Login#2", "frame", Wait);
+				Assert.True(host.ExitCode == 0, output);
+				Assert.Contains("Dialog: Error: The email address you entered is not a valid email address", output);
+				Assert.Contains("Notification: An error occured while registering, please try later.", output);
+				Assert.Equal(2, output.Split("Notification: This email is not registered").Length - 1);
+				Assert.DoesNotContain("Logged in", output);
+			}
+		}
+
+		[Fact]
+		public void RegisteredAddressListsAndImportsAPackage()
+		{
+			var host = new HostRun();
+			using (WarehouseServer.Server server = Serve(host))
+			{
+				server.Registered.Add("ann@example.org");
+				string output = host.Run("menu GameDraw/Warehouse", "frame", "set E-mail ann@example.org", "press Login#2", "frame", Wait,
+					"frame", Wait, "frame", Wait, "press Crate.jpg", "frame", Wait, "dump");
+				Assert.True(host.ExitCode == 0, output);
+				Assert.Contains("Notification: Logged in Successfully.", output);
+				Assert.Contains("Assets/SOLRABEXAssets/temp.unitypackage", output);
+				Assert.Equal(HostRun.CubeObj(1f, "crate"), File.ReadAllText(Path.Combine(host.Folder, "Assets/Crate/crate.obj")));
+			}
+		}
+
+		[Fact]
+		public void TogglingGameDrawOnOpensTheWelcomeScreen()
+		{
+			var host = new HostRun();
+			host.Write("Assets/cube.obj", HostRun.CubeObj());
+			string output = host.Run("load Assets/cube.obj", "select cube", "frame", "press \"Toggle GameDraw\"", "frame", "press \"Toggle GameDraw\"", "frame", "dump");
+			Assert.True(host.ExitCode == 0, output);
+			Assert.Contains("windows: WelcomeScreen", output);
+		}
+
+		[Fact]
+		public void IsEmailTellsGoodFromBad()
+		{
+			Assert.True(WelcomeScreen.IsEmail("ann.smith+gd@mail.example.org"));
+			Assert.False(WelcomeScreen.IsEmail("ann@example"));
+			Assert.False(WelcomeScreen.IsEmail("ann smith@example.org"));
+			Assert.False(WelcomeScreen.IsEmail("@example.org"));
+			Assert.False(WelcomeScreen.IsEmail(null));
+		}
+
+		[Fact]
+		public void ImportPackageUnpacksEachAssetToItsPathname()
+		{
+			var host = new HostRun();
+			Directory.CreateDirectory(Path.Combine(host.Folder, "store/Pack/Props/Sub"));
+			File.WriteAllBytes(Path.Combine(host.Folder, "store/Pack/Props/Sub/data.bin"), new byte[] { 0, 1, 2, 255 });
+			host.Write("store/Pack/readme.txt", "hello");
+			File.WriteAllBytes(Path.Combine(host.Folder, "Assets/temp.unitypackage"), WarehouseServer.Server.Package(Path.Combine(host.Folder, "store/Pack")));
+			string old = Directory.GetCurrentDirectory();
+			try
+			{
+				Directory.SetCurrentDirectory(host.Folder);
+				AssetDatabase.ImportPackage(Path.Combine(host.Folder, "Assets/temp.unitypackage"), true);
+			}
+			finally { Directory.SetCurrentDirectory(old); }
+			Assert.Equal(new byte[] { 0, 1, 2, 255 }, File.ReadAllBytes(Path.Combine(host.Folder, "Assets/Props/Sub/data.bin")));
+			Assert.Equal("hello", File.ReadAllText(Path.Combine(host.Folder, "Assets/readme.txt")));
+		}
+	}
+}
