@@ -265,11 +265,25 @@ namespace GameDrawEditor
             	if(useDefault)
             	{
 	            	Unwrapping.GenerateSecondaryUVSet(Controller.mesh);
+	            	RebuildAfterUnwrap();
 	            	return;
 	            }
 
             	Unwrapping.GenerateSecondaryUVSet(Controller.mesh,LMparam);
+            	RebuildAfterUnwrap();
             }
+		}
+
+		/// <summary>
+		/// The lightmap unwrap splits vertices along its seams, so the topology built for the old
+		/// vertices no longer fits: it is rebuilt and the sub-selection, which held old indices,
+		/// is cleared.
+		/// </summary>
+		static void RebuildAfterUnwrap()
+		{
+			Controller._gdmesh = Controller.Build(Controller.isSkinned, Controller.mesh, null);
+			Controller.selection.Clear();
+			Controller.UpdateCollider();
 		}
 
 		/// <summary>

@@ -27,16 +27,6 @@ namespace RenleDex
 			return bytes;
 		}
 
-		public int readLittleInt()
-		{
-			return readLittleIntArray(1)[0];
-		}
-
-		public float readLittleFloat()
-		{
-			return BitConverter.Int32BitsToSingle(readLittleInt());
-		}
-
 		public int[] readLittleIntArray(int count)
 		{
 			byte[] bytes = readBytes(count * 4);

@@ -18,8 +18,6 @@ namespace Poly2Tri
 			Y = y;
 		}
 
-		public float Xf { get { return (float)X; } }
-		public float Yf { get { return (float)Y; } }
 	}
 
 	public class PolygonPoint : TriangulationPoint

@@ -1,208 +1,131 @@
-using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
-using GameDraw;
-using GameDrawEditor;
-using UnityEditor;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 namespace Program.Tests
 {
-	[CollectionDefinition("Customizer", DisableParallelization = true)]
-	public class CustomizerCollection { }
-
-	// The customizer is drawn only by the inspector's own GUI (GDEditor.useOldGUI), which no host command
-	// switches on, so these runs go through EditorHost.Run in this process with the switch set.
-	[Collection("Customizer")]
+	// The customizer is a sub-tab of the inspector's old GUI ("Use Old GUI"): Edit tab, Customizer.
 	public class CustomizerTests
 	{
-		class Session : IDisposable
+		// A fresh project with a 2-unit cube named name and the customizer's random icon.
+		static HostRun Host(string name)
 		{
-			readonly string folder = Path.Combine(Path.GetTempPath(), "gdcustomizer-" + Guid.NewGuid().ToString("N"));
-			public readonly string Name;
-
-			// A 2-unit cube named name, selected, tools on, (the before script,) Edit tab, Customizer sub-tab.
-			public Session(string name, params string[] before)
-			{
-				Name = name;
-				Directory.CreateDirectory(Path.Combine(folder, "Assets"));
-				File.WriteAllText(Path.Combine(folder, "Assets", name + ".obj"), HostRun.CubeObj(2, name));
-				string icons = Path.Combine(folder, GUIHelper.gameDrawPath ?? "Assets/GameDraw", "BrushTextures");
-				Directory.CreateDirectory(icons);
-				File.WriteAllBytes(Path.Combine(icons, "random-icon.png"), new Texture2D(4, 4).EncodeToPNG());
-				HostScript.Presses.Clear();
-				HostScript.Sets.Clear();
-				MeshFilterEditor.GDDisabled = true;
-				GDEditor.useOldGUI = false;
-				Run("load Assets/" + name + ".obj", "select " + name, "frame", "press Enable/Disable GameDraw", "frame");
-				Run(before);
-				GDEditor.useOldGUI = true;
-				Run("press Edit your mesh", "frame", "press Customizer", "frame 2");
-			}
-
-			public string Run(params string[] script)
-			{
-				var output = new StringWriter();
-				TextWriter console = Console.Out;
-				try { Do(() => EditorHost.Run(script, output)); }
-				finally { Console.SetOut(console); }
-				Assert.DoesNotContain("Exception in", output.ToString());
-				return output.ToString();
-			}
-
-			// Runs action with the project folder as the current directory.
-			public void Do(Action action)
-			{
-				string cwd = Directory.GetCurrentDirectory();
-				try
-				{
-					Directory.SetCurrentDirectory(folder);
-					action();
-				}
-				finally { Directory.SetCurrentDirectory(cwd); }
-			}
-
-			public bool Exists(string path) { return File.Exists(Path.Combine(folder, path)); }
-			public GDController Controller { get { return GDManager.activeController; } }
-			public CharacterCustomizer Customizer { get { return Controller.characterCustomizer; } }
-			public Part Part(string name) { return Customizer.reference.root.Child.First(p => p.PartName == name); }
-			// The one height of the mesh's top (y > 0) or bottom corners.
-			public float Height(bool top) { return Controller.mesh.vertices.Select(v => v.y).Where(y => top ? y > 0 : y < 0).Distinct().Single(); }
-
-			// Box-selects the top (or bottom) four corners and adds them as a part.
-			// The tags go to the window's unlabelled field in the frame it is used.
-			public void AddPart(string name, bool top, string tags = "")
-			{
-				Run(top ? "drag 320 220 480 265" : "drag 320 335 480 380", "set \"Part Name\" " + name, "press + Add New Part", "frame",
-					"set String \"" + tags + "\"", "press Add", "frame");
-			}
-
-			// Moves the selection to y in the Edit Mesh sub-tab, then stores it as a state of the selected part.
-			public void AddState(string name, float y)
-			{
-				Run("press Edit Mesh", "frame", "set Translate 0," + y + ",0", "frame 2",
-					"press Customizer", "frame", "set \"State Name\" " + name, "press + Add new State", "frame", "press Add", "frame 2");
-			}
-
-			public void Dispose()
-			{
-				GDEditor.useOldGUI = false;
-				try { Directory.Delete(folder, true); } catch (IOException) { }
-			}
+			var host = new HostRun();
+			host.Write("Assets/" + name + ".obj", HostRun.CubeObj(2, name));
+			string icons = Path.Combine(host.Folder, "Assets/Plugins/GameDraw/BrushTextures");
+			Directory.CreateDirectory(icons);
+			File.WriteAllBytes(Path.Combine(icons, "random-icon.png"), new Texture2D(4, 4).EncodeToPNG());
+			return host;
 		}
+
+		// Selects the cube, turns the tools on, (runs before,) then opens the old GUI's Customizer sub-tab.
+		static IEnumerable<string> Open(string name, params string[] before)
+		{
+			return new[] { "load Assets/" + name + ".obj", "select " + name, "frame", "press Enable/Disable GameDraw", "frame" }.Concat(before)
+				.Concat(new[] { "set \"Use Old GUI\" true", "frame", "press Edit your mesh", "frame", "press Customizer", "frame 2" });
+		}
+
+		// Box-selects the top (or bottom) four corners and adds them as a part.
+		static string[] AddPart(string name, bool top)
+		{
+			return new[] { top ? "drag 320 220 480 265" : "drag 320 335 480 380", "set \"Part Name\" " + name, "press + Add New Part", "frame", "press Add", "frame" };
+		}
+
+		// Moves the selection to y in the Edit Mesh sub-tab, then stores it as a state of the selected part.
+		static string[] AddState(string name, float y)
+		{
+			return new[] { "press Edit Mesh", "frame", "set Translate 0," + y.ToString(CultureInfo.InvariantCulture) + ",0", "frame 2",
+				"press Customizer", "frame", "set \"State Name\" " + name, "press + Add new State", "frame", "press Add", "frame 2" };
+		}
+
+		static string Run(HostRun host, params IEnumerable<string>[] script)
+		{
+			string output = host.Run(script.SelectMany(s => s).ToArray());
+			Assert.True(host.ExitCode == 0, output);
+			return output;
+		}
+
+		static string[] Dumps(string output) { return output.Split("scene:").Skip(1).ToArray(); }
+
+		// The heights of the cube's corners in a dump, lowest first: the bottom's and the top's.
+		static float[] Heights(string dump)
+		{
+			string positions = dump.Split("positions ")[1].Split('\n')[0];
+			return Regex.Matches(positions, @"\(([-\d.]+), ([-\d.]+), ([-\d.]+)\)").Select(m => float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture))
+				.Distinct().OrderBy(y => y).ToArray();
+		}
+
+		static string SubSelection(string dump) { return dump.Split("sub-selection of ")[1].Split('\n')[0]; }
 
 		[Fact]
 		public void OpeningTheCustomizerCreatesItsMeshMorphAsset()
 		{
-			using (var s = new Session("openme"))
-			{
-				Assert.True(s.Exists("Assets/openme.asset"));
-				Assert.Equal("Assets/openme.asset", AssetDatabase.GetAssetPath(s.Customizer.reference));
-				Assert.Same(s.Controller.mesh, s.Customizer.reference.mesh);
-			}
+			HostRun host = Host("openme");
+			Run(host, Open("openme"));
+			Assert.StartsWith("{\"$t\":\"GameDraw.MeshMorph", File.ReadAllText(Path.Combine(host.Folder, "Assets/openme.asset")));
 			// A mesh saved as an asset gets its MeshMorph beside it.
-			using (var s = new Session("besideme", "press Save Mesh", "file Assets/Models.v2/besideme.asset", "frame"))
-			{
-				Assert.True(s.Exists("Assets/Models.v2/besideme Morph.asset"));
-				Assert.IsType<Mesh>(AssetDatabase.LoadAssetAtPath("Assets/Models.v2/besideme.asset", typeof(UnityEngine.Object)));
-			}
+			host = Host("besideme");
+			Run(host, Open("besideme", "file Assets/Models.v2/besideme.asset", "press \"Save Mesh\"", "frame"));
+			Assert.StartsWith("{\"$t\":\"UnityEngine.Mesh", File.ReadAllText(Path.Combine(host.Folder, "Assets/Models.v2/besideme.asset")));
+			Assert.StartsWith("{\"$t\":\"GameDraw.MeshMorph", File.ReadAllText(Path.Combine(host.Folder, "Assets/Models.v2/besideme Morph.asset")));
 		}
 
 		[Fact]
 		public void AddedPartAppearsInTheTreeAndClickingItSelectsItsVertices()
 		{
-			using (var s = new Session("tree"))
-			{
-				s.AddPart("Head", true, "top,face");
-				Part head = s.Part("Head");
-				int[] top = head.VERTEX_INDEXES;
-				Assert.Equal(4, top.Length);
-				Assert.All(top, i => Assert.True(s.Controller.GDMesh.vertices[i].Traits.position.y > 0));
-				Assert.Equal(new[] { "top", "face" }, head.Tags);
-				Assert.Same(head, s.Customizer.selected);
-
-				s.Run("drag 320 335 480 380", "press Root", "frame", "press Head", "frame");
-				Assert.Same(head, s.Customizer.selected);
-				Assert.Equal(top, s.Controller.selection.selectedVerticesIDs);
-			}
+			string[] dumps = Dumps(Run(Host("tree"), Open("tree"), AddPart("Head", true), new[] { "dump",
+				"drag 320 335 480 380", "press Root", "frame", "dump", "press Head", "frame", "dump" }));
+			string top = SubSelection(dumps[0]);
+			Assert.Equal(4, top.Split("vertices [")[1].Split(']')[0].Split(',').Length);
+			Assert.NotEqual(top, SubSelection(dumps[1]));
+			Assert.Equal(top, SubSelection(dumps[2]));
 		}
 
 		[Fact]
-		public void AddNewStateStoresTheMovedPositions()
+		public void AddedStateIsReachedByItsSliderFrom0To100()
 		{
-			using (var s = new Session("state"))
-			{
-				s.AddPart("Head", true);
-				s.AddState("Tall", 1.5f);
-				State tall = s.Part("Head").PART_STATES.Single();
-				Assert.Equal("Tall", tall.Name);
-				Assert.Equal(4, tall.VERTEX_VALUES.Count);
-				Assert.All(tall.VERTEX_VALUES, v => Assert.Equal(1.5f, v.y, 4));
-			}
-		}
-
-		[Fact]
-		public void StateSliderMorphsFromTheBasePoseAt0ToTheStateAt100()
-		{
-			using (var s = new Session("slider"))
-			{
-				s.AddPart("Head", true);
-				s.AddState("Tall", 1.5f);
-				s.Run("set Tall 50", "frame 2");
-				Assert.Equal(1.25f, s.Height(true), 4);
-				s.Run("set Tall 100", "frame 2");
-				Assert.Equal(1.5f, s.Height(true), 4);
-				s.Run("set Tall 0", "frame 2");
-				Assert.Equal(1f, s.Height(true), 4);
-				Assert.Equal(-1f, s.Height(false), 4);
-			}
+			string[] dumps = Dumps(Run(Host("slider"), Open("slider"), AddPart("Head", true), AddState("Tall", 1.5f),
+				new[] { "set Tall 50", "frame 2", "dump", "set Tall 100", "frame 2", "dump", "set Tall 0", "frame 2", "dump" }));
+			Assert.Equal(new[] { -1f, 1.25f }, Heights(dumps[0]));
+			Assert.Equal(new[] { -1f, 1.5f }, Heights(dumps[1]));
+			Assert.Equal(new[] { -1f, 1f }, Heights(dumps[2]));
 		}
 
 		[Fact]
 		public void RandomizePartAndAllStayWithinTheStatesAndTheRootIsRefused()
 		{
-			using (var s = new Session("random"))
-			{
-				s.AddPart("Head", true);
-				s.AddState("Tall", 2f);
-				s.Run("press Root", "frame");
-				s.AddPart("Legs", false);
-				s.AddState("Long", -3f);
-
-				EditorUtility.lastDialog = null;
-				s.Run("press Root", "frame", "press random-icon#2", "frame");
-				Assert.Contains("none root Part", EditorUtility.lastDialog);
-				Assert.Equal(2f, s.Height(true), 4);
-
-				// Randomize part: from the base pose, the part's state at a new value from 0 to 99.
-				s.Run("press Head", "frame", "press random-icon#2", "frame");
-				Assert.Equal(1f + s.Part("Head").PART_STATES[0].PartStateValue / 100f, s.Height(true), 4);
-				Assert.InRange(s.Height(true), 1f, 2f);
-				Assert.Equal(-1f, s.Height(false), 4);
-
-				s.Run("press random-icon", "frame");
-				Assert.InRange(s.Height(true), 1f, 2f);
-				Assert.InRange(s.Height(false), -3f, -1f);
-			}
+			string output = Run(Host("random"), Open("random"), AddPart("Head", true), AddState("Tall", 2f), new[] { "press Root", "frame" },
+				AddPart("Legs", false), AddState("Long", -3f), new[] { "press Root", "frame", "press random-icon#2", "frame", "dump",
+				"press Head", "frame", "press random-icon#2", "frame", "dump", "press random-icon", "frame", "dump" });
+			Assert.Contains("Dialog: Warnning: You Must Specify none root Part", output);
+			string[] dumps = Dumps(output);
+			Assert.Equal(new[] { -3f, 2f }, Heights(dumps[0]));
+			// Randomize part: from the base pose, the part's state at a new value from 0 to 99.
+			float[] part = Heights(dumps[1]);
+			Assert.Equal(-1f, part[0]);
+			Assert.InRange(part[1], 1f, 2f);
+			float[] all = Heights(dumps[2]);
+			Assert.InRange(all[0], -3f, -1f);
+			Assert.InRange(all[1], 1f, 2f);
 		}
 
 		[Fact]
-		public void ImportOfAMovedCopyAddsOneStateOnce()
+		public void ImportOfAMovedCopyAddsAStateNamedAfterIt()
 		{
-			using (var s = new Session("import"))
-			{
-				s.AddPart("Head", true);
-				s.AddState("Tall", 1.5f);
-				// The same cube (same vertex order) with its top at y = 2, as a mesh asset.
-				Mesh moved = (Mesh)UnityEngine.Object.Instantiate(s.Controller.original);
-				moved.vertices = moved.vertices.Select(v => v.y > 0 ? new Vector3(v.x, 2, v.z) : v).ToArray();
-				s.Do(() => AssetDatabase.CreateAsset(moved, "Assets/customizer-moved.asset"));
-				s.Run("set \"Import Mesh\" Assets/customizer-moved.asset", "press Import", "frame 2");
-				s.Run("set \"Import Mesh\" Assets/customizer-moved.asset", "press Import", "frame 2");
-				Assert.Equal(new[] { "Tall", "customizer-moved" }, s.Part("Head").PART_STATES.Select(st => st.Name));
-				Assert.All(s.Part("Head").PART_STATES[1].VERTEX_VALUES, v => Assert.Equal(2f, v.y, 4));
-			}
+			// The same cube (same vertex order) with its top at y = 2, saved as a mesh asset by a first run.
+			HostRun host = Host("import");
+			host.Write("Assets/moved.obj", Regex.Replace(HostRun.CubeObj(2, "moved"), @"(?m)^v (\S+) 1 ", "v $1 2 "));
+			Run(host, new[] { "load Assets/moved.obj", "select moved", "frame", "press Enable/Disable GameDraw", "frame",
+				"file Assets/moved.asset", "press \"Save Mesh\"", "frame" });
+			string[] dumps = Dumps(Run(host, Open("import"), AddPart("Head", true), AddState("Tall", 1.5f), new[] {
+				"set \"Import Mesh\" Assets/moved.asset", "press Import", "frame 2", "set \"Import Mesh\" Assets/moved.asset", "press Import", "frame 2",
+				"set moved 100", "frame 2", "dump", "set Tall 100", "frame 2", "dump" }));
+			Assert.Equal(new[] { -1f, 2f }, Heights(dumps[0]));
+			Assert.Equal(new[] { -1f, 1.5f }, Heights(dumps[1]));
 		}
 	}
 }

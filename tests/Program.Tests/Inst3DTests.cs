@@ -54,24 +54,15 @@ namespace Program.Tests
 		[Fact]
 		public void VisualizerInspectorRunsTheUtility()
 		{
-			// The host has no command to add a component, so this runs it in-process with the Visualizer made here.
-			string dir = "Assets/inst3d-" + Guid.NewGuid().ToString("N");
-			Directory.CreateDirectory(dir);
-			File.WriteAllBytes(dir + "/disc.png", Png("disc"));
-			File.WriteAllBytes(dir + "/square.png", Png("square"));
-			var holder = new GameObject("Holder" + dir.Substring(dir.Length - 6));
-			holder.AddComponent<Visualizer>();
-			var output = new StringWriter();
-			TextWriter console = Console.Out;
-			int code = EditorHost.Run(new[] { "load " + dir + "/disc.png", "load " + dir + "/square.png", "select " + holder.name, "frame",
-				"press inst3D", "frame", "set Front " + dir + "/square.png", "set Side " + dir + "/disc.png", "frame", "press Execute", "frame" }, output);
-			Console.SetOut(console);
-			Directory.Delete(dir, true);
-			Assert.True(code == 0, output.ToString());
-			Transform model = holder.transform.Find("Model");
-			Assert.NotNull(model);
-			Bounds b = model.GetComponent<MeshFilter>().sharedMesh.bounds;
-			Assert.Equal(new Vector3(12, 12, 14), b.max);
+			var host = new HostRun();
+			host.Write("Assets/Holder.obj", HostRun.CubeObj(1, "Holder"));
+			WritePngs(host.Folder);
+			string output = host.Run("load Assets/disc.png", "load Assets/square.png", "load Assets/Holder.obj", "select Holder", "add Visualizer", "frame",
+				"press inst3D", "frame", "set Front Assets/square.png", "set Side Assets/disc.png", "frame", "press Execute", "frame", "dump");
+			Assert.True(host.ExitCode == 0, output);
+			Assert.Contains("Visualizer]", output);
+			string model = output.Split("    Model pos")[1];
+			Assert.Contains("bounds (-12, -12, -14)..(12, 12, 14)", model.Split('\n')[1]);
 		}
 
 		// Every directed edge is matched by its reverse once (closed, consistently wound); returns the enclosed volume.

@@ -1,16 +1,9 @@
 using System.IO;
-using GameDrawEditor;
 using UnityEngine;
 using Xunit;
 
 namespace Program.Tests
 {
-	// AddToPrimitives is called in this process with the host folder as current directory, so these
-	// tests never run beside others.
-	[CollectionDefinition("Primitives", DisableParallelization = true)]
-	public class PrimitivesCollection { }
-
-	[Collection("Primitives")]
 	public class PrimitivesTests
 	{
 		[Fact]
@@ -61,29 +54,23 @@ namespace Program.Tests
 			Assert.DoesNotContain("  Sphere pos", output);
 		}
 
-		// Job 4 from AddToPrimitives on (the General page's call after MeshUtil.Merge), and the entry
-		// listed again by a fresh host.
+		// Job 4 from the old GUI's General page ("Add to Primitives": MeshUtil.Merge, then AddToPrimitives), and the
+		// entry listed again by a fresh host.
 		[Fact]
 		public void AddedEntryIsSavedAndListedAfterRestart()
 		{
 			var host = new HostRun();
-			string old = Directory.GetCurrentDirectory();
-			try
-			{
-				Directory.SetCurrentDirectory(host.Folder);
-				Mesh mesh = new Mesh();
-				mesh.vertices = new[] { new Vector3(0, 0, 0), new Vector3(2, 0, 0), new Vector3(0, 3, 0), new Vector3(0, 0, 4) };
-				mesh.triangles = new[] { 0, 2, 1, 0, 1, 3, 0, 3, 2, 1, 2, 3 };
-				Material mat = new Material(Shader.Find("Diffuse"));
-				mat.name = "Red";
-				Texture2D icon = new Texture2D(4, 4);
-				Primitives.AddToPrimitives(mesh, new[] { mat }, icon, "Tetra");
-			}
-			finally { Directory.SetCurrentDirectory(old); }
-
-			string output = host.Run("menu GameDraw/Primitives", "frame", "press Tetra", "frame", "dump");
+			File.WriteAllBytes(Path.Combine(host.Folder, "Assets/icon.png"), new Texture2D(4, 4).EncodeToPNG());
+			// A tetrahedron with corners on the axes at 2, 3 and 4 (the importer negates x).
+			host.Write("Assets/tetra.obj", "o tetra\nv 0 0 0\nv -2 0 0\nv 0 3 0\nv 0 0 4\nusemtl Red\nf 1 2 3\nf 1 4 2\nf 1 3 4\nf 2 4 3\n");
+			string output = host.Run("load Assets/icon.png", "load Assets/tetra.obj", "select tetra", "frame", "press Enable/Disable GameDraw", "frame",
+				"set \"Use Old GUI\" true", "frame", "set \"Primitive Name\" Tetra", "set \"Primitive Icon\" Assets/icon.png", "frame",
+				"press \"Add to Primitives\"", "frame");
 			Assert.True(host.ExitCode == 0, output);
 			Assert.Single(Directory.GetFiles(Path.Combine(host.Folder, "Assets"), "Tetra.png", SearchOption.AllDirectories));
+
+			output = host.Run("menu GameDraw/Primitives", "frame", "press Tetra", "frame", "dump");
+			Assert.True(host.ExitCode == 0, output);
 			Assert.Contains("  Tetra pos (0, 0, 0)", output);
 			Assert.Contains("mesh 'Tetra' vertices 4 triangles 4 submeshes 1 bounds (0, 0, 0)..(2, 3, 4)", output);
 			Assert.Contains("materials Tetra_0", output);

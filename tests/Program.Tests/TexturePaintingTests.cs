@@ -1,60 +1,50 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using GameDrawEditor;
-using UnityEditor;
 using UnityEngine;
 using Xunit;
 
 namespace Program.Tests
 {
-	// The host sends mouse events to the scene view only, so the canvas jobs drive the painter window's OnGUI
-	// here, as the editor does: a Layout pass, then the event. Canvas pixel (x, y) is at window point (120 + x, 10 + y).
+	// The painter window's canvas gets `click`/`drag ... window` events: canvas pixel (x, y) is at window point
+	// (120 + x, 10 + y), and pixel row = size - y. Results are read from the PNGs its Save button writes.
 	public class TexturePaintingTests
 	{
-		static SOLRABEXTexturePainterWindow window;
-
-		static Texture2D LoadedPng(int size)
+		// A fresh project with the tool column's icons (each tool answers to its icon's name).
+		static HostRun Host()
 		{
-			var white = new Texture2D(size, size);
-			for (int y = 0; y < size; y++)
-				for (int x = 0; x < size; x++) white.SetPixel(x, y, Color.white);
-			var tex = new Texture2D(2, 2);
-			tex.LoadImage(white.EncodeToPNG());
-			return tex;
-		}
-
-		// Opens the painter on a loaded PNG (inst3D's entry), with the tool icons the tool column loads.
-		static Texture2D Open(int size = 128)
-		{
-			Directory.CreateDirectory("Assets");
-			string icons = GUIHelper.GetGameDrawPath() + "/TexturePainter/Icons/";
+			var host = new HostRun();
+			string icons = Path.Combine(host.Folder, "Assets/Plugins/GameDraw/TexturePainter/Icons");
 			Directory.CreateDirectory(icons);
-			foreach (string tool in System.Enum.GetNames(typeof(PainterEditor.Toolset)))
-				if (!File.Exists(icons + tool + ".png")) File.WriteAllBytes(icons + tool + ".png", new Texture2D(2, 2).EncodeToPNG());
-			Texture2D tex = LoadedPng(size);
-			PainterEditor.mode = PainterEditor.PaintMode.Canvas;
-			SOLRABEXTexturePainterWindow.Init(tex);
-			window = EditorWindow.GetWindow<SOLRABEXTexturePainterWindow>();
-			Gui(EventType.Repaint, 0, 0);
-			return tex;
+			foreach (string tool in Enum.GetNames(typeof(PainterEditor.Toolset)))
+				File.WriteAllBytes(Path.Combine(icons, tool + ".png"), new Texture2D(2, 2).EncodeToPNG());
+			return host;
 		}
 
-		static void Gui(EventType type, float x, float y)
+		// The painter on a new white canvas of size x size.
+		static string[] Canvas(int size)
 		{
-			Event.current = new Event { type = EventType.Layout };
-			window.OnGUI();
-			Event.current = new Event { type = type, mousePosition = new Vector2(120 + x, 10 + y), clickCount = 1 };
-			window.OnGUI();
-			HostScript.EndFrame();
+			return new[] { "menu GameDraw/Texture Painting", "frame", "set w " + size, "set h " + size, "press Create", "frame" };
 		}
 
-		static void Press(string label) { HostScript.Presses.Add(label); Gui(EventType.Repaint, 0, 0); }
-		static void Click(float x, float y) { Gui(EventType.MouseDown, x, y); Gui(EventType.MouseUp, x, y); }
+		static string[] Press(string label) { return new[] { "press " + label, "frame" }; }
+		static string[] Click(float x, float y) { return new[] { "click " + (120 + x) + " " + (10 + y) + " window" }; }
+		static string[] Drag(float x1, float y1, float x2, float y2) { return new[] { "drag " + (120 + x1) + " " + (10 + y1) + " " + (120 + x2) + " " + (10 + y2) + " window" }; }
+		static string[] Save(string name) { return new[] { "file Assets/" + name + ".png", "press Save", "frame" }; }
 
-		static void Drag(float x1, float y1, float x2, float y2)
+		// Runs the script and reads back each PNG named.
+		static Texture2D[] Run(HostRun host, string[] saved, params string[][] script)
 		{
-			Gui(EventType.MouseDown, x1, y1);
-			for (int i = 1; i <= 8; i++) Gui(EventType.MouseDrag, x1 + (x2 - x1) * i / 8, y1 + (y2 - y1) * i / 8);
-			Gui(EventType.MouseUp, x2, y2);
+			string output = host.Run(script.SelectMany(s => s).ToArray());
+			Assert.True(host.ExitCode == 0, output);
+			return saved.Select(name =>
+			{
+				var tex = new Texture2D(2, 2);
+				Assert.True(tex.LoadImage(File.ReadAllBytes(Path.Combine(host.Folder, "Assets", name + ".png"))), output);
+				return tex;
+			}).ToArray();
 		}
 
 		static bool Black(Texture2D t, int x, int row) { return t.GetPixel(x, row) == Color.black; }
@@ -69,45 +59,35 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void EachToolPaintsOnALoadedPng()
+		public void EachToolPaintsOnTheCanvasAndSaveWritesIt()
 		{
-			Texture2D tex = Open();
-			Press("Brush");
-			HostScript.Sets["Color"] = "1,0,0,1";
-			Gui(EventType.Repaint, 0, 0);
-			Drag(10, 10, 50, 10);
+			Texture2D tex = Run(Host(), new[] { "out" }, Canvas(128),
+				Press("Brush"), new[] { "set Color 1,0,0,1", "frame" }, Drag(10, 10, 50, 10), new[] { "set Color 0,0,0,1", "frame" },
+				Press("Line"), Click(10, 20), Click(50, 20),
+				Press("Rect"), Click(10, 30), Click(40, 50),
+				Press("Circle"), Click(90, 40), Click(100, 40),
+				Press("Triangle"), Click(10, 70), Click(50, 70), Click(30, 100),
+				Press("Polygon"), Click(70, 70), Click(110, 70), Click(110, 100),
+				Save("out"))[0];
+			Assert.Equal(128, tex.width);
 			Assert.Equal(Color.red, tex.GetPixel(30, 118));
-			HostScript.Sets["Color"] = "0,0,0,1";
-			Gui(EventType.Repaint, 0, 0);
-			Press("Line");
-			Click(10, 20); Click(50, 20);
 			Assert.True(Black(tex, 30, 108));
-			Press("Rect");
-			Click(10, 30); Click(40, 50);
 			Assert.True(Black(tex, 25, 98) && Black(tex, 10, 88) && Black(tex, 40, 88) && Black(tex, 25, 78));
 			Assert.False(Black(tex, 25, 88));
-			Press("Circle");
-			Click(90, 40); Click(100, 40);
 			Assert.True(Black(tex, 100, 88) && Black(tex, 80, 88) && Black(tex, 90, 98));
 			Assert.False(Black(tex, 90, 88));
-			Press("Triangle");
-			Click(10, 70); Click(50, 70); Click(30, 100);
 			Assert.True(Near(tex, 30, 58) && Near(tex, 20, 43) && Near(tex, 40, 43));
 			Assert.False(Black(tex, 30, 43));
-			Press("Polygon");
-			Click(70, 70); Click(110, 70); Click(110, 100);
 			Assert.True(Black(tex, 90, 58) && Black(tex, 110, 43));
 			Assert.False(Black(tex, 90, 43));
+			Assert.Equal(Color.white, tex.GetPixel(60, 10));
 		}
 
 		[Fact]
 		public void FloodFillFillsTheClosedShapeOnly()
 		{
-			Texture2D tex = Open();
-			Press("Rect");
-			Click(10, 30); Click(40, 50);
-			Press("FloodFill");
-			Click(25, 40);
+			Texture2D tex = Run(Host(), new[] { "out" }, Canvas(128), Press("Rect"), Click(10, 30), Click(40, 50),
+				Press("FloodFill"), Click(25, 40), Save("out"))[0];
 			Assert.True(Black(tex, 25, 88) && Black(tex, 11, 79));
 			Assert.False(Black(tex, 9, 88));
 			Assert.False(Black(tex, 60, 60));
@@ -116,9 +96,7 @@ namespace Program.Tests
 		[Fact]
 		public void EraserClearsAlongTheStroke()
 		{
-			Texture2D tex = Open(64);
-			Press("Eraser");
-			Drag(5, 32, 60, 32);
+			Texture2D tex = Run(Host(), new[] { "out" }, Canvas(64), Press("Eraser"), Drag(5, 32, 60, 32), Save("out"))[0];
 			Assert.Equal(0f, tex.GetPixel(30, 32).a);
 			Assert.Equal(Color.white, tex.GetPixel(30, 50));
 		}
@@ -126,64 +104,27 @@ namespace Program.Tests
 		[Fact]
 		public void UndoThenRedoBringsTheStrokeBack()
 		{
-			Texture2D tex = Open(64);
-			Press("Brush");
-			Drag(5, 32, 60, 32);
-			Assert.True(Black(tex, 30, 32));
-			Press("Undo");
-			Assert.Equal(Color.white, tex.GetPixel(30, 32));
-			Press("Redo");
-			Assert.True(Black(tex, 30, 32));
-			Press("Undo");
-			Assert.Equal(Color.white, tex.GetPixel(30, 32));
-		}
-
-		[Fact]
-		public void SaveWritesAPngThatReadsBack()
-		{
-			Texture2D tex = Open(64);
-			Press("Brush");
-			Drag(5, 20, 60, 40);
-			string path = "Assets/painter-save-test.png";
-			HostScript.Files.Enqueue(path);
-			Press("Save");
-			var back = new Texture2D(2, 2);
-			Assert.True(back.LoadImage(File.ReadAllBytes(path)));
-			File.Delete(path);
-			Assert.Equal(tex.GetPixels(), back.GetPixels());
-			Assert.Contains(Color.black, back.GetPixels());
+			Texture2D[] t = Run(Host(), new[] { "stroke", "undo", "redo", "undo2" }, Canvas(64), Press("Brush"), Drag(5, 32, 60, 32), Save("stroke"),
+				Press("Undo"), Save("undo"), Press("Redo"), Save("redo"), Press("Undo"), Save("undo2"));
+			Assert.True(Black(t[0], 30, 32));
+			Assert.Equal(Color.white, t[1].GetPixel(30, 32));
+			Assert.True(Black(t[2], 30, 32));
+			Assert.Equal(Color.white, t[3].GetPixel(30, 32));
 		}
 
 		[Fact]
 		public void ObjectModePaintsTheSelectedObjectAtTheHitUv()
 		{
-			Open(32);
-			Press("Brush");
-			GameObject quad = GameObject.CreatePrimitive(PrimitiveType.Quad);
-			quad.transform.position = new Vector3(0, 0, -8);
-			Texture2D tex = LoadedPng(32);
-			quad.GetComponent<Renderer>().sharedMaterial.mainTexture = tex;
-			Selection.activeGameObject = quad;
-			HostScript.Sets["PaintMode"] = "Object";
-			Gui(EventType.Repaint, 0, 0);
-			try
-			{
-				Assert.Same(tex, PainterEditor.editedTexture);
-				// The quad is 2 units from the camera: 260 px a unit, so x 335..465 at y 300 runs u 0.25..0.75 at v 0.5.
-				foreach (var e in new[] { EventType.MouseDown, EventType.MouseDrag, EventType.MouseDrag, EventType.MouseUp })
-				{
-					float x = e == EventType.MouseDown ? 335 : 465;
-					Event.current = new Event { type = e, mousePosition = new Vector2(x, 300), clickCount = 1 };
-					window.OnSceneGUI(SceneView.lastActiveSceneView);
-				}
-				Assert.True(Black(tex, 16, 16) && Black(tex, 9, 16) && Black(tex, 23, 16));
-				Assert.False(Black(tex, 16, 4));
-			}
-			finally
-			{
-				PainterEditor.mode = PainterEditor.PaintMode.Canvas;
-				Object.DestroyImmediate(quad);
-			}
+			// A unit quad 2 units before the camera (260 px a unit), u along x: x 335..465 at y 300 runs u 0.25..0.75 at v 0.5.
+			HostRun host = Host();
+			host.Write("Assets/quad.obj", "o quad\nv 0.5 -0.5 -8\nv -0.5 -0.5 -8\nv -0.5 0.5 -8\nv 0.5 0.5 -8\nvt 0 0\nvt 1 0\nvt 1 1\nvt 0 1\nf 4/4 3/3 2/2 1/1\n");
+			// The UV editor's Paint Texture gives the material a new texture and opens the painter on it.
+			Texture2D tex = Run(host, new[] { "painted" }, new[] { "load Assets/quad.obj", "select quad", "add MeshCollider", "menu GameDraw/UV Editor", "frame",
+				"press \"Paint Texture\"", "frame", "set PaintMode Object", "press Brush", "frame", "drag 335 300 465 300" }, Save("painted"))[0];
+			int s = tex.width;
+			Assert.True(Black(tex, s / 2, s / 2) && Black(tex, s * 9 / 32, s / 2) && Black(tex, s * 23 / 32, s / 2));
+			Assert.False(Black(tex, s / 2, s / 8));
+			Assert.False(Black(tex, s / 8, s / 2));
 		}
 
 		[Fact]
@@ -208,7 +149,7 @@ namespace Program.Tests
 		public void APngThatIsNotReadableShowsTheNotification()
 		{
 			var host = new HostRun();
-			File.WriteAllBytes(Path.Combine(host.Folder, "Assets/tex.png"), LoadedPng(16).EncodeToPNG());
+			File.WriteAllBytes(Path.Combine(host.Folder, "Assets/tex.png"), new Texture2D(16, 16).EncodeToPNG());
 			string output = host.Run("load Assets/tex.png", "menu GameDraw/Texture Painting", "frame", "set Texture2D Assets/tex.png", "frame 2");
 			Assert.True(host.ExitCode == 0, output);
 			Assert.Contains("Notification: Please set the texture as readable", output);

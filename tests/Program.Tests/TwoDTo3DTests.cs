@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -57,31 +58,44 @@ namespace Program.Tests
 			Assert.Contains("windows: \n", dumps[4].Replace("\r", ""));
 		}
 
+		// The dump shows neither the material nor the static and convex flags, so the options are handed to
+		// GenerateMesh here, as DrawPad hands them on (its statics are put back after).
 		[Fact]
 		public void PaintOptionsAndUprightShape()
 		{
-			var tex = new Texture2D(200, 200);
-			tex.SetPixels(new Color[200 * 200]);
-			// A stroke rising to the right, painted as DrawPad paints it (pixel rows count up).
-			MeshDrawing.PaintLine(new Vector2(40, 40), new Vector2(150, 150), 10, Color.red, 10, tex, null);
-			var image = new Texture2D(4, 4);
-			DrawPad.col = Color.red; DrawPad.texture = image; DrawPad.isStaticObject = false; DrawPad.hasCollider = true;
-			DrawPad.isConvex = true; DrawPad.hasRigid = false; DrawPad.extrudeWidth = 5;
-			Rect bounds;
-			GameObject parent = GenerateMesh.generateObject(tex, out bounds);
-			GameObject layer = parent.transform.GetChild(0).gameObject;
-			Material mat = layer.GetComponent<MeshRenderer>().sharedMaterial;
-			Assert.Equal(Color.red, mat.color);
-			Assert.Same(image, mat.mainTexture);
-			Assert.False(layer.isStatic);
-			Assert.True(layer.GetComponent<MeshCollider>().convex);
-			Assert.Null(layer.GetComponent<Rigidbody>());
-			// Laid flat and turned 90 degrees about x as DrawPad does, the right end is the high end.
-			parent.transform.Rotate(90, 0, 0, Space.World);
-			Vector3[] world = layer.GetComponent<MeshFilter>().sharedMesh.vertices.Select(v => layer.transform.TransformPoint(v)).ToArray();
-			Vector3 left = world.OrderBy(v => v.x).First(), right = world.OrderBy(v => v.x).Last();
-			Assert.True(right.y > left.y + 80, left + " " + right);
-			DrawPad.texture = null;
+			Color col = DrawPad.col; Texture2D texture = DrawPad.texture; float width = DrawPad.extrudeWidth;
+			bool isStatic = DrawPad.isStaticObject, collider = DrawPad.hasCollider, convex = DrawPad.isConvex, rigid = DrawPad.hasRigid;
+			GameObject parent = null;
+			try
+			{
+				var tex = new Texture2D(200, 200);
+				tex.SetPixels(new Color[200 * 200]);
+				// A stroke rising to the right, painted as DrawPad paints it (pixel rows count up).
+				MeshDrawing.PaintLine(new Vector2(40, 40), new Vector2(150, 150), 10, Color.red, 10, tex, null);
+				var image = new Texture2D(4, 4);
+				DrawPad.col = Color.red; DrawPad.texture = image; DrawPad.isStaticObject = false; DrawPad.hasCollider = true;
+				DrawPad.isConvex = true; DrawPad.hasRigid = false; DrawPad.extrudeWidth = 5;
+				Rect bounds;
+				parent = GenerateMesh.generateObject(tex, out bounds);
+				GameObject layer = parent.transform.GetChild(0).gameObject;
+				Material mat = layer.GetComponent<MeshRenderer>().sharedMaterial;
+				Assert.Equal(Color.red, mat.color);
+				Assert.Same(image, mat.mainTexture);
+				Assert.False(layer.isStatic);
+				Assert.True(layer.GetComponent<MeshCollider>().convex);
+				Assert.Null(layer.GetComponent<Rigidbody>());
+				// Laid flat and turned 90 degrees about x as DrawPad does, the right end is the high end.
+				parent.transform.Rotate(90, 0, 0, Space.World);
+				Vector3[] world = layer.GetComponent<MeshFilter>().sharedMesh.vertices.Select(v => layer.transform.TransformPoint(v)).ToArray();
+				Vector3 left = world.OrderBy(v => v.x).First(), right = world.OrderBy(v => v.x).Last();
+				Assert.True(right.y > left.y + 80, left + " " + right);
+			}
+			finally
+			{
+				DrawPad.col = col; DrawPad.texture = texture; DrawPad.extrudeWidth = width;
+				DrawPad.isStaticObject = isStatic; DrawPad.hasCollider = collider; DrawPad.isConvex = convex; DrawPad.hasRigid = rigid;
+				if (parent != null) UnityEngine.Object.DestroyImmediate(parent);
+			}
 		}
 
 		[Fact]
@@ -126,113 +140,128 @@ namespace Program.Tests
 			return data;
 		}
 
+		// The same 2D element as an asset file (the stand-in's asset format): square layers of side size at the heights.
+		static string SquareAsset(SOLRABEXDetailData.ConstructionType type, float size, params float[] heights)
+		{
+			string s = size.ToString(CultureInfo.InvariantCulture);
+			string points = "{\"$items\":[{\"x\":0,\"y\":0},{\"x\":" + s + ",\"y\":0},{\"x\":" + s + ",\"y\":" + s + "},{\"x\":0,\"y\":" + s + "}]}";
+			return "{\"$t\":\"SOLRABEXDetailData, Program\",\"$name\":\"square\",\"constructionType\":" + (int)type + ",\"layers\":{\"$items\":["
+				+ string.Join(",", heights.Select(h => "{\"height\":" + h.ToString(CultureInfo.InvariantCulture) + ",\"points\":" + points + "}")) + "]}}";
+		}
+
 		[Fact]
 		public void UpdateElementRebuildsEachConstructionType()
 		{
-			// The host has no command to add a component, so the element is made here and its inspector run in-process.
-			var go = new GameObject("element");
-			var element = go.AddComponent<SOLRABEXUpdateElement>();
-			element.detailObj = Square(2, 0, 3, 5);
-			Editor editor = HostEditors.OpenEditor(typeof(UpdateElementEditor), element);
-			var counts = new List<string>();
-			foreach (var type in new[] { SOLRABEXDetailData.ConstructionType.Layers2D, SOLRABEXDetailData.ConstructionType.Layers3D, SOLRABEXDetailData.ConstructionType.LayersMultiple2D3D })
-			{
-				element.detailObj.constructionType = type;
-				HostScript.Presses.Add("Update");
-				editor.OnInspectorGUI();
-				HostScript.EndFrame();
-				Assert.True(element.update);
-				typeof(SOLRABEXUpdateElement).GetMethod("Update", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(element, null);
-				Mesh m = go.GetComponent<MeshFilter>().sharedMesh;
-				counts.Add(type + " " + m.vertexCount + " " + m.triangles.Length / 3 + " " + m.bounds.size);
-			}
-			HostEditors.CloseEditors();
+			var host = new HostRun();
+			host.Write("Assets/element.obj", HostRun.CubeObj(1, "element"));
+			host.Write("Assets/square.asset", SquareAsset(SOLRABEXDetailData.ConstructionType.Layers2D, 2, 0, 3, 5));
+			var script = new List<string> { "load Assets/element.obj", "select element", "add SOLRABEXUpdateElement", "set \"Detail Obj\" Assets/square.asset",
+				"press Update", "frame 2", "dump" };
+			foreach (string type in new[] { "Layers3D", "LayersMultiple2D3D" })
+				script.AddRange(new[] { "select Assets/square.asset", "set \"Construction Type\" " + type, "frame", "select element", "press Update", "frame 2", "dump" });
+			string output = host.Run(script.ToArray());
+			Assert.True(host.ExitCode == 0, output);
+			string[] dumps = output.Split("scene:");
 			// Three flat layers combined; the first as a solid 1 deep; three layers at heights 0, 3 and 5, each
 			// two-sided (4 triangles) and the upper two joined to the first by two-sided walls (16 triangles each).
-			Assert.Equal("Layers2D 12 6 (2.0, 0.0, 2.0)", counts[0]);
-			Assert.Equal("Layers3D 8 24 (2.0, 1.0, 2.0)", counts[1]);
-			Assert.Equal("LayersMultiple2D3D 12 44 (2.0, 5.0, 2.0)", counts[2]);
-			UnityEngine.Object.DestroyImmediate(go);
+			Assert.Contains("mesh 'square' vertices 12 triangles 6 submeshes 3 bounds (0, 0, 0)..(2, 0, 2)", dumps[1]);
+			Assert.Contains("mesh 'square' vertices 8 triangles 24 submeshes 1 bounds (0, 0, 0)..(2, 1, 2)", dumps[2]);
+			Assert.Contains("mesh 'square' vertices 12 triangles 44 submeshes 1 bounds (0, 0, 0)..(2, 5, 2)", dumps[3]);
 		}
 
+		// A rule of the mesh building on plain data (the dump does not show edges).
 		[Fact]
 		public void WallsJoinEveryOutlineCornerToItsCopy()
 		{
 			// Plane3D builds what Layers3D builds: every corner of the cap has a wall edge to the same corner of the back.
 			Assert.Equal(SOLRABEXDetailData.ConstructionType.Layers3D, SOLRABEXDetailData.ConstructionType.Plane3D);
 			var go = new GameObject("adder");
-			var adder = go.AddComponent<SOLRABEXAdd2DElement>();
-			Mesh m = new Mesh();
-			SOLRABEXDetailData data = Square(2, 0);
-			data.constructionType = SOLRABEXDetailData.ConstructionType.Plane3D;
-			adder.CreateMesh(data, ref m);
-			Vector3[] v = m.vertices;
-			int[] t = m.triangles;
-			var edges = new HashSet<string>();
-			for (int i = 0; i < t.Length; i += 3)
-				for (int k = 0; k < 3; k++)
-				{
-					Vector3 a = v[t[i + k]], b = v[t[i + (k + 1) % 3]];
-					edges.Add(a + "-" + b);
-					edges.Add(b + "-" + a);
-				}
-			foreach (Vector2 p in data.layers[0].points)
-				Assert.Contains(new Vector3(p.x, 0, p.y) + "-" + new Vector3(p.x, 1, p.y), edges);
-			// The edge key is unique: (1,23) and (12,3) are two edges.
-			Assert.NotEqual(BoundingEdge.GetHashCode(1, 23), BoundingEdge.GetHashCode(12, 3));
-			UnityEngine.Object.DestroyImmediate(go);
+			try
+			{
+				var adder = go.AddComponent<SOLRABEXAdd2DElement>();
+				Mesh m = new Mesh();
+				SOLRABEXDetailData data = Square(2, 0);
+				data.constructionType = SOLRABEXDetailData.ConstructionType.Plane3D;
+				adder.CreateMesh(data, ref m);
+				Vector3[] v = m.vertices;
+				int[] t = m.triangles;
+				var edges = new HashSet<string>();
+				for (int i = 0; i < t.Length; i += 3)
+					for (int k = 0; k < 3; k++)
+					{
+						Vector3 a = v[t[i + k]], b = v[t[i + (k + 1) % 3]];
+						edges.Add(a + "-" + b);
+						edges.Add(b + "-" + a);
+					}
+				foreach (Vector2 p in data.layers[0].points)
+					Assert.Contains(new Vector3(p.x, 0, p.y) + "-" + new Vector3(p.x, 1, p.y), edges);
+				// The edge key is unique: (1,23) and (12,3) are two edges.
+				Assert.NotEqual(BoundingEdge.GetHashCode(1, 23), BoundingEdge.GetHashCode(12, 3));
+			}
+			finally { UnityEngine.Object.DestroyImmediate(go); }
 		}
 
 		[Fact]
 		public void Add2DElementPlacesANewObjectWhereTheClickHits()
 		{
-			var ground = new GameObject("ground");
-			Mesh quad = new Mesh();
-			quad.vertices = new[] { new Vector3(-5, -5, -5), new Vector3(-5, 5, -5), new Vector3(5, 5, -5), new Vector3(5, -5, -5) };
-			quad.triangles = new[] { 0, 1, 2, 0, 2, 3 };
-			quad.RecalculateBounds();
-			ground.AddComponent<MeshCollider>().sharedMesh = quad;
-			var go = new GameObject("adder2d");
-			var adder = go.AddComponent<SOLRABEXAdd2DElement>();
-			adder.detailObj = Square(1, 0);
-			adder.detailObj.constructionType = SOLRABEXDetailData.ConstructionType.Plane3D;
-			Editor editor = HostEditors.OpenEditor(typeof(AddElementEditor), adder);
-			Event.current = new Event { type = EventType.MouseUp, mousePosition = new Vector2(400, 300), button = 0 };
-			typeof(AddElementEditor).GetMethod("OnSceneGUI").Invoke(editor, null);
-			HostEditors.CloseEditors();
-			GameObject made = HostScene.All.Last(g => g && g.name == "New");
-			Assert.True((made.transform.position - new Vector3(0, 0, -5)).magnitude < 1e-3f, made.transform.position.ToString());
-			Assert.Equal(24, made.GetComponent<MeshFilter>().sharedMesh.triangles.Length / 3);
-			UnityEngine.Object.DestroyImmediate(made);
-			UnityEngine.Object.DestroyImmediate(go);
-			UnityEngine.Object.DestroyImmediate(ground);
+			var host = new HostRun();
+			// A 10 x 10 wall facing the camera at z = -5, and a cube (behind it) that holds the element adder.
+			host.Write("Assets/ground.obj", "o ground\nv 5 -5 -5\nv -5 -5 -5\nv -5 5 -5\nv 5 5 -5\nf 4 3 2 1\n");
+			host.Write("Assets/adder.obj", HostRun.CubeObj(1, "adder"));
+			host.Write("Assets/unit.asset", SquareAsset(SOLRABEXDetailData.ConstructionType.Plane3D, 1, 0));
+			string output = host.Run("load Assets/ground.obj", "select ground", "add MeshCollider", "load Assets/adder.obj", "select adder",
+				"add SOLRABEXAdd2DElement", "set \"Detail Obj\" Assets/unit.asset", "frame", "click 400 300", "dump");
+			Assert.True(host.ExitCode == 0, output);
+			Assert.Contains("  New pos (0, 0, -5)", output);
+			Assert.Contains("vertices 8 triangles 24 submeshes 1 bounds (0, 0, 0)..(1, 1, 1)", output.Split("  New pos")[1]);
 		}
 
+		// The spline's curves come only from serialized data that no script command can give, so its editor's
+		// OnSceneGUI runs here on a spline made in code, with a fresh event; the statics it uses are put back after.
 		[Fact]
 		public void SpriteSplineHandlesMoveCurvePoints()
 		{
+			Event oldEvent = Event.current;
+			bool oldEnabled = GUI.enabled;
 			var go = new GameObject("spline");
-			go.transform.position = new Vector3(10, 0, 5);
-			var spline = go.AddComponent<SOLRABEXSpriteSpline>();
-			var curve = new SOLRABEX_Curve(CurveKind.Line, new SOLRABEX_dPoint(0, 0), new SOLRABEX_dPoint(0, 0), new SOLRABEX_dPoint(1, 0), new SOLRABEX_dPoint(1, 0));
-			spline.curves = new List<CurveContainer> { new CurveContainer { curveList = new List<CurveContainerList> { new CurveContainerList { curves = new[] { curve } } } } };
-			Editor editor = HostEditors.OpenEditor(typeof(SpriteSplineEditor), spline);
-			HostScript.Sets["FreeMoveHandle"] = "12,0,8";
-			typeof(SpriteSplineEditor).GetMethod("OnSceneGUI", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(editor, null);
-			HostScript.EndFrame();
-			HostEditors.CloseEditors();
-			Assert.Equal(2f, curve.A.x);
-			Assert.Equal(3f, curve.A.y);
-			Assert.Equal(2f, curve.B.x);
-			UnityEngine.Object.DestroyImmediate(go);
+			try
+			{
+				Event.current = new Event { type = EventType.Repaint };
+				GUI.enabled = true;
+				go.transform.position = new Vector3(10, 0, 5);
+				var spline = go.AddComponent<SOLRABEXSpriteSpline>();
+				var curve = new SOLRABEX_Curve(CurveKind.Line, new SOLRABEX_dPoint(0, 0), new SOLRABEX_dPoint(0, 0), new SOLRABEX_dPoint(1, 0), new SOLRABEX_dPoint(1, 0));
+				spline.curves = new List<CurveContainer> { new CurveContainer { curveList = new List<CurveContainerList> { new CurveContainerList { curves = new[] { curve } } } } };
+				var editor = ScriptableObject.CreateInstance<SpriteSplineEditor>();
+				editor.target = spline;
+				HostScript.Sets["FreeMoveHandle"] = "12,0,8";
+				typeof(SpriteSplineEditor).GetMethod("OnSceneGUI", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(editor, null);
+				Assert.Equal(2f, curve.A.x);
+				Assert.Equal(3f, curve.A.y);
+				Assert.Equal(2f, curve.B.x);
+			}
+			finally
+			{
+				HostScript.Sets.Remove("FreeMoveHandle");
+				HostScript.EndFrame();
+				Event.current = oldEvent;
+				GUI.enabled = oldEnabled;
+				UnityEngine.Object.DestroyImmediate(go);
+			}
 		}
 
 		static ArrayList Trace(bool[,] bitmap)
 		{
 			var groups = new ArrayList();
-			UnityTrace.turdsize = 2;
-			UnityTrace.curveoptimizing = false;
-			UnityTrace.UnityTrace_trace(bitmap, groups);
+			int turdsize = UnityTrace.turdsize;
+			bool optimizing = UnityTrace.curveoptimizing;
+			try
+			{
+				UnityTrace.turdsize = 2;
+				UnityTrace.curveoptimizing = false;
+				UnityTrace.UnityTrace_trace(bitmap, groups);
+			}
+			finally { UnityTrace.turdsize = turdsize; UnityTrace.curveoptimizing = optimizing; }
 			return groups;
 		}
 

@@ -169,6 +169,64 @@ namespace Program.Tests
 			Near(new Vector2(0.5f, 1), UVs(host, "x.asset")[2]);
 		}
 
+		// A unit quad whose UVs are (0.2, 0.2) (0.6, 0.2) (0.6, 0.6) (0.2, 0.6); triangles 0 1 2 and 0 2 3.
+		const string QuadObj = "o quad\nv 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nvt 0.2 0.2\nvt 0.6 0.2\nvt 0.6 0.6\nvt 0.2 0.6\nf 1/1 2/2 3/3 4/4\n";
+
+		static HostRun RunQuad(params string[] script)
+		{
+			var host = new HostRun();
+			host.Write("Assets/quad.obj", QuadObj);
+			string output = host.Run(new[] { "load Assets/quad.obj", "select quad", "frame", "press Enable/Disable GameDraw", "frame" }.Concat(script).ToArray());
+			Assert.True(host.ExitCode == 0 && !output.Contains("Error"), output);
+			return host;
+		}
+
+		// Where a UV lies in the GameDraw UV Editor window at its start-up zoom (1.95) and scroll (970, 485).
+		static string At(float u, float v, float dx = 0, float dy = 0)
+		{
+			return (u * 487.5f + 25 + dx).ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + ((1 - v) * 487.5f + 32.5f + dy).ToString(System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		[Fact]
+		public void GameDrawUVEditorSelectsByClickAndBoxAndItsToolsMoveRotateAndScale()
+		{
+			// Move tool: click vertex 1 and drag it 0.1 right; click edge 1-2 and drag it 0.1 up; click
+			// triangle 0 2 3 and drag it 0.1 left. Then a box round all and a 90 px rotate drag (90
+			// degrees about the box centre (0.4, 0.45)); a new box and a scale drag of 100 px right and up,
+			// whose eight drag steps each scale by 1 + 0.0125 k.
+			HostRun host = RunQuad(new[] { "menu GameDraw/UV Editor", "frame", "press Move", "frame",
+				"click " + At(0.55f, 0.25f) + " window", "drag " + At(0.6f, 0.2f) + " " + At(0.7f, 0.2f) + " window",
+				"press Edge", "frame", "click " + At(0.6f, 0.38f) + " window", "drag " + At(0.65f, 0.4f) + " " + At(0.65f, 0.5f) + " window",
+				"press Triangle", "frame", "click " + At(0.3f, 0.5f) + " window", "drag " + At(0.4f, 0.45f) + " " + At(0.3f, 0.45f) + " window" }
+				.Concat(Save("s1.asset")).Concat(new[] { "press Vertex", "frame", "press Rotate", "frame",
+				"drag " + At(0.05f, 0.95f) + " " + At(0.95f, 0.05f) + " window", "drag " + At(0.4f, 0.45f) + " " + At(0.4f, 0.45f, 90) + " window",
+				"press Scale", "frame", "drag " + At(0.05f, 0.95f) + " " + At(0.95f, 0.05f) + " window", "drag " + At(0.4f, 0.45f) + " " + At(0.4f, 0.45f, 100, -100) + " window" })
+				.Concat(Save("s2.asset")).Concat(new[] { "press Undo", "frame" }).Concat(Save("s3.asset")).Concat(new[] { "press Redo", "frame" }).Concat(Save("s4.asset")).ToArray());
+			Vector2[] moved = UVs(host, "s1.asset");
+			Near(new Vector2(0.1f, 0.2f), moved[0]);
+			Near(new Vector2(0.7f, 0.3f), moved[1]);
+			Near(new Vector2(0.5f, 0.7f), moved[2]);
+			Near(new Vector2(0.1f, 0.6f), moved[3]);
+			float f = 1;
+			for (int k = 1; k <= 8; k++) f *= 1 + 0.0125f * k;
+			Near(new Vector2(0.4f + 0.25f * f, 0.45f - 0.3f * f), UVs(host, "s2.asset")[0]);
+			// Each box registered an undo step: undo goes back to the rotated UVs, redo forward again.
+			Near(new Vector2(0.65f, 0.15f), UVs(host, "s3.asset")[0]);
+			Near(new Vector2(0.4f + 0.25f * f, 0.45f - 0.3f * f), UVs(host, "s4.asset")[0]);
+		}
+
+		[Fact]
+		public void BetaUVEditorBoxSelectsAndMovesTheSelection()
+		{
+			// The window is 800 wide: UV (u, v) is the point window at (800u, 800(1 - v)), picked 30 px lower.
+			HostRun host = RunQuad(new[] { "menu Window/UV Editor", "frame", "drag 100 500 600 700 window", "set \"Window 0\" 240,640", "frame" }
+				.Concat(Save("b.asset")).ToArray());
+			Vector2[] uv = UVs(host, "b.asset");
+			Near(new Vector2(0.3f, 0.2f), uv[0]);
+			Near(new Vector2(0.7f, 0.2f), uv[1]);
+			Near(new Vector2(0.6f, 0.6f), uv[2]);
+		}
+
 		[Fact]
 		public void UnwrapLayoutStaysInUnitSquareWithoutOverlaps()
 		{

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using GameDrawEditor;
-using UnityEditor;
 using UnityEngine;
 using Xunit;
 
@@ -14,50 +13,56 @@ namespace Program.Tests
 		// The host runs frames back to back: this many give the loopback server time to answer.
 		const string Wait = "frame 200000";
 
-		static WarehouseServer.Server Serve(HostRun host)
+		// Serves one package, "Crate": a model, a nested binary file and a text file. The host process finds the
+		// server through http_proxy, which it inherits; it is put back when the run ends.
+		static string Run(HostRun host, bool registered, params string[] script)
 		{
 			string store = Path.Combine(host.Folder, "store");
 			Directory.CreateDirectory(Path.Combine(store, "Crate", "Crate"));
+			Directory.CreateDirectory(Path.Combine(store, "Crate", "Props", "Sub"));
 			File.WriteAllText(Path.Combine(store, "Crate", "Crate", "crate.obj"), HostRun.CubeObj(1f, "crate"));
+			File.WriteAllBytes(Path.Combine(store, "Crate", "Props", "Sub", "data.bin"), new byte[] { 0, 1, 2, 255 });
+			File.WriteAllText(Path.Combine(store, "Crate", "readme.txt"), "hello");
 			File.WriteAllBytes(Path.Combine(store, "Crate.jpg"), new Texture2D(4, 4).EncodeToPNG());
-			WarehouseServer.Server server = WarehouseServer.Server.Start(store, 0);
-			Environment.SetEnvironmentVariable("http_proxy", server.Url);
-			return server;
+			using (WarehouseServer.Server server = WarehouseServer.Server.Start(store, 0))
+			{
+				if (registered) server.Registered.Add("ann@example.org");
+				string proxy = Environment.GetEnvironmentVariable("http_proxy");
+				Environment.SetEnvironmentVariable("http_proxy", server.Url);
+				try { return host.Run(script); }
+				finally { Environment.SetEnvironmentVariable("http_proxy", proxy); }
+			}
 		}
 
 		[Fact]
 		public void BadEmailUnknownLoginAndRegistrationAreRefused()
 		{
 			var host = new HostRun();
-			using (Serve(host))
-			{
-				string output = host.Run("menu GameDraw/Warehouse", "frame",
-					"set E-mail not-an-address", "press Login#2", "frame",
-					"set E-mail nobody@example.org", "press Login#2", "frame", Wait,
-					"press Register", "frame", "set Name Ann", "set E-mail ann@example.org", "set Invoice 12345", "press \"Register Now\"", "frame", Wait,
-					"press Login", "frame", "set E-mail ann@example.org", "press Login#2", "frame", Wait);
-				Assert.True(host.ExitCode == 0, output);
-				Assert.Contains("Dialog: Error: The email address you entered is not a valid email address", output);
-				Assert.Contains("Notification: An error occured while registering, please try later.", output);
-				Assert.Equal(2, output.Split("Notification: This email is not registered").Length - 1);
-				Assert.DoesNotContain("Logged in", output);
-			}
+			string output = Run(host, false, "menu GameDraw/Warehouse", "frame",
+				"set E-mail not-an-address", "press Login#2", "frame",
+				"set E-mail nobody@example.org", "press Login#2", "frame", Wait,
+				"press Register", "frame", "set Name Ann", "set E-mail ann@example.org", "set Invoice 12345", "press \"Register Now\"", "frame", Wait,
+				"press Login", "frame", "set E-mail ann@example.org", "press Login#2", "frame", Wait);
+			Assert.True(host.ExitCode == 0, output);
+			Assert.Contains("Dialog: Error: The email address you entered is not a valid email address", output);
+			Assert.Contains("Notification: An error occured while registering, please try later.", output);
+			Assert.Equal(2, output.Split("Notification: This email is not registered").Length - 1);
+			Assert.DoesNotContain("Logged in", output);
 		}
 
 		[Fact]
 		public void RegisteredAddressListsAndImportsAPackage()
 		{
 			var host = new HostRun();
-			using (WarehouseServer.Server server = Serve(host))
-			{
-				server.Registered.Add("ann@example.org");
-				string output = host.Run("menu GameDraw/Warehouse", "frame", "set E-mail ann@example.org", "press Login#2", "frame", Wait,
-					"frame", Wait, "frame", Wait, "press Crate.jpg", "frame", Wait, "dump");
-				Assert.True(host.ExitCode == 0, output);
-				Assert.Contains("Notification: Logged in Successfully.", output);
-				Assert.Contains("Assets/SOLRABEXAssets/temp.unitypackage", output);
-				Assert.Equal(HostRun.CubeObj(1f, "crate"), File.ReadAllText(Path.Combine(host.Folder, "Assets/Crate/crate.obj")));
-			}
+			string output = Run(host, true, "menu GameDraw/Warehouse", "frame", "set E-mail ann@example.org", "press Login#2", "frame", Wait,
+				"frame", Wait, "frame", Wait, "press Crate.jpg", "frame", Wait, "dump");
+			Assert.True(host.ExitCode == 0, output);
+			Assert.Contains("Notification: Logged in Successfully.", output);
+			Assert.Contains("Assets/SOLRABEXAssets/temp.unitypackage", output);
+			// Each asset of the package lands at its pathname.
+			Assert.Equal(HostRun.CubeObj(1f, "crate"), File.ReadAllText(Path.Combine(host.Folder, "Assets/Crate/crate.obj")));
+			Assert.Equal(new byte[] { 0, 1, 2, 255 }, File.ReadAllBytes(Path.Combine(host.Folder, "Assets/Props/Sub/data.bin")));
+			Assert.Equal("hello", File.ReadAllText(Path.Combine(host.Folder, "Assets/readme.txt")));
 		}
 
 		[Fact]
@@ -78,25 +83,6 @@ namespace Program.Tests
 			Assert.False(WelcomeScreen.IsEmail("ann smith@example.org"));
 			Assert.False(WelcomeScreen.IsEmail("@example.org"));
 			Assert.False(WelcomeScreen.IsEmail(null));
-		}
-
-		[Fact]
-		public void ImportPackageUnpacksEachAssetToItsPathname()
-		{
-			var host = new HostRun();
-			Directory.CreateDirectory(Path.Combine(host.Folder, "store/Pack/Props/Sub"));
-			File.WriteAllBytes(Path.Combine(host.Folder, "store/Pack/Props/Sub/data.bin"), new byte[] { 0, 1, 2, 255 });
-			host.Write("store/Pack/readme.txt", "hello");
-			File.WriteAllBytes(Path.Combine(host.Folder, "Assets/temp.unitypackage"), WarehouseServer.Server.Package(Path.Combine(host.Folder, "store/Pack")));
-			string old = Directory.GetCurrentDirectory();
-			try
-			{
-				Directory.SetCurrentDirectory(host.Folder);
-				AssetDatabase.ImportPackage(Path.Combine(host.Folder, "Assets/temp.unitypackage"), true);
-			}
-			finally { Directory.SetCurrentDirectory(old); }
-			Assert.Equal(new byte[] { 0, 1, 2, 255 }, File.ReadAllBytes(Path.Combine(host.Folder, "Assets/Props/Sub/data.bin")));
-			Assert.Equal("hello", File.ReadAllText(Path.Combine(host.Folder, "Assets/readme.txt")));
 		}
 	}
 }

@@ -205,34 +205,6 @@ namespace UnityEngine
 			m_Normals = n;
 		}
 
-		public void RecalculateTangents()
-		{
-			int count = m_Vertices.Length;
-			Vector3[] tan = new Vector3[count], bit = new Vector3[count];
-			Vector2[] uvs = m_UV ?? new Vector2[count];
-			int[] t = triangles;
-			for (int i = 0; i + 2 < t.Length; i += 3)
-			{
-				int i0 = t[i], i1 = t[i + 1], i2 = t[i + 2];
-				Vector3 e1 = m_Vertices[i1] - m_Vertices[i0], e2 = m_Vertices[i2] - m_Vertices[i0];
-				Vector2 d1 = uvs[i1] - uvs[i0], d2 = uvs[i2] - uvs[i0];
-				float r = d1.x * d2.y - d2.x * d1.y;
-				r = r == 0f ? 0f : 1f / r;
-				Vector3 s = (e1 * d2.y - e2 * d1.y) * r, u = (e2 * d1.x - e1 * d2.x) * r;
-				tan[i0] += s; tan[i1] += s; tan[i2] += s;
-				bit[i0] += u; bit[i1] += u; bit[i2] += u;
-			}
-			Vector3[] nrm = m_Normals ?? new Vector3[count];
-			Vector4[] result = new Vector4[count];
-			for (int i = 0; i < count; i++)
-			{
-				Vector3 tt = (tan[i] - nrm[i] * Vector3.Dot(nrm[i], tan[i])).normalized;
-				float w = Vector3.Dot(Vector3.Cross(nrm[i], tt), bit[i]) < 0f ? -1f : 1f;
-				result[i] = new Vector4(tt.x, tt.y, tt.z, w);
-			}
-			m_Tangents = result;
-		}
-
 		public void Optimize() { }
 		public void MarkDynamic() { }
 
@@ -347,7 +319,6 @@ namespace UnityEngine
 				m.normals = n.ToArray();
 				m.uv = uv.ToArray();
 				m.triangles = t.ToArray();
-				m.RecalculateTangents();
 				return m;
 			}
 		}
