@@ -161,7 +161,11 @@ namespace GameDraw
 			copy.RecalculateBounds();
 			return copy;
 		}
-		public static float triangleSize(Vector3 a, Vector3 b, Vector3 c) { throw new NotImplementedException(); }
+		// A triangle's size as a length (its longest edge), comparable with the sculpt's "Max Triangle Size".
+		public static float triangleSize(Vector3 a, Vector3 b, Vector3 c)
+		{
+			return Mathf.Max(Vector3.Distance(a, b), Vector3.Distance(b, c), Vector3.Distance(c, a));
+		}
 	}
 
 	// Splits faces into smaller ones: at the face centre (three faces around it) or at the edge

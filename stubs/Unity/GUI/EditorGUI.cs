@@ -1,23 +1,11 @@
 // Stand-in for Unity's UnityEditor.EditorGUI, EditorGUILayout, EditorGUIUtility and EditorStyles (the host, Unity, cannot run here).
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace UnityEditor
 {
 	public class EditorGUI
 	{
-		static Stack<bool> s_ChangeChecks = new Stack<bool>();
-
-		public static void BeginChangeCheck() { s_ChangeChecks.Push(GUI.changed); GUI.changed = false; }
-
-		public static bool EndChangeCheck()
-		{
-			bool changed = GUI.changed;
-			GUI.changed = (s_ChangeChecks.Count > 0 && s_ChangeChecks.Pop()) || changed;
-			return changed;
-		}
-
 		public static void LabelField(Rect position, string label) { ControlInput.Label(label); }
 		public static void LabelField(Rect position, string label, string label2) { ControlInput.Label(label); }
 
@@ -120,8 +108,6 @@ namespace UnityEditor
 		}
 
 		public static void LookLikeControls() {}
-		public static void LookLikeControls(float labelWidth) {}
-		public static void LookLikeControls(float labelWidth, float fieldWidth) {}
 		public static void LookLikeInspector() {}
 		public static void PingObject(UnityEngine.Object obj) {}
 		public static void AddCursorRect(Rect position, MouseCursor mouse) {}

@@ -26,22 +26,18 @@ namespace UnityEngine
 		RightAlt = 307, LeftAlt = 308, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
 	}
 
-	public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
+	public enum FontStyle { Normal = 0, Bold = 1, BoldAndItalic = 3 }
 
-	public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
+	public enum TextAnchor { UpperLeft = 0, MiddleLeft = 3, MiddleCenter = 4 }
 
-	public enum TextClipping { Overflow = 0, Clip = 1 }
+	public enum ScaleMode { StretchToFill = 0 }
 
-	public enum ScaleMode { StretchToFill = 0, ScaleAndCrop = 1, ScaleToFit = 2 }
-
-	public enum FocusType { Native = 0, Keyboard = 1, Passive = 2 }
-
-	public enum ImagePosition { ImageLeft = 0, ImageAbove = 1, ImageOnly = 2, TextOnly = 3 }
+	public enum FocusType { Passive = 2 }
 }
 
 namespace UnityEditor
 {
-	public enum MessageType { None = 0, Info = 1, Warning = 2, Error = 3 }
+	public enum MessageType { Info = 1, Warning = 2 }
 
-	public enum MouseCursor { Arrow = 0, Text = 1, ResizeVertical = 2, ResizeHorizontal = 3, Link = 4, SlideArrow = 5, ResizeUpRight = 6, ResizeUpLeft = 7, MoveArrow = 8, RotateArrow = 9, ScaleArrow = 10, ArrowPlus = 11, ArrowMinus = 12, Pan = 13, Orbit = 14, Zoom = 15, FPS = 16, CustomCursor = 17, SplitResizeUpDown = 18, SplitResizeLeftRight = 19 }
+	public enum MouseCursor { MoveArrow = 8 }
 }

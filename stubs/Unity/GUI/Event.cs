@@ -35,7 +35,6 @@ namespace UnityEngine
 		public bool shift { get { return Flag(EventModifiers.Shift); } set { SetFlag(EventModifiers.Shift, value); } }
 		public bool control { get { return Flag(EventModifiers.Control); } set { SetFlag(EventModifiers.Control, value); } }
 		public bool alt { get { return Flag(EventModifiers.Alt); } set { SetFlag(EventModifiers.Alt, value); } }
-		public bool command { get { return Flag(EventModifiers.Command); } set { SetFlag(EventModifiers.Command, value); } }
 
 		public bool isMouse
 		{

@@ -1,4 +1,4 @@
-// Stand-in for Unity's immediate-mode GUI: GUI, GUILayout, GUIUtility, GUILayoutUtility (the host, Unity, cannot run here).
+// Stand-in for Unity's immediate-mode GUI: GUI, GUILayout, GUIUtility (the host, Unity, cannot run here).
 using System;
 using System.Collections.Generic;
 using UnityEditor;
@@ -196,15 +196,10 @@ namespace UnityEngine
 		public static GUILayoutOption Height(float height) { return new GUILayoutOption(GUILayoutOption.Kind.Height, height); }
 		public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption(GUILayoutOption.Kind.MinWidth, minWidth); }
 		public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption(GUILayoutOption.Kind.MaxWidth, maxWidth); }
-		public static GUILayoutOption MinHeight(float minHeight) { return new GUILayoutOption(GUILayoutOption.Kind.MinHeight, minHeight); }
-		public static GUILayoutOption MaxHeight(float maxHeight) { return new GUILayoutOption(GUILayoutOption.Kind.MaxHeight, maxHeight); }
-		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(GUILayoutOption.Kind.ExpandWidth, expand ? 1 : 0); }
-		public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(GUILayoutOption.Kind.ExpandHeight, expand ? 1 : 0); }
 
 		public static void Label(string text, params GUILayoutOption[] options) { ControlInput.Label(text); }
 		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { ControlInput.Label(text); }
 
-		public static void Box(string text, params GUILayoutOption[] options) {}
 		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) {}
 		public static void Box(GUIContent content, params GUILayoutOption[] options) {}
 		public static void Box(Texture image, params GUILayoutOption[] options) {}
@@ -248,7 +243,6 @@ namespace UnityEngine
 		static int s_NextID = 1;
 
 		public static int hotControl;
-		public static int keyboardControl;
 
 		// Ids restart with each event, so one control keeps its id through the events of a frame; GUI state starts afresh, as in Unity.
 		internal static void BeginEvent()
@@ -258,37 +252,11 @@ namespace UnityEngine
 			UnityEditor.Handles.color = Color.white;
 			UnityEditor.Handles.matrix = Matrix4x4.identity;
 			s_NextID = 1;
-			GUILayoutUtility.s_Cursor = 0;
 			ControlInput.lastLabel = null;
 			GUI.tooltip = "";
 		}
 
 		public static int GetControlID(FocusType focus) { return s_NextID++; }
 		public static int GetControlID(int hint, FocusType focus) { return s_NextID++; }
-		public static int GetControlID(int hint, FocusType focus, Rect position) { return s_NextID++; }
-
-		public static Vector2 GUIToScreenPoint(Vector2 guiPoint) { return guiPoint; }
-		public static Vector2 ScreenToGUIPoint(Vector2 screenPoint) { return screenPoint; }
-	}
-
-	public class GUILayoutUtility
-	{
-		internal static float s_Cursor;
-		static Rect s_Last = new Rect(0, 0, 1, 1);
-
-		// A plain top-to-bottom layout: each rect is stacked under the last one of this event.
-		public static Rect GetRect(float width, float height, params GUILayoutOption[] options)
-		{
-			foreach (GUILayoutOption o in options)
-			{
-				if (o.kind == GUILayoutOption.Kind.Width) width = o.value;
-				else if (o.kind == GUILayoutOption.Kind.Height) height = o.value;
-			}
-			s_Last = new Rect(0, s_Cursor, width, height);
-			s_Cursor += height;
-			return s_Last;
-		}
-
-		public static Rect GetLastRect() { return s_Last; }
 	}
 }

@@ -5,9 +5,9 @@ using UnityEngine;
 
 namespace UnityEditor
 {
-	public enum TextureImporterFormat { AutomaticCompressed = -1, Automatic16bit = -2, AutomaticTruecolor = -3, Alpha8 = 1, ARGB16 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB16 = 7, DXT1 = 10, DXT5 = 12, RGBA16 = 13 }
+	public enum TextureImporterFormat { AutomaticCompressed = -1, Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
-	public enum TextureImporterType { Image = 0, Bump = 1, GUI = 2, Cubemap = 3, Cookie = 4, Advanced = 5, Lightmap = 6, Cursor = 7 }
+	public enum TextureImporterType { Image = 0, Advanced = 5 }
 
 	public class AssetImporter : Object
 	{
@@ -29,8 +29,6 @@ namespace UnityEditor
 			importers[path] = imp;
 			return imp;
 		}
-
-		public void SaveAndReimport() { AssetDatabase.ImportAsset(assetPath, ImportAssetOptions.ForceUpdate); }
 	}
 
 	public class TextureImporter : AssetImporter

@@ -51,9 +51,6 @@ namespace UnityEditor
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
-	public class CanEditMultipleObjects : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Class)]
 	public class InitializeOnLoadAttribute : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]

@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEditor.EditorApplication and EditorPrefs (the host, Unity, cannot run here).
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 
 namespace UnityEditor
@@ -54,33 +53,8 @@ namespace UnityEditor
 
 		static void Set(string key, string value) { Prefs[key] = value; Save(); }
 
-		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
-
-		public static void SetInt(string key, int value) { Set(key, value.ToString(CultureInfo.InvariantCulture)); }
-		public static void SetFloat(string key, float value) { Set(key, value.ToString("R", CultureInfo.InvariantCulture)); }
-		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 		public static void SetBool(string key, bool value) { Set(key, value ? "1" : "0"); }
 
-		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue)
-		{
-			string v; int r;
-			return Prefs.TryGetValue(key, out v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out r) ? r : defaultValue;
-		}
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue)
-		{
-			string v; float r;
-			return Prefs.TryGetValue(key, out v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out r) ? r : defaultValue;
-		}
-		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue)
-		{
-			string v;
-			return Prefs.TryGetValue(key, out v) ? v : defaultValue;
-		}
-		public static bool GetBool(string key) { return GetBool(key, false); }
 		public static bool GetBool(string key, bool defaultValue)
 		{
 			string v;

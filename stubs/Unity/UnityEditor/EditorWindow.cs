@@ -23,7 +23,6 @@ namespace UnityEditor
 		public string title = "";
 		public GUIContent titleContent = new GUIContent("");
 		public Vector2 minSize = new Vector2(100, 100);
-		public Vector2 maxSize = new Vector2(4000, 4000);
 		public bool wantsMouseMove;
 		public bool autoRepaintOnSceneChange;
 		public string lastNotification;

@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 namespace UnityEditor
 {
 	[Flags]
-	public enum SelectionMode { Unfiltered = 0, TopLevel = 1, Deep = 2, ExcludePrefab = 4, Editable = 8, Assets = 16, DeepAssets = 32 }
+	public enum SelectionMode { TopLevel = 1, Deep = 2, Assets = 16, DeepAssets = 32 }
 
 	public static class Selection
 	{
@@ -96,7 +96,6 @@ namespace UnityEditor
 		public static List<string> history = new List<string>();
 
 		public static void RegisterSceneUndo(string name) { history.Add(name); }
-		public static void RegisterUndo(Object objectToUndo, string name) { history.Add(name); }
 		public static void RegisterUndo(Object[] objectsToUndo, string name) { history.Add(name); }
 	}
 

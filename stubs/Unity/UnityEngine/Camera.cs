@@ -6,8 +6,6 @@ namespace UnityEngine
 		static int s_Width = 800, s_Height = 600;
 		public static int width { get { return s_Width; } }
 		public static int height { get { return s_Height; } }
-		public static bool fullScreen;
-		public static void SetResolution(int width, int height, bool fullscreen) { s_Width = width; s_Height = height; fullScreen = fullscreen; }
 	}
 
 	public class Camera : Behaviour
@@ -19,9 +17,6 @@ namespace UnityEngine
 		public float farClipPlane = 1000f;
 		public bool orthographic;
 		public float orthographicSize = 5f;
-		public float depth;
-		public int cullingMask = -1;
-		public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0.02f);
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		float m_Aspect = -1f;
 		bool m_HasPixelRect;
@@ -56,7 +51,6 @@ namespace UnityEngine
 			get { return m_Aspect > 0f ? m_Aspect : (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f); }
 			set { m_Aspect = value; }
 		}
-		public void ResetAspect() { m_Aspect = -1f; }
 
 		// Camera space looks down -Z (OpenGL convention), as in Unity.
 		public Matrix4x4 worldToCameraMatrix
@@ -92,11 +86,6 @@ namespace UnityEngine
 			Rect r = pixelRect;
 			return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z);
 		}
-		public Vector3 ViewportToScreenPoint(Vector3 position)
-		{
-			Rect r = pixelRect;
-			return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
-		}
 
 		// Points on the near and far planes (camera space) under a viewport point.
 		void ViewLine(Vector3 viewport, out Vector3 near, out Vector3 far)
@@ -127,7 +116,5 @@ namespace UnityEngine
 			return new Ray(o, c2w.MultiplyPoint3x4(far) - o);
 		}
 		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
-
-		public void Render() { }
 	}
 }

@@ -33,10 +33,6 @@ namespace UnityEngine
 
 		public Transform transform { get { if (m_Transform == null) m_Transform = (Transform)m_Components[0]; return m_Transform; } }
 		public GameObject gameObject { get { return this; } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy
@@ -100,21 +96,8 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components) if (c.GetType().Name == type) return c;
-			return null;
-		}
-		public Component[] GetComponents(Type type) { return m_Components.Where(c => type.IsInstanceOfType(c)).ToArray(); }
 		public T[] GetComponents<T>() { return m_Components.OfType<T>().ToArray(); }
 
-		public Component GetComponentInChildren(Type type)
-		{
-			Component[] all = GetComponentsInChildren(type, false);
-			return all.Length > 0 ? all[0] : null;
-		}
-		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			List<Component> result = new List<Component>();
@@ -123,39 +106,12 @@ namespace UnityEngine
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = transform; t != null; t = t.m_Parent)
-				if (t.gameObject.activeInHierarchy) { Component c = t.gameObject.GetComponent(type); if (c != null) return c; }
-			return null;
-		}
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 
 		static void CollectComponents(Transform t, Type type, bool includeInactive, List<Component> result)
 		{
 			if (!includeInactive && !t.gameObject.activeInHierarchy) return;
 			foreach (Component c in t.gameObject.m_Components) if (type.IsInstanceOfType(c)) result.Add(c);
 			foreach (Transform child in t.m_Children) CollectComponents(child, type, includeInactive, result);
-		}
-
-		public bool CompareTag(string tag) { return this.tag == tag; }
-
-		public static GameObject Find(string name)
-		{
-			GameObject[] all;
-			lock (HostScene.All) all = HostScene.All.ToArray();
-			if (!name.Contains("/"))
-				return all.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-			bool rooted = name.StartsWith("/");
-			string[] parts = name.Trim('/').Split(new char[] { '/' }, 2);
-			foreach (GameObject g in all)
-			{
-				if (g.name != parts[0] || !g.activeInHierarchy || (rooted && g.transform.parent != null)) continue;
-				if (parts.Length == 1) return g;
-				Transform t = g.transform.Find(parts[1]);
-				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-			}
-			return null;
 		}
 
 		public static GameObject CreatePrimitive(PrimitiveType type)
@@ -195,26 +151,9 @@ namespace UnityEngine
 		public Transform transform { get { return m_GameObject.transform; } }
 		internal override string GetName() { return m_GameObject != null ? m_GameObject.name : base.GetName(); }
 		internal override void SetName(string value) { if (m_GameObject != null) m_GameObject.name = value; else base.SetName(value); }
-		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
-		public Renderer renderer { get { return m_GameObject.GetComponent<Renderer>(); } }
-		public Collider collider { get { return m_GameObject.GetComponent<Collider>(); } }
-		public Camera camera { get { return m_GameObject.GetComponent<Camera>(); } }
-		public Rigidbody rigidbody { get { return m_GameObject.GetComponent<Rigidbody>(); } }
 
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
-		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-		public Component GetComponentInChildren(Type type) { return m_GameObject.GetComponentInChildren(type); }
-		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
-		public Component[] GetComponentsInChildren(Type type) { return m_GameObject.GetComponentsInChildren(type); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return m_GameObject.GetComponentsInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-		public Component GetComponentInParent(Type type) { return m_GameObject.GetComponentInParent(type); }
-		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-		public bool CompareTag(string tag) { return m_GameObject.tag == tag; }
 
 		internal virtual void OnAdded() { }
 
@@ -262,7 +201,6 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class ScriptableObject : Object

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
+	public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3 }
 
 	public struct CombineInstance
 	{
@@ -88,13 +88,7 @@ namespace UnityEngine
 		public Vector4[] tangents { get { return Get(m_Tangents); } set { m_Tangents = Channel(value, "tangents", m_Tangents); } }
 		public Vector2[] uv { get { return Get(m_UV); } set { m_UV = Channel(value, "uv", m_UV); } }
 		public Vector2[] uv2 { get { return Get(m_UV2); } set { m_UV2 = Channel(value, "uv2", m_UV2); } }
-		public Vector2[] uv1 { get { return uv2; } set { uv2 = value; } }
 		public Color[] colors { get { return Get(m_Colors); } set { m_Colors = Channel(value, "colors", m_Colors); } }
-		public Color32[] colors32
-		{
-			get { return m_Colors == null ? new Color32[0] : m_Colors.Select(c => (Color32)c).ToArray(); }
-			set { colors = value == null ? null : value.Select(c => (Color)c).ToArray(); }
-		}
 
 		public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
 
@@ -152,12 +146,6 @@ namespace UnityEngine
 			return TrianglesOf(submesh);
 		}
 		public void SetTriangles(int[] triangles, int submesh) { SetIndices(triangles, MeshTopology.Triangles, submesh); }
-		public int[] GetIndices(int submesh)
-		{
-			if (submesh < 0 || submesh >= m_Indices.Count) { Debug.LogError("Failed getting indices. Submesh index is out of bounds."); return new int[0]; }
-			return (int[])m_Indices[submesh].Clone();
-		}
-		public MeshTopology GetTopology(int submesh) { return m_Topology[submesh]; }
 		public void SetIndices(int[] indices, MeshTopology topology, int submesh)
 		{
 			if (submesh < 0 || submesh >= m_Indices.Count) { Debug.LogError("Failed setting triangles. Submesh index is out of bounds."); return; }
@@ -204,9 +192,6 @@ namespace UnityEngine
 			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
 			m_Normals = n;
 		}
-
-		public void Optimize() { }
-		public void MarkDynamic() { }
 
 		public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Application, Time, SystemInfo, TextMesh, AudioClip, AnimationCurve, script attributes, GL, Graphics, Resources and StaticBatchingUtility (the host, Unity, cannot run here).
+// Stand-in for Unity's Application, Time, SystemInfo, TextMesh, AudioClip, AnimationCurve, script attributes, GL, Graphics and StaticBatchingUtility (the host, Unity, cannot run here).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -11,83 +11,24 @@ namespace UnityEngine
 	{
 		// The project's Assets folder under the current directory, with forward slashes as Unity gives it.
 		public static string dataPath { get { return Path.GetFullPath("Assets").Replace('\\', '/'); } }
-		public static bool isPlaying { get { return false; } }
-		public static bool isEditor { get { return true; } }
-		public static void OpenURL(string url) { }
 	}
 
 	public static class Time
 	{
 		static readonly Stopwatch s_Clock = Stopwatch.StartNew();
 		public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
-		public static float time { get { return realtimeSinceStartup; } }
 	}
 
 	public static class SystemInfo
 	{
 		public static int processorCount { get { return Environment.ProcessorCount; } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
 	}
 
-	public sealed class TextMesh : Component
-	{
-		public string text = "Hello World";
-		public int fontSize;
-		public float characterSize = 1f;
-		public Color color = Color.white;
-	}
+	public sealed class TextMesh : Component { }
 
 	public sealed class AudioClip : Object { }
 
-	public struct Keyframe
-	{
-		public float time;
-		public float value;
-		public float inTangent;
-		public float outTangent;
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
-		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
-	}
-
-	public sealed class AnimationCurve
-	{
-		List<Keyframe> m_Keys = new List<Keyframe>();
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-		public AnimationCurve() { }
-
-		public Keyframe[] keys { get { return m_Keys.ToArray(); } set { m_Keys = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToList(); } }
-		public int length { get { return m_Keys.Count; } }
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-		public int AddKey(Keyframe key)
-		{
-			if (m_Keys.Any(k => k.time == key.time)) return -1;
-			m_Keys.Add(key);
-			m_Keys = m_Keys.OrderBy(k => k.time).ToList();
-			return m_Keys.IndexOf(key);
-		}
-		public void RemoveKey(int index) { m_Keys.RemoveAt(index); }
-
-		// Cubic Hermite between the surrounding keys, clamped outside the key range.
-		public float Evaluate(float time)
-		{
-			if (m_Keys.Count == 0) return 0f;
-			if (time <= m_Keys[0].time) return m_Keys[0].value;
-			Keyframe last = m_Keys[m_Keys.Count - 1];
-			if (time >= last.time) return last.value;
-			int i = 0;
-			while (m_Keys[i + 1].time < time) i++;
-			Keyframe a = m_Keys[i], b = m_Keys[i + 1];
-			float dt = b.time - a.time, t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
-			return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * dt * a.outTangent + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * dt * b.inTangent;
-		}
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float s = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, s), new Keyframe(timeEnd, valueEnd, s, 0f));
-		}
-	}
+	public sealed class AnimationCurve { }
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class HideInInspector : Attribute { }
@@ -102,39 +43,21 @@ namespace UnityEngine
 	public sealed class RequireComponent : Attribute
 	{
 		public Type m_Type0, m_Type1, m_Type2;
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
-	}
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class AddComponentMenu : Attribute
-	{
-		public string componentMenu;
-		public AddComponentMenu(string menuName) { componentMenu = menuName; }
 	}
 
 	// Immediate-mode drawing: nothing is drawn here.
 	public static class GL
 	{
-		public const int TRIANGLES = 4, TRIANGLE_STRIP = 5, QUADS = 7, LINES = 1;
+		public const int TRIANGLES = 4, LINES = 1;
 		public static void Begin(int mode) { }
 		public static void End() { }
 		public static void Vertex(Vector3 v) { }
 		public static void Vertex3(float x, float y, float z) { }
 		public static void Color(Color c) { }
-		public static void TexCoord(Vector3 v) { }
-		public static void TexCoord2(float x, float y) { }
-		public static void TexCoord3(float x, float y, float z) { }
 		public static void MultMatrix(Matrix4x4 m) { }
 		public static void PushMatrix() { }
 		public static void PopMatrix() { }
-		public static void LoadIdentity() { }
-		public static void LoadOrtho() { }
-		public static void LoadPixelMatrix() { }
-		public static void LoadPixelMatrix(float left, float right, float bottom, float top) { }
-		public static void Viewport(Rect pixelRect) { }
-		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
 		public static void InvalidateState() { }
 	}
 
@@ -142,19 +65,7 @@ namespace UnityEngine
 	{
 		public static void DrawMeshNow(Mesh mesh, Matrix4x4 matrix) { }
 		public static void DrawMeshNow(Mesh mesh, Matrix4x4 matrix, int materialIndex) { }
-		public static void DrawMeshNow(Mesh mesh, Vector3 position, Quaternion rotation) { }
-		public static void DrawMeshNow(Mesh mesh, Vector3 position, Quaternion rotation, int materialIndex) { }
 		public static void DrawTexture(Rect screenRect, Texture texture) { }
-		public static void DrawTexture(Rect screenRect, Texture texture, Material mat) { }
-	}
-
-	public static class Resources
-	{
-		// There are no Resources folders in a plain project, so nothing loads.
-		public static Object Load(string path) { return null; }
-		public static Object Load(string path, Type systemTypeInstance) { return null; }
-		public static Object[] FindObjectsOfTypeAll(Type type) { return Object.LiveObjects().Where(o => type.IsInstanceOfType(o)).ToArray(); }
-		public static void UnloadUnusedAssets() { }
 	}
 
 	// Plainest static batching: the enabled MeshRenderers under the root are merged into one mesh (in the root's

@@ -13,9 +13,7 @@ namespace UnityEngine
 	{
 		None = 0,
 		HideInHierarchy = 1,
-		HideInInspector = 2,
 		DontSave = 4,
-		NotEditable = 8,
 		HideAndDontSave = 13
 	}
 
@@ -94,15 +92,12 @@ namespace UnityEngine
 			lock (s_Live) s_Live.Remove(m_InstanceID);
 		}
 
-		public static void Destroy(Object obj) { DestroyImmediate(obj); }
-		public static void Destroy(Object obj, float t) { DestroyImmediate(obj); }
 		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
 		{
 			if (IsNull(obj)) return;
 			obj.DestroyObject();
 		}
-		public static void DontDestroyOnLoad(Object target) { }
 
 		static bool IsSceneObject(Object o)
 		{
@@ -130,13 +125,6 @@ namespace UnityEngine
 		}
 
 		public static Object Instantiate(Object original) { return Cloner.Clone(original); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object clone = Cloner.Clone(original);
-			Transform t = clone is GameObject ? ((GameObject)clone).transform : clone is Component ? ((Component)clone).transform : null;
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return clone;
-		}
 
 		// Unity messages (Awake, OnEnable, ...) are sent in edit mode only to [ExecuteInEditMode] behaviours.
 		internal static void SendEditModeMessage(Component c, string message)

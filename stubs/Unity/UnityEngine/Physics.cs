@@ -6,35 +6,20 @@ namespace UnityEngine
 {
 	public enum RigidbodyConstraints
 	{
-		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
-		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126
+		None = 0
 	}
 
 	public class PhysicMaterial : Object
 	{
-		public float dynamicFriction = 0.6f;
-		public float staticFriction = 0.6f;
-		public float bounciness;
 		public PhysicMaterial() { }
-		public PhysicMaterial(string name) { this.name = name; }
 	}
 
 	// No simulation runs in the editor, so a body never moves and is always asleep.
 	public class Rigidbody : Component
 	{
-		public float mass = 1f;
-		public float drag;
-		public float angularDrag = 0.05f;
-		public bool useGravity = true;
-		public bool isKinematic;
-		public RigidbodyConstraints constraints;
 		public float sleepVelocity = 0.14f;
 		public float sleepAngularVelocity = 0.14f;
-		public Vector3 velocity;
-		public Vector3 angularVelocity;
 		public bool IsSleeping() { return true; }
-		public void WakeUp() { }
-		public void Sleep() { }
 	}
 
 	public struct RaycastHit
@@ -47,18 +32,11 @@ namespace UnityEngine
 		public Vector2 textureCoord;
 		public Vector2 textureCoord2;
 		public Collider collider;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.GetComponent<Rigidbody>() : null; } }
-		public Vector2 lightmapCoord { get { return textureCoord2; } }
 	}
 
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
-		public PhysicMaterial sharedMaterial;
-		public PhysicMaterial material { get { return sharedMaterial; } set { sharedMaterial = value; } }
-		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
@@ -223,7 +201,6 @@ namespace UnityEngine
 		Vector3[] m_Vertices = new Vector3[0];
 		int[] m_Triangles = new int[0];
 		public bool convex;
-		public bool smoothSphereCollisions;
 
 		internal override void OnAdded()
 		{
@@ -303,9 +280,7 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 
 		internal static float RaySphere(Vector3 origin, Vector3 dir, Vector3 c, float r)
 		{
@@ -336,30 +311,17 @@ namespace UnityEngine
 			return hits.OrderBy(h => h.distance).ToList();
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction) { return Cast(origin, direction, Mathf.Infinity, DefaultRaycastLayers).Count > 0; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return Cast(origin, direction, distance, DefaultRaycastLayers).Count > 0; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return Cast(origin, direction, distance, layerMask).Count > 0; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(origin, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(origin, direction, out hitInfo, distance, DefaultRaycastLayers); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
 		{
 			List<RaycastHit> hits = Cast(origin, direction, distance, layerMask);
 			hitInfo = hits.Count > 0 ? hits[0] : new RaycastHit();
 			return hits.Count > 0;
 		}
-		public static bool Raycast(Ray ray) { return Raycast(ray.origin, ray.direction); }
-		public static bool Raycast(Ray ray, float distance) { return Raycast(ray.origin, ray.direction, distance); }
-		public static bool Raycast(Ray ray, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, distance, layerMask); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray.origin, ray.direction, out hitInfo); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray.origin, ray.direction, out hitInfo, distance); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask); }
 
 		// One hit per collider, nearest first.
 		public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray.origin, ray.direction, Mathf.Infinity, DefaultRaycastLayers); }
-		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray.origin, ray.direction, distance, DefaultRaycastLayers); }
-		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) { return RaycastAll(ray.origin, ray.direction, distance, layerMask); }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) { return RaycastAll(origin, direction, Mathf.Infinity, DefaultRaycastLayers); }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return RaycastAll(origin, direction, distance, DefaultRaycastLayers); }
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask) { return Cast(origin, direction, distance, layerMask).ToArray(); }
 	}
 }

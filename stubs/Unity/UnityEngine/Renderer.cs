@@ -16,10 +16,6 @@ namespace UnityEngine
 	{
 		Material[] m_Materials = new Material[0];
 		public bool enabled = true;
-		public bool castShadows = true;
-		public bool receiveShadows = true;
-		public int lightmapIndex = -1;
-		public Vector4 lightmapTilingOffset = new Vector4(1f, 1f, 0f, 0f);
 
 		internal override void OnCloned() { m_Materials = (Material[])m_Materials.Clone(); }
 
@@ -30,20 +26,8 @@ namespace UnityEngine
 			set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
 		}
 		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
-		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 
 		internal virtual Mesh BoundsMesh { get { MeshFilter f = GetComponent<MeshFilter>(); return f != null ? f.sharedMesh : null; } }
-
-		// World-space axis-aligned box around the mesh bounds.
-		public Bounds bounds
-		{
-			get
-			{
-				Mesh m = BoundsMesh;
-				if (m == null) return new Bounds(transform.position, Vector3.zero);
-				return TransformBounds(m.bounds, transform.localToWorldMatrix);
-			}
-		}
 
 		internal static Bounds TransformBounds(Bounds b, Matrix4x4 m)
 		{
@@ -62,24 +46,8 @@ namespace UnityEngine
 	{
 		public Mesh sharedMesh;
 		public Transform[] bones = new Transform[0];
-		public Transform rootBone;
 		internal override Mesh BoundsMesh { get { return sharedMesh; } }
 		internal override void OnCloned() { base.OnCloned(); bones = (Transform[])bones.Clone(); }
-
-		// No bones are animated here, so the baked pose is the bind pose.
-		public void BakeMesh(Mesh mesh)
-		{
-			mesh.Clear();
-			if (sharedMesh == null) return;
-			mesh.vertices = sharedMesh.vertices;
-			mesh.normals = sharedMesh.normals;
-			mesh.tangents = sharedMesh.tangents;
-			mesh.uv = sharedMesh.uv;
-			mesh.uv2 = sharedMesh.uv2;
-			mesh.colors = sharedMesh.colors;
-			mesh.subMeshCount = sharedMesh.subMeshCount;
-			for (int i = 0; i < sharedMesh.subMeshCount; i++) mesh.SetTriangles(sharedMesh.GetTriangles(i), i);
-		}
 	}
 
 	public sealed class Shader : Object
@@ -93,8 +61,6 @@ namespace UnityEngine
 			m_Defaults["_Color"] = Color.white;
 			m_Defaults["_MainTex"] = null;
 		}
-
-		public bool isSupported { get { return true; } }
 
 		// No renderer: any name gives a named shader (the same one each time), with _Color and _MainTex.
 		public static Shader Find(string name)
@@ -184,8 +150,6 @@ namespace UnityEngine
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
 		public void SetColor(string propertyName, Color color) { m_Props[propertyName] = color; }
 		public Color GetColor(string propertyName)
@@ -193,23 +157,11 @@ namespace UnityEngine
 			object v = Get(propertyName);
 			return v is Color ? (Color)v : v is Vector4 ? (Color)(Vector4)v : new Color(0f, 0f, 0f, 0f);
 		}
-		public void SetVector(string propertyName, Vector4 vector) { m_Props[propertyName] = vector; }
-		public Vector4 GetVector(string propertyName)
-		{
-			object v = Get(propertyName);
-			return v is Vector4 ? (Vector4)v : v is Color ? (Vector4)(Color)v : Vector4.zero;
-		}
-		public void SetFloat(string propertyName, float value) { m_Props[propertyName] = value; }
-		public float GetFloat(string propertyName) { object v = Get(propertyName); return v is float ? (float)v : 0f; }
-		public void SetInt(string propertyName, int value) { SetFloat(propertyName, value); }
-		public int GetInt(string propertyName) { return (int)GetFloat(propertyName); }
 		public void SetTexture(string propertyName, Texture texture) { m_Props[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { return Get(propertyName) as Texture; }
 
 		Vector4 ST(string propertyName) { Vector4 st; return m_TexST.TryGetValue(propertyName, out st) ? st : new Vector4(1f, 1f, 0f, 0f); }
-		public void SetTextureOffset(string propertyName, Vector2 offset) { Vector4 st = ST(propertyName); m_TexST[propertyName] = new Vector4(st.x, st.y, offset.x, offset.y); }
 		public Vector2 GetTextureOffset(string propertyName) { Vector4 st = ST(propertyName); return new Vector2(st.z, st.w); }
-		public void SetTextureScale(string propertyName, Vector2 scale) { Vector4 st = ST(propertyName); m_TexST[propertyName] = new Vector4(scale.x, scale.y, st.z, st.w); }
 		public Vector2 GetTextureScale(string propertyName) { Vector4 st = ST(propertyName); return new Vector2(st.x, st.y); }
 
 		public void CopyPropertiesFromMaterial(Material mat)
@@ -221,6 +173,5 @@ namespace UnityEngine
 
 		// Drawing does nothing here; the pass is always available.
 		public bool SetPass(int pass) { return true; }
-		public int passCount { get { return 1; } }
 	}
 }

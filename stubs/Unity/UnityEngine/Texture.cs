@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Texture, Texture2D, TextureFormat, FilterMode and TextureWrapMode (the host, Unity, cannot run here).
+// Stand-in for Unity's UnityEngine.Texture, Texture2D, TextureFormat and TextureWrapMode (the host, Unity, cannot run here).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,16 +6,12 @@ using BigGustave;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+	public enum TextureFormat { RGB24 = 3, ARGB32 = 5, RGB565 = 7, DXT1 = 10 }
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
 	public class Texture : Object
 	{
-		public FilterMode filterMode = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-		public int anisoLevel = 1;
-		public float mipMapBias;
 		public virtual int width { get { return 0; } set { } }
 		public virtual int height { get { return 0; } set { } }
 	}
@@ -32,7 +28,6 @@ namespace UnityEngine
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { Init(width, height, format, mipmap); }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
 
 		void Init(int w, int h, TextureFormat format, bool mipmap)
 		{
@@ -54,11 +49,6 @@ namespace UnityEngine
 
 		public override int width { get { return m_Width; } set { } }
 		public override int height { get { return m_Height; } set { } }
-		public TextureFormat format { get { return m_Format; } }
-		public int mipmapCount
-		{
-			get { if (!m_MipMap) return 1; int n = 1, s = Math.Max(m_Width, m_Height); while (s > 1) { s >>= 1; n++; } return n; }
-		}
 
 		// What the format keeps of a colour: 8 bits per channel, no alpha for RGB formats.
 		Color32 Store(Color32 c)
@@ -117,7 +107,6 @@ namespace UnityEngine
 		}
 
 		public Color[] GetPixels() { return GetPixels(0, 0, m_Width, m_Height); }
-		public Color[] GetPixels(int miplevel) { return GetPixels(); }
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
 		{
 			CheckBlock(x, y, blockWidth, blockHeight);
@@ -127,12 +116,9 @@ namespace UnityEngine
 					result[j * blockWidth + i] = m_Pixels[(y + j) * m_Width + x + i];
 			return result;
 		}
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight, int miplevel) { return GetPixels(x, y, blockWidth, blockHeight); }
 		public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
-		public Color32[] GetPixels32(int miplevel) { return GetPixels32(); }
 
 		public void SetPixels(Color[] colors) { SetPixels(0, 0, m_Width, m_Height, colors); }
-		public void SetPixels(Color[] colors, int miplevel) { SetPixels(colors); }
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
 		{
 			CheckBlock(x, y, blockWidth, blockHeight);
@@ -141,26 +127,9 @@ namespace UnityEngine
 				for (int i = 0; i < blockWidth; i++)
 					m_Pixels[(y + j) * m_Width + x + i] = Store(ToColor32(colors[j * blockWidth + i]));
 		}
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors, int miplevel) { SetPixels(x, y, blockWidth, blockHeight, colors); }
-		public void SetPixels32(Color32[] colors) { SetPixels32(0, 0, m_Width, m_Height, colors); }
-		public void SetPixels32(Color32[] colors, int miplevel) { SetPixels32(colors); }
-		public void SetPixels32(int x, int y, int blockWidth, int blockHeight, Color32[] colors)
-		{
-			CheckBlock(x, y, blockWidth, blockHeight);
-			if (colors.Length < blockWidth * blockHeight) { Debug.LogError("SetPixels32: size of data to be filled was larger than the size of the data provided."); return; }
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++)
-					m_Pixels[(y + j) * m_Width + x + i] = Store(colors[j * blockWidth + i]);
-		}
 
 		// There is no GPU copy to upload to; the pixels set are the texture.
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-
-		// As in Unity, the content after a resize is undefined (here: the blank fill).
-		public bool Resize(int width, int height) { Init(width, height, m_Format, m_MipMap); return true; }
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { Init(width, height, format, hasMipMap); return true; }
 
 		public byte[] EncodeToPNG()
 		{
@@ -192,7 +161,6 @@ namespace UnityEngine
 		}
 
 		public Rect[] PackTextures(Texture2D[] textures, int padding) { return PackTextures(textures, padding, 2048, false); }
-		public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize) { return PackTextures(textures, padding, maximumAtlasSize, false); }
 
 		// Shelf packing: tallest first, rows left to right from the bottom; the atlas is the smallest power-of-two
 		// size that holds them up to maximumAtlasSize, else every texture is halved until they fit.

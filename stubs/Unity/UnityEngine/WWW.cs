@@ -16,7 +16,6 @@ namespace UnityEngine
 		volatile bool m_Done;
 		long m_Received, m_Length = -1;
 		byte[] m_Bytes = new byte[0];
-		string m_Error;
 
 		public string url { get; private set; }
 
@@ -48,10 +47,9 @@ namespace UnityEngine
 						}
 					}
 					m_Bytes = ms.ToArray();
-					if (!resp.IsSuccessStatusCode) m_Error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
 				}
 			}
-			catch (Exception e) { m_Error = e.Message; }
+			catch (Exception) { }
 			m_Done = true;
 		}
 
@@ -65,7 +63,6 @@ namespace UnityEngine
 				return len > 0 ? Math.Min(1f, (float)Interlocked.Read(ref m_Received) / len) : 0f;
 			}
 		}
-		public string error { get { return m_Done ? m_Error : null; } }
 		public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
 		public string text
 		{
