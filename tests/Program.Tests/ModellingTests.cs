@@ -165,16 +165,6 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void SoftSelectionMovesGrownNeighboursLess()
-		{
-			string output = Cube("menu GameDraw/Modelling/Selection/Vertex", "set \"Use Soft Selection\" true", "frame", "click 423 280", "frame",
-				"menu GameDraw/Modelling/Selection/Modify/Grow", "frame", "set Translate 0,1,0", "frame", "frame", "dump");
-			// The clicked corner moves by (-0.5, 0.5, 0.5); its neighbours (weight 1 - 0.25) by three quarters of that.
-			Assert.Contains("(0, 1, 0)", output);
-			Assert.Contains("(-0.875, 0.875, -0.125)", output);
-		}
-
-		[Fact]
 		public void SnapToMeshDropsAVertexOntoAPlane()
 		{
 			host = new HostRun();

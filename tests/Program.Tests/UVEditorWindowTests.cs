@@ -16,6 +16,7 @@ namespace Program.Tests
 		[Fact]
 		public void GameDrawUVEditorAsksForAMeshWhenNothingIsSelected()
 		{
+			System.IO.Directory.CreateDirectory("Assets");
 			Selection.activeGameObject = null;
 			GDUVEditor.Init();
 			try
