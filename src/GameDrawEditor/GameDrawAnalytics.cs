@@ -1,8 +1,8 @@
+// Stand-in for the analytics service that page views were reported to (not rebuilt): the page name goes to the log.
 using UnityEngine;
 
 namespace GameDrawEditor
 {
-	// Page views were reported to an analytics service; here they go to the log.
 	public static class GameDrawAnalytics
 	{
 		public static void LogPage(string page)
