@@ -115,33 +115,28 @@ public class DetailDataEditorWindow : EditorWindow {
                     if (threshold < 0) { threshold = 0; }
 
                     if (GUI.Button(new Rect(Screen.width - 200, 370, 190, 20), "Trace")) {
-                        // Tracing needs a reference image; without one the button only says so.
-                        if (texture == null) {
-                            ShowNotification(new GUIContent("Pick a reference image to trace"));
-                        } else {
-                            string path = AssetDatabase.GetAssetPath(data.referenceImage);
-                            Debug.Log(path);
-                            TextureImporter ti = (TextureImporter)AssetImporter.GetAtPath(path);
-                            // Unity cannot read pixels from a texture that is not readable. The forced
-                            // reimport applies the new importer settings before the pixels are read.
-                            if (!ti.isReadable) {
-                                ti.textureFormat = TextureImporterFormat.RGBA32;
-                                ti.isReadable = true;
-                                AssetDatabase.ImportAsset(path, ImportAssetOptions.ForceUpdate);
-                            }
-                            curves = new ArrayList();
-                            // UnityTrace settings are static, so they are set right before each trace
-                            // and stay set for later traces.
-                            UnityTrace.alphamax = cornerThreshold;
-                            UnityTrace.curveoptimizing = optimize;
-                            UnityTrace.opttolerance = tolerance;
-                            UnityTrace.turdsize = ignoreArea;
-                            bool[,] bin = UnityTrace.BitMapToBinary(texture, threshold);
-                            UnityTrace.UnityTrace_trace(bin, curves);
-                            curves.TrimToSize();
-                            // Replaces every existing layer with the traced result.
-                            updatePoints();
+                        string path = AssetDatabase.GetAssetPath(data.referenceImage);
+                        Debug.Log(path);
+                        TextureImporter ti = (TextureImporter)AssetImporter.GetAtPath(path);
+                        // Unity cannot read pixels from a texture that is not readable. The forced
+                        // reimport applies the new importer settings before the pixels are read.
+                        if (!ti.isReadable) {
+                            ti.textureFormat = TextureImporterFormat.RGBA32;
+                            ti.isReadable = true;
+                            AssetDatabase.ImportAsset(path, ImportAssetOptions.ForceUpdate);
                         }
+                        curves = new ArrayList();
+                        // UnityTrace settings are static, so they are set right before each trace
+                        // and stay set for later traces.
+                        UnityTrace.alphamax = cornerThreshold;
+                        UnityTrace.curveoptimizing = optimize;
+                        UnityTrace.opttolerance = tolerance;
+                        UnityTrace.turdsize = ignoreArea;
+                        bool[,] bin = UnityTrace.BitMapToBinary(texture, threshold);
+                        UnityTrace.UnityTrace_trace(bin, curves);
+                        curves.TrimToSize();
+                        // Replaces every existing layer with the traced result.
+                        updatePoints();
                     }
 
                     color = EditorGUI.ColorField(new Rect(Screen.width - 200, 400, 190, 20), "Color", color);

@@ -117,7 +117,7 @@ namespace Program.Tests
 		{
 			var host = Host("ring");
 			string output = host.Run("load Assets/shape.png", "file Assets/Element.asset", "menu GameDraw/GameDraw 2D/Trace 2D to 3D/Create 2D Object", "frame",
-				"press Trace", "frame", "set Texture2D Assets/shape.png", "press Trace", "frame",
+				"set Texture2D Assets/shape.png", "press Trace", "frame",
 				"set \"Window 0\" 5,5", "frame", "press \"Create Mesh\"", "frame", "dump");
 			Assert.True(host.ExitCode == 0, output);
 			Assert.Contains("Assets/Element.asset", output);
