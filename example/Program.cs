@@ -245,6 +245,7 @@ public static class EditorHost
 	static bool toWindow;
 
 	// One editor frame: update callbacks, the windows' and inspectors' GUI, then the scene view with sceneEvent.
+	// Setting Event.current starts a GUI pass (GUI.enabled back on); passes that share one event reset it themselves.
 	static void Frame(Event sceneEvent)
 	{
 		EditorApplication.update?.Invoke();
@@ -264,7 +265,6 @@ public static class EditorHost
 		if (toWindow && sceneEvent != null && HostEditors.Windows.Count > 0)
 		{
 			Event.current = sceneEvent;
-			GUI.enabled = true;
 			Call(HostEditors.Windows[HostEditors.Windows.Count - 1], "OnGUI");
 			sceneEvent = null;
 		}
@@ -275,7 +275,6 @@ public static class EditorHost
 		foreach (Event e in new[] { new Event { type = EventType.Layout }, sceneEvent ?? new Event { type = EventType.Repaint } })
 		{
 			Event.current = e;
-			GUI.enabled = true;
 			if (e.type != EventType.Layout) HostScript.RunWindowsFirst();
 			foreach (Editor editor in HostEditors.Editors.ToArray())
 				Call(editor, "OnSceneGUI");

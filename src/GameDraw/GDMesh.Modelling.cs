@@ -391,8 +391,8 @@ namespace GameDraw
 
 		public static class GDMeshUtils
 		{
-			// center: the welded vertices meet at their average; target: at the given point.
-			public enum WeldType { center, target }
+			// center: the welded vertices meet at their average.
+			public enum WeldType { center }
 
 			// Moves the faces into the submesh of that material; a material the renderer does not
 			// have yet gets a new slot and submesh. Submeshes left empty are dropped with their slot.
@@ -581,7 +581,7 @@ namespace GameDraw
 					if (cluster.Count < 2) continue;
 					Vector3 at = Vector3.zero;
 					foreach (Vertex v in cluster) at += v.Traits.pos;
-					at = type == WeldType.center ? at / cluster.Count : center;
+					at /= cluster.Count;
 					welded.Add(at);
 					var kept = new List<int>();
 					foreach (Vertex v in cluster)
