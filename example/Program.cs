@@ -129,7 +129,8 @@ public static class EditorHost
 	}
 
 	// A Wavefront OBJ: v, vt, vn, f (polygons fanned into triangles) and usemtl (one submesh each).
-	// As Unity's importer does, x is negated to turn the right-handed file into Unity's left-handed space.
+	// As Unity's importer does, x is negated and each face's corners are taken in reverse order, to turn
+	// the right-handed file (counter-clockwise faces) into Unity's left-handed space (clockwise faces).
 	static GameObject LoadObj(string path)
 	{
 		var positions = new List<Vector3>(); var uvs = new List<Vector2>(); var normals = new List<Vector3>();
@@ -149,7 +150,7 @@ public static class EditorHost
 				case "f":
 					if (submeshes.Count == 0) { materials.Add("Default"); submeshes.Add(new List<int>()); }
 					var face = new List<int>();
-					for (int i = 1; i < p.Length; i++)
+					for (int i = p.Length - 1; i >= 1; i--)
 					{
 						if (!corners.TryGetValue(p[i], out int index))
 						{

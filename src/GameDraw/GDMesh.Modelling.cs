@@ -653,17 +653,13 @@ namespace GameDraw
 				return go;
 			}
 
-			// Mirrors the mesh through its pivot: each axis with a negative sign is flipped. An odd
-			// number of flips turns the faces inside out, so then their winding is reversed.
+			// Mirrors the mesh through its pivot: each axis with a negative sign is flipped (FlipMesh
+			// reverses the winding of an odd number of flips, so the faces stay outward).
 			public static void MirrorMesh(GDController controller, Vector3 axisSigns)
 			{
 				Vector3 signs = new Vector3(Mathf.Sign(axisSigns.x), Mathf.Sign(axisSigns.y), Mathf.Sign(axisSigns.z));
 				Mesh mirrored = MeshUtil.FlipMesh(controller.mesh, signs);
-				var data = new MeshData(mirrored);
-				if (signs.x * signs.y * signs.z < 0f)
-					foreach (List<Tri> s in data.subs)
-						foreach (Tri tri in s) { int b = tri.b; tri.b = tri.c; tri.c = b; }
-				Commit(controller, data);
+				Commit(controller, new MeshData(mirrored));
 			}
 
 			// One Laplacian pass: each vertex moves halfway to the average of its neighbours. It

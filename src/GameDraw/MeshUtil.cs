@@ -145,7 +145,8 @@ namespace GameDraw
 		}
 
 		// A copy with its axes flipped by the signs (a change of handedness, as for an OBJ file):
-		// positions, normals and tangents are scaled, and the triangle order is kept.
+		// positions, normals and tangents are scaled, and when the handedness changes (an odd
+		// number of negative signs) each triangle is reversed, so the faces keep their side.
 		public static Mesh FlipMesh(Mesh mesh, Vector3 axisSigns)
 		{
 			Mesh copy = CloneMesh(mesh);
@@ -158,6 +159,13 @@ namespace GameDraw
 			copy.vertices = v;
 			copy.normals = n;
 			copy.tangents = t;
+			if (det < 0f)
+				for (int s = 0; s < copy.subMeshCount; s++)
+				{
+					int[] tris = copy.GetTriangles(s);
+					for (int i = 0; i < tris.Length; i += 3) Array.Reverse(tris, i, 3);
+					copy.SetTriangles(tris, s);
+				}
 			copy.RecalculateBounds();
 			return copy;
 		}

@@ -62,13 +62,13 @@ namespace Program.Tests
 			foreach (var v in new[] { "-h -h -h", "h -h -h", "h h -h", "-h h -h", "-h -h h", "h -h h", "h h h", "-h h h" })
 				sb.Append("v " + v.Replace("-h", (-h).ToString(System.Globalization.CultureInfo.InvariantCulture)).Replace("h", h.ToString(System.Globalization.CultureInfo.InvariantCulture)) + "\n");
 			sb.Append("vt 0 0\nvt 1 0\nvt 1 1\nvt 0 1\nvn 0 0 -1\nvn 0 0 1\nvn 0 -1 0\nvn 0 1 0\nvn -1 0 0\nvn 1 0 0\n");
-			string[] faces = { "2 3 4 1", "8 7 6 5", "5 6 2 1", "3 7 8 4", "4 8 5 1", "6 7 3 2" };
+			string[] faces = { "1 4 3 2", "5 6 7 8", "1 2 6 5", "4 8 7 3", "1 5 8 4", "2 3 7 6" };
 			int f = 0;
 			foreach (string face in faces)
 			{
 				string[] idx = face.Split(' ');
 				sb.Append("f");
-				for (int i = 0; i < 4; i++) sb.Append(" " + idx[i] + "/" + (i + 1) + "/" + (f + 1));
+				for (int i = 0; i < 4; i++) sb.Append(" " + idx[i] + "/" + (4 - i) + "/" + (f + 1));
 				sb.Append("\n");
 				f++;
 			}

@@ -16,11 +16,11 @@ namespace Program.Tests
 
 		// A flat fan in z = 0 seen from the camera: corners (-1,-1), (1,-1), (1,1), (-1,1) around (0,0), with the
 		// left quarter (corners (-1,1), (-1,-1) and the middle) left open.
-		const string Fan = "o fan\nv 1 -1 0\nv -1 -1 0\nv -1 1 0\nv 1 1 0\nv 0 0 0\nf 1 5 2\nf 2 5 3\nf 3 5 4\n";
+		const string Fan = "o fan\nv 1 -1 0\nv -1 -1 0\nv -1 1 0\nv 1 1 0\nv 0 0 0\nf 2 5 1\nf 3 5 2\nf 4 5 3\n";
 		// A tetrahedron with corners at the origin, (-2,0,0), (0,1,0) and (0,0,1) (after the importer's x flip).
 		const string Wedge = "o wedge\nv 0 0 0\nv 2 0 0\nv 0 1 0\nv 0 0 1\nf 1 3 2\nf 1 2 4\nf 1 4 3\nf 2 3 4\n";
 		// A wall in x = 0 from z 0 to 2.
-		const string Wall = "o wall\nv 0 -1 0\nv 0 1 0\nv 0 1 2\nv 0 -1 2\nf 1 2 3\nf 1 3 4\n";
+		const string Wall = "o wall\nv 0 -1 0\nv 0 1 0\nv 0 1 2\nv 0 -1 2\nf 3 2 1\nf 4 3 1\n";
 
 		static HostRun host;
 
@@ -125,7 +125,7 @@ namespace Program.Tests
 		[Fact]
 		public void AssignMaterialMovesTheFaceToThatSubmesh()
 		{
-			string obj = HostRun.CubeObj().Replace("f 2/", "usemtl red\nf 2/").Replace("f 8/", "usemtl grey\nf 8/");
+			string obj = HostRun.CubeObj().Replace("f 1/4/1", "usemtl red\nf 1/4/1").Replace("f 5/4/2", "usemtl grey\nf 5/4/2");
 			string output = Run("cube", obj, "menu GameDraw/Modelling/Selection/Triangle", "click 380 322",
 				"set \"Use Material ID\" true", "frame", "set \"Material ID\" 1", "frame", "dump", "menu GameDraw/Modelling/Material/Assign", "frame", "dump");
 			Assert.Contains("materials red, grey", output);

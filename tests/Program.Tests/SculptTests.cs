@@ -19,7 +19,7 @@ namespace Program.Tests
 				for (int i = 0; i < 3; i++)
 				{
 					int a = j * 4 + i + 1;
-					sb.Append("f " + (a + 1) + " " + (a + 5) + " " + (a + 4) + " " + a + "\n");
+					sb.Append("f " + a + " " + (a + 4) + " " + (a + 5) + " " + (a + 1) + "\n");
 				}
 			return sb.ToString();
 		}

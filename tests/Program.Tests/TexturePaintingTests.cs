@@ -117,7 +117,7 @@ namespace Program.Tests
 		{
 			// A unit quad 2 units before the camera (260 px a unit), u along x: x 335..465 at y 300 runs u 0.25..0.75 at v 0.5.
 			HostRun host = Host();
-			host.Write("Assets/quad.obj", "o quad\nv 0.5 -0.5 -8\nv -0.5 -0.5 -8\nv -0.5 0.5 -8\nv 0.5 0.5 -8\nvt 0 0\nvt 1 0\nvt 1 1\nvt 0 1\nf 4/4 3/3 2/2 1/1\n");
+			host.Write("Assets/quad.obj", "o quad\nv 0.5 -0.5 -8\nv -0.5 -0.5 -8\nv -0.5 0.5 -8\nv 0.5 0.5 -8\nvt 0 0\nvt 1 0\nvt 1 1\nvt 0 1\nf 1/1 2/2 3/3 4/4\n");
 			// The UV editor's Paint Texture gives the material a new texture and opens the painter on it.
 			Texture2D tex = Run(host, new[] { "painted" }, new[] { "load Assets/quad.obj", "select quad", "add MeshCollider", "menu GameDraw/UV Editor", "frame",
 				"press \"Paint Texture\"", "frame", "set PaintMode Object", "press Brush", "frame", "drag 335 300 465 300" }, Save("painted"))[0];

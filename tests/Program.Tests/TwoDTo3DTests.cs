@@ -206,7 +206,7 @@ namespace Program.Tests
 		{
 			var host = new HostRun();
 			// A 10 x 10 wall facing the camera at z = -5, and a cube (behind it) that holds the element adder.
-			host.Write("Assets/ground.obj", "o ground\nv 5 -5 -5\nv -5 -5 -5\nv -5 5 -5\nv 5 5 -5\nf 4 3 2 1\n");
+			host.Write("Assets/ground.obj", "o ground\nv 5 -5 -5\nv -5 -5 -5\nv -5 5 -5\nv 5 5 -5\nf 1 2 3 4\n");
 			host.Write("Assets/adder.obj", HostRun.CubeObj(1, "adder"));
 			host.Write("Assets/unit.asset", SquareAsset(SOLRABEXDetailData.ConstructionType.Plane3D, 1, 0));
 			string output = host.Run("load Assets/ground.obj", "select ground", "add MeshCollider", "load Assets/adder.obj", "select adder",

@@ -170,7 +170,7 @@ namespace Program.Tests
 		}
 
 		// A unit quad whose UVs are (0.2, 0.2) (0.6, 0.2) (0.6, 0.6) (0.2, 0.6); triangles 0 1 2 and 0 2 3.
-		const string QuadObj = "o quad\nv 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nvt 0.2 0.2\nvt 0.6 0.2\nvt 0.6 0.6\nvt 0.2 0.6\nf 1/1 2/2 3/3 4/4\n";
+		const string QuadObj = "o quad\nv 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nvt 0.2 0.2\nvt 0.6 0.2\nvt 0.6 0.6\nvt 0.2 0.6\nf 4/4 3/3 2/2 1/1\n";
 
 		static HostRun RunQuad(params string[] script)
 		{
