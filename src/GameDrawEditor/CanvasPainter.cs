@@ -265,13 +265,13 @@ namespace GameDrawEditor {
 			x = x1;
 			y = y1;
 			// Input is in GUI coordinates (y grows downward, offset by texRect), so y is flipped
-			// against texture.height to match the texture's bottom-up rows.
-			Image.SetPixel((int)(x-texRect.xMin),texture.height-(int)(y-texRect.yMin),color);
+			// against texture.height - 1 to match the texture's bottom-up rows.
+			Image.SetPixel((int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),color);
 			for (k=1;k<=steps;k++)
 			{
 				x+=a;
 				y+=yy;
-				Image.SetPixel((int)(x-texRect.xMin),texture.height-(int)(y-texRect.yMin),color);
+				Image.SetPixel((int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),color);
 			}
 			
 			Image.Apply();
@@ -298,12 +298,12 @@ namespace GameDrawEditor {
 			// All stamps go into one pixel array that is written back once at the end, which keeps
 			// long strokes from paying for a SetPixels and an Apply per step.
 			Color [] colors = Image.GetPixels();
-			FilledCircle2(Image,(int)(x-texRect.xMin),texture.height-(int)(y-texRect.yMin),(int)size,color,color,colors);
+			FilledCircle2(Image,(int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),(int)size,color,color,colors);
 			for (k=1;k<=steps;k++)
 			{
 				x+=a;
 				y+=yy;
-				FilledCircle2(Image,(int)(x-texRect.xMin),texture.height-(int)(y-texRect.yMin),(int)size,color,color,colors);
+				FilledCircle2(Image,(int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),(int)size,color,color,colors);
 			}
 			Image.SetPixels(colors);
 			Image.Apply();

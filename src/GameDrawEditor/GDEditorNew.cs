@@ -350,7 +350,7 @@ namespace GameDrawEditor {
 						gui.materialID = (int)GUILayout.HorizontalSlider(gui.materialID, 0, Controller.renderer.sharedMaterials.Length - 1);
 						// Capping also fires on the C key, but only while exactly three vertices
 						// are selected.
-						if(GUILayout.Button("Cap") || Event.current.keyCode == KeyCode.C) {
+						if(GUILayout.Button("Cap") || (Event.current.type == EventType.KeyDown && Event.current.keyCode == KeyCode.C)) {
 							Cap(gui.materialID);
 						}
 						GUILayout.EndVertical();

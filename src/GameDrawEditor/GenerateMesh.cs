@@ -31,10 +31,10 @@ namespace GameDrawEditor
                 return null;
 
 
-            // The crop is width by height pixels starting at the min corner, so the last row and
-            // column found by getBoundries are left out of the copy.
-            Texture2D scriptedSprite = new Texture2D((int)objectArea.width, (int)objectArea.height);
-            scriptedSprite.SetPixels(tex.GetPixels((int)objectArea.x, (int)objectArea.y, (int)objectArea.width, (int)objectArea.height));
+            // getBoundries gives max - min, so the crop takes one more row and column to keep the
+            // last ones.
+            Texture2D scriptedSprite = new Texture2D((int)objectArea.width + 1, (int)objectArea.height + 1);
+            scriptedSprite.SetPixels(tex.GetPixels((int)objectArea.x, (int)objectArea.y, (int)objectArea.width + 1, (int)objectArea.height + 1));
 
             ArrayList curves = new ArrayList();
 
@@ -67,8 +67,8 @@ namespace GameDrawEditor
                 return null;
 
 
-            Texture2D scriptedSprite = new Texture2D((int)objectArea.width, (int)objectArea.height);
-            scriptedSprite.SetPixels(tex.GetPixels((int)objectArea.x, (int)objectArea.y, (int)objectArea.width, (int)objectArea.height));
+            Texture2D scriptedSprite = new Texture2D((int)objectArea.width + 1, (int)objectArea.height + 1);
+            scriptedSprite.SetPixels(tex.GetPixels((int)objectArea.x, (int)objectArea.y, (int)objectArea.width + 1, (int)objectArea.height + 1));
 
             ArrayList curves = new ArrayList();
 
@@ -444,13 +444,6 @@ namespace GameDrawEditor
                 foreach (System.Collections.Generic.List<Vector2> polygon in layers)
                 {
                     pointsToBeTriangulatedWithHoles = new ArrayList(layers[i]);
-                    // Polygons with exactly four points are skipped and get no child, though i
-                    // still advances so names keep matching layer indices.
-                    if (polygon.Count == 4)
-                    {
-                        i++;
-                        continue;
-                    }
 
                     GameObject obj = new GameObject("layer_" + i.ToString(), typeof( MeshFilter), typeof( MeshRenderer));
                     obj.transform.parent = retObject.transform;

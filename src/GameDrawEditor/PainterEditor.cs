@@ -518,14 +518,15 @@ namespace GameDrawEditor
 			return copy;
 		}
 		/// <summary>
-		/// Pushes a pixel copy of editedTexture taken before an edit. Call it before changing
-		/// pixels, or the change cannot be undone.
+		/// Pushes a pixel copy of editedTexture taken before an edit and empties the redo stack.
+		/// Call it before changing pixels, or the change cannot be undone.
 		/// </summary>
 		private static void RegistedTextureUndo()
 		{
 			if (editedTexture != null)
 			{
 				var undoTexture = Snapshot();
+				redoList.Clear();
 				// At 20 entries the oldest snapshot is dropped. ToArray lists the newest first, so
 				// the last array element is the oldest. Pushing from Length-2 down to 0 rebuilds
 				// the stack in its original order without that element. For example, [s20..s1]
@@ -727,9 +728,9 @@ namespace GameDrawEditor
                                 float f = Mathf.Sqrt(Mathf.Pow(painter.x2 - painter.x1, 2) + Mathf.Pow(painter.y2 - painter.y1, 2));
                                 Vector2 newCurPos = getRelativePoint(new Vector2(painter.x1, painter.y1));
                                 if (painter.filled == false)
-                                    painter.Circle(painter.texture, (int)newCurPos.x - (int)painter.texRect.xMin, (int)painter.texRect.yMax - (int)newCurPos.y, (int)(f/zoom), painter.color);
+                                    painter.Circle(painter.texture, (int)newCurPos.x - (int)painter.texRect.xMin, (int)painter.texRect.yMax - 1 - (int)newCurPos.y, (int)(f/zoom), painter.color);
                                 else
-                                    painter.FilledCircle(painter.texture, (int)newCurPos.x - (int)painter.texRect.xMin, (int)painter.texRect.yMax - (int)newCurPos.y, (int)(f / zoom), painter.color, painter.color);
+                                    painter.FilledCircle(painter.texture, (int)newCurPos.x - (int)painter.texRect.xMin, (int)painter.texRect.yMax - 1 - (int)newCurPos.y, (int)(f / zoom), painter.color, painter.color);
                                 painter.circle = false;
                                 painter.drag = false;
                                 painter.count = 0;
@@ -843,7 +844,7 @@ namespace GameDrawEditor
                             var newPos = getRelativePoint(Event.current.mousePosition);
                             // The fill point gets the same bottom-up row flip as the circle
                             // center.
-                            painter.FloodFillArea(editedTexture, (int)(newPos.x - painter.texRect.xMin) , (int)(painter.texRect.yMax - newPos.y) , painter.color);
+                            painter.FloodFillArea(editedTexture, (int)(newPos.x - painter.texRect.xMin) , (int)painter.texRect.yMax - 1 - (int)newPos.y , painter.color);
                         }
                         //FREEHAND PAINTING WITH TEXTURE
                         //mouse down

@@ -67,6 +67,7 @@ namespace GameDrawEditor {
 		/// </summary>
 		public float BrushFalloff(Texture2D brush, Vector3 cp, Vector3 vertex, float inRadius, Transform tr) {
 			Vector3 vs = SceneView.currentDrawingSceneView.camera.WorldToScreenPoint(tr.TransformPoint(vertex));
+			cp.y = SceneView.currentDrawingSceneView.camera.pixelHeight - cp.y;
 			Rect brect = new Rect(cp.x-brush.width/2*inRadius, cp.y-brush.height/2*inRadius,brush.width*inRadius,brush.height*inRadius);
 			Vector3 result = Vector3.zero;
 			if(brect.Contains(vs)) {

@@ -9,7 +9,7 @@ using Xunit;
 namespace Program.Tests
 {
 	// The painter window's canvas gets `click`/`drag ... window` events: canvas pixel (x, y) is at window point
-	// (120 + x, 10 + y), and pixel row = size - y. Results are read from the PNGs its Save button writes.
+	// (120 + x, 10 + y), and pixel row = size - 1 - y. Results are read from the PNGs its Save button writes.
 	public class TexturePaintingTests
 	{
 		// A fresh project with the tool column's icons (each tool answers to its icon's name).
@@ -70,16 +70,16 @@ namespace Program.Tests
 				Press("Polygon"), Click(70, 70), Click(110, 70), Click(110, 100),
 				Save("out"))[0];
 			Assert.Equal(128, tex.width);
-			Assert.Equal(Color.red, tex.GetPixel(30, 118));
-			Assert.True(Black(tex, 30, 108));
-			Assert.True(Black(tex, 25, 98) && Black(tex, 10, 88) && Black(tex, 40, 88) && Black(tex, 25, 78));
-			Assert.False(Black(tex, 25, 88));
-			Assert.True(Black(tex, 100, 88) && Black(tex, 80, 88) && Black(tex, 90, 98));
-			Assert.False(Black(tex, 90, 88));
-			Assert.True(Near(tex, 30, 58) && Near(tex, 20, 43) && Near(tex, 40, 43));
-			Assert.False(Black(tex, 30, 43));
-			Assert.True(Black(tex, 90, 58) && Black(tex, 110, 43));
-			Assert.False(Black(tex, 90, 43));
+			Assert.Equal(Color.red, tex.GetPixel(30, 117));
+			Assert.True(Black(tex, 30, 107));
+			Assert.True(Black(tex, 25, 97) && Black(tex, 10, 87) && Black(tex, 40, 87) && Black(tex, 25, 77));
+			Assert.False(Black(tex, 25, 87));
+			Assert.True(Black(tex, 100, 87) && Black(tex, 80, 87) && Black(tex, 90, 97));
+			Assert.False(Black(tex, 90, 87));
+			Assert.True(Near(tex, 30, 57) && Near(tex, 20, 42) && Near(tex, 40, 42));
+			Assert.False(Black(tex, 30, 42));
+			Assert.True(Black(tex, 90, 57) && Black(tex, 110, 42));
+			Assert.False(Black(tex, 90, 42));
 			Assert.Equal(Color.white, tex.GetPixel(60, 10));
 		}
 
@@ -97,7 +97,7 @@ namespace Program.Tests
 		public void EraserClearsAlongTheStroke()
 		{
 			Texture2D tex = Run(Host(), new[] { "out" }, Canvas(64), Press("Eraser"), Drag(5, 32, 60, 32), Save("out"))[0];
-			Assert.Equal(0f, tex.GetPixel(30, 32).a);
+			Assert.Equal(0f, tex.GetPixel(30, 31).a);
 			Assert.Equal(Color.white, tex.GetPixel(30, 50));
 		}
 
@@ -106,23 +106,23 @@ namespace Program.Tests
 		{
 			Texture2D[] t = Run(Host(), new[] { "stroke", "undo", "redo", "undo2" }, Canvas(64), Press("Brush"), Drag(5, 32, 60, 32), Save("stroke"),
 				Press("Undo"), Save("undo"), Press("Redo"), Save("redo"), Press("Undo"), Save("undo2"));
-			Assert.True(Black(t[0], 30, 32));
-			Assert.Equal(Color.white, t[1].GetPixel(30, 32));
-			Assert.True(Black(t[2], 30, 32));
-			Assert.Equal(Color.white, t[3].GetPixel(30, 32));
+			Assert.True(Black(t[0], 30, 31));
+			Assert.Equal(Color.white, t[1].GetPixel(30, 31));
+			Assert.True(Black(t[2], 30, 31));
+			Assert.Equal(Color.white, t[3].GetPixel(30, 31));
 		}
 
 		[Fact]
 		public void ObjectModePaintsTheSelectedObjectAtTheHitUv()
 		{
-			// A unit quad 2 units before the camera (260 px a unit), u along x: x 335..465 at y 300 runs u 0.25..0.75 at v 0.5.
+			// A unit quad 2 units before the camera (260 px a unit), u along x: x 335..465 at y 300 runs u 0.25..0.75 at v 0.5 (the top of row s / 2 - 1).
 			HostRun host = Host();
 			host.Write("Assets/quad.obj", "o quad\nv 0.5 -0.5 -8\nv -0.5 -0.5 -8\nv -0.5 0.5 -8\nv 0.5 0.5 -8\nvt 0 0\nvt 1 0\nvt 1 1\nvt 0 1\nf 4/4 3/3 2/2 1/1\n");
 			// The UV editor's Paint Texture gives the material a new texture and opens the painter on it.
 			Texture2D tex = Run(host, new[] { "painted" }, new[] { "load Assets/quad.obj", "select quad", "add MeshCollider", "menu GameDraw/UV Editor", "frame",
 				"press \"Paint Texture\"", "frame", "set PaintMode Object", "press Brush", "frame", "drag 335 300 465 300" }, Save("painted"))[0];
 			int s = tex.width;
-			Assert.True(Black(tex, s / 2, s / 2) && Black(tex, s * 9 / 32, s / 2) && Black(tex, s * 23 / 32, s / 2));
+			Assert.True(Black(tex, s / 2, s / 2 - 1) && Black(tex, s * 9 / 32, s / 2 - 1) && Black(tex, s * 23 / 32, s / 2 - 1));
 			Assert.False(Black(tex, s / 2, s / 8));
 			Assert.False(Black(tex, s / 8, s / 2));
 		}

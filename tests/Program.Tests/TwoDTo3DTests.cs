@@ -15,7 +15,7 @@ namespace Program.Tests
 {
 	public class TwoDTo3DTests
 	{
-		// A 48 x 48 PNG with an opaque blue shape on transparent pixels: "L", "ring" or "square".
+		// A 48 x 48 PNG with an opaque blue shape on transparent pixels: "L", "ring", "square" or "two" (two rectangles).
 		static byte[] Png(string shape)
 		{
 			var t = new Texture2D(48, 48);
@@ -23,6 +23,7 @@ namespace Program.Tests
 				for (int x = 0; x < 48; x++)
 				{
 					bool on = shape == "L" ? (x >= 8 && x < 20 && y >= 8 && y < 42) || (x >= 8 && x < 40 && y >= 8 && y < 18)
+						: shape == "two" ? (x >= 8 && x < 20 || x >= 28 && x < 40) && y >= 8 && y < 40
 						: x >= 8 && x < 40 && y >= 8 && y < 40 && !(shape == "ring" && x >= 18 && x < 30 && y >= 18 && y < 30);
 					t.SetPixel(x, y, on ? new Color(0.1f, 0.2f, 0.8f, 1f) : new Color(0, 0, 0, 0));
 				}
@@ -50,7 +51,7 @@ namespace Program.Tests
 			// A stroke 150 px long with a brush of radius 10: cap, back 12 deep and walls, with collider and rigidbody.
 			Assert.Contains("Layer_0 pos", dumps[1]);
 			Assert.Contains("MeshCollider, Rigidbody]", dumps[1]);
-			Assert.Contains("..(167.5, 12, 40.5)", dumps[1]);
+			Assert.Contains("..(168.5, 12, 41.5)", dumps[1]);
 			Assert.Contains("windows: PainterWindow", dumps[1]);
 			Assert.Equal(1, Count(dumps[2], "Parent pos"));
 			Assert.Contains("windows: \n", dumps[2].Replace("\r", ""));
@@ -110,6 +111,17 @@ namespace Program.Tests
 			Assert.Contains("mesh 'Layer_0' vertices 120 triangles 40", dumps[1]);
 			Assert.Contains(", 1, ", dumps[1]);
 			Assert.Equal(1, Count(dumps[2], "Parent pos"));
+		}
+
+		[Fact]
+		public void DragModeGivesEachOfSeveralOutlinesItsChild()
+		{
+			var host = Host("two");
+			string output = host.Run("load Assets/shape.png", "menu GameDraw/GameDraw 2D/Enable-Disable Drag", "drop Assets/shape.png", "dump");
+			Assert.True(host.ExitCode == 0, output);
+			// Each rectangle has four corners; both get their child, 12 x 32 units.
+			Assert.Contains("mesh 'layer_0' vertices 72 triangles 24 submeshes 1 bounds (-1.5, 0, 1.5)..(10.5, 1, 33.5)", output);
+			Assert.Contains("mesh 'layer_1' vertices 72 triangles 24 submeshes 1 bounds (18.5, 0, 1.5)..(30.5, 1, 33.5)", output);
 		}
 
 		[Fact]

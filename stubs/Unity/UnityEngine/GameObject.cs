@@ -83,6 +83,11 @@ namespace UnityEngine
 				}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			c.m_GameObject = this;
+			// As Unity's serializer does, a new script's serialized lists and arrays start empty.
+			if (c is MonoBehaviour)
+				foreach (FieldInfo f in componentType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+					if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized && f.GetValue(c) == null && (f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+						f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
 			m_Components.Add(c);
 			c.OnAdded();
 			SendEditModeMessage(c, "Awake");
