@@ -100,10 +100,9 @@ namespace Program.Tests
 			host.Write("Assets/r.obj", TwoMaterialCube("r", 4f));
 			host.Write("Assets/t.obj", TwoMaterialCube("t", 6f));
 			var script = new List<string> { "load Assets/p.obj", "load Assets/q.obj", "load Assets/r.obj",
-				// p gets a child with two materials (the batch of itself), which only the deep menu reaches.
-				"select p", "menu GameDraw/Optimization/Batching/Batch current GameObject", "menu GameDraw/Optimization/Materials/Combine same shader (deep)", "dump",
+				"select p", "menu GameDraw/Optimization/Materials/Combine same shader (deep)", "dump",
 				"select q", "menu GameDraw/Optimization/Materials/Combine same shader (Selection)", "dump",
-				"select r", "menu GameDraw/Optimization/Batching/Batch current GameObject", "menu GameDraw/Optimization/Materials/Combine same shader (Deep Selection)", "dump",
+				"select r", "menu GameDraw/Optimization/Materials/Combine same shader (Deep Selection)", "dump",
 				"load Assets/t.obj", "select t" };
 			script.AddRange(Overlay);
 			script.AddRange(new[] { "press Optimize your mesh", "frame", "press Optimize Drawcalls (Combine Materials)", "frame", "dump" });
@@ -111,11 +110,9 @@ namespace Program.Tests
 			Assert.True(host.ExitCode == 0, output);
 			string[] dumps = output.Split("> dump");
 			Assert.Contains("mesh 'p' vertices 24 triangles 12 submeshes 1", dumps[1]);
-			Assert.Contains("mesh 'Combined Mesh (root: p)' vertices 24 triangles 12 submeshes 1", dumps[1]);
 			Assert.Contains("mesh 'q' vertices 24 triangles 12 submeshes 1", dumps[2]);
 			Assert.Contains("mesh 'r' vertices 24 triangles 12 submeshes 2", dumps[2]);
 			Assert.Contains("mesh 'r' vertices 24 triangles 12 submeshes 1", dumps[3]);
-			Assert.Contains("mesh 'Combined Mesh (root: r)' vertices 24 triangles 12 submeshes 1", dumps[3]);
 			Assert.Contains("mesh 't' vertices 24 triangles 12 submeshes 1", dumps[4]);
 			Assert.DoesNotContain("submeshes 2", dumps[4]);
 		}
@@ -196,10 +193,13 @@ namespace Program.Tests
 			script.AddRange(new[] { "press Optimize your mesh", "frame", "press Combine Children", "frame", "dump" });
 			string output = host.Run(script.ToArray());
 			Assert.True(host.ExitCode == 0, output);
-			// Batching: a static child with one submesh per material, each source's vertices once.
-			Assert.Contains("mesh 'Combined Mesh (root: p)' vertices 48 triangles 24 submeshes 3 bounds (-2.5, -0.5, -0.5)..(0.5, 0.5, 0.5)", output);
-			Assert.Contains("mesh 'Combined Mesh (root: u)' vertices 24 triangles 12 submeshes 2", output);
-			Assert.Contains("mesh 'Combined Mesh (root: w)' vertices 24 triangles 12 submeshes 2", output);
+			// Batching leaves the scene as it is; the log names the root and the objects batched.
+			Assert.Contains("Static batch (root: p): p, q", output);
+			Assert.Contains("Static batch (root: u): u", output);
+			Assert.Contains("Static batch (root: w): w", output);
+			Assert.Contains("mesh 'p' vertices 24 triangles 12 submeshes 2", output);
+			Assert.Contains("mesh 'q' vertices 24 triangles 12 submeshes 1", output);
+			Assert.DoesNotContain("Combined Mesh", output);
 			// Combining: the sources are deactivated, the target keeps the result.
 			Assert.Contains("mesh 'c1_c2_Combined' vertices 48 triangles 24 submeshes 3 bounds (-2.5, -0.5, -0.5)..(0.5, 0.5, 0.5)", output);
 			Assert.Contains("materials m1, m2, Default", output);
@@ -208,8 +208,7 @@ namespace Program.Tests
 			Assert.Contains("  s2 (inactive) pos", output);
 			Assert.Contains("mesh 'a1_a2_Combined' vertices 48 triangles 24 submeshes 1", output);
 			Assert.Contains("  a2 (inactive) pos", output);
-			Assert.Contains("mesh 'r_Combined Mesh (root: r)_Combined' vertices 48 triangles 24 submeshes 2", output);
-			Assert.Contains("Combined Mesh (root: r) (inactive)", output);
+			Assert.Contains("mesh 'r_Combined' vertices 24 triangles 12 submeshes 1", output);
 		}
 
 		[Fact]

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using GameDrawEditor;
-using UnityEngine;
+using StbImageWriteSharp;
 using Xunit;
 
 namespace Program.Tests
@@ -23,7 +23,8 @@ namespace Program.Tests
 			File.WriteAllText(Path.Combine(store, "Crate", "Crate", "crate.obj"), HostRun.CubeObj(1f, "crate"));
 			File.WriteAllBytes(Path.Combine(store, "Crate", "Props", "Sub", "data.bin"), new byte[] { 0, 1, 2, 255 });
 			File.WriteAllText(Path.Combine(store, "Crate", "readme.txt"), "hello");
-			File.WriteAllBytes(Path.Combine(store, "Crate.jpg"), new Texture2D(4, 4).EncodeToPNG());
+			using (FileStream preview = File.Create(Path.Combine(store, "Crate.jpg")))
+				new ImageWriter().WriteJpg(new byte[4 * 4 * 3], 4, 4, ColorComponents.RedGreenBlue, preview, 90);
 			using (WarehouseServer.Server server = WarehouseServer.Server.Start(store, 0))
 			{
 				if (registered) server.Registered.Add("ann@example.org");

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BigGustave;
+using StbImageSharp;
 
 namespace UnityEngine
 {
@@ -144,18 +145,21 @@ namespace UnityEngine
 			return b.Save();
 		}
 
-		// PNG only (rows are stored top-down in the file, bottom-up here).
+		// PNG (into ARGB32) or JPG (into RGB24), decoded by StbImageSharp; rows are stored top-down in the file, bottom-up here.
 		public bool LoadImage(byte[] data)
 		{
-			Png png;
-			try { png = Png.Open(data); }
+			bool png = data.Length > 1 && data[0] == 0x89 && data[1] == (byte)'P';
+			bool jpg = data.Length > 1 && data[0] == 0xFF && data[1] == 0xD8;
+			if (!png && !jpg) return false;
+			ImageResult image;
+			try { image = ImageResult.FromMemory(data, ColorComponents.RedGreenBlueAlpha); }
 			catch (Exception) { return false; }
-			Init(png.Width, png.Height, png.HasAlphaChannel ? TextureFormat.ARGB32 : TextureFormat.RGB24, m_MipMap);
+			Init(image.Width, image.Height, png ? TextureFormat.ARGB32 : TextureFormat.RGB24, m_MipMap);
 			for (int y = 0; y < m_Height; y++)
 				for (int x = 0; x < m_Width; x++)
 				{
-					Pixel p = png.GetPixel(x, m_Height - 1 - y);
-					m_Pixels[y * m_Width + x] = Store(new Color32(p.R, p.G, p.B, p.A));
+					int i = ((m_Height - 1 - y) * m_Width + x) * 4;
+					m_Pixels[y * m_Width + x] = Store(new Color32(image.Data[i], image.Data[i + 1], image.Data[i + 2], image.Data[i + 3]));
 				}
 			return true;
 		}
