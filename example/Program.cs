@@ -213,8 +213,11 @@ public static class EditorHost
 		Select(Selection.objects.Select(o => o.name).ToArray());
 	}
 
+	// Edit/Undo and Edit/Redo are the editor's own; the rest are the code's [MenuItem]s.
 	static void Menu(string path)
 	{
+		if (path == "Edit/Undo") { Undo.PerformUndo(); return; }
+		if (path == "Edit/Redo") { Undo.PerformRedo(); return; }
 		foreach (MethodInfo m in EditorTypes().SelectMany(ty => ty.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
 			foreach (MenuItem item in m.GetCustomAttributes<MenuItem>(false))
 				if (!item.validate && StripShortcut(item.menuItem) == path)

@@ -46,6 +46,20 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void EditUndoAndRedoPutTheMeshBack()
+		{
+			string[] dumps = Cube("menu GameDraw/Modelling/Selection/Vertex", "click 426 274", "set Translate 1,1,-0.5", "frame 3", "dump",
+				"menu Edit/Undo", "frame", "dump", "menu Edit/Redo", "frame", "dump",
+				"menu GameDraw/Modelling/Selection/Triangle", "click 380 322", "menu GameDraw/Modelling/Delete Selection", "frame", "dump", "menu Edit/Undo", "frame", "dump")
+				.Split("> dump").Skip(1).ToArray();
+			Assert.Contains("bounds (-0.5, -0.5, -0.5)..(1, 1, 0.5)", dumps[0]);
+			Assert.Contains("vertices 24 triangles 12 submeshes 1 bounds (-0.5, -0.5, -0.5)..(0.5, 0.5, 0.5)", dumps[1]);
+			Assert.Contains("bounds (-0.5, -0.5, -0.5)..(1, 1, 0.5)", dumps[2]);
+			Assert.Contains("vertices 23 triangles 11", dumps[3]);
+			Assert.Contains("vertices 24 triangles 12", dumps[4]);
+		}
+
+		[Fact]
 		public void ExtrudeFrontQuadMakesABoxOneUnitOut()
 		{
 			string output = Cube("menu GameDraw/Modelling/Selection/Triangle", "press \"Detect Quads (Alpha)\"", "frame", "click 380 322",
@@ -197,7 +211,8 @@ namespace Program.Tests
 			Assert.Contains("vertices 23 triangles 11", dumps[0]);
 			Assert.Contains("vertices 24 triangles 12", dumps[1]);
 			Assert.Contains("vertices 23 triangles 11", dumps[2]);
-			Assert.Contains("vertices 24 triangles 12", dumps[3]);
+			Assert.Contains("vertices 23 triangles 11", dumps[3]);
+			Assert.Contains("vertices 24 triangles 12", dumps[4]);
 		}
 
 		[Fact]

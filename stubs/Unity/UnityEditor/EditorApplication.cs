@@ -12,8 +12,8 @@ namespace UnityEditor
 		public static CallbackFunction update;
 		public static CallbackFunction modifierKeysChanged;
 		public static CallbackFunction playmodeStateChanged;
-		// Private as in Unity; callers reach it by reflection (NonPublic | Static).
-		private static CallbackFunction undoRedoPerformed = null;
+		// Not public, as in Unity: callers reach it by reflection (NonPublic | Static); Undo calls it.
+		internal static CallbackFunction undoRedoPerformed = null;
 
 		public static bool isPlaying;
 		public static bool isCompiling;

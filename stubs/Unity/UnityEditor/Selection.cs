@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEditor.Selection, Undo, DragAndDrop and Tools (the host, Unity, cannot run here).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -91,12 +92,69 @@ namespace UnityEditor
 		}
 	}
 
+	// Each step keeps a deep copy of the serialized fields of the objects it names (a scene step: every scene
+	// component and the meshes their fields hold). Undo and redo put them back into the same objects.
 	public static class Undo
 	{
-		public static List<string> history = new List<string>();
+		static readonly List<Dictionary<Object, Dictionary<FieldInfo, object>>> undoSteps = new List<Dictionary<Object, Dictionary<FieldInfo, object>>>();
+		static readonly List<Dictionary<Object, Dictionary<FieldInfo, object>>> redoSteps = new List<Dictionary<Object, Dictionary<FieldInfo, object>>>();
 
-		public static void RegisterSceneUndo(string name) { history.Add(name); }
-		public static void RegisterUndo(Object[] objectsToUndo, string name) { history.Add(name); }
+		public static void RegisterSceneUndo(string name)
+		{
+			List<Object> objects = new List<Object>();
+			foreach (GameObject go in HostScene.All.ToArray())
+				if ((go.hideFlags & HideFlags.DontSave) == 0)
+					foreach (Component c in go.GetComponents<Component>())
+					{
+						objects.Add(c);
+						foreach (FieldInfo f in Fields(c))
+							if (f.GetValue(c) is Mesh) objects.Add((Mesh)f.GetValue(c));
+					}
+			RegisterUndo(objects.ToArray(), name);
+		}
+
+		public static void RegisterUndo(Object[] objectsToUndo, string name)
+		{
+			undoSteps.Add(Record(objectsToUndo));
+			redoSteps.Clear();
+		}
+
+		public static void PerformUndo() { Perform(undoSteps, redoSteps); }
+		public static void PerformRedo() { Perform(redoSteps, undoSteps); }
+
+		// With nothing recorded, nothing happens; else the current state goes to the other list first.
+		static void Perform(List<Dictionary<Object, Dictionary<FieldInfo, object>>> from, List<Dictionary<Object, Dictionary<FieldInfo, object>>> to)
+		{
+			if (from.Count == 0) return;
+			Dictionary<Object, Dictionary<FieldInfo, object>> step = from[from.Count - 1];
+			from.RemoveAt(from.Count - 1);
+			to.Add(Record(step.Keys));
+			foreach (KeyValuePair<Object, Dictionary<FieldInfo, object>> kv in step)
+				foreach (KeyValuePair<FieldInfo, object> field in kv.Value) field.Key.SetValue(kv.Key, field.Value);
+			if (EditorApplication.undoRedoPerformed != null) EditorApplication.undoRedoPerformed();
+		}
+
+		static Dictionary<Object, Dictionary<FieldInfo, object>> Record(IEnumerable<Object> objects)
+		{
+			Dictionary<Object, Dictionary<FieldInfo, object>> step = new Dictionary<Object, Dictionary<FieldInfo, object>>(ReferenceEqualityComparer.Instance);
+			foreach (Object o in objects)
+				if (!step.ContainsKey(o))
+				{
+					step[o] = new Dictionary<FieldInfo, object>();
+					foreach (FieldInfo f in Fields(o)) step[o][f] = Cloner.CopyValue(f.GetValue(o), null, 0);
+				}
+			return step;
+		}
+
+		// What Unity serializes: the stand-in's own data, and the public or [SerializeField] fields of scripts.
+		static IEnumerable<FieldInfo> Fields(Object o)
+		{
+			Type stopAt = o is Component ? typeof(Component) : typeof(Object);
+			for (Type t = o.GetType(); t != stopAt; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false) || t.Assembly == typeof(Object).Assembly))
+						yield return f;
+		}
 	}
 
 	public static class DragAndDrop

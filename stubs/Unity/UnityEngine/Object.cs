@@ -213,7 +213,7 @@ namespace UnityEngine
 					if (!f.FieldType.IsValueType || f.FieldType.IsGenericType) f.SetValue(target, CopyValue(f.GetValue(target), map, 0));
 		}
 
-		static object CopyValue(object v, Dictionary<Object, Object> map, int depth)
+		internal static object CopyValue(object v, Dictionary<Object, Object> map, int depth)
 		{
 			if (v == null || v is string || v is Delegate || v is Type || depth > 7) return v;
 			Object o = v as Object;
