@@ -109,11 +109,12 @@ namespace GameDraw
 			}
 		}
 
-		// When not built: makes sure meshes[selectedMesh] exists (a copy of the current mesh is
-		// added for a new slot), shows it on the object and builds its topology.
+		// When not built, or when meshes[selectedMesh] is not the mesh in use: makes sure it exists
+		// (a copy of the current mesh is added for a new slot), shows it on the object and builds
+		// its topology.
 		public void CheckAndBuild(bool force = false)
 		{
-			if (built && !force) return;
+			if (built && !force && selectedMesh < meshes.Count && meshes[selectedMesh] == mesh) return;
 			if (meshes == null) meshes = new List<Mesh>();
 			if (meshes.Count == 0) meshes.Add(original);
 			Mesh shown = ShownMesh;

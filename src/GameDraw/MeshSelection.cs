@@ -83,13 +83,12 @@ namespace GameDraw
 			endY = position.y;
 		}
 
-		// Ends the drag at position and gives the four side planes of the box (rays run around
-		// its corners) as inward normals, or null when no box was drawn (a click). The lookup
+		// Ends the drag and gives the four side planes of the box (rays run around its corners) as
+		// inward normals, or null when no box was drawn (a click). The box is the one the caller
+		// has already sorted and cast the rays from, so position does not move its end. The lookup
 		// table is brought in step with the list, which may have been cleared since the drag began.
 		public void EndDrag(Vector2 position, out Vector3[] frustum, Ray[] rays)
 		{
-			endX = position.x;
-			endY = position.y;
 			dragging = false;
 			UpdateTables();
 			bool box = Mathf.Abs(endX - startX) >= 1f && Mathf.Abs(endY - startY) >= 1f;

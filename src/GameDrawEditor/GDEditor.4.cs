@@ -336,12 +336,13 @@ namespace GameDrawEditor
 						if (filter != null)
 						{
 							RenleDex.CompressionManager.LoadMesh(path, filter);
-							// The cached editing mesh is dropped so the imported geometry is read
-							// afresh, and it is marked unbuilt to force a rebuild.
+							// The cached editing mesh is dropped and marked unbuilt, and the rebuild
+							// takes the imported mesh as a new variant.
 							Controller._gdmesh = null;
 
 							Controller.GDMesh.isBuilt = false;
 							Controller.built = false;
+							Controller.CheckAndBuild(false);
 
 							UnityEditor.AssetDatabase.Refresh();
 

@@ -105,10 +105,9 @@ namespace GameDrawEditor{
 			// Edit Tab
 			else if(gui.mainSelectionNum==1){
 
-				// Editing and sculpting work on a copy, never on index 0. When only the original
-				// exists the selection is moved to 1, which assumes CheckAndBuild supplies that
-				// entry.
-				if(Controller.selectedMesh == 0 && Controller.meshes.Count == 1) Controller.selectedMesh = 1;
+				// Editing and sculpting work on a copy, never on index 0: the selection moves to 1,
+				// and CheckAndBuild supplies that entry when only the original exists.
+				if(Controller.selectedMesh == 0) Controller.selectedMesh = 1;
 				Controller.CheckAndBuild(false);
 				
 				if(Controller.built){
@@ -203,7 +202,7 @@ namespace GameDrawEditor{
 			}
 			// Sculpt Tab
 			else if(gui.mainSelectionNum==5){
-				if(Controller.selectedMesh == 0 && Controller.meshes.Count == 1) Controller.selectedMesh = 1;
+				if(Controller.selectedMesh == 0) Controller.selectedMesh = 1;
 				Controller.CheckAndBuild(false);
 					
 				if(	sculptRect.x>Screen.width || sculptRect.y>Screen.height || sculptRect.x+30<0 || sculptRect.y+30 < 0){
@@ -326,11 +325,12 @@ namespace GameDrawEditor{
 					filter = Controller.referencedFilter;
 					if(filter!=null){
 						RenleDex.CompressionManager.LoadMesh(path, filter);
-						// Clearing the cached GD mesh and built flags forces a rebuild from the
-						// freshly loaded mesh data on the next check.
+						// Clearing the cached GD mesh and built flags forces a rebuild: the check
+						// takes the freshly loaded mesh as a new variant and builds it.
 						Controller._gdmesh = null;
 						Controller.GDMesh.isBuilt = false;
 						Controller.built = false;
+						Controller.CheckAndBuild(false);
 						AssetDatabase.Refresh();
 					}
 				}

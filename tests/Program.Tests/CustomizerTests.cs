@@ -32,14 +32,14 @@ namespace Program.Tests
 		// Box-selects the top (or bottom) four corners and adds them as a part.
 		static string[] AddPart(string name, bool top)
 		{
-			return new[] { top ? "drag 320 220 480 265" : "drag 320 335 480 380", "set \"Part Name\" " + name, "press + Add New Part", "frame", "press Add", "frame" };
+			return new[] { top ? "drag 320 220 480 265" : "drag 320 335 480 380", "press + Add New Part", "frame", "set \"Part Name\" " + name, "press Add", "frame" };
 		}
 
 		// Moves the selection to y in the Edit Mesh sub-tab, then stores it as a state of the selected part.
 		static string[] AddState(string name, float y)
 		{
 			return new[] { "press Edit Mesh", "frame", "set Translate 0," + y.ToString(CultureInfo.InvariantCulture) + ",0", "frame 2",
-				"press Customizer", "frame", "set \"State Name\" " + name, "press + Add new State", "frame", "press Add", "frame 2" };
+				"press Customizer", "frame", "press + Add new State", "frame", "set \"State Name\" " + name, "press Add", "frame 2" };
 		}
 
 		static string Run(HostRun host, params IEnumerable<string>[] script)

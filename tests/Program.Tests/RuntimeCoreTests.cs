@@ -45,6 +45,23 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void BoxDraggedLeftOrUpSelectsWhatItCovers()
+		{
+			string output = Run("menu GameDraw/Modelling/Selection/Vertex", "drag 450 350 350 250", "dump", "drag 350 350 450 250", "dump");
+			Assert.Equal(2, output.Split("vertex vertices [0,1,2,3,4,5,6,7]").Length - 1);
+		}
+
+		[Fact]
+		public void EditAfterChoosingTheOriginalEditsTheCopy()
+		{
+			string output = Run("menu GameDraw/Modelling/Selection/Vertex", "click 426 274", "set Translate 0.5,1.5,-0.5", "frame 2",
+				"press Original Mesh", "frame", "press Edit your mesh", "frame", "click 374 326", "set Translate -0.5,-1.5,-0.5", "frame 2", "dump",
+				"press Original Mesh", "frame", "dump");
+			Assert.Contains("bounds (-0.5, -1.5, -0.5)..(0.5, 1.5, 0.5)", output);
+			Assert.Contains("bounds (-0.5, -0.5, -0.5)..(0.5, 0.5, 0.5)", output.Split("> press Original Mesh").Last());
+		}
+
+		[Fact]
 		public void MoveScaleRotateAndHandlesChangeEverySplitCopy()
 		{
 			string output = Run("menu GameDraw/Modelling/Selection/Triangle", "click 400 300", "click 390 310 shift",

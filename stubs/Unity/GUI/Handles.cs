@@ -22,13 +22,15 @@ namespace UnityEditor
 
 		// A handle is moved by the host with `set PositionHandle x,y,z` (likewise FreeMoveHandle, ScaleHandle, and
 		// RotationHandle as Euler angles): every handle of that kind returns that value in that frame's input or repaint
-		// pass (never in Layout, as in Unity), in the space it was given.
+		// pass (never in Layout, as in Unity), in the space it was given. Like a scripted field, it holds hotControl
+		// through the frames that go on setting it.
 		static T Scripted<T>(string name, T value)
 		{
-			GUIUtility.GetControlID(FocusType.Passive);
+			int id = GUIUtility.GetControlID(FocusType.Passive);
 			string set;
 			if (Event.current != null && Event.current.type == EventType.Layout) return value;
 			if (!HostScript.TryGetSet(name, out set)) return value;
+			GUIUtility.hotControl = HostScript.heldControl = id;
 			T r = (T)HostScript.Parse(set, typeof(T), value);
 			if (!r.Equals(value)) GUI.changed = true;
 			return r;

@@ -35,7 +35,7 @@ namespace UnityEditor
 			return Presses.Remove(name + "#" + n);
 		}
 
-		// A set holds for the whole frame (the field may be drawn for several events); EndFrame drops it once used.
+		// A set holds for the whole frame (the field may be drawn for several events); EndFrame drops it.
 		public static bool TryGetSet(string label, out string value)
 		{
 			value = null;
@@ -51,6 +51,7 @@ namespace UnityEditor
 		// The control a scripted set holds (see ControlInput.Field); a frame that sets nothing lets it go.
 		internal static int heldControl;
 
+		// A press or set that no control took in the frame after it was given is dropped, so it cannot act on a later one.
 		public static void EndFrame()
 		{
 			if (s_UsedSets.Count == 0 && heldControl != 0)
@@ -58,7 +59,10 @@ namespace UnityEditor
 				if (GUIUtility.hotControl == heldControl) GUIUtility.hotControl = 0;
 				heldControl = 0;
 			}
-			foreach (string label in s_UsedSets) Sets.Remove(label);
+			foreach (string label in Presses) Console.WriteLine("press " + label + ": no control took it; dropped");
+			Presses.Clear();
+			foreach (string label in Sets.Keys) if (!s_UsedSets.Contains(label)) Console.WriteLine("set " + label + ": no control took it; dropped");
+			Sets.Clear();
 			s_UsedSets.Clear();
 			s_Drawn.Clear();
 		}
