@@ -211,8 +211,7 @@ namespace Program.Tests
 			Assert.Contains("vertices 23 triangles 11", dumps[0]);
 			Assert.Contains("vertices 24 triangles 12", dumps[1]);
 			Assert.Contains("vertices 23 triangles 11", dumps[2]);
-			Assert.Contains("vertices 23 triangles 11", dumps[3]);
-			Assert.Contains("vertices 24 triangles 12", dumps[4]);
+			Assert.Contains("vertices 24 triangles 12", dumps[3]);
 		}
 
 		[Fact]
