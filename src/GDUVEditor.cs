@@ -2365,8 +2365,14 @@ public class GDUVEditor : EditorWindow {
 
 		#region MOTION
 		if(selectedTool>0){
-			if(inHover || holdDown){
+			// A move, rotate or scale starts only on a mouse-down inside the handle, with the scale
+			// factors back at 1.
+			if(inHover && currentEvent.type == EventType.MouseDown || holdDown){
 				if(currentEvent.type == EventType.MouseDown || currentEvent.type == EventType.MouseDrag){
+					if(!holdDown){
+						deltaX = 1;
+						deltaY = 1;
+					}
 					holdDown = true;
 					if(currentEvent.type == EventType.MouseDrag){
 						// offset is measured from the previous event's position, not from where
@@ -2396,8 +2402,6 @@ public class GDUVEditor : EditorWindow {
 					mouseEnd = currentEvent.mousePosition;
 				}
 			}else if(currentEvent.type == EventType.MouseDown && clickedInside && currentEvent.button == 0){
-				deltaX = 1;
-				deltaY = 1;
 				mouseStart = currentEvent.mousePosition;
 				mouseEnd = currentEvent.mousePosition;
 				RegisterUndoUV();
@@ -2700,10 +2704,10 @@ public class GDUVEditor : EditorWindow {
 			for(int i = 0; i < edges.Count; i++){
 				p1x = uVs[tris[edges[i]]].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2;
 				p1y = (1-uVs[tris[edges[i]]].y)*gridCanvas.height/2+gridCanvas.y;
-				// The second end is always read from key+1 here, including for edges with key%3 ==
-				// 2.
-				p2x = uVs[tris[edges[i]+1]].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2;
-				p2y = (1-uVs[tris[edges[i]+1]].y)*gridCanvas.height/2+gridCanvas.y;
+				// The second end wraps as in UpdatePosition: key+1, or key-2 when key%3 == 2.
+				int end = edges[i]%3==2 ? edges[i]-2 : edges[i]+1;
+				p2x = uVs[tris[end]].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2;
+				p2y = (1-uVs[tris[end]].y)*gridCanvas.height/2+gridCanvas.y;
 				if(!hasFirst){
 					oX = p1x;
 					eX = p1x;

@@ -285,9 +285,9 @@ namespace GameDrawEditor
                     EndWindows();
                     
 
-                    // rawType still reports the mouse event after a point window has used it, so
-                    // pressing on a point also clears the selection and starts a new box.
-                    if(Event.current.rawType == EventType.MouseDown)
+                    // A press that a point window has used is no longer a MouseDown, so it keeps
+                    // the selection and starts no box.
+                    if(Event.current.type == EventType.MouseDown)
                     {
                         selection.Clear();
                         this.startX = Event.current.mousePosition.x;
@@ -295,12 +295,12 @@ namespace GameDrawEditor
                         this.endY = this.startY;
                         this.endX = this.startX;
                     }
-                    if (Event.current.rawType == EventType.MouseDrag)
+                    if (Event.current.type == EventType.MouseDrag)
                     {
                         this.endX = Event.current.mousePosition.x;
                         this.endY = Event.current.mousePosition.y;
                     }
-                    if (Event.current.rawType == EventType.MouseUp)
+                    if (Event.current.type == EventType.MouseUp)
                     {
                         this.updateSelection();
                         // Zeroing the corners collapses the box to an empty rect so it stops being

@@ -228,6 +228,18 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void BetaUVEditorDragsAPressedSelectedPointWithTheSelection()
+		{
+			// Points 0 and 1 boxed, then point 1's window (480, 640) pressed and dragged 40 px right: both gain u 0.05.
+			HostRun host = RunQuad(new[] { "menu Window/UV Editor", "frame", "drag 100 650 600 700 window", "drag 482 642 522 642 window" }
+				.Concat(Save("d.asset")).ToArray());
+			Vector2[] uv = UVs(host, "d.asset");
+			Near(new Vector2(0.25f, 0.2f), uv[0]);
+			Near(new Vector2(0.65f, 0.2f), uv[1]);
+			Near(new Vector2(0.6f, 0.6f), uv[2]);
+		}
+
+		[Fact]
 		public void UnwrapLayoutStaysInUnitSquareWithoutOverlaps()
 		{
 			// A bumpy 6 x 6 grid of quads: 72 triangles of different shapes.

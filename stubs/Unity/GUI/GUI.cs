@@ -89,11 +89,19 @@ namespace UnityEngine
 
 		// As in Unity, windows take input before the rest of the GUI: a window met in a Layout pass is
 		// remembered, and for the next input event the host runs it first (RunWindowsFirst); in that
-		// event's own pass its call then does nothing.
+		// event's own pass its call then returns the rect it ended with. Whether windows ran is kept
+		// for the view's event they ran for, so another view's GUI (an editor window's) runs its own.
 		static readonly List<KeyValuePair<int, GUI.WindowFunction>> windows = new List<KeyValuePair<int, GUI.WindowFunction>>();
-		static bool windowsRun;
+		static readonly List<Rect> windowRects = new List<Rect>();
+		static Event windowsRunFor;
 
-		// A window is dragged by the host with `set "Window ID" x,y` (its new top-left corner).
+		// The window whose function runs (its rect is what DragWindow moves), and the one the mouse drags.
+		static int runningId;
+		static Rect running;
+		static int dragged = -1;
+
+		// A window is dragged by the host with `set "Window ID" x,y` (its new top-left corner), or by
+		// mouse events inside it when it calls DragWindow.
 		internal static Rect Window(int id, Rect rect, GUI.WindowFunction func)
 		{
 			string set;
@@ -103,25 +111,51 @@ namespace UnityEngine
 				rect = new Rect(p.x, p.y, rect.width, rect.height);
 			}
 			EventType type = Event.current == null ? EventType.Layout : Event.current.type;
-			if (type == EventType.Layout) windows.Add(new KeyValuePair<int, GUI.WindowFunction>(id, func));
-			else if (windowsRun) return rect;
-			Run(id, func);
-			return rect;
+			if (type == EventType.Layout)
+			{
+				windows.Add(new KeyValuePair<int, GUI.WindowFunction>(id, func));
+				windowRects.Add(rect);
+			}
+			else if (windowsRunFor == Event.current)
+			{
+				int i = windows.FindIndex(w => w.Key == id && w.Value == func);
+				return i < 0 ? rect : windowRects[i];
+			}
+			return Run(id, rect, func);
 		}
 
-		static void Run(int id, GUI.WindowFunction func)
+		static Rect Run(int id, Rect rect, GUI.WindowFunction func)
 		{
 			lastLabel = null;
+			runningId = id;
+			running = rect;
 			func(id);
 			lastLabel = null;
+			return running;
 		}
 
-		public static void ForgetWindows() { windows.Clear(); windowsRun = false; }
+		// As Unity's: a press inside the window takes the mouse, which then drags the window until
+		// it is released; each of these events is used.
+		internal static void DragWindow()
+		{
+			Event e = Event.current;
+			if (e.type == EventType.MouseDown && running.Contains(e.mousePosition)) dragged = runningId;
+			else if (dragged != runningId || (e.type != EventType.MouseDrag && e.type != EventType.MouseUp)) return;
+			if (e.type == EventType.MouseDrag)
+			{
+				running.x += e.delta.x;
+				running.y += e.delta.y;
+			}
+			if (e.type == EventType.MouseUp) dragged = -1;
+			e.Use();
+		}
+
+		public static void ForgetWindows() { windows.Clear(); windowRects.Clear(); windowsRunFor = null; }
 
 		public static void RunWindowsFirst()
 		{
-			foreach (var w in windows.ToArray()) Run(w.Key, w.Value);
-			windowsRun = windows.Count > 0;
+			for (int i = 0; i < windows.Count; i++) windowRects[i] = Run(windows[i].Key, windowRects[i], windows[i].Value);
+			windowsRunFor = windows.Count > 0 ? Event.current : null;
 		}
 	}
 
@@ -187,7 +221,7 @@ namespace UnityEngine
 
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return ControlInput.Window(id, clientRect, func); }
 
-		public static void DragWindow() {}
+		public static void DragWindow() { ControlInput.DragWindow(); }
 	}
 
 	public class GUILayout

@@ -176,7 +176,7 @@ namespace UnityEditor
 				if (!File.Exists(full)) { Forget(path); continue; }
 				DateTime t = File.GetLastWriteTimeUtc(full);
 				DateTime s;
-				if (!stamp.TryGetValue(path, out s) || s != t || (options & ImportAssetOptions.ForceUpdate) != 0)
+				if (!stamp.TryGetValue(path, out s) || s != t)
 				{
 					Reload(path);
 						}
