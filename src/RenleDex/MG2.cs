@@ -185,25 +185,21 @@ namespace RenleDex
 			return normals;
 		}
 
-		// An orthonormal frame (x, y, z axes in a 9-array) whose z axis is vertex i's smooth normal, or +Z if it has none.
+		// The frame (x, y, z axes in a 9-array) on vertex i's smooth normal n, or +Z if it has none:
+		// z = n, x = normalise(-n.y, n.x - n.z, n.y), y = n x x.
 		internal static double[] NormalFrame(float[] smooth, int i)
 		{
 			double zx = smooth[i * 3], zy = smooth[i * 3 + 1], zz = smooth[i * 3 + 2];
 			if (zx == 0.0 && zy == 0.0 && zz == 0.0)
 				zz = 1.0;
-			double hx = 0.0, hy = 0.0, hz = 1.0;
-			if (Math.Abs(zz) >= 0.9)
-			{
-				hx = 1.0; hz = 0.0;
-			}
-			double xx = hy * zz - hz * zy, xy = hz * zx - hx * zz, xz = hx * zy - hy * zx;
+			double xx = -zy, xy = zx - zz, xz = zy;
 			double len = Math.Sqrt(xx * xx + xy * xy + xz * xz);
 			xx /= len; xy /= len; xz /= len;
 			return new double[] { xx, xy, xz, zy * xz - zz * xy, zz * xx - zx * xz, zx * xy - zy * xx, zx, zy, zz };
 		}
 
 		// Magnitude in steps of precision; polar angle in steps of (pi/2)*precision; azimuth in
-		// 4*polar steps around the circle (none at the pole).
+		// 4 steps around the circle while polar is at most 4, else polar steps (none at the pole).
 		internal static void QuantiseNormal(float[] normals, int from, float[] smooth, int i, float precision, int[] output)
 		{
 			double nx = normals[from * 3], ny = normals[from * 3 + 1], nz = normals[from * 3 + 2];
@@ -221,7 +217,7 @@ namespace RenleDex
 			output[i * 3 + 1] = polar;
 			if (polar > 0)
 			{
-				double steps = 4.0 * polar;
+				double steps = polar <= 4 ? 4.0 : polar;
 				output[i * 3 + 2] = (int)(Math.Round((Math.Atan2(ly, lx) + Math.PI) * steps / (2.0 * Math.PI)) % steps);
 			}
 		}
@@ -230,7 +226,7 @@ namespace RenleDex
 		{
 			double mag = packed[i * 3] * (double)precision;
 			double polar = packed[i * 3 + 1] * (Math.PI * 0.5 * precision);
-			double azimuth = packed[i * 3 + 1] > 0 ? packed[i * 3 + 2] * (2.0 * Math.PI) / (4.0 * packed[i * 3 + 1]) - Math.PI : 0.0;
+			double azimuth = packed[i * 3 + 1] > 0 ? packed[i * 3 + 2] * (2.0 * Math.PI) / (packed[i * 3 + 1] <= 4 ? 4.0 : packed[i * 3 + 1]) - Math.PI : 0.0;
 			double lx = Math.Sin(polar) * Math.Cos(azimuth), ly = Math.Sin(polar) * Math.Sin(azimuth), lz = Math.Cos(polar);
 			double[] f = NormalFrame(smooth, i);
 			for (int a = 0; a < 3; a++)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using RenleDex;
@@ -66,6 +67,49 @@ namespace Program.Tests
 				Assert.InRange(Math.Abs(back.CtmUvMaps[0].Values[j * 2] - uvs[i * 2]), 0, AttributeData.STANDARD_PRECISION / 2 + 1e-6f);
 				Assert.InRange(Math.Abs(back.CtmUvMaps[0].Values[j * 2 + 1] - uvs[i * 2 + 1]), 0, AttributeData.STANDARD_PRECISION / 2 + 1e-6f);
 			}
+		}
+
+		[Fact]
+		public void Mg2NormalsOfASphereRoundTripAndABlockWrittenByTheFormatsRulesDecodes()
+		{
+			// A unit sphere (open at the poles, so that every vertex has a smooth normal) whose normals are its positions.
+			var v = new List<float>();
+			var tris = new List<int>();
+			for (int r = 0; r <= 12; r++)
+				for (int s = 0; s <= 16; s++)
+					v.AddRange(new[] { (float)(Math.Sin(Math.PI * (r + 0.5) / 13) * Math.Cos(Math.PI * s / 8)), (float)Math.Cos(Math.PI * (r + 0.5) / 13), (float)(Math.Sin(Math.PI * (r + 0.5) / 13) * Math.Sin(Math.PI * s / 8)) });
+			for (int r = 0; r < 12; r++)
+				for (int i = r * 17; i < r * 17 + 16; i++)
+					tris.AddRange(new[] { i, i + 1, i + 18, i, i + 18, i + 17 });
+			byte[] bytes = Write(new ExporterMesh(v.ToArray(), v.ToArray(), tris.ToArray(), new AttributeData[0], new AttributeData[0]));
+			CtmMesh back = Read(bytes);
+			float precision = back.NormalPresition;
+			Func<CtmMesh, int, Vector3> at = (m, k) => new Vector3(m.Vertices[k * 3], m.Vertices[k * 3 + 1], m.Vertices[k * 3 + 2]);
+			// Half a magnitude step, half a polar step and half an azimuth step (at most pi^2/2 steps of arc), and the position's error.
+			Action<CtmMesh> check = m => Assert.All(Enumerable.Range(0, (int)m.VertexCount), k => Assert.InRange((new Vector3(m.Normals[k * 3], m.Normals[k * 3 + 1], m.Normals[k * 3 + 2]) - at(m, k).normalized).magnitude,
+				0, precision * (0.5 + Math.PI / 4 + Math.PI * Math.PI / 2) + back.VertexPresition));
+			check(back);
+
+			// NORM by the format's rules: a frame on the smooth normal of the mesh as read, then magnitude, polar and azimuth steps.
+			var smooth = new Vector3[back.VertexCount];
+			for (int t = 0; t < back.Indices.Length; t += 3)
+				for (int k = 0; k < 3; k++)
+					smooth[back.Indices[t + k]] += Vector3.Cross(at(back, (int)back.Indices[t + 1]) - at(back, (int)back.Indices[t]), at(back, (int)back.Indices[t + 2]) - at(back, (int)back.Indices[t])).normalized;
+			int[] norm = new int[back.VertexCount * 3];
+			for (int k = 0; k < back.VertexCount; k++)
+			{
+				Vector3 n = smooth[k].normalized, x = new Vector3(-n.y, n.x - n.z, n.y).normalized, y = Vector3.Cross(n, x), q = at(back, k).normalized;
+				int polar = (int)Math.Round(Math.Acos(Math.Min(1f, Vector3.Dot(q, n))) / (precision * Math.PI / 2));
+				int steps = polar <= 4 ? 4 : polar;
+				norm[k * 3] = (int)Math.Round(1 / precision);
+				norm[k * 3 + 1] = polar;
+				norm[k * 3 + 2] = polar == 0 ? 0 : (int)Math.Round((Math.Atan2(Vector3.Dot(q, y), Vector3.Dot(q, x)) + Math.PI) * steps / (2 * Math.PI)) % steps;
+			}
+			var block = new MemoryStream();
+			new CtmOutputStream(block).writePackedInts(norm, (int)back.VertexCount, 3, false);
+			int tag = System.Text.Encoding.ASCII.GetString(bytes).IndexOf("NORM", StringComparison.Ordinal) + 4;
+			int end = tag + 9 + BitConverter.ToInt32(bytes, tag);
+			check(Read(bytes.Take(tag).Concat(block.ToArray()).Concat(bytes.Skip(end)).ToArray()));
 		}
 
 		[Fact]
