@@ -106,9 +106,11 @@ namespace GameDrawEditor
 				// The root has no per-part states to randomize, so it is refused here.
 				if(customizer.selected!=customizer.reference.root)
 				{
-				Randomize.Generate(controller.characterCustomizer.selected,controller);
-					customizer.reference.mesh.vertices = originalVerts;
+				Vector3[] verts = controller.mesh.vertices;
+				ResetPart(customizer.selected, controller, verts);
+				controller.mesh.vertices = verts;
 				Randomize.RandomizeSinglePartState(customizer.selected,controller);
+				Randomize.Generate(customizer.selected,controller);
 
 				controller.UpdateCollider();
 				}
@@ -242,6 +244,23 @@ namespace GameDrawEditor
 			}
 
 			return o;
+		}
+
+		/// <summary>
+		/// Puts the vertices of a part and of its sub-parts back to the base pose; the other parts keep their shapes.
+		/// </summary>
+		static void ResetPart(Part p, GDController controller, Vector3[] verts) {
+			foreach(int v in p.VERTEX_INDEXES)
+			{
+				GDMesh.Vertex vert = controller.GDMesh.vertices[v];
+				foreach(int k in controller.GDMesh.relatedVertices[vert.Traits.hashCode].buffer)
+				{
+					verts[k] = originalVerts[k];
+					vert.Traits.position = verts[k];
+				}
+			}
+			foreach(Part child in p.Child)
+				ResetPart(child, controller, verts);
 		}
 
 		public static void CheckCharacterData(GameDraw.GDController controller) {

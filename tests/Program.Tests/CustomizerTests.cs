@@ -104,13 +104,30 @@ namespace Program.Tests
 			Assert.Contains("Dialog: Warnning: You Must Specify none root Part", output);
 			string[] dumps = Dumps(output);
 			Assert.Equal(new[] { -3f, 2f }, Heights(dumps[0]));
-			// Randomize part: from the base pose, the part's state at a new value from 0 to 99.
+			// Randomize part: the part from the base pose to its state at a new value from 0 to 99; the other part keeps its shape.
 			float[] part = Heights(dumps[1]);
-			Assert.Equal(-1f, part[0]);
+			Assert.Equal(-3f, part[0]);
 			Assert.InRange(part[1], 1f, 2f);
 			float[] all = Heights(dumps[2]);
 			Assert.InRange(all[0], -3f, -1f);
 			Assert.InRange(all[1], 1f, 2f);
+		}
+
+		[Fact]
+		public void RandomizingAPartKeepsTheOtherPartsAsTheirSlidersShow()
+		{
+			// A column (the cube with its ends at y -1.2 and 1.2): Head with Tall and Lean, Legs with Long (at 60) and Step.
+			HostRun host = Host("column");
+			host.Write("Assets/column.obj", Regex.Replace(HostRun.CubeObj(2, "column"), @"(?m)^v (\S+) (-?)1 ", "v $1 ${2}1.2 "));
+			string[] dumps = Dumps(Run(host, Open("column"), AddPart("Head", true), AddState("Tall", 1.8f), AddState("Lean", 1.5f), new[] { "press Root", "frame" },
+				AddPart("Legs", false), AddState("Long", -2.2f), AddState("Step", -1.5f), new[] { "set Long 60", "frame 2",
+				"press Head", "frame", "press random-icon#2", "frame", "dump", "press random-icon", "frame", "dump" }));
+			float[] part = Heights(dumps[0]);
+			Assert.Equal(-1.8f, part[0]);
+			Assert.InRange(part[1], 1.2f, 1.8f);
+			float[] all = Heights(dumps[1]);
+			Assert.InRange(all[0], -2.2f, -1.2f);
+			Assert.InRange(all[1], 1.2f, 1.8f);
 		}
 
 		[Fact]
