@@ -109,6 +109,10 @@ namespace GameDrawEditor
 			{
 				MVertex u = queue[0];
 				queue.RemoveAt(0);
+				// A collapse beside v can make a cost stale (v gains neighbours); a cost that has risen goes back in.
+				float was = u.cost;
+				ComputeCost(u);
+				if (u.cost > was) { Insert(u); continue; }
 				Collapse(u, u.collapse);
 			}
 			preCalculateDone = true;
@@ -163,10 +167,12 @@ namespace GameDrawEditor
 			finalTriangles = t.ToArray();
 		}
 
-		Vector3 FaceNormal(int f)
+		// The normal of face f, with u moved onto v when they are given.
+		Vector3 FaceNormal(int f, MVertex u = null, MVertex v = null)
 		{
-			Vector3 a = verts[corners[f * 3]], b = verts[corners[f * 3 + 1]], c = verts[corners[f * 3 + 2]];
-			return Vector3.Cross(b - a, c - a).normalized;
+			Vector3[] p = new Vector3[3];
+			for (int k = 0; k < 3; k++) p[k] = u != null && vertexOf[corners[f * 3 + k]] == u ? v.position : verts[corners[f * 3 + k]];
+			return Vector3.Cross(p[1] - p[0], p[2] - p[0]).normalized;
 		}
 
 		bool HasVertex(int f, MVertex m)
@@ -187,11 +193,14 @@ namespace GameDrawEditor
 
 		// Melax's cost of moving u onto v: edge length times how far the faces around u turn from the faces
 		// on the edge. A border vertex leaving its border, or a seam vertex leaving its seam, counts as fully
-		// curved; along a border the bend of the border counts.
+		// curved; along a border the bend of the border counts. A collapse that turns a remaining face over (or
+		// flat), or that puts a third face on an edge (u and v share a neighbour off their edge), costs most.
 		float EdgeCost(MVertex u, MVertex v)
 		{
 			var sides = new List<int>();
 			foreach (int f in u.faces) if (HasVertex(f, v)) sides.Add(f);
+			foreach (int f in u.faces) if (!sides.Contains(f) && Vector3.Dot(FaceNormal(f, u, v), faceNormals[f]) <= 0f) return float.MaxValue;
+			foreach (MVertex o in u.neighbors) if (o != v && v.neighbors.Contains(o) && !sides.Exists(f => HasVertex(f, o))) return float.MaxValue;
 			float curvature = 0f;
 			foreach (int f in u.faces)
 			{

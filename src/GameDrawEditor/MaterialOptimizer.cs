@@ -132,17 +132,16 @@ namespace GameDrawEditor
             List<List<int>> allocations = new List<List<int>>();
 
             if(targetShaders == null || targetShaders.Count == 0) {
-            foreach (Material mat in materials) //arrange with shader
+            for (int sub = 0; sub < materials.Count; sub++) //arrange with shader
             {
+                Material mat = materials[sub];
                 if (!indexedShaders.Contains(mat.shader))
                 {
                     
                     indexedShaders.Add(mat.shader);
                     List<Material> temp = new List<Material>();
                     List<int> temp2 = new List<int>();
-                    // IndexOf returns the first occurrence, so a material repeated on several
-                    // submeshes maps each repeat to the first submesh's index.
-                    temp2.Add(materials.IndexOf(mat));
+                    temp2.Add(sub);
                     allocations.Add(temp2);
                     temp.Add(mat);
                     filteredMaterials.Add(temp);
@@ -151,13 +150,14 @@ namespace GameDrawEditor
                 {
                     int index =  indexedShaders.IndexOf(mat.shader);
                     filteredMaterials[index].Add(mat);
-                    allocations[index].Add(materials.IndexOf(mat));
+                    allocations[index].Add(sub);
                 }
             }
             }else
             {
-                foreach (Material mat in materials) //arrange with specific shader
+                for (int sub = 0; sub < materials.Count; sub++) //arrange with specific shader
                 {
+                   Material mat = materials[sub];
                    // Materials whose shader is not in the target list are skipped entirely and get
                    // no submesh in the result.
                    if (!indexedShaders.Contains(mat.shader) && targetShaders.Contains(mat.shader))
@@ -166,7 +166,7 @@ namespace GameDrawEditor
                     indexedShaders.Add(mat.shader);
                     List<Material> temp = new List<Material>();
                     List<int> temp2 = new List<int>();
-                    temp2.Add(materials.IndexOf(mat));
+                    temp2.Add(sub);
                     allocations.Add(temp2);
                     temp.Add(mat);
                     filteredMaterials.Add(temp);
@@ -175,7 +175,7 @@ namespace GameDrawEditor
                     {
                     int index =  indexedShaders.IndexOf(mat.shader);
                     filteredMaterials[index].Add(mat);
-                    allocations[index].Add(materials.IndexOf(mat));
+                    allocations[index].Add(sub);
                     }
                 }
             }
@@ -214,7 +214,7 @@ namespace GameDrawEditor
                                 info.offset = sMaterials[i].GetTextureOffset(s);
                                 // Records which original submesh uses this texture so PackTextures
                                 // can move that submesh's UVs into the matching atlas rectangle.
-                                info.submeshIndex = materials.IndexOf(sMaterials[i]);
+                                info.submeshIndex = allocations[j][i];
                                 texInfo.Add(info);
                                 allTextures.Add(s, texInfo);
                             }
@@ -226,7 +226,7 @@ namespace GameDrawEditor
                                 if( info.texture == null)info.texture = ColorToTexture(sMaterials[i].color, 128);
                                 info.tiling = sMaterials[i].GetTextureScale(s);
                                 info.offset = sMaterials[i].GetTextureOffset(s);
-                                info.submeshIndex = materials.IndexOf(sMaterials[i]);
+                                info.submeshIndex = allocations[j][i];
                                 allTextures[s].Add(info);
                             }
                         }

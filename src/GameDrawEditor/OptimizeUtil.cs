@@ -155,9 +155,9 @@ namespace GameDrawEditor {
 	            for (int i = 0; i < meshFilters.Count; i++) {
 	                // Each mesh is cloned, so the combine step never touches the source assets.
 	                combine[i].mesh = (Mesh)GameObject.Instantiate(meshFilters[i].sharedMesh);
-                    // The transforms are world matrices, so the result is in world space. The
-                    // target is then moved to the origin and its pivot is re-centered.
-                    combine[i].transform = meshFilters[i].transform.localToWorldMatrix;
+                    // The transforms take each mesh into the target's local space, so the result
+                    // stays where its sources were. The target's pivot is then re-centered.
+                    combine[i].transform = target.transform.worldToLocalMatrix * meshFilters[i].transform.localToWorldMatrix;
 	                meshFilters[i].gameObject.active = false;
 	            }
 
@@ -176,7 +176,6 @@ namespace GameDrawEditor {
 	            // The meshes are merged into one submesh, drawn with the first source's material.
 	            rend.sharedMaterials = mats.Count > 0 ? new Material[] { mats[0] } : mats.ToArray();
 	            target.gameObject.active = true;
-                target.transform.position = Vector3.zero;
                 PivotManager.CenterObjectPivot(target);
                 
 	        }

@@ -302,6 +302,8 @@ namespace Program.Tests
 			Assert.All(d.finalTriangles, i => Assert.InRange(i, 0, d.finalVertices.Length - 1));
 			for (int t = 0; t < d.finalTriangles.Length; t += 3)
 				Assert.Equal(3, d.finalTriangles.Skip(t).Take(3).Select(i => d.finalVertices[i]).Distinct().Count());
+			for (int t = 0; t < d.finalTriangles.Length; t += 3)
+				Assert.True(Vector3.Cross(d.finalVertices[d.finalTriangles[t + 1]] - d.finalVertices[d.finalTriangles[t]], d.finalVertices[d.finalTriangles[t + 2]] - d.finalVertices[d.finalTriangles[t]]).y > 0f, "face " + t / 3 + " turned over");
 			Assert.Equal(d.finalVertices.Length, d.finalNormals.Length);
 			Assert.Equal(d.finalVertices.Length, d.finalUVs.Length);
 			// The corners and the peak stay, so the bounds do too; the source mesh is untouched.
