@@ -4,8 +4,10 @@ using UnityEngine;
 
 namespace GameDraw
 {
-	// Character customizer data: a tree of named parts (sets of vertices), each with states
-	// (stored positions) that sliders blend towards.
+	/// <summary>
+	/// Character customizer data: a tree of named parts (sets of vertices), each with states
+	/// (stored positions) that sliders blend towards.
+	/// </summary>
 	[Serializable]
 	public class CharacterCustomizer
 	{
@@ -34,21 +36,17 @@ namespace GameDraw
 			PartName = name;
 			Description = description;
 			VERTEX_INDEXES = vertexIndexes;
-			Tags = new List<string>(tags ?? new string[0]);
+			Tags = new List<string>(tags);
 		}
 
-		public Part AddPart(string name, string description, int[] vertexIndexes, string[] tags)
+		public void AddPart(string name, string description, int[] vertexIndexes, string[] tags)
 		{
-			var part = new Part(name, description, vertexIndexes, tags);
-			Child.Add(part);
-			return part;
+			Child.Add(new Part(name, description, vertexIndexes, tags));
 		}
 
-		public State AddState(string name, string description, List<Vector3> positions, string[] tags = null)
+		public void AddState(string name, string description, List<Vector3> positions, string[] tags = null)
 		{
-			var state = new State(name, description, positions, tags);
-			PART_STATES.Add(state);
-			return state;
+			PART_STATES.Add(new State(name, description, positions, tags));
 		}
 	}
 
@@ -59,7 +57,9 @@ namespace GameDraw
 		public string Description;
 		public List<string> Tags;
 		public List<Vector3> VERTEX_VALUES;
-		// 0 is the base pose, 100 the stored positions.
+		/// <summary>
+		/// 0 is the base pose, 100 the stored positions.
+		/// </summary>
 		public float PartStateValue;
 
 		public State(string name, string description, List<Vector3> positions, string[] tags)

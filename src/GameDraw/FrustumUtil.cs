@@ -2,19 +2,22 @@ using UnityEngine;
 
 namespace GameDraw
 {
-	// Box selection: the four rays through the corners of the dragged box bound a pyramid;
-	// frustum holds the inward normals of its four sides, matching rays[i] to rays[i + 1].
+	/// <summary>
+	/// Box selection: the four rays through the corners of the dragged box bound a pyramid;
+	/// frustum holds the inward normals of its four sides, matching rays[i] to rays[i + 1].
+	/// </summary>
 	public static class FrustumUtil
 	{
 		public static Vector3[] frustum;
 		public static Ray[] rays;
 		public static Matrix4x4 localmatrix = Matrix4x4.identity;
 
-		// Moves rays and planes into the space that toLocal maps to, so mesh-space positions
-		// can be tested directly.
+		/// <summary>
+		/// Moves rays and planes into the space that toLocal maps to, so mesh-space positions
+		/// can be tested directly.
+		/// </summary>
 		public static void ApplyMatrix(Matrix4x4 toLocal, Matrix4x4 toWorld)
 		{
-			if (rays == null) return;
 			for (int i = 0; i < rays.Length; i++)
 			{
 				Vector3 origin = Transform(toLocal, rays[i].origin, 1f);
@@ -27,27 +30,28 @@ namespace GameDraw
 
 		public static bool PointInFrustum(GDMesh.Vertex v)
 		{
-			return v != null && Inside(v.Traits.pos);
+			return Inside(v.Traits.pos);
 		}
 
 		public static bool LineInFrustum(GDMesh.Edge e)
 		{
-			return e != null && Inside(e.Vertex0.Traits.pos) && Inside(e.Vertex1.Traits.pos);
+			return Inside(e.Vertex0.Traits.pos) && Inside(e.Vertex1.Traits.pos);
 		}
 
 		public static bool ElementInFrustum(GDMesh.Element element)
 		{
-			if (element == null || element.Faces.Count == 0) return false;
+			if (element.Faces.Count == 0) return false;
 			foreach (GDMesh.Face f in element.Faces)
 				foreach (GDMesh.Vertex v in f.Vertices)
 					if (!Inside(v.Traits.pos)) return false;
 			return true;
 		}
 
-		// A box of no width or height has zero normals and so holds nothing.
+		/// <summary>
+		/// A box of no width or height has zero normals and so holds nothing.
+		/// </summary>
 		static bool Inside(Vector3 p)
 		{
-			if (frustum == null || rays == null) return false;
 			for (int i = 0; i < 4; i++)
 				if (Vector3.Dot(frustum[i], p - rays[i].origin) <= 0f) return false;
 			return true;
@@ -56,7 +60,6 @@ namespace GameDraw
 		internal static Vector3[] SideNormals(Ray[] rays)
 		{
 			var normals = new Vector3[4];
-			if (rays == null || rays.Length < 4) return normals;
 			Vector3 center = Vector3.zero;
 			for (int i = 0; i < 4; i++) center += rays[i].origin + rays[i].direction;
 			center /= 4f;

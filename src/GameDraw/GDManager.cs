@@ -3,8 +3,10 @@ using UnityEngine;
 
 namespace GameDraw
 {
-	// The one hidden scene object ("GameDrawManager") that keeps a controller per edited object,
-	// holds the picking collider and the highlight to draw.
+	/// <summary>
+	/// The one hidden scene object ("GameDrawManager") that keeps a controller per edited object,
+	/// holds the picking collider and the highlight to draw.
+	/// </summary>
 	[ExecuteInEditMode]
 	public class GDManager : MonoBehaviour
 	{
@@ -31,7 +33,9 @@ namespace GameDraw
 			return manager != null ? manager : forceGetManager();
 		}
 
-		// Finds the manager in the scene, or makes it.
+		/// <summary>
+		/// Finds the manager in the scene, or makes it.
+		/// </summary>
 		public static GDManager forceGetManager()
 		{
 			manager = (GDManager)FindObjectOfType(typeof(GDManager));
@@ -45,7 +49,9 @@ namespace GameDraw
 			return manager;
 		}
 
-		// Finds or makes the controller of go; objects and controllers stay parallel.
+		/// <summary>
+		/// Finds or makes the controller of go; objects and controllers stay parallel.
+		/// </summary>
 		public GDController getController(GameObject go, bool rebuild)
 		{
 			int i = objects.IndexOf(go);
@@ -62,8 +68,10 @@ namespace GameDraw
 			return controllers[i];
 		}
 
-		// The same triangles in the same order (so triangle indices still name faces), each
-		// with its winding reversed.
+		/// <summary>
+		/// The same triangles in the same order (so triangle indices still name faces), each
+		/// with its winding reversed.
+		/// </summary>
 		public void buildFlippedMesh(Mesh mesh)
 		{
 			if (flippedMesh == null) flippedMesh = new Mesh();

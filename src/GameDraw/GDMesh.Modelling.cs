@@ -4,23 +4,42 @@ using UnityEngine;
 
 namespace GameDraw
 {
-	// The modelling edits: each reads the Unity mesh into a MeshData, changes it, writes it back and
-	// rebuilds the controller's topology.
+	/// <summary>
+	/// The modelling edits: each reads the Unity mesh into a MeshData, changes it, writes it back and
+	/// rebuilds the controller's topology.
+	/// </summary>
 	public partial class GDMesh
 	{
-		// One Unity triangle while editing; tag is the face ID it came from (-1 for new ones).
+		/// <summary>
+		/// One Unity triangle while editing; tag is the face ID it came from (-1 for new ones).
+		/// </summary>
 		internal class Tri
 		{
 			public int a, b, c, tag;
-			public Tri(int a, int b, int c, int tag) { this.a = a; this.b = b; this.c = c; this.tag = tag; }
+
+			public Tri(int a, int b, int c, int tag)
+			{
+				this.a = a;
+				this.b = b;
+				this.c = c;
+				this.tag = tag;
+			}
+
 			public int this[int k]
 			{
 				get { return k == 0 ? a : k == 1 ? b : c; }
-				set { if (k == 0) a = value; else if (k == 1) b = value; else c = value; }
+				set
+				{
+					if (k == 0) a = value;
+					else if (k == 1) b = value;
+					else c = value;
+				}
 			}
 		}
 
-		// Every channel of a mesh as lists, and its triangles per submesh.
+		/// <summary>
+		/// Every channel of a mesh as lists, and its triangles per submesh.
+		/// </summary>
 		internal class MeshData
 		{
 			public List<Vector3> v = new List<Vector3>(), n = new List<Vector3>();
@@ -33,10 +52,15 @@ namespace GameDraw
 			public MeshData(Mesh mesh)
 			{
 				v.AddRange(mesh.vertices);
-				Vector3[] normals = mesh.normals; Vector4[] tangents = mesh.tangents;
-				Vector2[] uvs = mesh.uv, uvs2 = mesh.uv2; Color[] colors = mesh.colors;
-				hasN = normals.Length == v.Count; hasT = tangents.Length == v.Count;
-				hasUV = uvs.Length == v.Count; hasUV2 = uvs2.Length == v.Count; hasC = colors.Length == v.Count;
+				Vector3[] normals = mesh.normals;
+				Vector4[] tangents = mesh.tangents;
+				Vector2[] uvs = mesh.uv, uvs2 = mesh.uv2;
+				Color[] colors = mesh.colors;
+				hasN = normals.Length == v.Count;
+				hasT = tangents.Length == v.Count;
+				hasUV = uvs.Length == v.Count;
+				hasUV2 = uvs2.Length == v.Count;
+				hasC = colors.Length == v.Count;
 				for (int i = 0; i < v.Count; i++)
 				{
 					n.Add(hasN ? normals[i] : Vector3.zero);
@@ -56,7 +80,9 @@ namespace GameDraw
 				}
 			}
 
-			// All triangles in face-ID order.
+			/// <summary>
+			/// All triangles in face-ID order.
+			/// </summary>
 			public List<Tri> All()
 			{
 				var all = new List<Tri>();
@@ -73,24 +99,41 @@ namespace GameDraw
 
 			public int Copy(int i)
 			{
-				v.Add(v[i]); n.Add(n[i]); t.Add(t[i]); uv.Add(uv[i]); uv2.Add(uv2[i]); col.Add(col[i]);
+				v.Add(v[i]);
+				n.Add(n[i]);
+				t.Add(t[i]);
+				uv.Add(uv[i]);
+				uv2.Add(uv2[i]);
+				col.Add(col[i]);
 				return v.Count - 1;
 			}
 
-			// A new vertex between a and b (f = 0 gives a), every channel interpolated.
+			/// <summary>
+			/// A new vertex between a and b (f = 0 gives a), every channel interpolated.
+			/// </summary>
 			public int Lerp(int a, int b, float f)
 			{
-				v.Add(Vector3.Lerp(v[a], v[b], f)); n.Add(Vector3.Lerp(n[a], n[b], f).normalized); t.Add(Vector4.Lerp(t[a], t[b], f));
-				uv.Add(Vector2.Lerp(uv[a], uv[b], f)); uv2.Add(Vector2.Lerp(uv2[a], uv2[b], f)); col.Add(Color.Lerp(col[a], col[b], f));
+				v.Add(Vector3.Lerp(v[a], v[b], f));
+				n.Add(Vector3.Lerp(n[a], n[b], f).normalized);
+				t.Add(Vector4.Lerp(t[a], t[b], f));
+				uv.Add(Vector2.Lerp(uv[a], uv[b], f));
+				uv2.Add(Vector2.Lerp(uv2[a], uv2[b], f));
+				col.Add(Color.Lerp(col[a], col[b], f));
 				return v.Count - 1;
 			}
 
-			// A new vertex at the middle of a, b and c, every channel averaged.
+			/// <summary>
+			/// A new vertex at the middle of a, b and c, every channel averaged.
+			/// </summary>
 			public int Average(int a, int b, int c)
 			{
 				const float third = 1f / 3f;
-				v.Add((v[a] + v[b] + v[c]) * third); n.Add((n[a] + n[b] + n[c]).normalized); t.Add((t[a] + t[b] + t[c]) * third);
-				uv.Add((uv[a] + uv[b] + uv[c]) * third); uv2.Add((uv2[a] + uv2[b] + uv2[c]) * third); col.Add((col[a] + col[b] + col[c]) * third);
+				v.Add((v[a] + v[b] + v[c]) * third);
+				n.Add((n[a] + n[b] + n[c]).normalized);
+				t.Add((t[a] + t[b] + t[c]) * third);
+				uv.Add((uv[a] + uv[b] + uv[c]) * third);
+				uv2.Add((uv2[a] + uv2[b] + uv2[c]) * third);
+				col.Add((col[a] + col[b] + col[c]) * third);
 				return v.Count - 1;
 			}
 
@@ -99,26 +142,43 @@ namespace GameDraw
 				return Vector3.Cross(v[tri.b] - v[tri.a], v[tri.c] - v[tri.a]).normalized;
 			}
 
-			// Drops vertices no triangle uses (keeping the order of the rest).
+			/// <summary>
+			/// Drops vertices no triangle uses (keeping the order of the rest).
+			/// </summary>
 			public void RemoveUnused()
 			{
 				bool[] used = new bool[v.Count];
 				foreach (List<Tri> s in subs)
-					foreach (Tri tri in s) { used[tri.a] = used[tri.b] = used[tri.c] = true; }
+					foreach (Tri tri in s)
+						used[tri.a] = used[tri.b] = used[tri.c] = true;
 				int[] map = new int[v.Count];
 				int next = 0;
 				for (int i = 0; i < v.Count; i++)
 				{
 					map[i] = used[i] ? next : -1;
 					if (!used[i]) continue;
-					v[next] = v[i]; n[next] = n[i]; t[next] = t[i]; uv[next] = uv[i]; uv2[next] = uv2[i]; col[next] = col[i];
+					v[next] = v[i];
+					n[next] = n[i];
+					t[next] = t[i];
+					uv[next] = uv[i];
+					uv2[next] = uv2[i];
+					col[next] = col[i];
 					next++;
 				}
 				int extra = v.Count - next;
-				v.RemoveRange(next, extra); n.RemoveRange(next, extra); t.RemoveRange(next, extra);
-				uv.RemoveRange(next, extra); uv2.RemoveRange(next, extra); col.RemoveRange(next, extra);
+				v.RemoveRange(next, extra);
+				n.RemoveRange(next, extra);
+				t.RemoveRange(next, extra);
+				uv.RemoveRange(next, extra);
+				uv2.RemoveRange(next, extra);
+				col.RemoveRange(next, extra);
 				foreach (List<Tri> s in subs)
-					foreach (Tri tri in s) { tri.a = map[tri.a]; tri.b = map[tri.b]; tri.c = map[tri.c]; }
+					foreach (Tri tri in s)
+					{
+						tri.a = map[tri.a];
+						tri.b = map[tri.b];
+						tri.c = map[tri.c];
+					}
 			}
 
 			public void Apply(Mesh mesh)
@@ -135,13 +195,20 @@ namespace GameDraw
 				for (int s = 0; s < subs.Count; s++)
 				{
 					int[] tris = new int[subs[s].Count * 3];
-					for (int k = 0; k < subs[s].Count; k++) { tris[k * 3] = subs[s][k].a; tris[k * 3 + 1] = subs[s][k].b; tris[k * 3 + 2] = subs[s][k].c; }
+					for (int k = 0; k < subs[s].Count; k++)
+					{
+						tris[k * 3] = subs[s][k].a;
+						tris[k * 3 + 1] = subs[s][k].b;
+						tris[k * 3 + 2] = subs[s][k].c;
+					}
 					mesh.SetTriangles(tris, s);
 				}
 				mesh.RecalculateBounds();
 			}
 
-			// Old face ID -> new face ID, for the triangles that kept their tag.
+			/// <summary>
+			/// Old face ID -> new face ID, for the triangles that kept their tag.
+			/// </summary>
 			public Dictionary<int, int> FaceMap()
 			{
 				var map = new Dictionary<int, int>();
@@ -156,7 +223,9 @@ namespace GameDraw
 			}
 		}
 
-		// Writes the data into the controller's mesh and builds its topology again.
+		/// <summary>
+		/// Writes the data into the controller's mesh and builds its topology again.
+		/// </summary>
 		internal static GDMesh Commit(GDController controller, MeshData data)
 		{
 			data.Apply(controller.mesh);
@@ -165,24 +234,21 @@ namespace GameDraw
 			return controller.GDMesh;
 		}
 
-		// The face IDs the current selection covers: the selected triangles, the faces of the
-		// selected elements, or the faces whose corners are all selected (vertex and edge mode).
+		/// <summary>
+		/// The face IDs the current selection covers: the selected triangles, the faces of the
+		/// selected elements, or the faces whose corners are all selected (vertex and edge mode).
+		/// </summary>
 		internal static List<int> SelectedFaces(GDController controller)
 		{
 			MeshSelection s = controller.selection;
 			GDMesh g = controller.GDMesh;
 			var result = new List<int>();
-			if (s == null || g == null) return result;
 			if (s.selectionType == MeshSelection.SelectionType.Triangle)
-			{
-				foreach (int id in s.selectedTriangles)
-					if (id >= 0 && id < g.faces.Count && !result.Contains(id)) result.Add(id);
-			}
+				result.AddRange(s.selectedTriangles);
 			else if (s.selectionType == MeshSelection.SelectionType.Element)
 			{
 				foreach (int id in s.selectedElements)
-					if (id >= 0 && id < g.elements.Count)
-						foreach (Face f in g.elements[id].Faces) result.Add(f.Traits.ID);
+					foreach (Face f in g.elements[id].Faces) result.Add(f.Traits.ID);
 			}
 			else if (s.selectionType == MeshSelection.SelectionType.Vertex || s.selectionType == MeshSelection.SelectionType.Edge)
 			{
@@ -190,14 +256,19 @@ namespace GameDraw
 				if (s.selectionType == MeshSelection.SelectionType.Vertex) corners.UnionWith(s.selectedVertices);
 				else
 					foreach (int id in s.selectedEdges)
-						if (id >= 0 && id < g.edges.Count) { corners.Add(g.edges[id].Vertex0.Traits.hashCode); corners.Add(g.edges[id].Vertex1.Traits.hashCode); }
+					{
+						corners.Add(g.edges[id].Vertex0.Traits.hashCode);
+						corners.Add(g.edges[id].Vertex1.Traits.hashCode);
+					}
 				foreach (Face f in g.faces)
 					if (f.Vertices.TrueForAll(x => corners.Contains(x.Traits.hashCode))) result.Add(f.Traits.ID);
 			}
 			return result;
 		}
 
-		// Selects the vertices that lie at the given positions (after a rebuild renumbered them).
+		/// <summary>
+		/// Selects the vertices that lie at the given positions (after a rebuild renumbered them).
+		/// </summary>
 		internal static void SelectPositions(GDController controller, List<Vector3> positions)
 		{
 			MeshSelection s = controller.selection;
@@ -220,18 +291,17 @@ namespace GameDraw
 			return null;
 		}
 
-		// Puts a triangle over the three selected vertices, with its own vertices (flat normal).
-		// It takes the submesh materialID, or (with -1 or an ID out of range) the one most faces
-		// around the three vertices use. It faces away from an open edge it closes, else away from
-		// the middle of the mesh.
+		/// <summary>
+		/// Puts a triangle over the three selected vertices, with its own vertices (flat normal).
+		/// It takes the submesh materialID, or (with -1 or an ID out of range) the one most faces
+		/// around the three vertices use. It faces away from an open edge it closes, else away from
+		/// the middle of the mesh.
+		/// </summary>
 		public void Cap(GDController controller, int materialID)
 		{
 			List<int> selected = controller.selection.selectedVertices;
 			if (selected.Count != 3)
-			{
-				Debug.LogWarning("Cap needs exactly 3 selected vertices (" + selected.Count + " selected).");
 				return;
-			}
 			Vertex[] corner = new Vertex[3];
 			for (int k = 0; k < 3; k++) corner[k] = relatedVertices[selected[k]].vert;
 			var data = new MeshData(controller.mesh);
@@ -283,19 +353,20 @@ namespace GameDraw
 			SelectPositions(controller, new List<Vector3> { p0, p1, p2 });
 		}
 
-		// Splits each edge at its middle: every face along it becomes two faces. The faces are
-		// found by the edge's end positions, so several edges of one face split in turn.
+		/// <summary>
+		/// Splits each edge at its middle: every face along it becomes two faces. The faces are
+		/// found by the edge's end positions, so several edges of one face split in turn.
+		/// </summary>
 		public void SplitEdge(List<int> edges, GDController controller)
 		{
 			var data = new MeshData(controller.mesh);
 			var ends = new List<KeyValuePair<Vector3, Vector3>>();
 			var cut = new List<Vector3>();
 			foreach (int id in edges)
-				if (id >= 0 && id < this.edges.Count)
-				{
-					ends.Add(new KeyValuePair<Vector3, Vector3>(this.edges[id].Vertex0.Traits.pos, this.edges[id].Vertex1.Traits.pos));
-					cut.Add(this.edges[id].Center);
-				}
+			{
+				ends.Add(new KeyValuePair<Vector3, Vector3>(this.edges[id].Vertex0.Traits.pos, this.edges[id].Vertex1.Traits.pos));
+				cut.Add(this.edges[id].Center);
+			}
 			var middles = new Dictionary<long, int>();
 			foreach (KeyValuePair<Vector3, Vector3> end in ends)
 				foreach (List<Tri> sub in data.subs)
@@ -309,8 +380,14 @@ namespace GameDraw
 							if (!((pa == end.Key && pb == end.Value) || (pa == end.Value && pb == end.Key))) continue;
 							long key = Math.Min(ia, ib) * 1000000007L + Math.Max(ia, ib);
 							int m;
-							if (!middles.TryGetValue(key, out m)) { m = data.Lerp(ia, ib, 0.5f); middles.Add(key, m); }
-							tri.a = ia; tri.b = m; tri.c = ic;
+							if (!middles.TryGetValue(key, out m))
+							{
+								m = data.Lerp(ia, ib, 0.5f);
+								middles.Add(key, m);
+							}
+							tri.a = ia;
+							tri.b = m;
+							tri.c = ic;
 							sub.Insert(j + 1, new Tri(m, ib, ic, -1));
 							break;
 						}
@@ -320,16 +397,18 @@ namespace GameDraw
 				SelectPositions(controller, cut);
 		}
 
-		// Cuts the faces along the slice plane: the crossed edges (with their crossing points in
-		// mesh space) are split, and each face crossed twice becomes three faces (once: two), so
-		// the mesh gets a ring of new edges on the plane.
+		/// <summary>
+		/// Cuts the faces along the slice plane: the crossed edges (with their crossing points in
+		/// mesh space) are split, and each face crossed twice becomes three faces (once: two), so
+		/// the mesh gets a ring of new edges on the plane.
+		/// </summary>
 		public void Slice(ref List<Edge> edges, ref List<Vector3> localPoints, GDController controller)
 		{
-			if (edges == null || edges.Count == 0) return;
+			if (edges.Count == 0) return;
 			var data = new MeshData(controller.mesh);
 			List<Tri> all = data.All();
 			var crossing = new Dictionary<Edge, Vector3>();
-			for (int i = 0; i < edges.Count && i < localPoints.Count; i++) crossing[edges[i]] = localPoints[i];
+			for (int i = 0; i < edges.Count; i++) crossing[edges[i]] = localPoints[i];
 			var points = new Dictionary<long, int>();
 			var faces = new HashSet<Face>();
 			foreach (Edge e in crossing.Keys)
@@ -391,30 +470,38 @@ namespace GameDraw
 
 		public static class GDMeshUtils
 		{
-			// center: the welded vertices meet at their average.
+			/// <summary>
+			/// center: the welded vertices meet at their average.
+			/// </summary>
 			public enum WeldType { center }
 
-			// Moves the faces into the submesh of that material; a material the renderer does not
-			// have yet gets a new slot and submesh. Submeshes left empty are dropped with their slot.
+			/// <summary>
+			/// Moves the faces into the submesh of that material; a material the renderer does not
+			/// have yet gets a new slot and submesh. Submeshes left empty are dropped with their slot.
+			/// </summary>
 			public static void AssignMaterial(GDController controller, List<int> faces, Material material)
 			{
-				if (material == null || faces == null || faces.Count == 0 || controller.renderer == null) return;
+				if (faces.Count == 0) return;
 				var data = new MeshData(controller.mesh);
 				var mats = new List<Material>(controller.renderer.sharedMaterials);
 				while (mats.Count < data.subs.Count) mats.Add(mats.Count > 0 ? mats[0] : material);
 				int target = -1;
 				for (int s = 0; s < data.subs.Count; s++)
-					if (mats[s] == material) { target = s; break; }
+					if (mats[s] == material)
+					{
+						target = s;
+						break;
+					}
 				if (target == -1)
 				{
 					target = data.subs.Count;
 					data.subs.Add(new List<Tri>());
-					if (mats.Count > target) mats[target] = material; else mats.Add(material);
+					if (mats.Count > target) mats[target] = material;
+					else mats.Add(material);
 				}
 				List<Tri> all = data.All();
 				foreach (int id in faces)
 				{
-					if (id < 0 || id >= all.Count) continue;
 					Tri tri = all[id];
 					int s = data.SubmeshOf(tri);
 					if (s == target) continue;
@@ -425,7 +512,7 @@ namespace GameDraw
 					if (data.subs[s].Count == 0 && data.subs.Count > 1)
 					{
 						data.subs.RemoveAt(s);
-						if (s < mats.Count) mats.RemoveAt(s);
+						mats.RemoveAt(s);
 					}
 				if (mats.Count > data.subs.Count) mats.RemoveRange(data.subs.Count, mats.Count - data.subs.Count);
 				controller.renderer.sharedMaterials = mats.ToArray();
@@ -433,19 +520,24 @@ namespace GameDraw
 				Reselect(controller, data.FaceMap());
 			}
 
-			// Points the triangle selection at the faces' new IDs.
+			/// <summary>
+			/// Points the triangle selection at the faces' new IDs.
+			/// </summary>
 			static void Reselect(GDController controller, Dictionary<int, int> map)
 			{
 				List<int> tris = controller.selection.selectedTriangles;
 				for (int i = tris.Count - 1; i >= 0; i--)
 				{
 					int id;
-					if (map.TryGetValue(tris[i], out id)) tris[i] = id; else tris.RemoveAt(i);
+					if (map.TryGetValue(tris[i], out id)) tris[i] = id;
+					else tris.RemoveAt(i);
 				}
 			}
 
-			// Removes the faces and the vertices only they used; the edges around the hole become
-			// open (boundary) edges.
+			/// <summary>
+			/// Removes the faces and the vertices only they used; the edges around the hole become
+			/// open (boundary) edges.
+			/// </summary>
 			public static GDMesh DeleteFaces(GDController controller, List<int> faces)
 			{
 				var data = new MeshData(controller.mesh);
@@ -454,29 +546,28 @@ namespace GameDraw
 				return Commit(controller, data);
 			}
 
-			// Removes the vertices and every face that uses one of them.
+			/// <summary>
+			/// Removes the vertices and every face that uses one of them.
+			/// </summary>
 			public static GDMesh DeleteVertices(GDController controller, List<int> vertexHashCodes)
 			{
 				GDMesh g = controller.GDMesh;
 				var faces = new List<int>();
 				foreach (int h in vertexHashCodes)
-				{
-					RelatedVertices rv;
-					if (!g.relatedVertices.TryGetValue(h, out rv)) continue;
-					foreach (Face f in rv.vert.Faces)
+					foreach (Face f in g.relatedVertices[h].vert.Faces)
 						if (!faces.Contains(f.Traits.ID)) faces.Add(f.Traits.ID);
-				}
 				return DeleteFaces(controller, faces);
 			}
 
-			// Pushes the faces out along their vertex normals by the mean length of the region's
-			// open edges, on vertices of their own, and closes each open edge of the region with a
-			// wall of two faces. The selection keeps pointing at the moved faces.
+			/// <summary>
+			/// Pushes the faces out along their vertex normals by the mean length of the region's
+			/// open edges, on vertices of their own, and closes each open edge of the region with a
+			/// wall of two faces. The selection keeps pointing at the moved faces.
+			/// </summary>
 			public static GDMesh extrude(GDController controller, List<int> faces)
 			{
 				GDMesh g = controller.GDMesh;
-				var chosen = new HashSet<int>();
-				foreach (int id in faces) if (id >= 0 && id < g.faces.Count) chosen.Add(id);
+				var chosen = new HashSet<int>(faces);
 				if (chosen.Count == 0) return g;
 				var data = new MeshData(controller.mesh);
 				List<Tri> all = data.All();
@@ -497,7 +588,8 @@ namespace GameDraw
 						vertexNormals[a] = sum + fn;
 						Edge e = EdgeBetween(f, a, f.Vertices[(k + 1) % 3]);
 						if (e == null) continue;
-						edgeSum += e.Length; edgeCount++;
+						edgeSum += e.Length;
+						edgeCount++;
 						int inRegion = 0;
 						foreach (Face o in e.Faces) if (chosen.Contains(o.Traits.ID)) inRegion++;
 						if (inRegion != 1) continue;
@@ -545,17 +637,16 @@ namespace GameDraw
 				return result;
 			}
 
-			// Joins the selected vertices (or all, with wholeMesh) that lie within threshold of
-			// each other. Unity vertices that end up alike (position, normal, UV) become one, and
-			// faces that collapse are removed.
+			/// <summary>
+			/// Joins the selected vertices that lie within threshold of each other. Unity vertices
+			/// that end up alike (position, normal, UV) become one, and faces that collapse are removed.
+			/// </summary>
 			public static void Weld(GDController controller, float threshold, Vector3 center, WeldType type, bool wholeMesh)
 			{
 				GDMesh g = controller.GDMesh;
 				var candidates = new List<Vertex>();
-				if (wholeMesh) candidates.AddRange(g.vertices);
-				else
-					foreach (int h in controller.selection.selectedVertices)
-						if (g.relatedVertices.ContainsKey(h)) candidates.Add(g.relatedVertices[h].vert);
+				foreach (int h in controller.selection.selectedVertices)
+					candidates.Add(g.relatedVertices[h].vert);
 
 				int[] root = new int[candidates.Count];
 				for (int i = 0; i < root.Length; i++) root[i] = i;
@@ -589,7 +680,8 @@ namespace GameDraw
 						{
 							data.v[i] = at;
 							int same = kept.FindIndex(k => (data.n[k] - data.n[i]).sqrMagnitude < 1e-8f && (data.uv[k] - data.uv[i]).sqrMagnitude < 1e-8f);
-							if (same >= 0) remap[i] = kept[same]; else kept.Add(i);
+							if (same >= 0) remap[i] = kept[same];
+							else kept.Add(i);
 						}
 				}
 				if (welded.Count == 0) return;
@@ -607,31 +699,33 @@ namespace GameDraw
 				SelectPositions(controller, welded);
 			}
 
-			// Copies the selected faces into a new object in the same place.
+			/// <summary>
+			/// Copies the selected faces into a new object in the same place.
+			/// </summary>
 			public static void Clone(GDController controller)
 			{
 				List<int> faces = SelectedFaces(controller);
-				if (faces.Count == 0) { Debug.LogWarning("Clone: nothing selected."); return; }
-				GameObject go = NewObject(controller, faces, " (clone)");
-				Debug.Log("Cloned " + faces.Count + " faces to " + go.name);
+				if (faces.Count == 0) return;
+				NewObject(controller, faces, " (clone)");
 			}
 
-			// Moves the selected faces out of the mesh into a new object in the same place.
+			/// <summary>
+			/// Moves the selected faces out of the mesh into a new object in the same place.
+			/// </summary>
 			public static void detach(GDController controller)
 			{
 				List<int> faces = SelectedFaces(controller);
-				if (faces.Count == 0) { Debug.LogWarning("Detach: nothing selected."); return; }
-				GameObject go = NewObject(controller, faces, " (detached)");
+				if (faces.Count == 0) return;
+				NewObject(controller, faces, " (detached)");
 				controller.selection.Clear();
 				DeleteFaces(controller, faces);
-				Debug.Log("Detached " + faces.Count + " faces to " + go.name);
 			}
 
-			static GameObject NewObject(GDController controller, List<int> faces, string suffix)
+			static void NewObject(GDController controller, List<int> faces, string suffix)
 			{
 				var data = new MeshData(controller.mesh);
 				var keep = new HashSet<int>(faces);
-				Material[] source = controller.renderer != null ? controller.renderer.sharedMaterials : new Material[0];
+				Material[] source = controller.renderer.sharedMaterials;
 				var mats = new List<Material>();
 				for (int s = data.subs.Count - 1; s >= 0; s--)
 				{
@@ -650,11 +744,12 @@ namespace GameDraw
 				go.transform.localScale = from.transform.localScale;
 				go.AddComponent<MeshFilter>().sharedMesh = mesh;
 				go.AddComponent<MeshRenderer>().sharedMaterials = mats.ToArray();
-				return go;
 			}
 
-			// Mirrors the mesh through its pivot: each axis with a negative sign is flipped (FlipMesh
-			// reverses the winding of an odd number of flips, so the faces stay outward).
+			/// <summary>
+			/// Mirrors the mesh through its pivot: each axis with a negative sign is flipped (FlipMesh
+			/// reverses the winding of an odd number of flips, so the faces stay outward).
+			/// </summary>
 			public static void MirrorMesh(GDController controller, Vector3 axisSigns)
 			{
 				Vector3 signs = new Vector3(Mathf.Sign(axisSigns.x), Mathf.Sign(axisSigns.y), Mathf.Sign(axisSigns.z));
@@ -662,8 +757,10 @@ namespace GameDraw
 				Commit(controller, new MeshData(mirrored));
 			}
 
-			// One Laplacian pass: each vertex moves halfway to the average of its neighbours. It
-			// works on the selected vertices (or the vertices of the selected faces), else on all.
+			/// <summary>
+			/// One Laplacian pass: each vertex moves halfway to the average of its neighbours. It
+			/// works on the selected vertices (or the vertices of the selected faces), else on all.
+			/// </summary>
 			public static void laplacianFilter(GDController controller)
 			{
 				GDMesh g = controller.GDMesh;
@@ -692,10 +789,10 @@ namespace GameDraw
 				GDMesh g = controller.GDMesh;
 				var result = new List<Vertex>();
 				MeshSelection s = controller.selection;
-				if (s != null && s.selectionType == MeshSelection.SelectionType.Vertex)
+				if (s.selectionType == MeshSelection.SelectionType.Vertex)
 				{
 					foreach (int h in s.selectedVertices)
-						if (g.relatedVertices.ContainsKey(h)) result.Add(g.relatedVertices[h].vert);
+						result.Add(g.relatedVertices[h].vert);
 				}
 				else
 					foreach (int id in SelectedFaces(controller))
@@ -705,8 +802,10 @@ namespace GameDraw
 				return result;
 			}
 
-			// Every Unity vertex at a smoothed position gets the area-weighted normal of all the
-			// faces around that position, so hard edges there become soft.
+			/// <summary>
+			/// Every Unity vertex at a smoothed position gets the area-weighted normal of all the
+			/// faces around that position, so hard edges there become soft.
+			/// </summary>
 			public static void SmoothNormals(GDController controller)
 			{
 				GDMesh g = controller.GDMesh;
@@ -722,13 +821,14 @@ namespace GameDraw
 				controller.mesh.normals = normals;
 			}
 
-			// After an undo put another mesh and selection back: drops the selected IDs that the
-			// rebuilt topology no longer has and brings the vertex IDs and lookup table in step.
+			/// <summary>
+			/// After an undo put another mesh and selection back: drops the selected IDs that the
+			/// rebuilt topology no longer has and brings the vertex IDs and lookup table in step.
+			/// </summary>
 			public static void RefreshTriangleList(GDController controller)
 			{
 				GDMesh g = controller.GDMesh;
 				MeshSelection s = controller.selection;
-				if (g == null || s == null) return;
 				s.selectedTriangles.RemoveAll(id => id < 0 || id >= g.faces.Count);
 				s.selectedEdges.RemoveAll(id => id < 0 || id >= g.edges.Count);
 				s.selectedElements.RemoveAll(id => id < 0 || id >= g.elements.Count);

@@ -5,9 +5,11 @@ using UnityEngine;
 
 namespace GameDraw
 {
-	// Topology of one mesh: one Vertex per distinct position, one Face per Unity triangle (in
-	// mesh.triangles order, so a face index is a RaycastHit.triangleIndex), one Edge per pair of
-	// joined positions and one Element per submesh.
+	/// <summary>
+	/// Topology of one mesh: one Vertex per distinct position, one Face per Unity triangle (in
+	/// mesh.triangles order, so a face index is a RaycastHit.triangleIndex), one Edge per pair of
+	/// joined positions and one Element per submesh.
+	/// </summary>
 	[Serializable]
 	public partial class GDMesh
 	{
@@ -35,15 +37,7 @@ namespace GameDraw
 			public List<Edge> Edges = new List<Edge>();
 			public List<Face> Faces = new List<Face>();
 
-			public bool OnBoundary
-			{
-				get
-				{
-					foreach (Edge e in Edges)
-						if (e.isBoundary) return true;
-					return false;
-				}
-			}
+			public bool OnBoundary { get { return Edges.Exists(e => e.isBoundary); } }
 		}
 
 		[Serializable]
@@ -55,19 +49,11 @@ namespace GameDraw
 			public Element Element;
 			public int quadMatch = -1;
 
-			public List<Vertex> vertices { get { return Vertices; } set { Vertices = value; } }
-			public List<Edge> edges { get { return Edges; } set { Edges = value; } }
-			public Element element { get { return Element; } set { Element = value; } }
+			public List<Vertex> vertices { get { return Vertices; } }
+			public List<Edge> edges { get { return Edges; } }
+			public Element element { get { return Element; } }
 
-			public bool OnBoundary
-			{
-				get
-				{
-					foreach (Edge e in Edges)
-						if (e.isBoundary) return true;
-					return false;
-				}
-			}
+			public bool OnBoundary { get { return Edges.Exists(e => e.isBoundary); } }
 
 			public Vector3 Center
 			{
@@ -75,16 +61,18 @@ namespace GameDraw
 				{
 					Vector3 c = Vector3.zero;
 					foreach (Vertex v in Vertices) c += v.Traits.pos;
-					return Vertices.Count > 0 ? c / Vertices.Count : c;
+					return c / Vertices.Count;
 				}
 			}
 
 			public Edge GetEdge(int i)
 			{
-				return i >= 0 && i < Edges.Count ? Edges[i] : null;
+				return Edges[i];
 			}
 
-			// The edge whose segment passes closest to a point in mesh space.
+			/// <summary>
+			/// The edge whose segment passes closest to a point in mesh space.
+			/// </summary>
 			public Edge NearestEdge(Vector3 point)
 			{
 				Edge best = null;
@@ -103,7 +91,7 @@ namespace GameDraw
 
 			internal Vector3 Normal
 			{
-				get { return Vertices.Count < 3 ? Vector3.zero : Vector3.Cross(Vertices[1].Traits.pos - Vertices[0].Traits.pos, Vertices[2].Traits.pos - Vertices[0].Traits.pos).normalized; }
+				get { return Vector3.Cross(Vertices[1].Traits.pos - Vertices[0].Traits.pos, Vertices[2].Traits.pos - Vertices[0].Traits.pos).normalized; }
 			}
 		}
 
@@ -125,10 +113,12 @@ namespace GameDraw
 		{
 			public int Index;
 			public List<Face> Faces = new List<Face>();
-			public List<Face> faces { get { return Faces; } set { Faces = value; } }
+			public List<Face> faces { get { return Faces; } }
 		}
 
-		// Every Unity vertex index at one position; [0] is the one the Vertex was made from.
+		/// <summary>
+		/// Every Unity vertex index at one position; [0] is the one the Vertex was made from.
+		/// </summary>
 		[Serializable]
 		public class RelatedVertices : IEnumerable<int>
 		{
@@ -137,9 +127,7 @@ namespace GameDraw
 
 			public RelatedVertices(Vertex v) { vert = v; }
 
-			public Vertex Vertex { get { return vert; } set { vert = value; } }
 			public int this[int i] { get { return buffer[i]; } }
-			public int Count { get { return buffer.Count; } }
 			public IEnumerator<int> GetEnumerator() { return buffer.GetEnumerator(); }
 			IEnumerator IEnumerable.GetEnumerator() { return buffer.GetEnumerator(); }
 		}
@@ -151,39 +139,33 @@ namespace GameDraw
 		public Dictionary<int, RelatedVertices> relatedVertices = new Dictionary<int, RelatedVertices>();
 		public bool isBuilt;
 
-		public List<Face> Faces { get { return faces; } set { faces = value; } }
-		public List<Edge> Edges { get { return edges; } set { edges = value; } }
-		public List<Element> Elements { get { return elements; } set { elements = value; } }
-
-		public GDMesh() { }
-
-		public GDMesh(Mesh mesh)
-		{
-			Build(mesh);
-		}
+		public List<Face> Faces { get { return faces; } }
+		public List<Edge> Edges { get { return edges; } }
+		public List<Element> Elements { get { return elements; } }
 
 		public void Build(Mesh mesh)
 		{
-			vertices.Clear(); faces.Clear(); edges.Clear(); elements.Clear(); relatedVertices.Clear();
-			isBuilt = false;
-			if (mesh == null) return;
+			vertices.Clear();
+			faces.Clear();
+			edges.Clear();
+			elements.Clear();
+			relatedVertices.Clear();
 
 			// Vertices: exact positions are merged. hashCode and ID are both the place in vertices, which the
 			// editor code indexes with selected IDs; relatedVertices[hashCode] holds the Unity indices.
 			Vector3[] positions = mesh.vertices;
 			Vertex[] byIndex = new Vertex[positions.Length];
-			var byPosition = new Dictionary<(float, float, float), Vertex>();
+			var byPosition = new Dictionary<Vector3, Vertex>();
 			for (int i = 0; i < positions.Length; i++)
 			{
-				var key = (positions[i].x, positions[i].y, positions[i].z);
 				Vertex v;
-				if (!byPosition.TryGetValue(key, out v))
+				if (!byPosition.TryGetValue(positions[i], out v))
 				{
 					v = new Vertex();
 					v.Traits.ID = vertices.Count;
 					v.Traits.hashCode = vertices.Count;
 					v.Traits.pos = positions[i];
-					byPosition.Add(key, v);
+					byPosition.Add(positions[i], v);
 					vertices.Add(v);
 					relatedVertices.Add(v.Traits.hashCode, new RelatedVertices(v));
 				}
@@ -192,7 +174,7 @@ namespace GameDraw
 			}
 
 			// Faces and elements: submeshes in order, as Unity numbers triangles.
-			var edgeMap = new Dictionary<(int, int), Edge>();
+			var edgeMap = new Dictionary<long, Edge>();
 			for (int s = 0; s < mesh.subMeshCount; s++)
 			{
 				var element = new Element();
@@ -214,7 +196,7 @@ namespace GameDraw
 					{
 						Vertex a = face.Vertices[k], b = face.Vertices[(k + 1) % 3];
 						if (a == b) continue;
-						var key = a.Traits.hashCode < b.Traits.hashCode ? (a.Traits.hashCode, b.Traits.hashCode) : (b.Traits.hashCode, a.Traits.hashCode);
+						long key = (long)Math.Min(a.Traits.hashCode, b.Traits.hashCode) * vertices.Count + Math.Max(a.Traits.hashCode, b.Traits.hashCode);
 						Edge e;
 						if (!edgeMap.TryGetValue(key, out e))
 						{
@@ -224,8 +206,10 @@ namespace GameDraw
 							e.Index = edges.Count;
 							edgeMap.Add(key, e);
 							edges.Add(e);
-							a.Edges.Add(e); b.Edges.Add(e);
-							a.Neighbours.Add(b); b.Neighbours.Add(a);
+							a.Edges.Add(e);
+							b.Edges.Add(e);
+							a.Neighbours.Add(b);
+							b.Neighbours.Add(a);
 						}
 						if (!e.Faces.Contains(face)) e.Faces.Add(face);
 						if (!face.Edges.Contains(e)) face.Edges.Add(e);
@@ -238,8 +222,10 @@ namespace GameDraw
 			isBuilt = true;
 		}
 
-		// Two triangles of one element make a quad when they lie in one plane and their shared
-		// edge is the longest edge of both (the diagonal).
+		/// <summary>
+		/// Two triangles of one element make a quad when they lie in one plane and their shared
+		/// edge is the longest edge of both (the diagonal).
+		/// </summary>
 		void PairQuads()
 		{
 			foreach (Face f in faces)

@@ -3,7 +3,9 @@ using UnityEngine;
 
 namespace GameDraw
 {
-	// Shared lookups: Shaders["name"] finds a shader once and keeps it.
+	/// <summary>
+	/// Shared lookups: Shaders["name"] finds a shader once and keeps it.
+	/// </summary>
 	public static class GPools
 	{
 		public static readonly ShaderPool Shaders = new ShaderPool();

@@ -3,19 +3,29 @@ using UnityEngine;
 
 namespace GameDraw
 {
-	// The panel settings of one controller.
+	/// <summary>
+	/// The panel settings of one controller.
+	/// </summary>
 	[Serializable]
 	public class GUIBuffer
 	{
-		// Tabs: 0 General, 1 Edit, 2 Optimize, 3 UV, 4 Create, 5 Sculpt, 6 Warehouse, 7 Boolean.
+		/// <summary>
+		/// Tabs: 0 General, 1 Edit, 2 Optimize, 3 UV, 4 Create, 5 Sculpt, 6 Warehouse, 7 Boolean.
+		/// </summary>
 		public int mainSelectionNum;
-		// Edit page: 0 mesh editing, 1 customizer.
+		/// <summary>
+		/// Edit page: 0 mesh editing, 1 customizer.
+		/// </summary>
 		public int editSelectionNum;
 		public string[] editSelection = new string[] { "Edit Mesh", "Customizer" };
-		// Create page: 0 primitives, 1 buildings, 2 utilities.
+		/// <summary>
+		/// Create page: 0 primitives, 1 buildings, 2 utilities.
+		/// </summary>
 		public int createSelectionNum;
 		public string[] createSelection = new string[] { "Primitives", "Buildings", "Utilities" };
-		// Sub-object mode, in MeshSelection.SelectionType order.
+		/// <summary>
+		/// Sub-object mode, in MeshSelection.SelectionType order.
+		/// </summary>
 		public int selectionNum;
 
 		public bool useMaterialID;

@@ -5,21 +5,26 @@ using UnityEngine;
 
 namespace GameDraw
 {
-	// Outline triangulation (through Poly2Tri) and vertex splitting.
+	/// <summary>
+	/// Outline triangulation (through Poly2Tri) and vertex splitting.
+	/// </summary>
 	public static partial class MeshUtil
 	{
-		// Triangulates a closed outline of Vector2 (or Vector3 x,y) points lying in the XZ plane at the
-		// given height: vertex i is point i at (x, height, y). The faces look up (+Y), or down when flip
-		// is set; twoSided adds the reversed copy of every triangle on the same vertices.
+		/// <summary>
+		/// Triangulates a closed outline of Vector2 (or Vector3 x,y) points lying in the XZ plane at the
+		/// given height: vertex i is point i at (x, height, y). The faces look up (+Y), or down when flip
+		/// is set; twoSided adds the reversed copy of every triangle on the same vertices.
+		/// </summary>
 		public static void Triangulate(ArrayList points, ref Mesh mesh, bool flip, bool twoSided = false, float height = 0f)
 		{
 			TriangulateWithHoles(points, null, ref mesh, flip, twoSided, height);
 		}
 
-		// As Triangulate; the hole outlines follow the outer one in the vertex list, in order.
+		/// <summary>
+		/// As Triangulate; the hole outlines follow the outer one in the vertex list, in order.
+		/// </summary>
 		public static void TriangulateWithHoles(ArrayList points, List<ArrayList> holes, ref Mesh mesh, bool flip, bool twoSided, float height = 0f)
 		{
-			if (mesh == null) mesh = new Mesh();
 			List<Vector2> all = new List<Vector2>();
 			Dictionary<TriangulationPoint, int> index = new Dictionary<TriangulationPoint, int>();
 			Polygon poly = new Polygon(Outline(points, all, index));
@@ -68,11 +73,12 @@ namespace GameDraw
 			mesh.RecalculateBounds();
 		}
 
-		// Reads an outline into the shared point list; a repeated closing point is dropped.
+		/// <summary>
+		/// Reads an outline into the shared point list; a repeated closing point is dropped.
+		/// </summary>
 		static List<PolygonPoint> Outline(ArrayList points, List<Vector2> all, Dictionary<TriangulationPoint, int> index)
 		{
 			List<PolygonPoint> outline = new List<PolygonPoint>();
-			if (points == null) return outline;
 			int n = points.Count;
 			if (n > 1 && ToVector2(points[0]) == ToVector2(points[n - 1])) n--;
 			for (int i = 0; i < n; i++)
@@ -88,7 +94,11 @@ namespace GameDraw
 
 		static Vector2 ToVector2(object o)
 		{
-			if (o is Vector3) { Vector3 v = (Vector3)o; return new Vector2(v.x, v.y); }
+			if (o is Vector3)
+			{
+				Vector3 v = (Vector3)o;
+				return new Vector2(v.x, v.y);
+			}
 			return (Vector2)o;
 		}
 
@@ -96,12 +106,18 @@ namespace GameDraw
 		{
 			if (pts.Count == 0) return new Rect(0, 0, 0, 0);
 			Vector2 min = pts[0], max = pts[0];
-			foreach (Vector2 p in pts) { min = Vector2.Min(min, p); max = Vector2.Max(max, p); }
+			foreach (Vector2 p in pts)
+			{
+				min = Vector2.Min(min, p);
+				max = Vector2.Max(max, p);
+			}
 			return new Rect(min.x, min.y, max.x - min.x, max.y - min.y);
 		}
 
-		// Gives every triangle corner its own vertex (copying each channel that has one entry per
-		// vertex), so faces can take their own normals and UVs. Submeshes keep their triangles in order.
+		/// <summary>
+		/// Gives every triangle corner its own vertex (copying each channel that has one entry per
+		/// vertex), so faces can take their own normals and UVs. Submeshes keep their triangles in order.
+		/// </summary>
 		public static void MakeVerticesUnique(ref Mesh mesh)
 		{
 			Vector3[] v = mesh.vertices;
@@ -114,7 +130,11 @@ namespace GameDraw
 			int subCount = mesh.subMeshCount;
 			int[][] subs = new int[subCount][];
 			int total = 0;
-			for (int s = 0; s < subCount; s++) { subs[s] = mesh.GetTriangles(s); total += subs[s].Length; }
+			for (int s = 0; s < subCount; s++)
+			{
+				subs[s] = mesh.GetTriangles(s);
+				total += subs[s].Length;
+			}
 
 			Vector3[] nv = new Vector3[total];
 			Vector3[] nn = nrm.Length == n ? new Vector3[total] : null;

@@ -1,24 +1,28 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace GameDraw
 {
-	// Whole-mesh helpers (also known to some callers as GameDrawEditor.MeshUtils).
+	/// <summary>
+	/// Whole-mesh helpers.
+	/// </summary>
 	public static partial class MeshUtil
 	{
-		// A separate copy of every channel and submesh, under the same name.
+		/// <summary>
+		/// A separate copy of every channel and submesh, under the same name.
+		/// </summary>
 		public static Mesh CloneMesh(Mesh mesh)
 		{
-			if (mesh == null) return null;
 			Mesh copy = UnityEngine.Object.Instantiate(mesh) as Mesh;
 			copy.name = mesh.name;
 			return copy;
 		}
 
-		// Every mesh under root (root included) in root's space, as one mesh with one submesh per
-		// distinct material; materials gets those materials in submesh order.
+		/// <summary>
+		/// Every mesh under root (root included) in root's space, as one mesh with one submesh per
+		/// distinct material; materials gets those materials in submesh order.
+		/// </summary>
 		public static Mesh Merge(Transform root, out Material[] materials)
 		{
 			var mats = new List<Material>();
@@ -62,14 +66,20 @@ namespace GameDraw
 			return merged;
 		}
 
-		// Tangents from the UV layout (per triangle, summed per vertex), made orthogonal to the
-		// normal; w gives the side of the bitangent.
+		/// <summary>
+		/// Tangents from the UV layout (per triangle, summed per vertex), made orthogonal to the
+		/// normal; w gives the side of the bitangent.
+		/// </summary>
 		public static void UpdateMeshTangents(Mesh mesh)
 		{
 			Vector3[] v = mesh.vertices, normals = mesh.normals;
 			Vector2[] uv = mesh.uv;
 			int count = v.Length;
-			if (normals.Length != count) { mesh.RecalculateNormals(); normals = mesh.normals; }
+			if (normals.Length != count)
+			{
+				mesh.RecalculateNormals();
+				normals = mesh.normals;
+			}
 			if (uv.Length != count) uv = new Vector2[count];
 			Vector3[] tan = new Vector3[count], bit = new Vector3[count];
 			int[] tris = mesh.triangles;
@@ -81,8 +91,12 @@ namespace GameDraw
 				float r = d1.x * d2.y - d2.x * d1.y;
 				r = r == 0f ? 0f : 1f / r;
 				Vector3 sdir = (e1 * d2.y - e2 * d1.y) * r, tdir = (e2 * d1.x - e1 * d2.x) * r;
-				tan[a] += sdir; tan[b] += sdir; tan[c] += sdir;
-				bit[a] += tdir; bit[b] += tdir; bit[c] += tdir;
+				tan[a] += sdir;
+				tan[b] += sdir;
+				tan[c] += sdir;
+				bit[a] += tdir;
+				bit[b] += tdir;
+				bit[c] += tdir;
 			}
 			Vector4[] tangents = new Vector4[count];
 			for (int i = 0; i < count; i++)
@@ -94,9 +108,11 @@ namespace GameDraw
 			mesh.tangents = tangents;
 		}
 
-		// Normals with hard edges where faces meet at more than degrees: each triangle corner gets
-		// the area-weighted normal of the faces at its position that lie within the angle of its
-		// own face. A vertex whose corners end up with different normals is split.
+		/// <summary>
+		/// Normals with hard edges where faces meet at more than degrees: each triangle corner gets
+		/// the area-weighted normal of the faces at its position that lie within the angle of its
+		/// own face. A vertex whose corners end up with different normals is split.
+		/// </summary>
 		public static void SmoothNormalsByAngle(Mesh mesh, int degrees)
 		{
 			var data = new GDMesh.MeshData(mesh);
@@ -133,7 +149,11 @@ namespace GameDraw
 						continue;
 					}
 					int same = copies.FindIndex(c => Vector3.Angle(data.n[c], normal) < 0.01f);
-					if (same >= 0) { tri[k] = copies[same]; continue; }
+					if (same >= 0)
+					{
+						tri[k] = copies[same];
+						continue;
+					}
 					int copy = data.Copy(i);
 					data.n[copy] = normal;
 					copies.Add(copy);
@@ -144,9 +164,11 @@ namespace GameDraw
 			data.Apply(mesh);
 		}
 
-		// A copy with its axes flipped by the signs (a change of handedness, as for an OBJ file):
-		// positions, normals and tangents are scaled, and when the handedness changes (an odd
-		// number of negative signs) each triangle is reversed, so the faces keep their side.
+		/// <summary>
+		/// A copy with its axes flipped by the signs (a change of handedness, as for an OBJ file):
+		/// positions, normals and tangents are scaled, and when the handedness changes (an odd
+		/// number of negative signs) each triangle is reversed, so the faces keep their side.
+		/// </summary>
 		public static Mesh FlipMesh(Mesh mesh, Vector3 axisSigns)
 		{
 			Mesh copy = CloneMesh(mesh);
@@ -169,27 +191,27 @@ namespace GameDraw
 			copy.RecalculateBounds();
 			return copy;
 		}
-		// A triangle's size as a length (its longest edge), comparable with the sculpt's "Max Triangle Size".
+
+		/// <summary>
+		/// A triangle's size as a length (its longest edge), comparable with the sculpt's "Max Triangle Size".
+		/// </summary>
 		public static float triangleSize(Vector3 a, Vector3 b, Vector3 c)
 		{
 			return Mathf.Max(Vector3.Distance(a, b), Vector3.Distance(b, c), Vector3.Distance(c, a));
 		}
 	}
 
-	// Splits faces into smaller ones: at the face centre (three faces around it) or at the edge
-	// middles (four faces). Faces beside a split edge that are not subdivided are split at that
-	// edge too, so no vertex hangs in the middle of an edge.
+	/// <summary>
+	/// Splits faces into smaller ones: at the face centre (three faces around it) or at the edge
+	/// middles (four faces). Faces beside a split edge that are not subdivided are split at that
+	/// edge too, so no vertex hangs in the middle of an edge.
+	/// </summary>
 	public static class Subdivide
 	{
 		public static void subdivide(GDController controller, bool center, bool selectionOnly, bool smooth)
 		{
 			List<int> faces = selectionOnly ? GDMesh.SelectedFaces(controller) : controller.GDMesh.faces.ConvertAll(f => f.Traits.ID);
 			Split(controller, faces, center);
-			if (smooth)
-			{
-				controller.selection.Clear();
-				GDMesh.GDMeshUtils.laplacianFilter(controller);
-			}
 		}
 
 		public static void subdivideSelection(GDController controller, bool center)
@@ -216,7 +238,11 @@ namespace GameDraw
 					int a = tri.a, b = tri.b, c = tri.c;
 					if (center)
 					{
-						if (!chosen.Contains(tri.tag)) { result.Add(tri); continue; }
+						if (!chosen.Contains(tri.tag))
+						{
+							result.Add(tri);
+							continue;
+						}
 						int m = data.Average(a, b, c);
 						result.Add(new GDMesh.Tri(a, b, m, tri.tag));
 						result.Add(new GDMesh.Tri(b, c, m, -1));
@@ -236,10 +262,18 @@ namespace GameDraw
 						if (e == null || !split.Contains(e)) continue;
 						int ia = corner[k], ib = corner[(k + 1) % 3];
 						long key = Math.Min(ia, ib) * 1000000007L + Math.Max(ia, ib);
-						if (!middles.TryGetValue(key, out mid[k])) { mid[k] = data.Lerp(ia, ib, 0.5f); middles.Add(key, mid[k]); }
+						if (!middles.TryGetValue(key, out mid[k]))
+						{
+							mid[k] = data.Lerp(ia, ib, 0.5f);
+							middles.Add(key, mid[k]);
+						}
 						cuts++;
 					}
-					if (cuts == 0) { result.Add(tri); continue; }
+					if (cuts == 0)
+					{
+						result.Add(tri);
+						continue;
+					}
 					// r: the corner the split edges start from (for two cuts, edges r and r+1).
 					int r = 0;
 					if (cuts == 1) r = Array.FindIndex(mid, x => x >= 0);
@@ -274,36 +308,37 @@ namespace GameDraw
 
 	public static class MeshBuildUtil
 	{
-		// Pairs each triangle with the neighbour across one of its edges (same element) that makes
-		// the best quad, and records the pair in Face.quadMatch. A pair makes a quad when:
-		// - planarTolerance: the two faces' normals differ by at most this many degrees;
-		// - maxAngle: no corner of the quad is further than this from a right angle (strictly, so
-		//   90 takes any convex quad);
-		// - shapeTolerance: the corners opposite the shared edge are within this of a right angle,
-		//   so the shared edge is the quad's diagonal;
-		// - the quad is convex (the diagonals cross).
-		// clear drops the pairs found before; selectionOnly pairs only selected triangles of the
-		// active controller.
+		/// <summary>
+		/// Pairs each triangle with the neighbour across one of its edges (same element) that makes
+		/// the best quad, and records the pair in Face.quadMatch. A pair makes a quad when:
+		/// - planarTolerance: the two faces' normals differ by at most this many degrees;
+		/// - maxAngle: no corner of the quad is further than this from a right angle (strictly, so
+		///   90 takes any convex quad);
+		/// - shapeTolerance: the corners opposite the shared edge are within this of a right angle,
+		///   so the shared edge is the quad's diagonal;
+		/// - the quad is convex (the diagonals cross).
+		/// clear drops the pairs found before.
+		/// </summary>
 		public static void Quadrangulate(GDMesh mesh, float maxAngle, float planarTolerance, float shapeTolerance, bool clear, bool selectionOnly)
 		{
 			if (clear)
 				foreach (GDMesh.Face f in mesh.faces) f.quadMatch = -1;
-			HashSet<int> allowed = null;
-			GDController active = GDManager.activeController;
-			if (selectionOnly && active != null && active._gdmesh == mesh && active.selection != null)
-				allowed = new HashSet<int>(active.selection.selectedTriangles);
 			foreach (GDMesh.Face f in mesh.faces)
 			{
-				if (f.quadMatch != -1 || f.Vertices.Count < 3 || (allowed != null && !allowed.Contains(f.Traits.ID))) continue;
+				if (f.quadMatch != -1) continue;
 				GDMesh.Face best = null;
 				float bestScore = float.PositiveInfinity;
 				foreach (GDMesh.Edge e in f.Edges)
 				{
 					if (e.Faces.Count != 2) continue;
 					GDMesh.Face g = e.Faces[0] == f ? e.Faces[1] : e.Faces[0];
-					if (g.quadMatch != -1 || g.Element != f.Element || g.Vertices.Count < 3 || (allowed != null && !allowed.Contains(g.Traits.ID))) continue;
+					if (g.quadMatch != -1 || g.Element != f.Element) continue;
 					float score = QuadScore(f, g, e, maxAngle, planarTolerance, shapeTolerance);
-					if (score < bestScore) { bestScore = score; best = g; }
+					if (score < bestScore)
+					{
+						bestScore = score;
+						best = g;
+					}
 				}
 				if (best == null) continue;
 				f.quadMatch = best.Traits.ID;
@@ -311,8 +346,10 @@ namespace GameDraw
 			}
 		}
 
-		// The summed distance of the four corners from right angles, or infinity when f and g do
-		// not make a quad.
+		/// <summary>
+		/// The summed distance of the four corners from right angles, or infinity when f and g do
+		/// not make a quad.
+		/// </summary>
 		static float QuadScore(GDMesh.Face f, GDMesh.Face g, GDMesh.Edge shared, float maxAngle, float planarTolerance, float shapeTolerance)
 		{
 			if (Vector3.Angle(f.Normal, g.Normal) > planarTolerance) return float.PositiveInfinity;

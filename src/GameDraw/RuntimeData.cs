@@ -4,7 +4,9 @@ using UnityEngine;
 
 namespace GameDraw
 {
-	// The decimation session of one controller.
+	/// <summary>
+	/// The decimation session of one controller.
+	/// </summary>
 	[Serializable]
 	public class DecimatedMeshBuffer
 	{
@@ -18,10 +20,14 @@ namespace GameDraw
 		public bool isCalculated;
 	}
 
-	// The image slots of a TraceLayer.
+	/// <summary>
+	/// The image slots of a TraceLayer.
+	/// </summary>
 	public enum TraceSides { Front, Side, Top }
 
-	// One images-to-3D layer: front, side and optional top silhouettes and the voxel settings.
+	/// <summary>
+	/// One images-to-3D layer: front, side and optional top silhouettes and the voxel settings.
+	/// </summary>
 	[Serializable]
 	public class TraceLayer
 	{
@@ -36,7 +42,9 @@ namespace GameDraw
 		public Bounds bounds = new Bounds(Vector3.zero, Vector3.one);
 	}
 
-	// Scene component that builds a voxel model from its layers, under itself, with the inst3D utility.
+	/// <summary>
+	/// Scene component that builds a voxel model from its layers, under itself, with the inst3D utility.
+	/// </summary>
 	public class Visualizer : MonoBehaviour
 	{
 		public List<TraceLayer> layers = new List<TraceLayer>();

@@ -4,12 +4,16 @@ using UnityEngine;
 
 namespace GameDrawEditor
 {
-	// CSG solid as a BSP tree of convex polygons. Each node splits space by the plane of the first
-	// polygon that reached it and keeps the polygons lying in that plane. Space behind a node with no
-	// back child is inside the solid, space in front of a node with no front child is outside.
-	public class BSP : ICsgProvider
+	/// <summary>
+	/// CSG solid as a BSP tree of convex polygons. Each node splits space by the plane of the first
+	/// polygon that reached it and keeps the polygons lying in that plane. Space behind a node with no
+	/// back child is inside the solid, space in front of a node with no front child is outside.
+	/// </summary>
+	public class BSP
 	{
-		// Distance under which a point counts as lying in a plane (or on an edge).
+		/// <summary>
+		/// Distance under which a point counts as lying in a plane (or on an edge).
+		/// </summary>
 		public const float Epsilon = 1e-4f;
 
 		class Node
@@ -23,23 +27,23 @@ namespace GameDrawEditor
 
 		Node root = new Node();
 
-		public BSP()
-		{
-		}
-
 		public BSP(IEnumerable<CSGPolygon> polygons)
 		{
 			Build(root, new List<CSGPolygon>(polygons));
 		}
 
-		// Polygons in the mesh's own space, material ID = submesh index.
+		/// <summary>
+		/// Polygons in the mesh's own space, material ID = submesh index.
+		/// </summary>
 		public static BSP fromMesh(Mesh mesh, int objID)
 		{
 			return fromMesh(mesh, null, objID, 0);
 		}
 
-		// Polygons in world space (when a transform is given), one per triangle, material ID =
-		// materialIDOffset + submesh index. Triangles without area are left out.
+		/// <summary>
+		/// Polygons in world space (when a transform is given), one per triangle, material ID =
+		/// materialIDOffset + submesh index. Triangles without area are left out.
+		/// </summary>
 		public static BSP fromMesh(Mesh mesh, Transform transform, int objID, int materialIDOffset)
 		{
 			Vector3[] v = mesh.vertices;
@@ -111,20 +115,12 @@ namespace GameDrawEditor
 			Rebuild(a, b, true);
 		}
 
-		public void Clear()
-		{
-			root = new Node();
-		}
-
-		public IEnumerable<CSGPolygon> Polygons
-		{
-			get { return AllPolygons(root); }
-		}
-
-		// Each polygon becomes a fan of triangles. A corner of another polygon that lies on one of
-		// its edges (a T-junction left by the splits) is put into that edge first, and such a polygon
-		// is fanned from its centre, so neighbouring triangles share their edges and the surface stays
-		// closed.
+		/// <summary>
+		/// Each polygon becomes a fan of triangles. A corner of another polygon that lies on one of
+		/// its edges (a T-junction left by the splits) is put into that edge first, and such a polygon
+		/// is fanned from its centre, so neighbouring triangles share their edges and the surface stays
+		/// closed.
+		/// </summary>
 		public void ToTriangleList(Func<Vector3, Vector2, int, int, PostionUVPair> makeVertex, Func<PostionUVPair, int> addVertex, Action<int, int, int, TriangleInfo> addTriangle)
 		{
 			List<CSGPolygon> polygons = AllPolygons(root);
@@ -163,7 +159,9 @@ namespace GameDrawEditor
 			}
 		}
 
-		// The ring with every point of the list (sorted by x) that lies inside one of its edges.
+		/// <summary>
+		/// The ring with every point of the list (sorted by x) that lies inside one of its edges.
+		/// </summary>
 		static List<CSGVertex> WithEdgePoints(List<CSGVertex> verts, List<Vector3> points)
 		{
 			List<CSGVertex> ring = new List<CSGVertex>(verts.Count);
@@ -182,7 +180,8 @@ namespace GameDrawEditor
 				while (lo < hi)
 				{
 					int mid = (lo + hi) / 2;
-					if (points[mid].x < minX) lo = mid + 1; else hi = mid;
+					if (points[mid].x < minX) lo = mid + 1;
+					else hi = mid;
 				}
 				found.Clear();
 				for (int j = lo; j < points.Count && points[j].x <= maxX; j++)
@@ -222,8 +221,10 @@ namespace GameDrawEditor
 			return node;
 		}
 
-		// The result of an operation is a fresh tree of a's and b's polygons (all turned over when
-		// the operation worked on the inverted solid).
+		/// <summary>
+		/// The result of an operation is a fresh tree of a's and b's polygons (all turned over when
+		/// the operation worked on the inverted solid).
+		/// </summary>
 		void Rebuild(Node a, Node b, bool flip)
 		{
 			List<CSGPolygon> polygons = AllPolygons(a);
@@ -269,7 +270,9 @@ namespace GameDrawEditor
 			}
 		}
 
-		// The parts of the polygons that lie outside the solid of the tree.
+		/// <summary>
+		/// The parts of the polygons that lie outside the solid of the tree.
+		/// </summary>
 		static List<CSGPolygon> ClipPolygons(Node node, List<CSGPolygon> polygons)
 		{
 			List<CSGPolygon> result = new List<CSGPolygon>();
@@ -294,14 +297,18 @@ namespace GameDrawEditor
 			return result;
 		}
 
-		// Removes the parts of a's polygons that lie inside b's solid.
+		/// <summary>
+		/// Removes the parts of a's polygons that lie inside b's solid.
+		/// </summary>
 		static void ClipTo(Node a, Node b)
 		{
 			foreach (Node n in Nodes(a))
 				n.polygons = ClipPolygons(b, n.polygons);
 		}
 
-		// Turns the solid inside out.
+		/// <summary>
+		/// Turns the solid inside out.
+		/// </summary>
 		static void Invert(Node node)
 		{
 			foreach (Node n in Nodes(node))
@@ -340,7 +347,9 @@ namespace GameDrawEditor
 		}
 	}
 
-	// Convex planar polygon; its plane is dot(Normal, p) = W, with Normal pointing out of the solid.
+	/// <summary>
+	/// Convex planar polygon; its plane is dot(Normal, p) = W, with Normal pointing out of the solid.
+	/// </summary>
 	public class CSGPolygon
 	{
 		public List<CSGVertex> Vertices;
@@ -349,7 +358,9 @@ namespace GameDrawEditor
 		public int ObjID;
 		public int MaterialID;
 
-		// The plane comes from the first three corners (zero normal if they have no area).
+		/// <summary>
+		/// The plane comes from the first three corners (zero normal if they have no area).
+		/// </summary>
 		public CSGPolygon(List<CSGVertex> vertices, int objID, int materialID)
 		{
 			Vertices = vertices;
@@ -385,10 +396,12 @@ namespace GameDrawEditor
 			W = -W;
 		}
 
-		// Sorts this polygon by the plane dot(normal, p) = w: a polygon in the plane goes to
-		// coplanarFront or coplanarBack by the way it faces, one on a side goes to that side's list,
-		// and a spanning one is cut in two along the plane. Returns how it lay.
-		public PolygonType Split(Vector3 normal, float w, List<CSGPolygon> coplanarFront, List<CSGPolygon> coplanarBack, List<CSGPolygon> front, List<CSGPolygon> back)
+		/// <summary>
+		/// Sorts this polygon by the plane dot(normal, p) = w: a polygon in the plane goes to
+		/// coplanarFront or coplanarBack by the way it faces, one on a side goes to that side's list,
+		/// and a spanning one is cut in two along the plane.
+		/// </summary>
+		public void Split(Vector3 normal, float w, List<CSGPolygon> coplanarFront, List<CSGPolygon> coplanarBack, List<CSGPolygon> front, List<CSGPolygon> back)
 		{
 			int n = Vertices.Count;
 			PolygonType type = PolygonType.Coplanar;
@@ -430,7 +443,6 @@ namespace GameDrawEditor
 					if (b.Count >= 3) back.Add(new CSGPolygon(b, Normal, W, ObjID, MaterialID));
 					break;
 			}
-			return type;
 		}
 	}
 }

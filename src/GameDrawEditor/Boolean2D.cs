@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEditor;
-using GameDraw.Customization;
 using System.Collections.Generic;
 
 using ClipperLib;

@@ -2,7 +2,9 @@ using UnityEditor;
 
 namespace GameDrawEditor
 {
-	// The paint options window of paint mode; its body is DrawPad.DrawWindowGUI.
+	/// <summary>
+	/// The paint options window of paint mode; its body is DrawPad.DrawWindowGUI.
+	/// </summary>
 	public class PainterWindow : EditorWindow
 	{
 		static PainterWindow window;

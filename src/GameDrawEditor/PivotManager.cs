@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEditor;
 
@@ -6,15 +5,16 @@ namespace GameDrawEditor
 {
 	public static class PivotManager
 	{
-		// Moves the pivot to the local point -localOffset (the vertices shift by localOffset and
-		// the transform moves the other way), so the mesh and any child stay where they are in the
-		// world.
+		/// <summary>
+		/// Moves the pivot to the local point -localOffset (the vertices shift by localOffset and
+		/// the transform moves the other way), so the mesh and any child stay where they are in the
+		/// world.
+		/// </summary>
 		public static void MoveObjectPivot(Vector3 localOffset, GameObject go)
 		{
-			MeshFilter mf = go.GetComponent<MeshFilter>();
-			if (mf == null || mf.sharedMesh == null || localOffset == Vector3.zero)
+			if (localOffset == Vector3.zero)
 				return;
-			Mesh mesh = mf.sharedMesh;
+			Mesh mesh = go.GetComponent<MeshFilter>().sharedMesh;
 			Vector3[] vertices = mesh.vertices;
 			for (int i = 0; i < vertices.Length; i++)
 				vertices[i] += localOffset;
@@ -30,31 +30,35 @@ namespace GameDrawEditor
 			Rebuild(go);
 		}
 
-		// The controller of an edited object reads its vertices again.
+		/// <summary>
+		/// The controller of an edited object reads its vertices again.
+		/// </summary>
 		static void Rebuild(GameObject go)
 		{
 			GameDraw.GDManager manager = GameDraw.GDManager.manager;
 			int i = manager != null ? manager.objects.IndexOf(go) : -1;
-			if (i < 0 || manager.controllers[i] == null)
+			if (i < 0)
 				return;
 			manager.controllers[i].built = false;
 			manager.controllers[i].CheckAndBuild(false);
 		}
-		// Moves the pivot to the centre of the mesh's bounds; the mesh (and any child) stays where it is in the world.
+
+		/// <summary>
+		/// Moves the pivot to the centre of the mesh's bounds; the mesh (and any child) stays where it is in the world.
+		/// </summary>
 		public static void CenterObjectPivot(GameObject go)
 		{
-			MeshFilter mf = go.GetComponent<MeshFilter>();
-			if (mf == null || mf.sharedMesh == null)
-				return;
-			mf.sharedMesh.RecalculateBounds();
-			MoveObjectPivot(-mf.sharedMesh.bounds.center, go);
+			Mesh mesh = go.GetComponent<MeshFilter>().sharedMesh;
+			mesh.RecalculateBounds();
+			MoveObjectPivot(-mesh.bounds.center, go);
 		}
-		// Centres the pivot of the active object.
+
+		/// <summary>
+		/// Centres the pivot of the active object.
+		/// </summary>
 		public static void CenterPivot()
 		{
 			GameObject go = Selection.activeGameObject;
-			if (go == null)
-				return;
 			CenterObjectPivot(go);
 			Rebuild(go);
 		}

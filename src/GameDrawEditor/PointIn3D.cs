@@ -2,8 +2,10 @@ using UnityEngine;
 
 namespace GameDrawEditor
 {
-	// The slice tool's plane: a point (mesh space) and a rotation whose forward axis is the
-	// plane's normal.
+	/// <summary>
+	/// The slice tool's plane: a point (mesh space) and a rotation whose forward axis is the
+	/// plane's normal.
+	/// </summary>
 	public class PointIn3D
 	{
 		public Vector3 position;

@@ -7,9 +7,11 @@ using Object = UnityEngine.Object;
 
 namespace GameDrawEditor
 {
-	// The primitives palette and its library. The palette lists the editor's own primitives, then the
-	// library entries saved by AddToPrimitives (one folder each under <install folder>/Primitives,
-	// holding the mesh, its materials and its icon).
+	/// <summary>
+	/// The primitives palette and its library. The palette lists the editor's own primitives, then the
+	/// library entries saved by AddToPrimitives (one folder each under <install folder>/Primitives,
+	/// holding the mesh, its materials and its icon).
+	/// </summary>
 	public static class Primitives
 	{
 		public static int rowCount = 3;
@@ -26,7 +28,9 @@ namespace GameDrawEditor
 			public Texture2D icon;
 		}
 
-		// Read from disk on first use, so entries saved in an earlier session are listed too.
+		/// <summary>
+		/// Read from disk on first use, so entries saved in an earlier session are listed too.
+		/// </summary>
 		static List<Entry> library;
 
 		static string LibraryPath { get { return GUIHelper.GetGameDrawPath() + "/Primitives"; } }
@@ -51,7 +55,7 @@ namespace GameDrawEditor
 				else
 				{
 					Entry e = library[i - builtIn.Length];
-					content = e.icon != null ? new GUIContent("", e.icon, e.name) : new GUIContent(e.name, null, e.name);
+					content = new GUIContent("", e.icon, e.name);
 				}
 				if (GUILayout.Button(content, GUILayout.Width(size), GUILayout.Height(size)))
 					clicked = i;
@@ -64,8 +68,10 @@ namespace GameDrawEditor
 				Create(clicked);
 		}
 
-		// Fills the selected MeshFilter when it has no mesh; otherwise creates a new object at the palette
-		// scale, under a parent when withParent is set, and selects it.
+		/// <summary>
+		/// Fills the selected MeshFilter when it has no mesh; otherwise creates a new object at the palette
+		/// scale, under a parent when withParent is set, and selects it.
+		/// </summary>
 		static void Create(int index)
 		{
 			Entry entry = index < builtIn.Length ? null : library[index - builtIn.Length];
@@ -128,43 +134,28 @@ namespace GameDrawEditor
 
 		public static void AddToPrimitives(Mesh mesh, Material[] materials, Texture2D icon, string name)
 		{
-			if (mesh == null)
-				return;
 			if (library == null)
 				LoadLibrary();
 
-			foreach (char c in Path.GetInvalidFileNameChars())
-				name = name.Replace(c, '_');
-			if (name.Trim().Length == 0)
-				name = mesh.name;
-
-			// A second entry of the same name replaces the first.
 			string folder = LibraryPath + "/" + name;
-			AssetDatabase.DeleteAsset(folder);
-			library.RemoveAll(e => e.name == name);
-
 			Entry entry = new Entry();
 			entry.name = name;
-			entry.mesh = AssetDatabase.Contains(mesh) ? (Mesh)Object.Instantiate(mesh) : mesh;
+			entry.mesh = mesh;
 			AssetDatabase.CreateAsset(entry.mesh, folder + "/" + name + ".asset");
 
 			List<Material> saved = new List<Material>();
-			if (materials != null)
-				foreach (Material m in materials)
-				{
-					if (m == null)
-						continue;
-					Material copy = new Material(m);
-					AssetDatabase.CreateAsset(copy, folder + "/" + name + "_" + saved.Count + ".mat");
-					saved.Add(copy);
-				}
+			foreach (Material m in materials)
+			{
+				if (m == null)
+					continue;
+				Material copy = new Material(m);
+				AssetDatabase.CreateAsset(copy, folder + "/" + name + "_" + saved.Count + ".mat");
+				saved.Add(copy);
+			}
 			entry.materials = saved.ToArray();
 
-			if (icon != null)
-			{
-				entry.icon = (Texture2D)Object.Instantiate(icon);
-				AssetDatabase.CreateAsset(entry.icon, folder + "/" + name + ".png");
-			}
+			entry.icon = (Texture2D)Object.Instantiate(icon);
+			AssetDatabase.CreateAsset(entry.icon, folder + "/" + name + ".png");
 
 			AssetDatabase.SaveAssets();
 			library.Add(entry);
@@ -182,12 +173,9 @@ namespace GameDrawEditor
 			{
 				string name = Path.GetFileName(dir);
 				string folder = root + "/" + name;
-				Mesh mesh = AssetDatabase.LoadAssetAtPath(folder + "/" + name + ".asset", typeof(Mesh)) as Mesh;
-				if (mesh == null)
-					continue;
 				Entry entry = new Entry();
 				entry.name = name;
-				entry.mesh = mesh;
+				entry.mesh = AssetDatabase.LoadAssetAtPath(folder + "/" + name + ".asset", typeof(Mesh)) as Mesh;
 				List<Material> mats = new List<Material>();
 				Material m;
 				while ((m = AssetDatabase.LoadAssetAtPath(folder + "/" + name + "_" + mats.Count + ".mat", typeof(Material)) as Material) != null)

@@ -48,10 +48,10 @@ namespace GameDrawEditor
             }
         }
 
-        // The endpoints are floored to whole pixels once, and the line runs on those integers.
-        // Truncating with (int) as it stepped made -0.5 and 0.5 the same pixel, so a line with an
-        // endpoint between -1 and 0 never met its end. Pixels outside the image wrap with
-        // SetPixel, as the texture repeats.
+        /// <summary>
+        /// The endpoints are floored to whole pixels, and the line runs between those pixels.
+        /// Pixels outside the image wrap with SetPixel, as the texture repeats.
+        /// </summary>
         private static void DrawLine(Vector2 Point1, Vector2 Point2, Texture2D img, Color c)
         {
             int x0 = Mathf.FloorToInt(Point1.x), y0 = Mathf.FloorToInt(Point1.y);

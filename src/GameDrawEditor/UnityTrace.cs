@@ -5,23 +5,33 @@ using UnityEngine;
 
 namespace GameDrawEditor
 {
-	// Bitmap tracer: the outlines of the set pixels as Curve[] loops. Coordinates are pixel corners,
-	// x to the right and y up (row 0 is the texture's bottom row, as GetPixels gives it).
+	/// <summary>
+	/// Bitmap tracer: the outlines of the set pixels as Curve[] loops. Coordinates are pixel corners,
+	/// x to the right and y up (row 0 is the texture's bottom row, as GetPixels gives it).
+	/// </summary>
 	public class UnityTrace
 	{
-		// Outlines enclosing this many pixels or fewer are dropped.
+		/// <summary>
+		/// Outlines enclosing this many pixels or fewer are dropped.
+		/// </summary>
 		public static int turdsize = 2;
-		// Corner threshold: a vertex turning more than alphamax * 67.5 degrees is a corner.
+		/// <summary>
+		/// Corner threshold: a vertex turning more than alphamax * 67.5 degrees is a corner.
+		/// </summary>
 		public static double alphamax = 1.0;
-		// With curveoptimizing, points closer than 0.5 + opttolerance to the straight line are dropped.
+		/// <summary>
+		/// With curveoptimizing, points closer than 0.5 + opttolerance to the straight line are dropped.
+		/// </summary>
 		public static double opttolerance = 0.2;
 		public static bool curveoptimizing = true;
 
 		static readonly int[] DX = { 1, 0, -1, 0 };
 		static readonly int[] DY = { 0, 1, 0, -1 };
 
-		// A pixel is set when it is darker than threshold (0..255) once laid over white, so fully
-		// transparent pixels are always background.
+		/// <summary>
+		/// A pixel is set when it is darker than threshold (0..255) once laid over white, so fully
+		/// transparent pixels are always background.
+		/// </summary>
 		public static bool[,] BitMapToBinary(Texture2D texture, int threshold)
 		{
 			int w = texture.width, h = texture.height;
@@ -45,8 +55,10 @@ namespace GameDrawEditor
 			public Vector2 inside;
 		}
 
-		// Fills groups with one ArrayList per outer outline: [0] is its Curve[], the rest its holes.
-		// Outer outlines run counter-clockwise, holes clockwise.
+		/// <summary>
+		/// Fills groups with one ArrayList per outer outline: [0] is its Curve[], the rest its holes.
+		/// Outer outlines run counter-clockwise, holes clockwise.
+		/// </summary>
 		public static void UnityTrace_trace(bool[,] bitmap, ArrayList groups)
 		{
 			int w = bitmap.GetLength(0), h = bitmap.GetLength(1);
@@ -74,7 +86,8 @@ namespace GameDrawEditor
 					Loop loop = Follow(bitmap, outgoing, stride, start);
 					if (Math.Abs(loop.area) <= turdsize) continue;
 					if (curveoptimizing) loop.points = Simplify(loop.points, 0.5 + opttolerance);
-					if (loop.area > 0) outers.Add(loop); else holes.Add(loop);
+					if (loop.area > 0) outers.Add(loop);
+					else holes.Add(loop);
 				}
 			}
 
@@ -101,10 +114,12 @@ namespace GameDrawEditor
 			return x >= 0 && y >= 0 && x < bitmap.GetLength(0) && y < bitmap.GetLength(1) && bitmap[x, y];
 		}
 
-		// Walks the edges from a corner back to it, keeping only the corners where the direction turns.
-		// Where two outlines meet at a corner (diagonal pixels) it turns left, so diagonal neighbours
-		// stay apart, and that corner is moved a quarter pixel towards its own pixel so that no
-		// outline touches itself or another.
+		/// <summary>
+		/// Walks the edges from a corner back to it, keeping only the corners where the direction turns.
+		/// Where two outlines meet at a corner (diagonal pixels) it turns left, so diagonal neighbours
+		/// stay apart, and that corner is moved a quarter pixel towards its own pixel so that no
+		/// outline touches itself or another.
+		/// </summary>
 		static Loop Follow(bool[,] bitmap, int[] outgoing, int stride, int start)
 		{
 			Loop loop = new Loop();
@@ -173,7 +188,9 @@ namespace GameDrawEditor
 			return inside;
 		}
 
-		// Closed Douglas-Peucker: split at the point farthest from the first, simplify both halves.
+		/// <summary>
+		/// Closed Douglas-Peucker: split at the point farthest from the first, simplify both halves.
+		/// </summary>
 		static List<Vector2> Simplify(List<Vector2> p, double tolerance)
 		{
 			if (p.Count <= 4) return p;
@@ -182,7 +199,11 @@ namespace GameDrawEditor
 			for (int i = 1; i < p.Count; i++)
 			{
 				float d = (p[i] - p[0]).sqrMagnitude;
-				if (d > best) { best = d; far = i; }
+				if (d > best)
+				{
+					best = d;
+					far = i;
+				}
 			}
 			bool[] keep = new bool[p.Count + 1];
 			keep[0] = keep[far] = keep[p.Count] = true;
@@ -205,7 +226,11 @@ namespace GameDrawEditor
 			{
 				Vector2 ap = p[i] - p[a];
 				double d = ab.sqrMagnitude > 0 ? Math.Abs((double)ab.x * ap.y - (double)ab.y * ap.x) / ab.magnitude : ap.magnitude;
-				if (d > max) { max = d; worst = i; }
+				if (d > max)
+				{
+					max = d;
+					worst = i;
+				}
 			}
 			if (worst < 0) return;
 			keep[worst] = true;
@@ -213,8 +238,10 @@ namespace GameDrawEditor
 			Reduce(p, worst, b, tolerance, keep);
 		}
 
-		// One curve per outline edge, from point i (A) to point i+1 (B). An edge between two corners
-		// is a Line; otherwise a Bezier whose handles follow the neighbours at its smooth ends.
+		/// <summary>
+		/// One curve per outline edge, from point i (A) to point i+1 (B). An edge between two corners
+		/// is a Line; otherwise a Bezier whose handles follow the neighbours at its smooth ends.
+		/// </summary>
 		static Curve[] ToCurves(List<Vector2> p)
 		{
 			int n = p.Count;

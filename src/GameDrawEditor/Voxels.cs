@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,9 +9,11 @@ namespace GameDrawEditor
 		public int sizeX, sizeY, sizeZ;
 	}
 
-	// Marching over a voxel grid, each cube split into six tetrahedra along its main diagonal (no case
-	// tables). The grid is placed in a cube of side length * gridSize centred on the origin; cells
-	// outside the grid count as empty, so the surface is closed.
+	/// <summary>
+	/// Marching over a voxel grid, each cube split into six tetrahedra along its main diagonal (no case
+	/// tables). The grid is placed in a cube of side length * gridSize centred on the origin; cells
+	/// outside the grid count as empty, so the surface is closed.
+	/// </summary>
 	public class Voxels
 	{
 		public float gridSize = 1f;
@@ -46,7 +47,7 @@ namespace GameDrawEditor
 					}
 		}
 
-		static float Sample(float[,,] voxels, int x, int y, int z)
+		internal static float Sample(float[,,] voxels, int x, int y, int z)
 		{
 			if (x < 0 || y < 0 || z < 0 || x >= voxels.GetLength(0) || y >= voxels.GetLength(1) || z >= voxels.GetLength(2))
 				return 0;
@@ -86,7 +87,9 @@ namespace GameDrawEditor
 			return p[i] + (p[j] - p[i]) * t;
 		}
 
-		// Winds the triangle so that its normal (Unity's: cross(b - a, c - a)) points away from the solid.
+		/// <summary>
+		/// Winds the triangle so that its normal (Unity's: cross(b - a, c - a)) points away from the solid.
+		/// </summary>
 		void Add(Vector3 a, Vector3 b, Vector3 c, Vector3 solid)
 		{
 			if (Vector3.Dot(Vector3.Cross(b - a, c - a), solid - (a + b + c) / 3f) > 0)
@@ -104,11 +107,13 @@ namespace GameDrawEditor
 		public Vector3 pointOne, pointTwo, pointThree;
 	}
 
-	// Naive surface nets: one vertex in each cell whose corners straddle the iso level, and one quad
-	// for each grid edge that crosses it. Sample i sits in the middle of voxel i, and the voxels fill
-	// the bounds; cells outside the grid count as empty, so the surface is closed. Corner type 0
-	// (smooth) puts the vertex at the mean of the cell's edge crossings, 1 (sharp) at the cell's
-	// centre, which keeps the voxels' blocky corners.
+	/// <summary>
+	/// Naive surface nets: one vertex in each cell whose corners straddle the iso level, and one quad
+	/// for each grid edge that crosses it. Sample i sits in the middle of voxel i, and the voxels fill
+	/// the bounds; cells outside the grid count as empty, so the surface is closed. Corner type 0
+	/// (smooth) puts the vertex at the mean of the cell's edge crossings, 1 (sharp) at the cell's
+	/// centre, which keeps the voxels' blocky corners.
+	/// </summary>
 	public class NaiveSurfaceNets
 	{
 		public const float isoLevel = 0.5f;
@@ -129,7 +134,7 @@ namespace GameDrawEditor
 						int solid = 0;
 						for (int k = 0; k < 8; k++)
 						{
-							v[k] = Sample(voxels, x + (k & 1), y + ((k >> 1) & 1), z + ((k >> 2) & 1));
+							v[k] = Voxels.Sample(voxels, x + (k & 1), y + ((k >> 1) & 1), z + ((k >> 2) & 1));
 							if (v[k] > isoLevel)
 								solid++;
 						}
@@ -167,8 +172,8 @@ namespace GameDrawEditor
 							int b = (a + 1) % 3, c = (a + 2) % 3;
 							if (s[b] < 0 || s[c] < 0)
 								continue;
-							bool inside = Sample(voxels, s[0], s[1], s[2]) > isoLevel;
-							if (inside == Sample(voxels, s[0] + (a == 0 ? 1 : 0), s[1] + (a == 1 ? 1 : 0), s[2] + (a == 2 ? 1 : 0)) > isoLevel)
+							bool inside = Voxels.Sample(voxels, s[0], s[1], s[2]) > isoLevel;
+							if (inside == Voxels.Sample(voxels, s[0] + (a == 0 ? 1 : 0), s[1] + (a == 1 ? 1 : 0), s[2] + (a == 2 ? 1 : 0)) > isoLevel)
 								continue;
 							int[] q = new int[4];
 							for (int i = 0; i < 4; i++)
@@ -195,19 +200,14 @@ namespace GameDrawEditor
 		{
 			return new Vector3(k & 1, (k >> 1) & 1, (k >> 2) & 1);
 		}
-
-		static float Sample(float[,,] voxels, int x, int y, int z)
-		{
-			if (x < 0 || y < 0 || z < 0 || x >= voxels.GetLength(0) || y >= voxels.GetLength(1) || z >= voxels.GetLength(2))
-				return 0;
-			return voxels[x, y, z];
-		}
 	}
 
-	// Morphological closing with a 3x3x3 box: a dilation (the max of each voxel's neighbourhood) then an
-	// erosion (the min), each done one axis at a time. Gaps and dents one voxel wide are filled; the
-	// solid never shrinks. The grid is padded by one voxel while filtering, so shapes touching its
-	// border are not eaten, and cut back afterwards: the size stays the same.
+	/// <summary>
+	/// Morphological closing with a 3x3x3 box: a dilation (the max of each voxel's neighbourhood) then an
+	/// erosion (the min), each done one axis at a time. Gaps and dents one voxel wide are filled; the
+	/// solid never shrinks. The grid is padded by one voxel while filtering, so shapes touching its
+	/// border are not eaten, and cut back afterwards: the size stays the same.
+	/// </summary>
 	public static class ClosingFilter
 	{
 		public static float[,,] Apply(float[,,] voxels, Vector3 size, out Vector3 newSize)
@@ -231,7 +231,9 @@ namespace GameDrawEditor
 			return result;
 		}
 
-		// Max (dilate) or min (erode) of each voxel and its two neighbours along one axis; outside is empty.
+		/// <summary>
+		/// Max (dilate) or min (erode) of each voxel and its two neighbours along one axis; outside is empty.
+		/// </summary>
 		static float[,,] Filter(float[,,] g, int axis, bool dilate)
 		{
 			int nx = g.GetLength(0), ny = g.GetLength(1), nz = g.GetLength(2);

@@ -3,7 +3,9 @@ using UnityEditor;
 
 namespace GameDrawEditor
 {
-	// The window shown when GameDraw is switched on; the warehouse uses its address check.
+	/// <summary>
+	/// The window shown when GameDraw is switched on; the warehouse uses its address check.
+	/// </summary>
 	public class WelcomeScreen : EditorWindow
 	{
 		public static void Init()
@@ -11,7 +13,9 @@ namespace GameDrawEditor
 			EditorWindow.GetWindow<WelcomeScreen>("Welcome to GameDraw");
 		}
 
-		// name@domain.tld: letters, digits and ._%+- before the @, dotted labels after it, no spaces.
+		/// <summary>
+		/// name@domain.tld: letters, digits and ._%+- before the @, dotted labels after it, no spaces.
+		/// </summary>
 		public static bool IsEmail(string email)
 		{
 			return email != null && Regex.IsMatch(email, @"^[A-Za-z0-9._%+\-]+@[A-Za-z0-9\-]+(\.[A-Za-z0-9\-]+)*\.[A-Za-z]{2,}$");

@@ -1,7 +1,9 @@
 namespace RenleDex
 {
-	// One UV map (2 values a vertex) or attribute map (4 values a vertex) to export.
-	// Values are stored as multiples of precision.
+	/// <summary>
+	/// One UV map (2 values a vertex) or attribute map (4 values a vertex) to export.
+	/// Values are stored as multiples of precision.
+	/// </summary>
 	public class AttributeData
 	{
 		public const float STANDARD_PRECISION = 1f / 256f;

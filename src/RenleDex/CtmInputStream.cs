@@ -3,15 +3,13 @@ using System.IO;
 
 namespace RenleDex
 {
-	// Little-endian reader matching CtmOutputStream; a stream that ends early throws EOFException.
+	/// <summary>
+	/// Little-endian reader matching CtmOutputStream, the type ExporterGrid.fromStream takes; a
+	/// stream that ends early throws EOFException. Nothing makes one: CtmMesh reads files itself.
+	/// </summary>
 	public class CtmInputStream
 	{
 		private readonly Stream input;
-
-		public CtmInputStream(Stream input)
-		{
-			this.input = input;
-		}
 
 		private byte[] readBytes(int count)
 		{

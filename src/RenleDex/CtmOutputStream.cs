@@ -5,7 +5,9 @@ using SevenZip;
 
 namespace RenleDex
 {
-	// Little-endian writer for OpenCTM files. Every write goes straight to the stream (no buffer).
+	/// <summary>
+	/// Little-endian writer for OpenCTM files. Every write goes straight to the stream (no buffer).
+	/// </summary>
 	public class CtmOutputStream
 	{
 		public const int DEFAULT_COMPRESSION_LEVEL = 5;
@@ -17,7 +19,9 @@ namespace RenleDex
 		{
 		}
 
-		// Level 0..9: the LZMA dictionary grows from 4 KB (level 0) by a factor of 4 a level.
+		/// <summary>
+		/// Level 0..9: the LZMA dictionary grows from 4 KB (level 0) by a factor of 4 a level.
+		/// </summary>
 		public CtmOutputStream(int compressionLevel, Stream output)
 		{
 			this.compressionLevel = compressionLevel;
@@ -56,7 +60,9 @@ namespace RenleDex
 			writeLittleIntArray(bits);
 		}
 
-		// Length, then the UTF-8 bytes; null writes length 0.
+		/// <summary>
+		/// Length, then the UTF-8 bytes; null writes length 0.
+		/// </summary>
 		public void writeString(string s)
 		{
 			byte[] bytes = s == null ? new byte[0] : Encoding.UTF8.GetBytes(s);
@@ -64,9 +70,11 @@ namespace RenleDex
 			output.Write(bytes, 0, bytes.Length);
 		}
 
-		// A packed block: count elements of size ints each, laid out in byte planes (top bytes first),
-		// component k of element i at i + k*count; signed values are folded to v < 0 ? -1 - 2v : 2v.
-		// On the wire: packed size, 5 LZMA property bytes, the raw LZMA data.
+		/// <summary>
+		/// A packed block: count elements of size ints each, laid out in byte planes (top bytes first),
+		/// component k of element i at i + k*count; signed values are folded to v < 0 ? -1 - 2v : 2v.
+		/// On the wire: packed size, 5 LZMA property bytes, the raw LZMA data.
+		/// </summary>
 		public void writePackedInts(int[] data, int count, int size, bool signedInts)
 		{
 			int n = count * size;

@@ -4,7 +4,9 @@ namespace RenleDex
 {
 	internal partial class CtmStreamReader
 	{
-		// Copies the next count bytes into buffer and moves past them.
+		/// <summary>
+		/// Copies the next count bytes into buffer and moves past them.
+		/// </summary>
 		public void CtmStreamRead(byte[] buffer, uint count)
 		{
 			if ((long)count > (long)this.Data.Length - (long)this.Offset)

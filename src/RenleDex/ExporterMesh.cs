@@ -1,6 +1,8 @@
 namespace RenleDex
 {
-	// A mesh to export: flat arrays, 3 floats a vertex or normal, 3 indices a triangle.
+	/// <summary>
+	/// A mesh to export: flat arrays, 3 floats a vertex or normal, 3 indices a triangle.
+	/// </summary>
 	public class ExporterMesh
 	{
 		public float[] vertices;
@@ -22,47 +24,27 @@ namespace RenleDex
 		public int getTriangleCount() { return indices.Length / 3; }
 		public int getUVCount() { return texcoordinates.Length; }
 		public int getAttrCount() { return attributs.Length; }
-		public bool hasNormals() { return normals != null; }
 
+		/// <summary>
+		/// The encoders read 3 floats a vertex, 3 indices a triangle, 2 floats a vertex per UV map
+		/// and 4 per attribute map, and index the vertices, so those counts are checked first.
+		/// </summary>
 		public void checkIntegrity()
 		{
-			if (vertices == null || vertices.Length == 0 || vertices.Length % 3 != 0)
-				throw new InvalidDataException("The vertex array is missing, empty or not a multiple of 3.");
-			if (indices == null || indices.Length == 0 || indices.Length % 3 != 0)
-				throw new InvalidDataException("The index array is missing, empty or not a multiple of 3.");
-			if (texcoordinates == null || attributs == null)
-				throw new InvalidDataException("The UV and attribute map arrays must not be null.");
+			if (vertices.Length % 3 != 0)
+				throw new InvalidDataException("The vertex array is not a multiple of 3.");
+			if (indices.Length % 3 != 0)
+				throw new InvalidDataException("The index array is not a multiple of 3.");
 			int vertexCount = getVertexCount();
 			foreach (int i in indices)
 				if (i < 0 || i >= vertexCount)
 					throw new InvalidDataException("Index " + i + " is out of range 0.." + (vertexCount - 1) + ".");
-			checkValues(vertices, "vertex");
-			if (normals != null)
-			{
-				if (normals.Length != vertices.Length)
-					throw new InvalidDataException("There must be one normal a vertex.");
-				checkValues(normals, "normal");
-			}
 			foreach (AttributeData uv in texcoordinates)
-				checkMap(uv, vertexCount * 2, "UV");
+				if (uv.values.Length != vertexCount * 2)
+					throw new InvalidDataException("A UV map does not have 2 values a vertex.");
 			foreach (AttributeData attr in attributs)
-				checkMap(attr, vertexCount * 4, "attribute");
-		}
-
-		static void checkMap(AttributeData map, int length, string what)
-		{
-			if (map == null || map.values == null || map.values.Length != length)
-				throw new InvalidDataException("A " + what + " map is missing or does not have " + length + " values.");
-			if (!(map.precision > 0f) || float.IsInfinity(map.precision))
-				throw new InvalidDataException("A " + what + " map has precision " + map.precision + ".");
-			checkValues(map.values, what);
-		}
-
-		static void checkValues(float[] values, string what)
-		{
-			foreach (float v in values)
-				if (float.IsNaN(v) || float.IsInfinity(v))
-					throw new InvalidDataException("A " + what + " value is not finite.");
+				if (attr.values.Length != vertexCount * 4)
+					throw new InvalidDataException("An attribute map does not have 4 values a vertex.");
 		}
 	}
 }

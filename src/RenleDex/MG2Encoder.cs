@@ -2,8 +2,10 @@ using System;
 
 namespace RenleDex
 {
-	// Writes the MG2 body (see MG2, which reads it): vertices sorted into a grid and quantised,
-	// triangles sorted and delta coded, normals in a frame on the smooth normal, maps as deltas.
+	/// <summary>
+	/// Writes the MG2 body (see MG2, which reads it): vertices sorted into a grid and quantised,
+	/// triangles sorted and delta coded, normals in a frame on the smooth normal, maps as deltas.
+	/// </summary>
 	public class MG2Encoder : MeshEncoder
 	{
 		public const float STANDARD_VERTEX_PRECISION = 1f / 1024f;
@@ -76,9 +78,23 @@ namespace RenleDex
 			for (int t = 0; t < triangleCount; t++)
 			{
 				int i0 = newIndex[m.indices[t * 3]], i1 = newIndex[m.indices[t * 3 + 1]], i2 = newIndex[m.indices[t * 3 + 2]];
-				if (i1 < i0 && i1 <= i2) { int s = i0; i0 = i1; i1 = i2; i2 = s; }
-				else if (i2 < i0 && i2 < i1) { int s = i0; i0 = i2; i2 = i1; i1 = s; }
-				rotated[t * 3] = i0; rotated[t * 3 + 1] = i1; rotated[t * 3 + 2] = i2;
+				if (i1 < i0 && i1 <= i2)
+				{
+					int s = i0;
+					i0 = i1;
+					i1 = i2;
+					i2 = s;
+				}
+				else if (i2 < i0 && i2 < i1)
+				{
+					int s = i0;
+					i0 = i2;
+					i2 = i1;
+					i1 = s;
+				}
+				rotated[t * 3] = i0;
+				rotated[t * 3 + 1] = i1;
+				rotated[t * 3 + 2] = i2;
 			}
 			int[] triOrder = new int[triangleCount];
 			for (int t = 0; t < triangleCount; t++) triOrder[t] = t;
@@ -140,7 +156,9 @@ namespace RenleDex
 			}
 		}
 
-		// Precision, then signed per-component deltas of round(value / precision), in grid order.
+		/// <summary>
+		/// Precision, then signed per-component deltas of round(value / precision), in grid order.
+		/// </summary>
 		private static void writeMap(AttributeData map, int[] order, int size, CtmOutputStream output)
 		{
 			output.writeLittleFloat(map.precision);
@@ -158,7 +176,9 @@ namespace RenleDex
 			output.writePackedInts(deltas, order.Length, size, true);
 		}
 
-		// The bounding box, cut into about one cell per 100 vertices; a longer side gets more cells.
+		/// <summary>
+		/// The bounding box, cut into about one cell per 100 vertices; a longer side gets more cells.
+		/// </summary>
 		private static ExporterGrid setupGrid(float[] vertices, int vertexCount)
 		{
 			float[] min = { float.MaxValue, float.MaxValue, float.MaxValue };

@@ -1,6 +1,8 @@
 namespace RenleDex
 {
-	// The header of an OpenCTM file, as a MeshDecoder gets it.
+	/// <summary>
+	/// Named only by MeshDecoder.decode, which nothing implements; CtmMesh reads the header itself.
+	/// </summary>
 	public class MeshInfo
 	{
 	}
