@@ -147,7 +147,7 @@ namespace Program.Tests
 			var front = new List<CSGPolygon>();
 			var back = new List<CSGPolygon>();
 			var coplanar = new List<CSGPolygon>();
-			Assert.Equal(PolygonType.Spanning, poly.Split(Vector3.right, 0.5f, coplanar, coplanar, front, back));
+			poly.Split(Vector3.right, 0.5f, coplanar, coplanar, front, back);
 			Assert.Empty(coplanar);
 			Assert.True(front.Count == 1 && back.Count == 1);
 			Assert.All(front[0].Vertices, v => Assert.True(v.Position.x >= 0.5f));

@@ -294,15 +294,15 @@ namespace Program.Tests
 		public void QuadsPairFlatRightTrianglesAcrossTheirDiagonalOnly()
 		{
 			// A flat square, and the same square folded 90 degrees along its diagonal.
-			GDMesh flat = new GDMesh(Make(new[] { new Vector3(0, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 1, 0), new Vector3(1, 0, 0) }, new[] { 0, 1, 2, 0, 2, 3 }));
+			GDMesh flat = RuntimeCoreTests.Topology(Make(new[] { new Vector3(0, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 1, 0), new Vector3(1, 0, 0) }, new[] { 0, 1, 2, 0, 2, 3 }));
 			MeshBuildUtil.Quadrangulate(flat, 60, 10, 10, true, false);
 			Assert.Equal(1, flat.faces[0].quadMatch);
 			Assert.Equal(0, flat.faces[1].quadMatch);
-			GDMesh folded = new GDMesh(Make(new[] { new Vector3(0, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 1, 0), new Vector3(0.5f, 0.5f, -0.7071f) }, new[] { 0, 1, 2, 0, 2, 3 }));
+			GDMesh folded = RuntimeCoreTests.Topology(Make(new[] { new Vector3(0, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 1, 0), new Vector3(0.5f, 0.5f, -0.7071f) }, new[] { 0, 1, 2, 0, 2, 3 }));
 			MeshBuildUtil.Quadrangulate(folded, 60, 10, 10, true, false);
 			Assert.Equal(-1, folded.faces[0].quadMatch);
 			// Two right triangles sharing a short side make a triangle, not a quad.
-			GDMesh strip = new GDMesh(Make(new[] { new Vector3(0, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 0, 0), new Vector3(0, -1, 0) }, new[] { 0, 1, 2, 0, 2, 3 }));
+			GDMesh strip = RuntimeCoreTests.Topology(Make(new[] { new Vector3(0, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 0, 0), new Vector3(0, -1, 0) }, new[] { 0, 1, 2, 0, 2, 3 }));
 			MeshBuildUtil.Quadrangulate(strip, 90, 60, 60, true, false);
 			Assert.Equal(-1, strip.faces[0].quadMatch);
 		}

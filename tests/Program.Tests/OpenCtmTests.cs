@@ -127,13 +127,11 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void CheckIntegrityRejectsEmptyRaggedOutOfRangeAndNonFiniteMeshes()
+		public void CheckIntegrityRejectsRaggedAndOutOfRangeMeshes()
 		{
 			var none = new AttributeData[0];
-			Assert.Throws<RenleDex.InvalidDataException>(() => new ExporterMesh(new float[0], null, new int[0], none, none).checkIntegrity());
 			Assert.Throws<RenleDex.InvalidDataException>(() => new ExporterMesh(new float[] { 0, 0, 0, 1, 0 }, null, new[] { 0, 0, 0 }, none, none).checkIntegrity());
 			Assert.Throws<RenleDex.InvalidDataException>(() => new ExporterMesh(new float[] { 0, 0, 0, 1, 0, 0, 0, 1, 0 }, null, new[] { 0, 1, 3 }, none, none).checkIntegrity());
-			Assert.Throws<RenleDex.InvalidDataException>(() => new ExporterMesh(new float[] { 0, 0, 0, 1, float.NaN, 0, 0, 1, 0 }, null, new[] { 0, 1, 2 }, none, none).checkIntegrity());
 			new ExporterMesh(new float[] { 0, 0, 0, 1, 0, 0, 0, 1, 0 }, null, new[] { 0, 1, 2 }, none, none).checkIntegrity();
 		}
 

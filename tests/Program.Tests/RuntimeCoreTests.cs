@@ -87,6 +87,13 @@ namespace Program.Tests
 			Assert.Contains("(-0.5, 0.5, 0.5)", output);
 		}
 
+		internal static GDMesh Topology(Mesh mesh)
+		{
+			var gd = new GDMesh();
+			gd.Build(mesh);
+			return gd;
+		}
+
 		static Mesh Quad(int submeshes)
 		{
 			var mesh = new Mesh();
@@ -100,7 +107,7 @@ namespace Program.Tests
 		[Fact]
 		public void TopologyMergesSharedPositionsAndPairsQuads()
 		{
-			var gd = new GDMesh(Quad(1));
+			var gd = Topology(Quad(1));
 			Assert.Equal(4, gd.vertices.Count);
 			Assert.Equal(5, gd.edges.Count);
 			Assert.Equal(new[] { 2, 4 }, gd.relatedVertices[gd.faces[0].Vertices[2].Traits.hashCode].ToArray());
@@ -116,7 +123,7 @@ namespace Program.Tests
 		[Fact]
 		public void TrianglesOfTwoSubmeshesAreTwoElementsAndNoQuad()
 		{
-			var gd = new GDMesh(Quad(2));
+			var gd = Topology(Quad(2));
 			Assert.Equal(2, gd.elements.Count);
 			Assert.Equal(1, gd.faces[1].Element.Index);
 			Assert.Equal(1, gd.faces[1].Traits.ID);
