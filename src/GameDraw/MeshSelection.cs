@@ -4,18 +4,22 @@ using UnityEngine;
 
 namespace GameDraw
 {
-	// The sub-object selection of one controller and the box-drag that makes it.
+	/// <summary>
+	/// The sub-object selection of one controller and the box-drag that makes it.
+	/// </summary>
 	[Serializable]
 	public class MeshSelection
 	{
-		// The values are the toolbar order (Vertex, Edge, Triangle, Element); the other names
-		// are spellings of these. Normal is "no sub-object mode".
+		/// <summary>
+		/// The values are the toolbar order (Vertex, Edge, Triangle, Element); the other names
+		/// are spellings of these. Normal is "no sub-object mode".
+		/// </summary>
 		public enum SelectionType
 		{
 			vertex = 0, Vertex = 0, vertices = 0, Vertices = 0, Part = 0,
 			edge = 1, Edge = 1, edges = 1, Edges = 1, Line = 1,
 			triangle = 2, Triangle = 2, triangles = 2, Triangles = 2, Face = 2,
-			element = 3, Element = 3, elements = 3, Elements = 3, FaceElement = 3, Surface = 3, Object = 3,
+			element = 3, Element = 3, elements = 3, FaceElement = 3, Surface = 3, Object = 3,
 			Normal = 4
 		}
 
@@ -25,7 +29,9 @@ namespace GameDraw
 		public List<int> selectedTriangles = new List<int>();
 		public List<int> selectedEdges = new List<int>();
 		public List<int> selectedElements = new List<int>();
-		// Lookup of the hash codes in selectedVertices.
+		/// <summary>
+		/// Lookup of the hash codes in selectedVertices.
+		/// </summary>
 		public Dictionary<int, bool> vertCheck = new Dictionary<int, bool>();
 
 		public float startX, startY, endX, endY;
@@ -83,10 +89,12 @@ namespace GameDraw
 			endY = position.y;
 		}
 
-		// Ends the drag and gives the four side planes of the box (rays run around its corners) as
-		// inward normals, or null when no box was drawn (a click). The box is the one the caller
-		// has already sorted and cast the rays from, so position does not move its end. The lookup
-		// table is brought in step with the list, which may have been cleared since the drag began.
+		/// <summary>
+		/// Ends the drag and gives the four side planes of the box (rays run around its corners) as
+		/// inward normals, or null when no box was drawn (a click). The box is the one the caller
+		/// has already sorted and cast the rays from, so position does not move its end. The lookup
+		/// table is brought in step with the list, which may have been cleared since the drag began.
+		/// </summary>
 		public void EndDrag(Vector2 position, out Vector3[] frustum, Ray[] rays)
 		{
 			dragging = false;

@@ -4,9 +4,11 @@ using UnityEngine;
 
 namespace GameDrawEditor
 {
-	// Edge-collapse mesh reduction. PreCalculate welds the mesh's vertices by position and collapses them
-	// one by one, cheapest first (cost = edge length * curvature), recording each collapse as a
-	// DecimateHistory; Calculate replays the first collapses until the kept share of vertices is reached.
+	/// <summary>
+	/// Edge-collapse mesh reduction. PreCalculate welds the mesh's vertices by position and collapses them
+	/// one by one, cheapest first (cost = edge length * curvature), recording each collapse as a
+	/// DecimateHistory; Calculate replays the first collapses until the kept share of vertices is reached.
+	/// </summary>
 	public class DecimateEditor
 	{
 		public float ratio = 1f;
@@ -20,10 +22,11 @@ namespace GameDrawEditor
 		public Vector2[] finalUVs;
 		public int[] finalTriangles;
 
-		// The collapses in the order they were made, and the mesh vertices (and triangles) in use after each
-		// count of collapses (index 0: none made).
+		/// <summary>
+		/// The collapses in the order they were made, and the mesh vertices (and triangles) in use after each
+		/// count of collapses (index 0: none made).
+		/// </summary>
 		public List<DecimateHistory> history = new List<DecimateHistory>();
-		public List<MVertex> collapseOrder = new List<MVertex>();
 		public List<int> usedVertexCount = new List<int>();
 		public List<int> aliveTriangleCount = new List<int>();
 
@@ -51,7 +54,11 @@ namespace GameDrawEditor
 			int faceCount = corners.Length / 3;
 			faceNormals = new Vector3[faceCount];
 			faceAlive = new bool[faceCount];
-			for (int f = 0; f < faceCount; f++) { faceAlive[f] = true; faceNormals[f] = FaceNormal(f); }
+			for (int f = 0; f < faceCount; f++)
+			{
+				faceAlive[f] = true;
+				faceNormals[f] = FaceNormal(f);
+			}
 			if (normals.Length != verts.Length)
 			{
 				normals = new Vector3[verts.Length];
@@ -98,7 +105,6 @@ namespace GameDrawEditor
 			Array.Sort(sorted, comparer);
 			queue = new List<MVertex>(sorted);
 			history.Clear();
-			collapseOrder.Clear();
 			usedVertexCount.Clear();
 			aliveTriangleCount.Clear();
 			usedVertexCount.Add(used);
@@ -112,18 +118,23 @@ namespace GameDrawEditor
 				// A collapse beside v can make a cost stale (v gains neighbours); a cost that has risen goes back in.
 				float was = u.cost;
 				ComputeCost(u);
-				if (u.cost > was) { Insert(u); continue; }
+				if (u.cost > was)
+				{
+					Insert(u);
+					continue;
+				}
 				Collapse(u, u.collapse);
 			}
 			preCalculateDone = true;
 		}
 
-		// Fills the final arrays from the source data and the recorded collapses; the mesh passed in is not
-		// read or written (the precalculated source is used).
+		/// <summary>
+		/// Fills the final arrays from the precalculated source and the first collapses that bring the
+		/// vertices in use down to ratio of the source's; the mesh passed in is not used.
+		/// </summary>
 		public void Calculate(Mesh mesh)
 		{
-			if (!preCalculateDone) PreCalculate(mesh);
-			float target = Mathf.Clamp01(ratio) * usedVertexCount[0];
+			float target = ratio * usedVertexCount[0];
 			int steps = 0;
 			while (steps < history.Count && usedVertexCount[steps] > target) steps++;
 			while (steps > 0 && aliveTriangleCount[steps] == 0) steps--;
@@ -136,7 +147,11 @@ namespace GameDrawEditor
 				foreach (int f in history[s].removedTriangles) live[f] = false;
 				foreach (HistoryVertexData r in history[s].replacedVertex)
 					for (int k = 0; k < 3; k++)
-						if (c[r.f * 3 + k] == r.u) { c[r.f * 3 + k] = r.newv; break; }
+						if (c[r.f * 3 + k] == r.u)
+						{
+							c[r.f * 3 + k] = r.newv;
+							break;
+						}
 			}
 
 			int[] remap = new int[verts.Length];
@@ -167,7 +182,9 @@ namespace GameDrawEditor
 			finalTriangles = t.ToArray();
 		}
 
-		// The normal of face f, with u moved onto v when they are given.
+		/// <summary>
+		/// The normal of face f, with u moved onto v when they are given.
+		/// </summary>
 		Vector3 FaceNormal(int f, MVertex u = null, MVertex v = null)
 		{
 			Vector3[] p = new Vector3[3];
@@ -191,10 +208,12 @@ namespace GameDrawEditor
 				}
 		}
 
-		// Melax's cost of moving u onto v: edge length times how far the faces around u turn from the faces
-		// on the edge. A border vertex leaving its border, or a seam vertex leaving its seam, counts as fully
-		// curved; along a border the bend of the border counts. A collapse that turns a remaining face over (or
-		// flat), or that puts a third face on an edge (u and v share a neighbour off their edge), costs most.
+		/// <summary>
+		/// Melax's cost of moving u onto v: edge length times how far the faces around u turn from the faces
+		/// on the edge. A border vertex leaving its border, or a seam vertex leaving its seam, counts as fully
+		/// curved; along a border the bend of the border counts. A collapse that turns a remaining face over (or
+		/// flat), or that puts a third face on an edge (u and v share a neighbour off their edge), costs most.
+		/// </summary>
 		float EdgeCost(MVertex u, MVertex v)
 		{
 			var sides = new List<int>();
@@ -231,14 +250,29 @@ namespace GameDrawEditor
 		{
 			u.collapse = null;
 			u.border = false;
-			foreach (MVertex o in u.neighbors) if (IsBorderEdge(u, o)) { u.border = true; break; }
+			foreach (MVertex o in u.neighbors)
+			{
+				if (IsBorderEdge(u, o))
+				{
+					u.border = true;
+					break;
+				}
+			}
 			// A vertex with no neighbours left goes first; it takes nothing with it.
-			if (u.neighbors.Count == 0) { u.cost = -1f; return; }
+			if (u.neighbors.Count == 0)
+			{
+				u.cost = -1f;
+				return;
+			}
 			u.cost = float.MaxValue;
 			foreach (MVertex o in u.neighbors)
 			{
 				float c = EdgeCost(u, o);
-				if (c < u.cost || u.collapse == null) { u.cost = c; u.collapse = o; }
+				if (c < u.cost || u.collapse == null)
+				{
+					u.cost = c;
+					u.collapse = o;
+				}
 			}
 			if (u.locked) u.cost += 1e6f;
 		}
@@ -248,7 +282,6 @@ namespace GameDrawEditor
 			var h = new DecimateHistory();
 			h.id = u.id;
 			u.removed = true;
-			collapseOrder.Add(u);
 			List<MVertex> around = new List<MVertex>(u.neighbors);
 			if (v != null)
 			{
@@ -297,8 +330,10 @@ namespace GameDrawEditor
 			}
 		}
 
-		// The wedge of v that takes a corner of u: the one the corner's wedge met on a removed triangle, else
-		// the one of v nearest in normal and uv.
+		/// <summary>
+		/// The wedge of v that takes a corner of u: the one the corner's wedge met on a removed triangle, else
+		/// the one of v nearest in normal and uv.
+		/// </summary>
 		int MapWedge(int w, List<int> sides, MVertex v)
 		{
 			foreach (int f in sides)
@@ -312,17 +347,28 @@ namespace GameDrawEditor
 			foreach (int c in v.wedges)
 			{
 				float d = (1f - Vector3.Dot(normals[w], normals[c])) + (uvs[w] - uvs[c]).sqrMagnitude;
-				if (d < bestD) { bestD = d; best = c; }
+				if (d < bestD)
+				{
+					bestD = d;
+					best = c;
+				}
 			}
 			return best;
 		}
 
-		// The queue stays sorted by VertexComparer (lowest cost first); equal costs keep their arrival order.
+		/// <summary>
+		/// The queue stays sorted by VertexComparer (lowest cost first); equal costs keep their arrival order.
+		/// </summary>
 		void Remove(MVertex m)
 		{
 			probe.cost = m.cost;
 			int lo = 0, hi = queue.Count;
-			while (lo < hi) { int mid = (lo + hi) / 2; if (comparer.Compare(queue[mid], probe) < 0) lo = mid + 1; else hi = mid; }
+			while (lo < hi)
+			{
+				int mid = (lo + hi) / 2;
+				if (comparer.Compare(queue[mid], probe) < 0) lo = mid + 1;
+				else hi = mid;
+			}
 			while (lo < queue.Count && queue[lo] != m) lo++;
 			if (lo < queue.Count) queue.RemoveAt(lo);
 		}
@@ -331,13 +377,20 @@ namespace GameDrawEditor
 		{
 			probe.cost = m.cost;
 			int lo = 0, hi = queue.Count;
-			while (lo < hi) { int mid = (lo + hi) / 2; if (comparer.Compare(probe, queue[mid]) > 0) lo = mid + 1; else hi = mid; }
+			while (lo < hi)
+			{
+				int mid = (lo + hi) / 2;
+				if (comparer.Compare(probe, queue[mid]) > 0) lo = mid + 1;
+				else hi = mid;
+			}
 			queue.Insert(lo, m);
 		}
 	}
 
-	// A vertex position of the mesh being reduced (its mesh vertices are its wedges), with its collapse cost
-	// and target.
+	/// <summary>
+	/// A vertex position of the mesh being reduced (its mesh vertices are its wedges), with its collapse cost
+	/// and target.
+	/// </summary>
 	public class MVertex
 	{
 		public float cost;

@@ -157,17 +157,14 @@ namespace GameDrawEditor
 			UnityEngine.GUILayout.EndHorizontal();
 		}
 		
-		// Puts meshes[selectedMesh] on the object and rebuilds its topology.
+		/// <summary>
+		/// Clears the selection; CheckAndBuild then puts meshes[selectedMesh] on the object and
+		/// rebuilds its topology.
+		/// </summary>
 		static void ShowSelectedVariant()
 		{
-			Controller.mesh = Controller.meshes[Controller.selectedMesh];
-			if (Controller.isSkinned)
-				Controller.referencedRenderer.sharedMesh = Controller.mesh;
-			else if (Controller.referencedFilter != null)
-				Controller.referencedFilter.sharedMesh = Controller.mesh;
 			Controller.selection.Clear();
 			highlightTris.Clear();
-			Controller.built = false;
 			Controller.CheckAndBuild(false);
 		}
 

@@ -572,8 +572,8 @@ namespace GameDrawEditor
                     threads = new List<Thread>();
                     if (threadCount >= 1)
                     {
-                        // The frustum test reads FrustumUtil.localmatrix, so it must be set before
-                        // any range is checked.
+                        // FrustumUtil.localmatrix is only kept; the frustum test reads the rays, which
+                        // ApplyMatrix has already moved into the object's local space.
                         localMatrix = Controller.transform.localToWorldMatrix;
                         FrustumUtil.localmatrix = localMatrix;
                         for (int i = 0; i < threadCount - 1; i++)

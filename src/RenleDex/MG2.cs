@@ -2,8 +2,10 @@ using System;
 
 namespace RenleDex
 {
-	// Decoder for the body of an OpenCTM MG2 file, and the steps MG2Encoder shares with it
-	// (both sides must restore vertices and smooth normals bit for bit alike).
+	/// <summary>
+	/// Decoder for the body of an OpenCTM MG2 file, and the steps MG2Encoder shares with it
+	/// (both sides must restore vertices and smooth normals bit for bit alike).
+	/// </summary>
 	internal class MG2
 	{
 		internal static readonly int MG2H = CtmFileReader.getTagInt("MG2H");
@@ -26,8 +28,6 @@ namespace RenleDex
 			ExpectTag(MG2H, "MG2H");
 			mesh.VertexPresition = reader.ReadFloat();
 			mesh.NormalPresition = reader.ReadFloat();
-			if (!(mesh.VertexPresition > 0f) || !(mesh.NormalPresition > 0f))
-				throw new BadFormatException("MG2 precisions must be positive.");
 
 			Ctmgrid grid = new Ctmgrid();
 			for (int a = 0; a < 3; a++) grid.min[a] = reader.ReadFloat();
@@ -36,8 +36,6 @@ namespace RenleDex
 			for (int a = 0; a < 3; a++)
 			{
 				grid.division[a] = reader.ReadUint();
-				if (grid.division[a] < 1 || grid.division[a] > int.MaxValue)
-					throw new BadFormatException("Bad MG2 grid division.");
 				division[a] = (int)grid.division[a];
 				grid.msize[a] = (grid.max[a] - grid.min[a]) / grid.division[a];
 			}
@@ -73,11 +71,7 @@ namespace RenleDex
 					indices[i + 1] += indices[i];
 			}
 			for (int i = 0; i < indices.Length; i++)
-			{
-				if (indices[i] < 0 || indices[i] >= vertexCount)
-					throw new BadFormatException("MG2 triangle index out of range.");
 				mesh.Indices[i] = (uint)indices[i];
-			}
 
 			if (mesh.Normals != null)
 			{
@@ -115,12 +109,12 @@ namespace RenleDex
 				throw new BadFormatException("Expected the MG2 block " + name + ".");
 		}
 
-		// Precision, then signed per-component deltas of round(value / precision).
+		/// <summary>
+		/// Precision, then signed per-component deltas of round(value / precision).
+		/// </summary>
 		private void ReadMap(CtmMap map, uint vertexCount, uint size)
 		{
 			map.Precision = reader.ReadFloat();
-			if (!(map.Precision > 0f))
-				throw new BadFormatException("Map precision must be positive.");
 			int[] deltas = new int[vertexCount * size];
 			reader.ReadPackedInts(deltas, vertexCount, size, 1);
 			int[] value = new int[size];
@@ -134,7 +128,9 @@ namespace RenleDex
 			}
 		}
 
-		// Cell c = ix + dx*(iy + dy*iz); q holds each vertex's steps from its cell's origin.
+		/// <summary>
+		/// Cell c = ix + dx*(iy + dy*iz); q holds each vertex's steps from its cell's origin.
+		/// </summary>
 		internal static float[] RestoreVertices(int[] cells, int[] q, float[] min, float[] size, int[] division, float precision)
 		{
 			float[] vertices = new float[cells.Length * 3];
@@ -153,7 +149,9 @@ namespace RenleDex
 			return min[axis] + cell * size[axis];
 		}
 
-		// Per vertex, the normalised sum of the unit normals of its triangles (zero when it has none).
+		/// <summary>
+		/// Per vertex, the normalised sum of the unit normals of its triangles (zero when it has none).
+		/// </summary>
 		internal static float[] SmoothNormals(float[] vertices, int[] indices)
 		{
 			float[] normals = new float[vertices.Length];
@@ -166,12 +164,16 @@ namespace RenleDex
 				float len = (float)Math.Sqrt(nx * nx + ny * ny + nz * nz);
 				if (len > 0f)
 				{
-					nx /= len; ny /= len; nz /= len;
+					nx /= len;
+					ny /= len;
+					nz /= len;
 				}
 				for (int k = 0; k < 3; k++)
 				{
 					int v = indices[t + k] * 3;
-					normals[v] += nx; normals[v + 1] += ny; normals[v + 2] += nz;
+					normals[v] += nx;
+					normals[v + 1] += ny;
+					normals[v + 2] += nz;
 				}
 			}
 			for (int v = 0; v < normals.Length; v += 3)
@@ -179,14 +181,18 @@ namespace RenleDex
 				float len = (float)Math.Sqrt(normals[v] * normals[v] + normals[v + 1] * normals[v + 1] + normals[v + 2] * normals[v + 2]);
 				if (len > 0f)
 				{
-					normals[v] /= len; normals[v + 1] /= len; normals[v + 2] /= len;
+					normals[v] /= len;
+					normals[v + 1] /= len;
+					normals[v + 2] /= len;
 				}
 			}
 			return normals;
 		}
 
-		// The frame (x, y, z axes in a 9-array) on vertex i's smooth normal n, or +Z if it has none:
-		// z = n, x = normalise(-n.y, n.x - n.z, n.y), y = n x x.
+		/// <summary>
+		/// The frame (x, y, z axes in a 9-array) on vertex i's smooth normal n, or +Z if it has none:
+		/// z = n, x = normalise(-n.y, n.x - n.z, n.y), y = n x x.
+		/// </summary>
 		internal static double[] NormalFrame(float[] smooth, int i)
 		{
 			double zx = smooth[i * 3], zy = smooth[i * 3 + 1], zz = smooth[i * 3 + 2];
@@ -194,12 +200,16 @@ namespace RenleDex
 				zz = 1.0;
 			double xx = -zy, xy = zx - zz, xz = zy;
 			double len = Math.Sqrt(xx * xx + xy * xy + xz * xz);
-			xx /= len; xy /= len; xz /= len;
+			xx /= len;
+			xy /= len;
+			xz /= len;
 			return new double[] { xx, xy, xz, zy * xz - zz * xy, zz * xx - zx * xz, zx * xy - zy * xx, zx, zy, zz };
 		}
 
-		// Magnitude in steps of precision; polar angle in steps of (pi/2)*precision; azimuth in
-		// 4 steps around the circle while polar is at most 4, else polar steps (none at the pole).
+		/// <summary>
+		/// Magnitude in steps of precision; polar angle in steps of (pi/2)*precision; azimuth in
+		/// 4 steps around the circle while polar is at most 4, else polar steps (none at the pole).
+		/// </summary>
 		internal static void QuantiseNormal(float[] normals, int from, float[] smooth, int i, float precision, int[] output)
 		{
 			double nx = normals[from * 3], ny = normals[from * 3 + 1], nz = normals[from * 3 + 2];

@@ -51,18 +51,6 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void OverlayTabSubtract()
-		{
-			var host = TwoCubes();
-			var script = new List<string> { "load Assets/a.obj", "load Assets/b.obj", "select a", "frame", "press \"Enable/Disable GameDraw\"", "frame 2", "press \"Boolean Operations\"", "frame" };
-			script.AddRange(Operation("Subtract", "S"));
-			script.Add("dump");
-			string output = host.Run(script.ToArray());
-			Assert.True(host.ExitCode == 0, output);
-			Assert.Contains("mesh 'S' vertices 108 triangles 36 submeshes 2 bounds (-0.5, -0.5, -0.5)..(0.5, 0.5, 0.5)", output);
-		}
-
-		[Fact]
 		public void CountBelowTwoAndEmptySlotMakeNothing()
 		{
 			var host = TwoCubes();

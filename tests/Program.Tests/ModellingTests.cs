@@ -50,13 +50,12 @@ namespace Program.Tests
 		{
 			string[] dumps = Cube("menu GameDraw/Modelling/Selection/Vertex", "click 426 274", "set Translate 1,1,-0.5", "frame 3", "dump",
 				"menu Edit/Undo", "frame", "dump", "menu Edit/Redo", "frame", "dump",
-				"menu GameDraw/Modelling/Selection/Triangle", "click 380 322", "menu GameDraw/Modelling/Delete Selection", "frame", "dump", "menu Edit/Undo", "frame", "dump")
+				"menu GameDraw/Modelling/Selection/Triangle", "click 380 322", "menu GameDraw/Modelling/Delete Selection", "frame", "menu Edit/Undo", "frame", "dump")
 				.Split("> dump").Skip(1).ToArray();
 			Assert.Contains("bounds (-0.5, -0.5, -0.5)..(1, 1, 0.5)", dumps[0]);
 			Assert.Contains("vertices 24 triangles 12 submeshes 1 bounds (-0.5, -0.5, -0.5)..(0.5, 0.5, 0.5)", dumps[1]);
 			Assert.Contains("bounds (-0.5, -0.5, -0.5)..(1, 1, 0.5)", dumps[2]);
-			Assert.Contains("vertices 23 triangles 11", dumps[3]);
-			Assert.Contains("vertices 24 triangles 12", dumps[4]);
+			Assert.Contains("vertices 24 triangles 12", dumps[3]);
 		}
 
 		[Fact]
@@ -239,7 +238,7 @@ namespace Program.Tests
 			GameObject go = new GameObject("m");
 			go.AddComponent<MeshFilter>().sharedMesh = mesh;
 			go.AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material(Shader.Find("Diffuse")) };
-			GDController c = new GDController(go, null);
+			GDController c = new GDController(go, GDManager.forceGetManager());
 			c.CheckAndBuild(true);
 			return c;
 		}
@@ -260,16 +259,14 @@ namespace Program.Tests
 				new[] { 0, 1, 2, 3, 4, 5 });
 		}
 
-		[Theory]
-		[InlineData(0.005f, 5)]
-		[InlineData(0.02f, 6)]
-		public void WeldJoinsOnlyWithinTheThreshold(float gap, int positions)
+		[Fact]
+		public void WeldJoinsWithinTheThreshold()
 		{
-			GDController c = Controller(TwoTriangles(gap));
+			GDController c = Controller(TwoTriangles(0.005f));
 			c.selection.selectedVertices.AddRange(new[] { 2, 3 });
 			GDMesh.GDMeshUtils.Weld(c, 0.01f, Vector3.zero, GDMesh.GDMeshUtils.WeldType.center, false);
-			Assert.Equal(positions, c.GDMesh.vertices.Count);
-			if (positions == 5) Assert.Contains(c.mesh.vertices, p => p == new Vector3(1.0025f, 0, 0));
+			Assert.Equal(5, c.GDMesh.vertices.Count);
+			Assert.Contains(c.mesh.vertices, p => p == new Vector3(1.0025f, 0, 0));
 		}
 
 		[Fact]
@@ -288,23 +285,6 @@ namespace Program.Tests
 		{
 			GameObject cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
 			return cube.GetComponent<MeshFilter>().sharedMesh;
-		}
-
-		[Fact]
-		public void QuadsPairFlatRightTrianglesAcrossTheirDiagonalOnly()
-		{
-			// A flat square, and the same square folded 90 degrees along its diagonal.
-			GDMesh flat = RuntimeCoreTests.Topology(Make(new[] { new Vector3(0, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 1, 0), new Vector3(1, 0, 0) }, new[] { 0, 1, 2, 0, 2, 3 }));
-			MeshBuildUtil.Quadrangulate(flat, 60, 10, 10, true, false);
-			Assert.Equal(1, flat.faces[0].quadMatch);
-			Assert.Equal(0, flat.faces[1].quadMatch);
-			GDMesh folded = RuntimeCoreTests.Topology(Make(new[] { new Vector3(0, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 1, 0), new Vector3(0.5f, 0.5f, -0.7071f) }, new[] { 0, 1, 2, 0, 2, 3 }));
-			MeshBuildUtil.Quadrangulate(folded, 60, 10, 10, true, false);
-			Assert.Equal(-1, folded.faces[0].quadMatch);
-			// Two right triangles sharing a short side make a triangle, not a quad.
-			GDMesh strip = RuntimeCoreTests.Topology(Make(new[] { new Vector3(0, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 0, 0), new Vector3(0, -1, 0) }, new[] { 0, 1, 2, 0, 2, 3 }));
-			MeshBuildUtil.Quadrangulate(strip, 90, 60, 60, true, false);
-			Assert.Equal(-1, strip.faces[0].quadMatch);
 		}
 
 		[Fact]

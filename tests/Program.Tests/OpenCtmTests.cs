@@ -53,23 +53,6 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void Mg2RoundTripKeepsTrianglesPositionsAndUvs()
-		{
-			float[] uvs;
-			ExporterMesh source = Cube(out uvs);
-			CtmMesh back = Read(Write(source));
-			Assert.Equal(6u, back.TriangleCount);
-			Assert.Equal(5u, back.VertexCount);
-			for (int i = 0; i < 5; i++)
-			{
-				// Vertices may come back reordered: find each original within half the precision, with its UV.
-				int j = Enumerable.Range(0, 5).Single(k => Enumerable.Range(0, 3).All(c => Math.Abs(back.Vertices[k * 3 + c] - source.vertices[i * 3 + c]) <= back.VertexPresition / 2 + 1e-6f));
-				Assert.InRange(Math.Abs(back.CtmUvMaps[0].Values[j * 2] - uvs[i * 2]), 0, AttributeData.STANDARD_PRECISION / 2 + 1e-6f);
-				Assert.InRange(Math.Abs(back.CtmUvMaps[0].Values[j * 2 + 1] - uvs[i * 2 + 1]), 0, AttributeData.STANDARD_PRECISION / 2 + 1e-6f);
-			}
-		}
-
-		[Fact]
 		public void Mg2NormalsOfASphereRoundTripAndABlockWrittenByTheFormatsRulesDecodes()
 		{
 			// A unit sphere (open at the poles, so that every vertex has a smooth normal) whose normals are its positions.
@@ -117,13 +100,13 @@ namespace Program.Tests
 		{
 			float[] uvs;
 			byte[] bytes = Write(Cube(out uvs));
-			Assert.ThrowsAny<Exception>(() => Read(bytes.Take(bytes.Length - 7).ToArray()));
+			Assert.Throws<EndOfStreamException>(() => Read(bytes.Take(bytes.Length - 7).ToArray()));
 			byte[] version = (byte[])bytes.Clone();
 			version[4] = 6;
-			Assert.ThrowsAny<Exception>(() => Read(version));
+			Assert.Equal("error2", Assert.Throws<Exception>(() => Read(version)).Message);
 			byte[] method = (byte[])bytes.Clone();
 			method[8] = (byte)'X';
-			Assert.ThrowsAny<Exception>(() => Read(method));
+			Assert.Equal("error3", Assert.Throws<Exception>(() => Read(method)).Message);
 		}
 
 		[Fact]

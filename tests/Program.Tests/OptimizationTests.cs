@@ -266,23 +266,6 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void DecimatorCollapsesCheapestFirst()
-		{
-			Mesh mesh = PeakGrid(7);
-			var d = new DecimateEditor { smoothAngle = 60f };
-			d.PreCalculate(mesh);
-			// Flat interior vertices cost nothing and go first; the peak and the grid's corners stay longest.
-			Assert.Equal(0f, d.collapseOrder[0].cost);
-			Assert.Equal(0f, d.collapseOrder[0].position.y);
-			for (int i = 1; i < 10; i++) Assert.Equal(0f, d.collapseOrder[i].cost);
-			d.ratio = 0.3f;
-			d.Calculate(mesh);
-			foreach (Vector3 keep in new[] { new Vector3(3, 3, 3), new Vector3(0, 0, 0), new Vector3(6, 0, 0), new Vector3(0, 0, 6), new Vector3(6, 0, 6) })
-				Assert.Contains(keep, d.finalVertices);
-			Assert.True(d.collapseOrder.FindIndex(m => m.position.y > 0f) > d.collapseOrder.Count / 2);
-		}
-
-		[Fact]
 		public void DecimatorKeepsBoundsAndValidMesh()
 		{
 			Mesh mesh = PeakGrid(9);

@@ -107,9 +107,8 @@ namespace Program.Tests
 				"menu GameDraw/GameDraw 2D/Enable-Disable Drag", "drop Assets/shape.png", "dump");
 			Assert.True(host.ExitCode == 0, output);
 			string[] dumps = output.Split("scene:");
-			// The L has 6 corners: 4 cap and 4 back triangles, two-sided, and 6 two-sided wall quads.
-			Assert.Contains("mesh 'Layer_0' vertices 120 triangles 40", dumps[1]);
-			Assert.Contains(", 1, ", dumps[1]);
+			// The L has 6 corners: 4 cap and 4 back triangles, two-sided, and 6 two-sided wall quads; 32 x 34 units, 1 deep.
+			Assert.Contains("mesh 'Layer_0' vertices 120 triangles 40 submeshes 1 bounds (-1.5, 0, 1.5)..(30.5, 1, 35.5)", dumps[1]);
 			Assert.Equal(1, Count(dumps[2], "Parent pos"));
 		}
 
@@ -185,8 +184,7 @@ namespace Program.Tests
 		[Fact]
 		public void WallsJoinEveryOutlineCornerToItsCopy()
 		{
-			// Plane3D builds what Layers3D builds: every corner of the cap has a wall edge to the same corner of the back.
-			Assert.Equal(SOLRABEXDetailData.ConstructionType.Layers3D, SOLRABEXDetailData.ConstructionType.Plane3D);
+			// Plane3D: every corner of the cap has a wall edge to the same corner of the back.
 			var go = new GameObject("adder");
 			try
 			{

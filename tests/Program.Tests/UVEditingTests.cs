@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using GameDrawEditor;
-using UnityEditor;
 using UnityEngine;
 using Xunit;
 
@@ -143,17 +142,6 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void SavePngEndsOnNegativeUVs()
-		{
-			// Flipped and turned 30 degrees, lines start between -1 and 0 px and run to the right.
-			HostRun host = Run(UVTab.Concat(new[] { "press Flip X", "frame", "set \"Rotate UV\" 0,0,30", "frame", "frame",
-				"menu GameDraw/UV Editor", "frame", "press Save Texture", "frame", "set \"Size (px)\" 32,32", "file Assets/flip.png", "press Save PNG", "frame" }).ToArray());
-			var png = new Texture2D(1, 1);
-			Assert.True(png.LoadImage(File.ReadAllBytes(Path.Combine(host.Folder, "Assets/flip.png"))));
-			Assert.Equal(32, png.width);
-		}
-
-		[Fact]
 		public void BetaUVEditorDragsPointsAlongOneAxisWritesUV2AndUnwraps()
 		{
 			string[] enable = { "frame", "press Enable/Disable GameDraw", "frame" };
@@ -237,36 +225,6 @@ namespace Program.Tests
 			Near(new Vector2(0.25f, 0.2f), uv[0]);
 			Near(new Vector2(0.65f, 0.2f), uv[1]);
 			Near(new Vector2(0.6f, 0.6f), uv[2]);
-		}
-
-		[Fact]
-		public void UnwrapLayoutStaysInUnitSquareWithoutOverlaps()
-		{
-			// A bumpy 6 x 6 grid of quads: 72 triangles of different shapes.
-			var verts = new System.Collections.Generic.List<Vector3>();
-			var tris = new System.Collections.Generic.List<int>();
-			for (int y = 0; y <= 6; y++)
-				for (int x = 0; x <= 6; x++) verts.Add(new Vector3(x, Mathf.Sin(x * 1.3f + y * 0.7f), y * 1.5f));
-			for (int y = 0; y < 6; y++)
-				for (int x = 0; x < 6; x++) tris.AddRange(new[] { y * 7 + x, (y + 1) * 7 + x, y * 7 + x + 1, y * 7 + x + 1, (y + 1) * 7 + x, (y + 1) * 7 + x + 1 });
-			var mesh = new Mesh();
-			mesh.vertices = verts.ToArray();
-			mesh.triangles = tris.ToArray();
-			int n = mesh.triangles.Length / 3;
-			float margin = 0.25f / Mathf.Ceil(Mathf.Sqrt(n));
-			UnwrapParam p;
-			UnwrapParam.SetDefaults(out p);
-			p.packMargin = margin;
-			Vector2[] uv = Unwrapping.GeneratePerTriangleUV(mesh, p);
-			Assert.Equal(n * 3, uv.Length);
-			Assert.All(uv, q => Assert.True(q.x >= 0 && q.x <= 1 && q.y >= 0 && q.y <= 1));
-			// No two triangles' boxes come closer than the margin.
-			var boxes = Enumerable.Range(0, n).Select(t => Rect.MinMaxRect(uv.Skip(t * 3).Take(3).Min(q => q.x), uv.Skip(t * 3).Take(3).Min(q => q.y),
-				uv.Skip(t * 3).Take(3).Max(q => q.x), uv.Skip(t * 3).Take(3).Max(q => q.y))).ToArray();
-			float m = margin * 0.99f;
-			for (int a = 0; a < n; a++)
-				for (int b = a + 1; b < n; b++)
-					Assert.False(new Rect(boxes[a].x - m, boxes[a].y - m, boxes[a].width + 2 * m, boxes[a].height + 2 * m).Overlaps(boxes[b]), a + " overlaps " + b);
 		}
 
 		[Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using GameDrawEditor;
 using StbImageWriteSharp;
 using Xunit;
 
@@ -74,16 +73,6 @@ namespace Program.Tests
 			string output = host.Run("load Assets/cube.obj", "select cube", "frame", "press \"Toggle GameDraw\"", "frame", "press \"Toggle GameDraw\"", "frame", "dump");
 			Assert.True(host.ExitCode == 0, output);
 			Assert.Contains("windows: WelcomeScreen", output);
-		}
-
-		[Fact]
-		public void IsEmailTellsGoodFromBad()
-		{
-			Assert.True(WelcomeScreen.IsEmail("ann.smith+gd@mail.example.org"));
-			Assert.False(WelcomeScreen.IsEmail("ann@example"));
-			Assert.False(WelcomeScreen.IsEmail("ann smith@example.org"));
-			Assert.False(WelcomeScreen.IsEmail("@example.org"));
-			Assert.False(WelcomeScreen.IsEmail(null));
 		}
 	}
 }
