@@ -5,9 +5,9 @@ using SharpCompress.Compressors.LZMA;
 
 namespace SevenZip
 {
+	// Progress is not reported.
 	public interface ICodeProgress
 	{
-		void SetProgress(long inSize, long outSize);
 	}
 
 	public enum CoderPropID
@@ -16,9 +16,6 @@ namespace SevenZip
 		PosStateBits = 0x440,
 		LitContextBits = 0x441,
 		LitPosBits = 0x442,
-		NumFastBytes = 0x450,
-		MatchFinder = 0x451,
-		Algorithm = 0x470,
 		EndMarker = 0x490
 	}
 }
@@ -39,8 +36,7 @@ namespace SevenZip.Compression.LZMA
 		{
 			// Not disposed: disposing LzmaStream would close inStream, which the SDK's decoder leaves open.
 			LzmaStream lzma = new LzmaStream(properties, inStream, inSize, outSize);
-			long inStart = progress == null ? 0 : inStream.Position;
-			Coder.Copy(lzma, outStream, outSize, progress == null ? null : (Action<long>)(done => progress.SetProgress(inStream.Position - inStart, done)));
+			Coder.Copy(lzma, outStream, outSize);
 		}
 	}
 
@@ -59,7 +55,6 @@ namespace SevenZip.Compression.LZMA
 				switch (propIDs[i])
 				{
 					case CoderPropID.DictionarySize: dictionarySize = (int)v; break;
-					case CoderPropID.NumFastBytes: numFastBytes = (int)v; break;
 					case CoderPropID.EndMarker: endMarker = (bool)v; break;
 					case CoderPropID.LitContextBits: Fixed(propIDs[i], v, 3); break;
 					case CoderPropID.LitPosBits: Fixed(propIDs[i], v, 0); break;
@@ -84,10 +79,7 @@ namespace SevenZip.Compression.LZMA
 		public void Code(Stream inStream, Stream outStream, long inSize, long outSize, ICodeProgress progress)
 		{
 			using (LzmaStream lzma = new LzmaStream(Properties(), false, outStream))
-			{
-				long outStart = progress == null ? 0 : outStream.Position;
-				Coder.Copy(inStream, lzma, inSize, progress == null ? null : (Action<long>)(done => progress.SetProgress(done, outStream.Position - outStart)));
-			}
+				Coder.Copy(inStream, lzma, inSize);
 		}
 
 		LzmaEncoderProperties Properties()
@@ -98,7 +90,7 @@ namespace SevenZip.Compression.LZMA
 
 	static class Coder
 	{
-		public static void Copy(Stream from, Stream to, long size, Action<long> onChunk)
+		public static void Copy(Stream from, Stream to, long size)
 		{
 			byte[] buffer = new byte[1 << 16];
 			long done = 0;
@@ -110,8 +102,6 @@ namespace SevenZip.Compression.LZMA
 					break;
 				to.Write(buffer, 0, n);
 				done += n;
-				if (onChunk != null)
-					onChunk(done);
 			}
 		}
 	}

@@ -102,7 +102,8 @@ namespace Program.Tests
 			Func<int, string> key = i => string.Format(CultureInfo.InvariantCulture, "{0:0.000},{1:0.000},{2:0.000}", pts[i].x, pts[i].y, pts[i].z);
 			var edges = new Dictionary<string, int>();
 			volume = area = 0f;
-			bounds = new Bounds(pts[0], Vector3.zero);
+			Vector3 min = pts[0];
+			Vector3 max = min;
 			for (int i = 0; i < tris.Count; i += 3)
 			{
 				Vector3 a = pts[tris[i]], b = pts[tris[i + 1]], c = pts[tris[i + 2]];
@@ -112,9 +113,11 @@ namespace Program.Tests
 				{
 					string e = key(tris[i + k]) + ">" + key(tris[i + (k + 1) % 3]);
 					edges[e] = edges.TryGetValue(e, out int n) ? n + 1 : 1;
-					bounds.Encapsulate(pts[tris[i + k]]);
+					min = Vector3.Min(min, pts[tris[i + k]]);
+					max = Vector3.Max(max, pts[tris[i + k]]);
 				}
 			}
+			bounds = new Bounds((min + max) * 0.5f, max - min);
 			foreach (var e in edges)
 			{
 				string[] ab = e.Key.Split('>');

@@ -86,9 +86,9 @@ namespace Program.Tests
 			// The atlas holds both textures: 64x64 red and 32x32 blue.
 			var atlas = new Texture2D(2, 2);
 			atlas.LoadImage(File.ReadAllBytes(Path.Combine(host.Folder, "Assets/Atlas.png")));
-			Color32[] px = atlas.GetPixels32();
-			Assert.Equal(64 * 64, px.Count(c => c.r == 255 && c.b == 0 && c.a == 255));
-			Assert.Equal(32 * 32, px.Count(c => c.b == 255 && c.r == 0 && c.a == 255));
+			Color[] px = atlas.GetPixels();
+			Assert.Equal(64 * 64, px.Count(c => c.r == 1f && c.b == 0f && c.a == 1f));
+			Assert.Equal(32 * 32, px.Count(c => c.b == 1f && c.r == 0f && c.a == 1f));
 		}
 
 		[Fact]
@@ -306,10 +306,15 @@ namespace Program.Tests
 			Assert.Equal(d.finalVertices.Length, d.finalNormals.Length);
 			Assert.Equal(d.finalVertices.Length, d.finalUVs.Length);
 			// The corners and the peak stay, so the bounds do too; the source mesh is untouched.
-			var b = new Bounds(d.finalVertices[0], Vector3.zero);
-			foreach (Vector3 p in d.finalVertices) b.Encapsulate(p);
-			Assert.Equal(new Vector3(0, 0, 0), b.min);
-			Assert.Equal(new Vector3(8, 3, 8), b.max);
+			Vector3 min = d.finalVertices[0];
+			Vector3 max = min;
+			foreach (Vector3 p in d.finalVertices)
+			{
+				min = Vector3.Min(min, p);
+				max = Vector3.Max(max, p);
+			}
+			Assert.Equal(new Vector3(0, 0, 0), min);
+			Assert.Equal(new Vector3(8, 3, 8), max);
 			Assert.Equal(before, mesh.vertices);
 			Assert.Equal(beforeTris, mesh.triangles);
 		}

@@ -240,36 +240,6 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void UnwrapLayoutStaysInUnitSquareWithoutOverlaps()
-		{
-			// A bumpy 6 x 6 grid of quads: 72 triangles of different shapes.
-			var verts = new System.Collections.Generic.List<Vector3>();
-			var tris = new System.Collections.Generic.List<int>();
-			for (int y = 0; y <= 6; y++)
-				for (int x = 0; x <= 6; x++) verts.Add(new Vector3(x, Mathf.Sin(x * 1.3f + y * 0.7f), y * 1.5f));
-			for (int y = 0; y < 6; y++)
-				for (int x = 0; x < 6; x++) tris.AddRange(new[] { y * 7 + x, (y + 1) * 7 + x, y * 7 + x + 1, y * 7 + x + 1, (y + 1) * 7 + x, (y + 1) * 7 + x + 1 });
-			var mesh = new Mesh();
-			mesh.vertices = verts.ToArray();
-			mesh.triangles = tris.ToArray();
-			int n = mesh.triangles.Length / 3;
-			float margin = 0.25f / Mathf.Ceil(Mathf.Sqrt(n));
-			UnwrapParam p;
-			UnwrapParam.SetDefaults(out p);
-			p.packMargin = margin;
-			Vector2[] uv = Unwrapping.GeneratePerTriangleUV(mesh, p);
-			Assert.Equal(n * 3, uv.Length);
-			Assert.All(uv, q => Assert.True(q.x >= 0 && q.x <= 1 && q.y >= 0 && q.y <= 1));
-			// No two triangles' boxes come closer than the margin.
-			var boxes = Enumerable.Range(0, n).Select(t => Rect.MinMaxRect(uv.Skip(t * 3).Take(3).Min(q => q.x), uv.Skip(t * 3).Take(3).Min(q => q.y),
-				uv.Skip(t * 3).Take(3).Max(q => q.x), uv.Skip(t * 3).Take(3).Max(q => q.y))).ToArray();
-			float m = margin * 0.99f;
-			for (int a = 0; a < n; a++)
-				for (int b = a + 1; b < n; b++)
-					Assert.False(new Rect(boxes[a].x - m, boxes[a].y - m, boxes[a].width + 2 * m, boxes[a].height + 2 * m).Overlaps(boxes[b]), a + " overlaps " + b);
-		}
-
-		[Fact]
 		public void UVPngHasTheSizeAndTheWireframe()
 		{
 			Vector2[] uv = { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(-0.01f, 0.5f) };

@@ -34,11 +34,11 @@ namespace UnityEngine
 
 		public bool shift { get { return Flag(EventModifiers.Shift); } set { SetFlag(EventModifiers.Shift, value); } }
 		public bool control { get { return Flag(EventModifiers.Control); } set { SetFlag(EventModifiers.Control, value); } }
-		public bool alt { get { return Flag(EventModifiers.Alt); } set { SetFlag(EventModifiers.Alt, value); } }
+		public bool alt { get { return Flag(EventModifiers.Alt); } }
 
 		public bool isMouse
 		{
-			get { return m_Type == EventType.MouseDown || m_Type == EventType.MouseUp || m_Type == EventType.MouseMove || m_Type == EventType.MouseDrag || m_Type == EventType.ContextClick; }
+			get { return m_Type == EventType.MouseDown || m_Type == EventType.MouseUp || m_Type == EventType.MouseMove || m_Type == EventType.MouseDrag; }
 		}
 
 		public bool isKey { get { return m_Type == EventType.KeyDown || m_Type == EventType.KeyUp; } }

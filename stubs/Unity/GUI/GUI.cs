@@ -168,7 +168,6 @@ namespace UnityEngine
 		public static GUISkin skin
 		{
 			get { if (s_Skin == null) s_Skin = ScriptableObject.CreateInstance<GUISkin>(); return s_Skin; }
-			set { s_Skin = value; }
 		}
 
 		public static bool changed;
@@ -226,10 +225,10 @@ namespace UnityEngine
 
 	public class GUILayout
 	{
-		public static GUILayoutOption Width(float width) { return new GUILayoutOption(GUILayoutOption.Kind.Width, width); }
-		public static GUILayoutOption Height(float height) { return new GUILayoutOption(GUILayoutOption.Kind.Height, height); }
-		public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption(GUILayoutOption.Kind.MinWidth, minWidth); }
-		public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption(GUILayoutOption.Kind.MaxWidth, maxWidth); }
+		public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
+		public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
+		public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption(); }
+		public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption(); }
 
 		public static void Label(string text, params GUILayoutOption[] options) { ControlInput.Label(text); }
 		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { ControlInput.Label(text); }

@@ -62,8 +62,6 @@ namespace UnityEngine
 		public Texture image;
 		public string tooltip = "";
 
-
-		public GUIContent() {}
 		public GUIContent(string text) { this.text = text; }
 		public GUIContent(Texture image) { this.image = image; }
 		public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
@@ -75,12 +73,9 @@ namespace UnityEngine
 		public GUIStyle box = GUIStyle.Named("box", 4, 4);
 	}
 
+	// Layout does nothing here, so an option keeps nothing.
 	public sealed class GUILayoutOption
 	{
-		internal enum Kind { Width, Height, MinWidth, MaxWidth }
-		internal Kind kind;
-		internal float value;
-
-		internal GUILayoutOption(Kind kind, float value) { this.kind = kind; this.value = value; }
+		internal GUILayoutOption() { }
 	}
 }

@@ -8,7 +8,7 @@ namespace UnityEditor
 	{
 		public delegate void DrawCapFunction(int controlID, Vector3 position, Quaternion rotation, float size);
 
-		public static Color color = Color.white;
+		public static Color color;
 		public static Matrix4x4 matrix = Matrix4x4.identity;
 
 		public static void BeginGUI() {}
@@ -44,8 +44,6 @@ namespace UnityEditor
 
 	public class HandleUtility
 	{
-		public static int nearestControl;
-
 		static Camera SceneCamera { get { return SceneView.lastActiveSceneView.camera; } }
 		static float GUIHeight { get { return SceneView.lastActiveSceneView.position.height; } }
 
@@ -69,6 +67,6 @@ namespace UnityEditor
 		}
 
 		// The scene view's own click handling yields to the default control; here nothing else competes for the mouse.
-		public static void AddDefaultControl(int controlId) { nearestControl = controlId; }
+		public static void AddDefaultControl(int controlId) { }
 	}
 }

@@ -7,7 +7,7 @@ namespace UnityEditor
 {
 	public enum TextureImporterFormat { AutomaticCompressed = -1, Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
-	public enum TextureImporterType { Image = 0, Advanced = 5 }
+	public enum TextureImporterType { Advanced = 5 }
 
 	public class AssetImporter : Object
 	{
@@ -34,9 +34,9 @@ namespace UnityEditor
 	public class TextureImporter : AssetImporter
 	{
 		public bool isReadable;
-		public TextureImporterType textureType = TextureImporterType.Image;
+		public TextureImporterType textureType;
 		public TextureImporterFormat textureFormat = TextureImporterFormat.AutomaticCompressed;
-		public int maxTextureSize = 1024;
+		public int maxTextureSize;
 	}
 
 	// The host calls each subclass's static OnPostprocessAllAssets after an import.

@@ -9,8 +9,6 @@ namespace UnityEditor
 	public class Editor : ScriptableObject
 	{
 		public UnityEngine.Object target;
-		public UnityEngine.Object[] targets = new UnityEngine.Object[0];
-		public int repaintCount;
 
 		public virtual void OnInspectorGUI() { DrawDefaultInspector(); }
 		public bool DrawDefaultInspector()
@@ -40,7 +38,7 @@ namespace UnityEditor
 			}
 			return sb.ToString();
 		}
-		public void Repaint() { repaintCount++; }
+		public void Repaint() { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -78,7 +76,6 @@ namespace UnityEditor
 		{
 			Editor e = (Editor)Activator.CreateInstance(editorType, true);
 			e.target = target;
-			e.targets = new UnityEngine.Object[] { target };
 			Editors.Add(e);
 			Invoke(e, "OnEnable");
 			return e;

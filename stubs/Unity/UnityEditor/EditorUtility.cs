@@ -115,10 +115,9 @@ namespace UnityEditor
 		}
 	}
 
+	// No browser here: opening a page does nothing.
 	public static class Help
 	{
-		public static string lastURL;
-
-		public static void BrowseURL(string url) { lastURL = url; }
+		public static void BrowseURL(string url) { }
 	}
 }

@@ -20,21 +20,13 @@ namespace UnityEditor
 
 		private HostDockArea m_Parent;
 		public Rect position = new Rect(0, 0, 800, 600);
-		public string title = "";
-		public GUIContent titleContent = new GUIContent("");
-		public Vector2 minSize = new Vector2(100, 100);
+		public string title;
+		public GUIContent titleContent;
+		public Vector2 minSize;
 		public bool wantsMouseMove;
 		public bool autoRepaintOnSceneChange;
 		public string lastNotification;
 		public bool notificationShown;
-		public int repaintCount;
-
-		public EditorWindow()
-		{
-			string n = GetType().Name;
-			title = n;
-			titleContent = new GUIContent(n);
-		}
 
 		internal int GetNumTabs() { return m_Parent == null ? 1 : m_Parent.GetNumTabs(); }
 
@@ -95,7 +87,7 @@ namespace UnityEditor
 			focusedWindow = this;
 			HostEditors.Invoke(this, "OnFocus");
 		}
-		public void Repaint() { repaintCount++; }
+		public void Repaint() { }
 		// The host's console shows a notification once, when it appears or its text changes.
 		public void ShowNotification(GUIContent notification)
 		{

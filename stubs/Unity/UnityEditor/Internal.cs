@@ -5,10 +5,9 @@ namespace UnityEditorInternal
 	{
 	}
 
+	// The console here is standard output, which cannot be cleared.
 	public sealed class LogEntries
 	{
-		public static int clears;
-
-		public static void Clear() { clears++; }
+		public static void Clear() { }
 	}
 }

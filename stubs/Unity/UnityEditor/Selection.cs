@@ -8,7 +8,7 @@ using Object = UnityEngine.Object;
 namespace UnityEditor
 {
 	[Flags]
-	public enum SelectionMode { TopLevel = 1, Deep = 2, Assets = 16, DeepAssets = 32 }
+	public enum SelectionMode { Deep = 2 }
 
 	public static class Selection
 	{
@@ -17,7 +17,6 @@ namespace UnityEditor
 
 		public static Object activeObject
 		{
-			get { return active; }
 			set { active = value; selected = value == null ? new Object[0] : new Object[] { value }; }
 		}
 
@@ -57,16 +56,11 @@ namespace UnityEditor
 
 		public static Object[] GetFiltered(Type type, SelectionMode mode)
 		{
-			List<Object> start = new List<Object>(selected);
-			if ((mode & SelectionMode.TopLevel) != 0)
-				start.RemoveAll(o => o is GameObject && HasSelectedAncestor(((GameObject)o).transform));
-			if ((mode & (SelectionMode.Assets | SelectionMode.DeepAssets)) != 0)
-				start.RemoveAll(o => !AssetDatabase.Contains(o));
 			List<Object> all = new List<Object>();
 			HashSet<Object> seen = new HashSet<Object>();
-			foreach (Object o in start)
+			foreach (Object o in selected)
 			{
-				if (o is GameObject && (mode & (SelectionMode.Deep | SelectionMode.DeepAssets)) != 0) AddDeep(((GameObject)o).transform, all, seen);
+				if (o is GameObject && (mode & SelectionMode.Deep) != 0) AddDeep(((GameObject)o).transform, all, seen);
 				else if (seen.Add(o)) all.Add(o);
 			}
 			List<Object> result = new List<Object>();
@@ -77,12 +71,6 @@ namespace UnityEditor
 					foreach (Component c in ((GameObject)o).GetComponents<Component>()) if (type.IsInstanceOfType(c)) result.Add(c);
 			}
 			return result.ToArray();
-		}
-
-		static bool HasSelectedAncestor(Transform t)
-		{
-			for (Transform p = t.parent; p != null; p = p.parent) if (Array.IndexOf(selected, p.gameObject) >= 0) return true;
-			return false;
 		}
 
 		static void AddDeep(Transform t, List<Object> all, HashSet<Object> seen)

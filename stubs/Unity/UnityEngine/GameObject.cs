@@ -192,16 +192,7 @@ namespace UnityEngine
 	public class Behaviour : Component
 	{
 		bool m_Enabled = true;
-		public bool enabled
-		{
-			get { return m_Enabled; }
-			set
-			{
-				if (m_Enabled == value) return;
-				m_Enabled = value;
-				if (m_GameObject != null && m_GameObject.activeInHierarchy) SendEditModeMessage(this, value ? "OnEnable" : "OnDisable");
-			}
-		}
+		public bool enabled { get { return m_Enabled; } }
 	}
 
 	public class MonoBehaviour : Behaviour

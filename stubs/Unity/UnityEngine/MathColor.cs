@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.Color and Color32 (the host, Unity, cannot run here).
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -41,8 +40,6 @@ namespace UnityEngine
 
 		public override bool Equals(object other) { if (!(other is Color)) return false; Color o = (Color)other; return r.Equals(o.r) && g.Equals(o.g) && b.Equals(o.b) && a.Equals(o.a); }
 		public override int GetHashCode() { return ((Vector4)this).GetHashCode(); }
-		public override string ToString() { return ToString("F3"); }
-		public string ToString(string format) { return string.Format(CultureInfo.InvariantCulture, "RGBA({0}, {1}, {2}, {3})", r.ToString(format, CultureInfo.InvariantCulture), g.ToString(format, CultureInfo.InvariantCulture), b.ToString(format, CultureInfo.InvariantCulture), a.ToString(format, CultureInfo.InvariantCulture)); }
 	}
 
 	public struct Color32
@@ -55,7 +52,5 @@ namespace UnityEngine
 		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
 		public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
-
-		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "RGBA({0}, {1}, {2}, {3})", r, g, b, a); }
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.Quaternion and Matrix4x4 (the host, Unity, cannot run here).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -104,7 +103,6 @@ namespace UnityEngine
 				}
 				return new Vector3(WrapDegrees(ex * Mathf.Rad2Deg), WrapDegrees(ey * Mathf.Rad2Deg), WrapDegrees(ez * Mathf.Rad2Deg));
 			}
-			set { this = Euler(value); }
 		}
 
 		static float WrapDegrees(float a)
@@ -172,8 +170,6 @@ namespace UnityEngine
 
 		public override bool Equals(object other) { if (!(other is Quaternion)) return false; Quaternion o = (Quaternion)other; return x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w); }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
-		public override string ToString() { return ToString("F1"); }
-		public string ToString(string format) { return string.Format(CultureInfo.InvariantCulture, "({0}, {1}, {2}, {3})", x.ToString(format, CultureInfo.InvariantCulture), y.ToString(format, CultureInfo.InvariantCulture), z.ToString(format, CultureInfo.InvariantCulture), w.ToString(format, CultureInfo.InvariantCulture)); }
 	}
 
 	public struct Matrix4x4
@@ -380,13 +376,5 @@ namespace UnityEngine
 		}
 
 		public override int GetHashCode() { return GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1); }
-
-		public override string ToString()
-		{
-			string s = "";
-			for (int r = 0; r < 4; r++)
-				s += string.Format(CultureInfo.InvariantCulture, "{0:F5}\t{1:F5}\t{2:F5}\t{3:F5}\n", this[r, 0], this[r, 1], this[r, 2], this[r, 3]);
-			return s;
-		}
 	}
 }

@@ -1,12 +1,10 @@
-// Stand-in for Unity's UnityEngine.Mesh, CombineInstance and MeshTopology (the host, Unity, cannot run here).
+// Stand-in for Unity's UnityEngine.Mesh and CombineInstance (the host, Unity, cannot run here).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-	public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3 }
-
 	public struct CombineInstance
 	{
 		public Mesh mesh;
@@ -23,7 +21,6 @@ namespace UnityEngine
 		Vector2[] m_UV2;
 		Color[] m_Colors;
 		List<int[]> m_Indices = new List<int[]> { new int[0] };
-		List<MeshTopology> m_Topology = new List<MeshTopology> { MeshTopology.Triangles };
 		Bounds m_Bounds;
 
 		public Mesh() { }
@@ -38,7 +35,6 @@ namespace UnityEngine
 			m.m_UV2 = Copy(m_UV2);
 			m.m_Colors = Copy(m_Colors);
 			m.m_Indices = m_Indices.Select(a => Copy(a)).ToList();
-			m.m_Topology = new List<MeshTopology>(m_Topology);
 			return m;
 		}
 
@@ -90,7 +86,7 @@ namespace UnityEngine
 		public Vector2[] uv2 { get { return Get(m_UV2); } set { m_UV2 = Channel(value, "uv2", m_UV2); } }
 		public Color[] colors { get { return Get(m_Colors); } set { m_Colors = Channel(value, "colors", m_Colors); } }
 
-		public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
+		public Bounds bounds { get { return m_Bounds; } }
 
 		public int subMeshCount
 		{
@@ -98,8 +94,8 @@ namespace UnityEngine
 			set
 			{
 				if (value < 0) { Debug.LogError("Mesh.subMeshCount must not be negative."); return; }
-				while (m_Indices.Count < value) { m_Indices.Add(new int[0]); m_Topology.Add(MeshTopology.Triangles); }
-				if (m_Indices.Count > value) { m_Indices.RemoveRange(value, m_Indices.Count - value); m_Topology.RemoveRange(value, m_Topology.Count - value); }
+				while (m_Indices.Count < value) m_Indices.Add(new int[0]);
+				if (m_Indices.Count > value) m_Indices.RemoveRange(value, m_Indices.Count - value);
 			}
 		}
 
@@ -114,45 +110,33 @@ namespace UnityEngine
 			set
 			{
 				int[] t = value ?? new int[0];
-				if (!CheckIndices(t, MeshTopology.Triangles)) return;
+				if (!CheckIndices(t)) return;
 				m_Indices = new List<int[]> { (int[])t.Clone() };
-				m_Topology = new List<MeshTopology> { MeshTopology.Triangles };
 				RecalculateBounds();
 			}
 		}
 
-		bool CheckIndices(int[] indices, MeshTopology topology)
+		bool CheckIndices(int[] indices)
 		{
-			int per = topology == MeshTopology.Triangles ? 3 : topology == MeshTopology.Quads ? 4 : topology == MeshTopology.Lines ? 2 : 1;
-			if (indices.Length % per != 0) { Debug.LogError("Failed setting triangles. The number of supplied triangle indices must be a multiple of " + per + "."); return false; }
+			if (indices.Length % 3 != 0) { Debug.LogError("Failed setting triangles. The number of supplied triangle indices must be a multiple of 3."); return false; }
 			foreach (int i in indices)
 				if (i < 0 || i >= m_Vertices.Length) { Debug.LogError("Failed setting triangles. Some indices are referencing out of bounds vertices."); return false; }
 			return true;
 		}
 
-		int[] TrianglesOf(int submesh)
-		{
-			int[] idx = m_Indices[submesh];
-			if (m_Topology[submesh] == MeshTopology.Triangles) return (int[])idx.Clone();
-			if (m_Topology[submesh] != MeshTopology.Quads) return new int[0];
-			List<int> t = new List<int>();
-			for (int i = 0; i + 3 < idx.Length; i += 4) t.AddRange(new int[] { idx[i], idx[i + 1], idx[i + 2], idx[i], idx[i + 2], idx[i + 3] });
-			return t.ToArray();
-		}
+		int[] TrianglesOf(int submesh) { return (int[])m_Indices[submesh].Clone(); }
 
 		public int[] GetTriangles(int submesh)
 		{
 			if (submesh < 0 || submesh >= m_Indices.Count) { Debug.LogError("Failed getting triangles. Submesh index is out of bounds."); return new int[0]; }
 			return TrianglesOf(submesh);
 		}
-		public void SetTriangles(int[] triangles, int submesh) { SetIndices(triangles, MeshTopology.Triangles, submesh); }
-		public void SetIndices(int[] indices, MeshTopology topology, int submesh)
+		public void SetTriangles(int[] triangles, int submesh)
 		{
 			if (submesh < 0 || submesh >= m_Indices.Count) { Debug.LogError("Failed setting triangles. Submesh index is out of bounds."); return; }
-			int[] t = indices ?? new int[0];
-			if (!CheckIndices(t, topology)) return;
+			int[] t = triangles ?? new int[0];
+			if (!CheckIndices(t)) return;
 			m_Indices[submesh] = (int[])t.Clone();
-			m_Topology[submesh] = topology;
 			RecalculateBounds();
 		}
 
@@ -166,7 +150,6 @@ namespace UnityEngine
 			m_UV2 = keepVertexLayout && m_UV2 != null ? new Vector2[0] : null;
 			m_Colors = keepVertexLayout && m_Colors != null ? new Color[0] : null;
 			m_Indices = new List<int[]> { new int[0] };
-			m_Topology = new List<MeshTopology> { MeshTopology.Triangles };
 			m_Bounds = new Bounds(Vector3.zero, Vector3.zero);
 		}
 
@@ -244,7 +227,6 @@ namespace UnityEngine
 			m_Colors = hasC ? col.ToArray() : null;
 			if (mergeSubMeshes || subs.Count == 0) subs = new List<int[]> { merged.ToArray() };
 			m_Indices = subs;
-			m_Topology = subs.Select(s => MeshTopology.Triangles).ToList();
 			RecalculateBounds();
 		}
 	}

@@ -48,7 +48,6 @@ namespace UnityEngine
 			if (o == null && other != null) return false;
 			return this == o;
 		}
-		public override string ToString() { return IsNull(this) ? "null" : name + " (" + GetType().FullName + ")"; }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
 		public static bool operator ==(Object x, Object y)

@@ -4,21 +4,15 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum RigidbodyConstraints
-	{
-		None = 0
-	}
+	public enum RigidbodyConstraints { }
 
-	public class PhysicMaterial : Object
-	{
-		public PhysicMaterial() { }
-	}
+	public class PhysicMaterial : Object { }
 
 	// No simulation runs in the editor, so a body never moves and is always asleep.
 	public class Rigidbody : Component
 	{
-		public float sleepVelocity = 0.14f;
-		public float sleepAngularVelocity = 0.14f;
+		public float sleepVelocity;
+		public float sleepAngularVelocity;
 		public bool IsSleeping() { return true; }
 	}
 
@@ -28,22 +22,15 @@ namespace UnityEngine
 		public Vector3 normal;
 		public float distance;
 		public int triangleIndex;
-		public Vector3 barycentricCoordinate;
 		public Vector2 textureCoord;
-		public Vector2 textureCoord2;
 		public Collider collider;
 	}
 
 	public class Collider : Component
 	{
-		public bool enabled = true;
-
-		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = new RaycastHit();
-			if (!enabled) return false;
 			Vector3 dir = ray.direction.normalized;
 			if (dir == Vector3.zero) return false;
 			return Hit(ray.origin, dir, maxDistance, ref hitInfo);
@@ -74,8 +61,6 @@ namespace UnityEngine
 			MeshFilter f = GetComponent<MeshFilter>();
 			if (f != null && f.sharedMesh != null) { center = f.sharedMesh.bounds.center; size = f.sharedMesh.bounds.size; }
 		}
-
-		public override Bounds bounds { get { return Renderer.TransformBounds(new Bounds(center, size), transform.localToWorldMatrix); } }
 
 		// Slab test in the box's local space; t stays the world distance since the local direction is not renormalised.
 		internal override bool Hit(Vector3 origin, Vector3 dir, float maxDistance, ref RaycastHit hit)
@@ -113,7 +98,6 @@ namespace UnityEngine
 		}
 
 		float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)); } }
-		public override Bounds bounds { get { float r = WorldRadius; return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r) * 2f); } }
 
 		internal override bool Hit(Vector3 origin, Vector3 dir, float maxDistance, ref RaycastHit hit)
 		{
@@ -148,11 +132,6 @@ namespace UnityEngine
 			Vector3 c = transform.TransformPoint(center), wAxis = transform.TransformDirection(axis);
 			a = c - wAxis * half;
 			b = c + wAxis * half;
-		}
-
-		public override Bounds bounds
-		{
-			get { Vector3 a, b; float r; Segment(out a, out b, out r); Bounds bb = new Bounds(a, Vector3.one * 2f * r); bb.Encapsulate(new Bounds(b, Vector3.one * 2f * r)); return bb; }
 		}
 
 		// Nearest of the two end spheres and the side cylinder.
@@ -211,7 +190,6 @@ namespace UnityEngine
 		// Like Unity, the collider keeps the shape the mesh had when it was assigned; reassign to pick up edits.
 		public Mesh sharedMesh
 		{
-			get { return m_Mesh; }
 			set
 			{
 				m_Mesh = value;
@@ -220,19 +198,7 @@ namespace UnityEngine
 			}
 		}
 
-		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
-
-		public override Bounds bounds
-		{
-			get
-			{
-				if (m_Vertices.Length == 0) return new Bounds(transform.position, Vector3.zero);
-				Matrix4x4 m = transform.localToWorldMatrix;
-				Bounds b = new Bounds(m.MultiplyPoint3x4(m_Vertices[0]), Vector3.zero);
-				foreach (Vector3 v in m_Vertices) b.Encapsulate(m.MultiplyPoint3x4(v));
-				return b;
-			}
-		}
+		public Mesh mesh { set { sharedMesh = value; } }
 
 		// Triangles are one-sided (Unity's raycasts do not hit back faces); the nearest front face wins.
 		internal override bool Hit(Vector3 origin, Vector3 dir, float maxDistance, ref RaycastHit hit)
@@ -267,12 +233,10 @@ namespace UnityEngine
 			Vector3 n = Vector3.Cross(w1 - w0, w2 - w0);
 			if (!Finish(origin, dir, best, n, maxDistance, ref hit)) return false;
 			hit.triangleIndex = bestTri;
-			hit.barycentricCoordinate = new Vector3(1f - bu - bv, bu, bv);
 			if (m_Mesh != null && m_Mesh.vertexCount == m_Vertices.Length)
 			{
-				Vector2[] uv = m_Mesh.uv, uv2 = m_Mesh.uv2;
+				Vector2[] uv = m_Mesh.uv;
 				if (uv.Length == m_Vertices.Length) hit.textureCoord = uv[a] * (1f - bu - bv) + uv[b] * bu + uv[c] * bv;
-				if (uv2.Length == m_Vertices.Length) hit.textureCoord2 = uv2[a] * (1f - bu - bv) + uv2[b] * bu + uv2[c] * bv;
 			}
 			return true;
 		}
@@ -305,7 +269,7 @@ namespace UnityEngine
 				foreach (Collider c in go.GetComponents<Collider>())
 				{
 					RaycastHit h = new RaycastHit();
-					if (c.enabled && c.Hit(origin, dir, distance, ref h)) hits.Add(h);
+					if (c.Hit(origin, dir, distance, ref h)) hits.Add(h);
 				}
 			}
 			return hits.OrderBy(h => h.distance).ToList();

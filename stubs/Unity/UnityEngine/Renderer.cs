@@ -15,7 +15,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material[] m_Materials = new Material[0];
-		public bool enabled = true;
 
 		internal override void OnCloned() { m_Materials = (Material[])m_Materials.Clone(); }
 
@@ -25,19 +24,7 @@ namespace UnityEngine
 			get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
 			set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
 		}
-		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
-
-		internal virtual Mesh BoundsMesh { get { MeshFilter f = GetComponent<MeshFilter>(); return f != null ? f.sharedMesh : null; } }
-
-		internal static Bounds TransformBounds(Bounds b, Matrix4x4 m)
-		{
-			Vector3 c = m.MultiplyPoint3x4(b.center), e = b.extents;
-			Vector3 ext = new Vector3(
-				Mathf.Abs(m.m00) * e.x + Mathf.Abs(m.m01) * e.y + Mathf.Abs(m.m02) * e.z,
-				Mathf.Abs(m.m10) * e.x + Mathf.Abs(m.m11) * e.y + Mathf.Abs(m.m12) * e.z,
-				Mathf.Abs(m.m20) * e.x + Mathf.Abs(m.m21) * e.y + Mathf.Abs(m.m22) * e.z);
-			return new Bounds(c, ext * 2f);
-		}
+		public Material[] materials { get { return sharedMaterials; } }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -46,7 +33,6 @@ namespace UnityEngine
 	{
 		public Mesh sharedMesh;
 		public Transform[] bones = new Transform[0];
-		internal override Mesh BoundsMesh { get { return sharedMesh; } }
 		internal override void OnCloned() { base.OnCloned(); bones = (Transform[])bones.Clone(); }
 	}
 
@@ -133,7 +119,7 @@ namespace UnityEngine
 			return m;
 		}
 
-		public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
+		public Shader shader { get { return m_Shader; } }
 
 		public bool HasProperty(string propertyName)
 		{

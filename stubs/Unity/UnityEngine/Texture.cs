@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Texture, Texture2D, TextureFormat and TextureWrapMode (the host, Unity, cannot run here).
+// Stand-in for Unity's UnityEngine.Texture, Texture2D and TextureFormat (the host, Unity, cannot run here).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,15 +7,9 @@ using StbImageSharp;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { RGB24 = 3, ARGB32 = 5, RGB565 = 7, DXT1 = 10 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+	public enum TextureFormat { RGB24 = 3, ARGB32 = 5 }
 
-	public class Texture : Object
-	{
-		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-		public virtual int width { get { return 0; } set { } }
-		public virtual int height { get { return 0; } set { } }
-	}
+	public class Texture : Object { }
 
 	public sealed class Texture2D : Texture
 	{
@@ -48,13 +42,13 @@ namespace UnityEngine
 			return t;
 		}
 
-		public override int width { get { return m_Width; } set { } }
-		public override int height { get { return m_Height; } set { } }
+		public int width { get { return m_Width; } }
+		public int height { get { return m_Height; } }
 
 		// What the format keeps of a colour: 8 bits per channel, no alpha for RGB formats.
 		Color32 Store(Color32 c)
 		{
-			if (m_Format == TextureFormat.RGB24 || m_Format == TextureFormat.RGB565 || m_Format == TextureFormat.DXT1) c.a = 255;
+			if (m_Format == TextureFormat.RGB24) c.a = 255;
 			return c;
 		}
 		static Color32 ToColor32(Color c)
@@ -63,19 +57,11 @@ namespace UnityEngine
 				(byte)Mathf.RoundToInt(Mathf.Clamp01(c.b) * 255f), (byte)Mathf.RoundToInt(Mathf.Clamp01(c.a) * 255f));
 		}
 
-		// Coordinates outside the texture repeat or clamp by wrapMode, as Unity's GetPixel/SetPixel do.
+		// Coordinates outside the texture repeat, as Unity's GetPixel/SetPixel do with the default wrap mode.
 		int Index(int x, int y)
 		{
-			if (wrapMode == TextureWrapMode.Repeat)
-			{
-				x %= m_Width; if (x < 0) x += m_Width;
-				y %= m_Height; if (y < 0) y += m_Height;
-			}
-			else
-			{
-				x = Mathf.Clamp(x, 0, m_Width - 1);
-				y = Mathf.Clamp(y, 0, m_Height - 1);
-			}
+			x %= m_Width; if (x < 0) x += m_Width;
+			y %= m_Height; if (y < 0) y += m_Height;
 			return y * m_Width + x;
 		}
 
@@ -117,7 +103,6 @@ namespace UnityEngine
 					result[j * blockWidth + i] = m_Pixels[(y + j) * m_Width + x + i];
 			return result;
 		}
-		public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
 
 		public void SetPixels(Color[] colors) { SetPixels(0, 0, m_Width, m_Height, colors); }
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
@@ -134,7 +119,7 @@ namespace UnityEngine
 
 		public byte[] EncodeToPNG()
 		{
-			bool alpha = m_Format != TextureFormat.RGB24 && m_Format != TextureFormat.RGB565 && m_Format != TextureFormat.DXT1;
+			bool alpha = m_Format != TextureFormat.RGB24;
 			PngBuilder b = PngBuilder.Create(m_Width, m_Height, alpha);
 			for (int y = 0; y < m_Height; y++)
 				for (int x = 0; x < m_Width; x++)

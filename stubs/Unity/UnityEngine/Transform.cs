@@ -32,7 +32,7 @@ namespace UnityEngine
 			get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
 			set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 
 		// Scale left after taking the world rotation out of the world matrix (diagonal only, as Unity's lossyScale).
 		public Vector3 lossyScale
@@ -78,18 +78,13 @@ namespace UnityEngine
 			return Vector3.Scale(Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition), SafeInverse(m_LocalScale));
 		}
 		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			Vector3 v = m_LocalRotation * Vector3.Scale(vector, m_LocalScale);
-			return m_Parent == null ? v : m_Parent.TransformVector(v);
-		}
 		public Vector3 InverseTransformVector(Vector3 vector)
 		{
 			Vector3 v = m_Parent == null ? vector : m_Parent.InverseTransformVector(vector);
 			return Vector3.Scale(Quaternion.Inverse(m_LocalRotation) * v, SafeInverse(m_LocalScale));
 		}
 
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
 		public void SetParent(Transform parent, bool worldPositionStays)
