@@ -86,7 +86,7 @@ namespace UnityEditor
 				|| t.IsPointer || t == typeof(IntPtr) || typeof(System.IO.Stream).IsAssignableFrom(t) || typeof(System.Threading.Thread).IsAssignableFrom(t);
 		}
 
-		static IEnumerable<KeyValuePair<string, FieldInfo>> SerializedFields(Type type)
+		internal static IEnumerable<KeyValuePair<string, FieldInfo>> SerializedFields(Type type)
 		{
 			List<KeyValuePair<string, FieldInfo>> list = new List<KeyValuePair<string, FieldInfo>>();
 			HashSet<string> used = new HashSet<string>();

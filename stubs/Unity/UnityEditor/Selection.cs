@@ -134,14 +134,10 @@ namespace UnityEditor
 			return step;
 		}
 
-		// What Unity serializes: the stand-in's own data, and the public or [SerializeField] fields of scripts.
+		// What Unity serializes, as the asset files have it.
 		static IEnumerable<FieldInfo> Fields(Object o)
 		{
-			Type stopAt = o is Component ? typeof(Component) : typeof(Object);
-			for (Type t = o.GetType(); t != stopAt; t = t.BaseType)
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false) || t.Assembly == typeof(Object).Assembly))
-						yield return f;
+			foreach (KeyValuePair<string, FieldInfo> kv in AssetSerializer.SerializedFields(o.GetType())) yield return kv.Value;
 		}
 	}
 

@@ -85,8 +85,8 @@ namespace UnityEngine
 			c.m_GameObject = this;
 			// As Unity's serializer does, a new script's serialized lists and arrays start empty.
 			if (c is MonoBehaviour)
-				foreach (FieldInfo f in componentType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-					if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized && f.GetValue(c) == null && (f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+				foreach (FieldInfo f in UnityEditor.AssetSerializer.SerializedFields(componentType).Select(kv => kv.Value))
+					if (f.GetValue(c) == null && (f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
 						f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
 			m_Components.Add(c);
 			c.OnAdded();
