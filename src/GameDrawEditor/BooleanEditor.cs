@@ -197,8 +197,8 @@ namespace GameDrawEditor
 					List<Vector3> vertices = new List<Vector3>();
 					List<Vector2> uvs = new List<Vector2>();
 
-					// Material IDs index this array directly, so only IDs 0 to 9 have a slot.
-					List<int>[] submeshes = new List<int>[10];
+					// Material IDs index this array directly, one slot per material taken in.
+					List<int>[] submeshes = new List<int>[mats.Count];
 
 					// Each emitted vertex is appended and returns its own index. Each triangle is
 					// then filed under its material ID.

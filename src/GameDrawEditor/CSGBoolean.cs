@@ -91,6 +91,10 @@ namespace GameDrawEditor
 
             System.Collections.Generic.List<Vector3> vertices = new System.Collections.Generic.List<Vector3>();
             System.Collections.Generic.List<int> triangles = new System.Collections.Generic.List<int>();
+            A.ToTriangleList(
+                (p, uv, o, m) => { return new PostionUVPair(p, uv, o, m); },
+                (v) => { vertices.Add(v.position); return vertices.Count - 1; },
+                (a, b, c, info) => { triangles.Add(a); triangles.Add(b); triangles.Add(c); });
             Mesh newmesh = new Mesh();
 
             newmesh.vertices = vertices.ToArray();
@@ -98,6 +102,7 @@ namespace GameDrawEditor
 
 
             results.mesh = newmesh;
+            outputs[0].value = newmesh;
 
 
 

@@ -17,17 +17,26 @@ namespace Program.Tests
 				"v " + string.Join(" ", l.Substring(2).Split(' ').Select(s => (float.Parse(s, CultureInfo.InvariantCulture) + 0.5f).ToString(CultureInfo.InvariantCulture)))));
 		}
 
+		// A material of its own (NAME0 to NAME5) for each face.
+		static string SixMaterials(string obj, string name)
+		{
+			int face = 0;
+			return string.Join("\n", obj.Split('\n').Select(l => l.StartsWith("f ") ? "usemtl " + name + face++ + "\n" + l : l));
+		}
+
 		static HostRun TwoCubes()
 		{
 			var host = new HostRun();
 			host.Write("Assets/a.obj", HostRun.CubeObj(1f, "a"));
 			host.Write("Assets/b.obj", MovedCube("b"));
+			host.Write("Assets/c.obj", SixMaterials(HostRun.CubeObj(1f, "c"), "c"));
+			host.Write("Assets/d.obj", SixMaterials(MovedCube("d"), "d"));
 			return host;
 		}
 
-		static string[] Operation(string op, string name)
+		static string[] Operation(string op, string name, string first = "a", string second = "b")
 		{
-			return new[] { "set \"operand (0)\" a", "set \"operand (1)\" b", "set Operation " + op, "set Name " + name, "frame", "press Execute", "frame" };
+			return new[] { "set \"operand (0)\" " + first, "set \"operand (1)\" " + second, "set Operation " + op, "set Name " + name, "frame", "press Execute", "frame" };
 		}
 
 		[Fact]
@@ -38,6 +47,9 @@ namespace Program.Tests
 			script.AddRange(Operation("Union", "U"));
 			script.AddRange(Operation("Intersection", "I"));
 			script.AddRange(Operation("Subtract", "S"));
+			// Twelve materials between the operands: every one keeps its faces.
+			script.AddRange(new[] { "load Assets/c.obj", "load Assets/d.obj" });
+			script.AddRange(Operation("Union", "M", "c", "d"));
 			script.Add("dump");
 			string output = host.Run(script.ToArray());
 			Assert.True(host.ExitCode == 0, output);
@@ -48,6 +60,8 @@ namespace Program.Tests
 			Assert.Contains("mesh 'S' vertices 108 triangles 36 submeshes 2 bounds (-0.5, -0.5, -0.5)..(0.5, 0.5, 0.5)", output);
 			Assert.Contains("mesh 'a' vertices 24 triangles 12 submeshes 1 bounds (-0.5, -0.5, -0.5)..(0.5, 0.5, 0.5)", output);
 			Assert.Contains("mesh 'b' vertices 24 triangles 12 submeshes 1 bounds (-1, 0, 0)..(0, 1, 1)", output);
+			Assert.Contains("mesh 'M' vertices 180 triangles 60 submeshes 12", output);
+			Assert.Contains("materials c0, c1, c2, c3, c4, c5, d0, d1, d2, d3, d4, d5", output);
 		}
 
 		[Fact]
@@ -63,6 +77,13 @@ namespace Program.Tests
 
 		static BSP Cube(Vector3 position)
 		{
+			var go = new GameObject("c");
+			go.transform.position = position;
+			return BSP.fromMesh(CubeMesh(Vector3.zero), go.transform, 0, 0);
+		}
+
+		static Mesh CubeMesh(Vector3 offset)
+		{
 			var mesh = new Mesh();
 			var v = new List<Vector3>();
 			var t = new List<int>();
@@ -70,14 +91,12 @@ namespace Program.Tests
 			{
 				Vector3 u = n.x != 0 ? Vector3.up : Vector3.right, w = Vector3.Cross(n, u);
 				int s = v.Count;
-				v.AddRange(new[] { (n - u - w) * 0.5f, (n + u - w) * 0.5f, (n + u + w) * 0.5f, (n - u + w) * 0.5f });
+				v.AddRange(new[] { (n - u - w) * 0.5f + offset, (n + u - w) * 0.5f + offset, (n + u + w) * 0.5f + offset, (n - u + w) * 0.5f + offset });
 				t.AddRange(new[] { s, s + 1, s + 2, s, s + 2, s + 3 });
 			}
 			mesh.vertices = v.ToArray();
 			mesh.triangles = t.ToArray();
-			var go = new GameObject("c");
-			go.transform.position = position;
-			return BSP.fromMesh(mesh, go.transform, 0, 0);
+			return mesh;
 		}
 
 		// Volume and area of the triangles, after checking that every edge is shared by exactly one
@@ -126,6 +145,23 @@ namespace Program.Tests
 			Assert.Equal(area, s, 3);
 			Assert.Equal(new Vector3(min, min, min), bounds.min);
 			Assert.Equal(new Vector3(max, max, max), bounds.max);
+		}
+
+		[Fact]
+		public void BooleanNodeOutputsTheResult()
+		{
+			var a = new CSGMeshInput();
+			var b = new CSGMeshInput();
+			a.vars[0].value = CubeMesh(Vector3.zero);
+			b.vars[0].value = CubeMesh(new Vector3(0.5f, 0.5f, 0.5f));
+			var node = new CSGBoolean();
+			node.inputs[0].linkTo(a, NodePort.PortType.output, 0);
+			node.inputs[1].linkTo(b, NodePort.PortType.output, 0);
+			node.Execute(Node.CallerNode.Front);
+			var mesh = (Mesh)node.outputs[0].value;
+			Assert.Equal(12, mesh.triangles.Length / 3);
+			Assert.Equal(Vector3.zero, mesh.vertices.Aggregate(Vector3.Min));
+			Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), mesh.vertices.Aggregate(Vector3.Max));
 		}
 
 		[Fact]
