@@ -233,10 +233,12 @@ namespace GameDrawEditor
                     }
                 }
 
+                Vector2[] uvs = m.uv;
                 foreach (KeyValuePair<string, List<TextureInfo>> o in allTextures)
                 {
-                    // Runs once per texture property, each call reading and rewriting the mesh UVs
-                    // left by the previous call.
+                    // Runs once per texture property, each call remapping the mesh UVs as they were
+                    // before the first.
+                    m.uv = uvs;
                     Texture2D atlas = PackTextures(o.Value, m, size, mat2);
                     // A cancelled format dialog aborts all remaining work; submeshes and renderer
                     // materials are then left unchanged.
@@ -252,9 +254,10 @@ namespace GameDrawEditor
                     {
                         AssetDatabase.DeleteAsset(assetPath);
                     }
-                    // The same material object is created as an asset once per property; any
+                    // The material object is created as an asset for the first saved atlas; any
                     // existing asset at that path is deleted first.
-                    AssetDatabase.CreateAsset(mat2, assetPath);
+                    if (!AssetDatabase.Contains(mat2))
+                        AssetDatabase.CreateAsset(mat2, assetPath);
                     AssetDatabase.Refresh();
                     AssetDatabase.SaveAssets();
 
@@ -443,8 +446,7 @@ namespace GameDrawEditor
                 }
                 id++;
             }
-            // The mesh UVs are written back here, so each later call for another property of the
-            // same material set starts from UVs already moved into atlas space.
+            // The mesh UVs are written back here.
             m.uv = newuvs.ToArray();
 
 

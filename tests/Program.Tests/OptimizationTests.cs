@@ -128,6 +128,9 @@ namespace Program.Tests
 			mesh.SetTriangles(new[] { 3, 4, 5 }, 1);
 			var m1 = new Material(Shader.Find("Diffuse")) { mainTexture = new Texture2D(64, 64) };
 			var m2 = new Material(Shader.Find("Diffuse")) { mainTexture = new Texture2D(32, 32) };
+			// A second texture property packs alike and leaves the UVs where the first put them.
+			m1.SetTexture("_BumpMap", new Texture2D(64, 64));
+			m2.SetTexture("_BumpMap", new Texture2D(32, 32));
 			List<Material> result = MaterialOptimizer.ProcessMaterials(new List<Material> { m1, m2 }, null, mesh);
 			Assert.Single(result);
 			Assert.Equal(1, mesh.subMeshCount);
