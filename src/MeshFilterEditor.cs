@@ -96,11 +96,10 @@ public class MeshFilterEditor : Editor
 
 
 
-                // Assigning through reflection replaces the whole private undoRedoPerformed
-                // delegate rather than adding to it, so after this runs only this editor's
-                // UndoRedo is called on undo or redo.
+                // The private undoRedoPerformed delegate is reached through reflection; this
+                // editor's UndoRedo is added beside the other listeners and removed in OnDisable.
                 FieldInfo info = typeof(EditorApplication).GetField("undoRedoPerformed", BindingFlags.NonPublic | BindingFlags.Static);
-                info.SetValue(null, new EditorApplication.CallbackFunction(UndoRedo));
+                info.SetValue(null, Delegate.Combine((Delegate)info.GetValue(null), new EditorApplication.CallbackFunction(UndoRedo)));
 
             }
         }    
@@ -174,15 +173,22 @@ public class MeshFilterEditor : Editor
     }
 
     /// <summary>
-    /// Undo or redo throws away the built mesh. The selection is restored from the buffer before
-    /// CheckAndBuild, so the rebuild and the triangle list refresh see it.
+    /// Undo or redo throws away the built mesh. The selection is restored from the last buffer, if
+    /// any, before CheckAndBuild, so the rebuild and the triangle list refresh see it.
     /// </summary>
     public void UndoRedo()
     {
+        if (controller == null)
+        {
+            return;
+        }
         controller.built = false;
         controller._gdmesh = null;
 
-        controller.selection = controller.buffer.selection;
+        if (controller.buffers.Count > 0)
+        {
+            controller.selection = controller.buffer.selection;
+        }
         controller.CheckAndBuild(false);
 
         SceneView.RepaintAll();
@@ -292,12 +298,12 @@ public class MeshFilterEditor : Editor
     public void UpdateManagerTransform() {
         if (filter != null)
         {
-            // The manager follows the filter only when position, rotation and lossy scale have all
+            // The manager follows the filter when its position, rotation or lossy scale has
             // changed since the last snapshot. The filter's lossy scale becomes the manager's
             // local scale.
             if (tempPos != filter.transform.position 
-            && tempRotation != filter.transform.rotation 
-            && tempScale != filter.transform.lossyScale)
+            || tempRotation != filter.transform.rotation 
+            || tempScale != filter.transform.lossyScale)
             {
                 tempPos = manager.transform.position = filter.transform.position;
                 tempRotation = manager.transform.rotation = filter.transform.rotation;
@@ -460,8 +466,11 @@ public class MeshFilterEditor : Editor
             if (controller != null)
             {
                
-                controller.selection.Clear();
-                controller.selection.selectionType = MeshSelection.SelectionType.Normal;
+                if (controller.selection != null)
+                {
+                    controller.selection.Clear();
+                    controller.selection.selectionType = MeshSelection.SelectionType.Normal;
+                }
                 
                 controller.built = false;
                 controller._gdmesh = null;
@@ -900,6 +909,9 @@ public class MeshFilterEditor : Editor
 
     void OnDisable()
     {
+        FieldInfo info = typeof(EditorApplication).GetField("undoRedoPerformed", BindingFlags.NonPublic | BindingFlags.Static);
+        info.SetValue(null, Delegate.Remove((Delegate)info.GetValue(null), new EditorApplication.CallbackFunction(UndoRedo)));
+
         if (manager != null)
         {
             // Update is unhooked only for non-asset objects.
@@ -908,7 +920,10 @@ public class MeshFilterEditor : Editor
                 EditorApplication.update -= Update;
             }
 
-            controller._gdmesh = null;
+            if (controller != null)
+            {
+                controller._gdmesh = null;
+            }
 
             // The drawing flags and the collider mesh are cleared so nothing from this selection
             // stays drawn after it is deselected.

@@ -1,5 +1,8 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using GameDraw;
+using UnityEditor;
 using UnityEngine;
 using Xunit;
 
@@ -87,6 +90,18 @@ namespace Program.Tests
 			Assert.Contains("(-0.5, 0.5, 0.5)", output);
 		}
 
+		[Fact]
+		public void UndoOfABatchBeforeAnyModellingEditLeavesTheMeshAsItWas()
+		{
+			var host = new HostRun();
+			host.Write("Assets/cube.obj", HostRun.CubeObj());
+			// The first undo comes before the scene view has drawn (no controller yet), the second before any edit.
+			string output = host.Run("load Assets/cube.obj", "select cube", "menu GameDraw/Optimization/Batching/Batch current GameObject", "menu Edit/Undo",
+				"frame", "menu GameDraw/Optimization/Batching/Batch current GameObject", "menu Edit/Undo", "frame", "dump");
+			Assert.True(host.ExitCode == 0, output);
+			Assert.Contains("mesh 'cube' vertices 24 triangles 12", output);
+		}
+
 		internal static GDMesh Topology(Mesh mesh)
 		{
 			var gd = new GDMesh();
@@ -128,6 +143,43 @@ namespace Program.Tests
 			Assert.Equal(1, gd.faces[1].Element.Index);
 			Assert.Equal(1, gd.faces[1].Traits.ID);
 			Assert.Equal(-1, gd.faces[0].quadMatch);
+		}
+	}
+
+	[CollectionDefinition("FilterInspector", DisableParallelization = true)]
+	public class FilterInspectorCollection { }
+
+	// The undo listeners and the manager are shared by everything in this process, so this runs alone.
+	[Collection("FilterInspector")]
+	public class FilterInspectorTests
+	{
+		[Fact]
+		public void TheInspectorJoinsAndLeavesTheUndoListenersAndTheManagerFollowsAMove()
+		{
+			FieldInfo undo = typeof(EditorApplication).GetField("undoRedoPerformed", BindingFlags.NonPublic | BindingFlags.Static);
+			EditorApplication.CallbackFunction other = () => { };
+			undo.SetValue(null, other);
+			var go = new GameObject("moved");
+			go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+			var editor = (MeshFilterEditor)HostEditors.OpenEditor(typeof(MeshFilterEditor), go.GetComponent<MeshFilter>());
+			try
+			{
+				Assert.Equal(2, ((Delegate)undo.GetValue(null)).GetInvocationList().Length);
+				editor.filter = go.GetComponent<MeshFilter>();
+				editor.manager = GDManager.forceGetManager();
+				go.transform.position = new Vector3(1, 2, 3);
+				editor.UpdateManagerTransform();
+				Assert.Equal(new Vector3(1, 2, 3), editor.manager.transform.position);
+			}
+			finally
+			{
+				// The manager is set and no controller was fetched.
+				HostEditors.CloseEditors();
+				UnityEngine.Object.DestroyImmediate(go);
+			}
+			object left = undo.GetValue(null);
+			undo.SetValue(null, null);
+			Assert.Same(other, left);
 		}
 	}
 }
