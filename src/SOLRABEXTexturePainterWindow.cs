@@ -42,15 +42,15 @@ public class SOLRABEXTexturePainterWindow : EditorWindow
 
     public void Initialize()
     {
-        // Each Init call adds this handler again.
+        // Removing first keeps one handler however often Init is called.
+        SceneView.onSceneGUIDelegate -= OnSceneGUI;
         SceneView.onSceneGUIDelegate += OnSceneGUI;
     }
 
     public void OnDisable()
     {
-        // Assigning null removes every scene-view handler, including duplicates from repeated
-        // Initialize calls.
-        SceneView.onSceneGUIDelegate = null;
+        // Only this window's handler goes; other tools keep theirs.
+        SceneView.onSceneGUIDelegate -= OnSceneGUI;
     }
 
     public void OnGUI()

@@ -185,7 +185,7 @@ namespace GameDrawEditor {
 		
 		/// <summary>
 		/// Array version of DrawCircle: it writes into colors, laid out row-major with the texture
-		/// width. Indices outside the array are skipped.
+		/// width. Points outside the texture are skipped.
 		/// </summary>
 		void DrawCircle2(Texture2D tex, int cx, int cy, int r,int num_segments, Color col, Color[] colors)
 		{
@@ -203,7 +203,7 @@ namespace GameDrawEditor {
 			{
 				//apply the rotation matrix
 				int k = (int)( x + cx) + ( (int)(y + cy) * width);
-				if(k < colors.Length && k >= 0)
+				if(k < colors.Length && k >= 0 && (int)( x + cx) >= 0 && (int)( x + cx) < width)
 				colors[k] = col;
 				
 				temp = x;
@@ -412,10 +412,8 @@ namespace GameDrawEditor {
 			{
 				for(int y = 0; y < Image.height;y++)
 				{
-					colors[Y1*tex.width + X1] = res[y*Image.width + x];
-					X1++;
+					colors[(Y1 + y)*tex.width + X1 + x] = res[y*Image.width + x];
 				}
-				Y1++;
 			}
 			
 			tex.SetPixels(colors);
@@ -435,10 +433,8 @@ namespace GameDrawEditor {
 			{
 				for(int y = 0; y < Image.height;y++)
 				{
-					colors[Y1*tex.width + X1] = brushColors[y*Image.width + x];
-					X1++;
+					colors[(Y1 + y)*tex.width + X1 + x] = brushColors[y*Image.width + x];
 				}
-				Y1++;
 			}
 			
 			return colors;
@@ -787,7 +783,7 @@ namespace GameDrawEditor {
 			}
 		}
 		/// <summary>
-		/// Array DDA: out-of-range flat indices are skipped rather than thrown on.
+		/// Array DDA: points outside the texture are skipped rather than thrown on.
 		/// </summary>
 		private static void Line2(int x1,int y1,int x2,int y2,Color color,Texture2D Image, Color[] colors)
 		{
@@ -808,14 +804,14 @@ namespace GameDrawEditor {
 			y = y1;
 			
 			int width = Image.width;
-			if((int)x + (int)y * width < colors.Length && (int)x + (int)y * width >= 0)
+			if((int)x + (int)y * width < colors.Length && (int)x + (int)y * width >= 0 && (int)x >= 0 && (int)x < width)
 			colors[(int)x + (int)y * width] = color;
 			for (k=1;k<=steps;k++)
 			{
 				x+=a;
 				y+=yy;
 				int j = (int)x + (int)y * width;
-				if(j < colors.Length && j >= 0)
+				if(j < colors.Length && j >= 0 && (int)x >= 0 && (int)x < width)
 				colors[j] = color;
 			}
 		}

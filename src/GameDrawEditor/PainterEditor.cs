@@ -96,6 +96,10 @@ namespace GameDrawEditor
 		/// </summary>
 		private static Stack<Texture2D> undoList;
 		private static Stack<Texture2D> redoList;
+		/// <summary>
+		/// The texture the undo and redo snapshots were taken from.
+		/// </summary>
+		private static Texture2D historyTexture;
         public static Vector2 scrollViewPos;
         public static Rect scrollViewRect = new Rect(120, 10, 500f, 500f);
         public static bool showBG = true;
@@ -148,7 +152,7 @@ namespace GameDrawEditor
                 editedTexture.SetPixels(colors);
                 editedTexture.Apply();
             }
-            if (GUILayout.Button("Save"))
+            if (GUILayout.Button("Save") && editedTexture != null)
             {
                 var path = EditorUtility.SaveFilePanelInProject("Save Texture", editedTexture.name, "png", "Please selected the location you want to save your file to.");
                 // An empty path means the save dialog was cancelled, so nothing is written.
@@ -201,7 +205,7 @@ namespace GameDrawEditor
                     {
                         // Only materials whose main texture is a Texture2D are listed, so list
                         // indices may not match material indices.
-                        if (mat.mainTexture is Texture2D)
+                        if (mat != null && mat.mainTexture is Texture2D)
                         {
                             texList.textures.Add(mat.mainTexture as Texture2D);
                         }
@@ -337,11 +341,11 @@ namespace GameDrawEditor
                 EditorGUIUtility.LookLikeInspector();
                 GUILayout.Label("Size(px):");
                 int size = EditorGUILayout.IntField(painter.size);
-                // A new size is accepted only when it is positive and smaller than both texture
-                // dimensions. Other values are silently ignored.
+                // A new size is accepted only while a texture is edited, when it is positive and
+                // smaller than both texture dimensions. Other values are silently ignored.
                 if (size != painter.size)
                 {
-                    if (size > 0 && size < editedTexture.width && size < editedTexture.height)
+                    if (editedTexture != null && size > 0 && size < editedTexture.width && size < editedTexture.height)
                     {
                         painter.size = size;
                     }
@@ -349,7 +353,7 @@ namespace GameDrawEditor
             }
 
 			Toolset t = (Toolset)GUILayout.SelectionGrid((int)selectedTool, toolnames, 1, GUILayout.Height(container.height - container.height / 4), GUILayout.Width(container.height / (toolnames.Length + 1)));
-            if (GUILayout.Button("Clear", GUILayout.Height(container.height / (toolnames.Length + 1)), GUILayout.Width(container.height / (toolnames.Length + 1))))
+            if (GUILayout.Button("Clear", GUILayout.Height(container.height / (toolnames.Length + 1)), GUILayout.Width(container.height / (toolnames.Length + 1))) && editedTexture != null)
             {
 				// The undo snapshot is taken before clearing, so Clear can be undone.
 				RegistedTextureUndo();
@@ -489,7 +493,7 @@ namespace GameDrawEditor
 		{
 			if (GUILayout.Button("Undo"))
 			{
-				if (undoList.Count > 0)
+				if (undoList.Count > 0 && historyTexture == editedTexture)
 				{
 					// The current pixels go on the redo stack, so Redo brings back the undone edit.
 					redoList.Push(Snapshot());
@@ -500,7 +504,7 @@ namespace GameDrawEditor
 			}
 			if (GUILayout.Button("Redo"))
 			{
-				if (redoList.Count > 0)
+				if (redoList.Count > 0 && historyTexture == editedTexture)
 				{
 					undoList.Push(Snapshot());
 					var tex = redoList.Pop();
@@ -527,6 +531,12 @@ namespace GameDrawEditor
 			{
 				var undoTexture = Snapshot();
 				redoList.Clear();
+				// Snapshots of another texture are dropped, so Undo never writes them into this one.
+				if (historyTexture != editedTexture)
+				{
+					undoList.Clear();
+					historyTexture = editedTexture;
+				}
 				// At 20 entries the oldest snapshot is dropped. ToArray lists the newest first, so
 				// the last array element is the oldest. Pushing from Length-2 down to 0 rebuilds
 				// the stack in its original order without that element. For example, [s20..s1]
@@ -776,6 +786,8 @@ namespace GameDrawEditor
                             // click draws an edge from the last vertex and makes the new point the
                             // last vertex. Case 2 drops count back to 1, so clicks alternate
                             // between cases 1 and 2. Every edge takes its own undo snapshot.
+                            // A right click only ends the polygon, below.
+                            if (e.button != 1)
                             switch (painter.count)
                             {
                                 case 0:

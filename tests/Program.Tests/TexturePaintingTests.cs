@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GameDrawEditor;
+using UnityEditor;
 using UnityEngine;
 using Xunit;
 
@@ -96,20 +97,89 @@ namespace Program.Tests
 		[Fact]
 		public void EraserClearsAlongTheStroke()
 		{
-			Texture2D tex = Run(Host(), new[] { "out" }, Canvas(64), Press("Eraser"), Drag(5, 32, 60, 32), Save("out"))[0];
+			// A wide stroke down the left edge stops there and does not come in at the right edge.
+			Texture2D tex = Run(Host(), new[] { "out" }, Canvas(64), Press("Eraser"), Drag(5, 32, 60, 32),
+				new[] { "set Size(px): 4", "frame" }, Drag(0, 40, 0, 60), Save("out"))[0];
 			Assert.Equal(0f, tex.GetPixel(30, 31).a);
 			Assert.Equal(Color.white, tex.GetPixel(30, 50));
+			Assert.Equal(0f, tex.GetPixel(2, 15).a);
+			Assert.Equal(Color.white, tex.GetPixel(62, 15));
 		}
 
 		[Fact]
 		public void UndoThenRedoBringsTheStrokeBack()
 		{
-			Texture2D[] t = Run(Host(), new[] { "stroke", "undo", "redo", "undo2" }, Canvas(64), Press("Brush"), Drag(5, 32, 60, 32), Save("stroke"),
-				Press("Undo"), Save("undo"), Press("Redo"), Save("redo"), Press("Undo"), Save("undo2"));
+			// A new stroke after an undo leaves nothing to redo, and a new canvas takes no undo from the last one.
+			Texture2D[] t = Run(Host(), new[] { "stroke", "undo", "redo", "undo2", "redo2", "other" }, Canvas(64), Press("Brush"), Drag(5, 32, 60, 32), Save("stroke"),
+				Press("Undo"), Save("undo"), Press("Redo"), Save("redo"), Press("Undo"), Save("undo2"),
+				Drag(5, 20, 60, 20), Press("Redo"), Save("redo2"), Drag(5, 10, 60, 10), Press("Create"), Press("Undo"), Save("other"));
 			Assert.True(Black(t[0], 30, 31));
 			Assert.Equal(Color.white, t[1].GetPixel(30, 31));
 			Assert.True(Black(t[2], 30, 31));
 			Assert.Equal(Color.white, t[3].GetPixel(30, 31));
+			Assert.True(Black(t[4], 30, 43));
+			Assert.Equal(Color.white, t[4].GetPixel(30, 31));
+			Assert.Equal(Color.white, t[5].GetPixel(30, 43));
+		}
+
+		[Fact]
+		public void WithNoTextureTheToolsetAndSaveWaitForOne()
+		{
+			// The texture field emptied: a new size, Clear and Save do nothing, and a new canvas paints as before.
+			Texture2D tex = Run(Host(), new[] { "out" }, Canvas(64), new[] { "set Texture2D None", "frame", "set Size(px): 4", "press Clear", "press Save", "frame" },
+				Press("Create"), Press("Brush"), Drag(5, 32, 60, 32), Save("out"))[0];
+			Assert.True(Black(tex, 30, 31));
+			Assert.Equal(Color.white, tex.GetPixel(30, 50));
+		}
+
+		// An empty material slot cannot come from a loaded model, so the painter's panel runs here in Object mode
+		// on a renderer made in code; the statics it uses are put back after.
+		[Fact]
+		public void ObjectModeListsTheTexturesPastAnEmptyMaterialSlot()
+		{
+			Directory.CreateDirectory("Assets");
+			Event oldEvent = Event.current;
+			var go = new GameObject("slots");
+			var tex = new Texture2D(4, 4);
+			go.AddComponent<MeshRenderer>().sharedMaterials = new Material[] { null, new Material(Shader.Find("Diffuse")) { mainTexture = tex } };
+			try
+			{
+				Event.current = new Event { type = EventType.Layout };
+				Selection.activeGameObject = go;
+				PainterEditor.mode = PainterEditor.PaintMode.Object;
+				PainterEditor.Draw(new Rect(0, 0, 600, 600));
+				Assert.Equal(new[] { tex }, PainterEditor.texList.textures);
+				Assert.Same(tex, PainterEditor.editedTexture);
+			}
+			finally
+			{
+				HostScript.EndFrame();
+				Event.current = oldEvent;
+				Selection.activeGameObject = null;
+				PainterEditor.mode = PainterEditor.PaintMode.Canvas;
+				PainterEditor.texList = null;
+				PainterEditor.editedTexture = null;
+				UnityEngine.Object.DestroyImmediate(go);
+			}
+		}
+
+		[Fact]
+		public void ClosingThePainterLeavesOtherSceneViewHandlers()
+		{
+			SceneView.OnSceneFunc other = view => { };
+			SceneView.onSceneGUIDelegate += other;
+			try
+			{
+				SOLRABEXTexturePainterWindow.Init();
+				SOLRABEXTexturePainterWindow.Init();
+				EditorWindow.GetWindow<SOLRABEXTexturePainterWindow>().Close();
+				Assert.Equal(new Delegate[] { other }, SceneView.onSceneGUIDelegate.GetInvocationList().Where(d => d == other || d.Target is SOLRABEXTexturePainterWindow));
+			}
+			finally
+			{
+				SceneView.onSceneGUIDelegate -= other;
+				foreach (EditorWindow w in HostEditors.Windows.ToArray()) w.Close();
+			}
 		}
 
 		[Fact]
@@ -143,6 +213,32 @@ namespace Program.Tests
 				Assert.Equal(Color.red, tex.GetPixel(3, y));
 				Assert.Equal(Color.red, tex.GetPixel(5, y));
 			}
+		}
+
+		[Fact]
+		public void ATextureStampCopiesTheImageRowByRow()
+		{
+			// A 2 x 3 image of distinct colours, stamped once with its corner at (2, 1), and stamped along a line
+			// from x 1 to x 3 at GUI y 4 (texture row 8 - 4) of a canvas of the same size.
+			var image = new Texture2D(2, 3);
+			for (int y = 0; y < 3; y++)
+				for (int x = 0; x < 2; x++) image.SetPixel(x, y, new Color(x / 2f, y / 3f, 1));
+			var painter = new CanvasPainter();
+			var tex = new Texture2D(8, 8);
+			Color before = tex.GetPixel(4, 1);
+			painter.PaintTexture(image, tex, new Vector2(2, 1), 1);
+			var line = new Texture2D(8, 8);
+			painter.texture = line;
+			painter.texRect = new Rect(0, 0, 8, 8);
+			painter.DrawTextureBrush(1, 4, 3, 4, line, image, 1);
+			for (int y = 0; y < 3; y++)
+				for (int x = 0; x < 2; x++)
+				{
+					Assert.Equal(image.GetPixel(x, y), tex.GetPixel(2 + x, 1 + y));
+					Assert.Equal(image.GetPixel(x, y), line.GetPixel(3 + x, 4 + y));
+				}
+			Assert.Equal(image.GetPixel(0, 2), line.GetPixel(1, 6));
+			Assert.Equal(before, tex.GetPixel(4, 1));
 		}
 
 		[Fact]
