@@ -28,7 +28,7 @@ namespace GameDrawEditor
 
         /// <summary>
         /// Draws the brush grid with rowCount buttons per row and returns the texture to use.
-        /// Clicking "Use Custom" returns early, before the layout groups are closed.
+        /// Clicking "Use Custom" closes the layout groups and returns the custom texture.
         /// </summary>
         public static Texture2D DrawBrushsMenu(Sculpt sculpter = null)
         {
@@ -117,6 +117,11 @@ namespace GameDrawEditor
                     GUILayout.EndVertical();
                 }
             }
+            else
+            {
+                // The grid's horizontal group is opened without a grid, so EndHorizontal below pairs.
+                GUILayout.BeginHorizontal();
+            }
             GUILayout.BeginVertical();
             // The height scales with the number of rows, e.g. 6 textures give 50*6/3-20 = 80. With
             // no brushes this is -20.
@@ -134,8 +139,8 @@ namespace GameDrawEditor
                     AssetDatabase.ImportAsset(AssetDatabase.GetAssetPath(custom));
                 }
 
-
-
+                GUILayout.EndVertical();
+                GUILayout.EndHorizontal();
                 return custom;
             }
             // Saves the custom texture as a brush asset in the Brushes folder, where the grid

@@ -71,7 +71,7 @@ namespace GameDrawEditor {
 			Rect brect = new Rect(cp.x-brush.width/2*inRadius, cp.y-brush.height/2*inRadius,brush.width*inRadius,brush.height*inRadius);
 			Vector3 result = Vector3.zero;
 			if(brect.Contains(vs)) {
-				result = new Vector3(vs.x-brect.x,vs.y-brect.y,0.0f);
+				result = new Vector3((vs.x-brect.x)/inRadius,(vs.y-brect.y)/inRadius,0.0f);
 			}
 				float brushDelta = 1f - brush.GetPixel((int)result.x, (int)result.y).grayscale;
 			return brushDelta;
@@ -118,12 +118,22 @@ namespace GameDrawEditor {
 							}
 						} else {
 							if (this.startPos != this.endPos) {
-								vertices [i] += (SceneView.currentDrawingSceneView.camera.WorldToScreenPoint (this.endPos) - SceneView.currentDrawingSceneView.camera.WorldToScreenPoint (this.startPos)) * this.power;
+								vertices [i] += FreeMoveDelta () * this.power;
 							}
 						}
 					}
 				}
 			}				
+		}
+		/// <summary>
+		/// The drag from startPos to endPos as the mouse moved it across the screen, taken back into
+		/// mesh space at startPos's depth, so FreeMove shifts vertices parallel to the view.
+		/// </summary>
+		Vector3 FreeMoveDelta () {
+			Camera cam = SceneView.currentDrawingSceneView.camera;
+			Vector3 end = cam.WorldToScreenPoint (this.tr.TransformPoint (this.endPos));
+			end.z = cam.WorldToScreenPoint (this.tr.TransformPoint (this.startPos)).z;
+			return this.tr.InverseTransformPoint (cam.ScreenToWorldPoint (end)) - this.startPos;
 		}
 		/// <summary>
 		/// Worker for one vertex slice that adds linearly weighted normals into averageNormal.
@@ -248,7 +258,7 @@ namespace GameDrawEditor {
 									}
 								} else {
 									if (this.startPos != this.endPos) {
-										this.vertices [j] += (SceneView.currentDrawingSceneView.camera.WorldToScreenPoint (this.endPos) - SceneView.currentDrawingSceneView.camera.WorldToScreenPoint (this.startPos)) * this.power;
+										this.vertices [j] += FreeMoveDelta () * this.power;
 									}
 								}
 							}

@@ -67,6 +67,30 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void ABrushOfAnyRadiusIsSampledAcrossItsWholeTexture()
+		{
+			// White but for a black centre: a click right on vertex (-1/3, 1/3) at radius 0.5 reads the centre and pulls it.
+			var host = new HostRun();
+			var dot = new Texture2D(32, 32);
+			for (int y = 0; y < 32; y++)
+				for (int x = 0; x < 32; x++) dot.SetPixel(x, y, x >= 12 && x < 20 && y >= 12 && y < 20 ? Color.black : Color.white);
+			File.WriteAllBytes(Path.Combine(host.Folder, "Assets/dot.png"), dot.EncodeToPNG());
+			string positions = Run(host, "load Assets/dot.png", "set Texture2D Assets/dot.png", "frame", "press \"Create New Brush\"", "frame 2",
+				"press dot", "frame 2", "click 383 283");
+			Assert.Contains("(-0.333, 0.333, -0.0", positions);
+		}
+
+		[Fact]
+		public void FreeMoveShiftsTheVerticesByTheDragInMeshUnits()
+		{
+			// The stroke runs 94 px (under 2 units) to the right at pull 0.0057 a step: the row under it moves right by
+			// about 0.005, in the plane.
+			string positions = Run(new HostRun(), "set \" Type\" FreeMove", "frame 2", Stroke);
+			Assert.Contains("(-0.328, 0.333, 0)", positions);
+			Assert.Contains("(0.338, 0.333, 0)", positions);
+		}
+
+		[Fact]
 		public void EachFalloffAtTheCentreAndAtTheRadius()
 		{
 			Assert.Equal(1f, Sculpt.LinearFalloff(0, 2), 4);
