@@ -25,11 +25,13 @@ namespace GameDrawEditor {
 		}
 		/// <summary>
 		/// param must be a string name. Anything else throws before current moves, and the error is
-		/// only logged. The new state's index is its zero-based position in the list.
+		/// only logged. States past current (undone ones) are dropped, so the new state's index is its
+		/// zero-based position in the list.
 		/// </summary>
 		public static void RegisterUndo(object param) {
 			try {
 			string name = (string)param;
+			GDUndo.states.RemoveRange(GDUndo.current, GDUndo.states.Count - GDUndo.current);
 			GDUndo.current++;
 			UndoState state = new UndoState(GDUndo.current-1);
 			state.name = name;
