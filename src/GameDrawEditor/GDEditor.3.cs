@@ -418,9 +418,8 @@ namespace GameDrawEditor
 		{
 			if(Camera.current != null)
 			{
-				// LookAt takes a world position, but here it gets a point converted into local
-				// space, so the two spaces agree only when the object's transform is the identity.
-				Camera.current.transform.LookAt(Controller.transform.InverseTransformPoint(SelectionCenterPoint));
+				// LookAt takes a world position, so the local center is taken into world space.
+				Camera.current.transform.LookAt(Controller.transform.TransformPoint(SelectionCenterPoint));
 			}
 		}
 		
@@ -888,7 +887,8 @@ namespace GameDrawEditor
 				Debug.Log (path);
 				if(path != "")
 				{
-					AssetDatabase.CreateAsset(Controller.mesh, path);
+					EditorUtility.SetDirty(Controller.mesh);
+					AssetDatabase.SaveAssets();
 				}
 			}
         }
