@@ -355,10 +355,13 @@ namespace GameDrawEditor
 					        if (filter != null)
 					        {
 						        // A mesh that already belongs to an asset is saved as an
-						        // instantiated copy. An object can belong to only one asset file.
+						        // instantiated copy, which the object then shows and edits. An
+						        // object can belong to only one asset file.
 						        if (AssetDatabase.Contains (Controller.mesh))
 						        {
-							        AssetDatabase.CreateAsset ((Mesh)Object.Instantiate (Controller.mesh), path);
+							        Controller.mesh = Controller.meshes[Controller.selectedMesh] = (Mesh)Object.Instantiate (Controller.mesh);
+							        filter.sharedMesh = Controller.mesh;
+							        AssetDatabase.CreateAsset (Controller.mesh, path);
 						        } else
 						        {
 							        AssetDatabase.CreateAsset (Controller.mesh, path);
@@ -823,7 +826,7 @@ namespace GameDrawEditor
 					// A vertex outside the rect samples brush pixel (0,0).
 					if(rect.Contains(vert))
 					{
-						brushPixel=new Vector3(vert.x-rect.x,vert.y-rect.y,0);
+						brushPixel=new Vector3((vert.x-rect.x)/inRadius,(vert.y-rect.y)/inRadius,0);
 					}
 
 					// Weight is the inverse of brightness, so black gives 1 and white gives 0. The
