@@ -20,36 +20,36 @@ namespace GameDrawEditor
 			meshString.Append("g "+ m.name).Append("\n");
 
 			foreach(Vector3 v in m.vertices) {
-				meshString.Append(string.Format("v {0} {1} {2}\n", v.x, v.y,v.z));
+				meshString.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "v {0} {1} {2}\n", v.x, v.y,v.z));
 			}
 			meshString.Append("\n");
 
 			foreach(Vector3 v in m.normals) {
-				meshString.Append(string.Format("vn {0} {1} {2}\n", v.x, v.y,v.z));
+				meshString.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "vn {0} {1} {2}\n", v.x, v.y,v.z));
 			}
 			meshString.Append("\n");
 
 			foreach (Vector2 v in m.uv) {
 			
-				meshString.Append(string.Format("vt {0} {1}\n", v.x, v.y));
+				meshString.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "vt {0} {1}\n", v.x, v.y));
 			}
 			meshString.Append("\n");
 
 			foreach (Vector2 v in m.uv2) {
 			
-				meshString.Append(string.Format("vt1 {0} {1}\n", v.x, v.y));
+				meshString.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "vt1 {0} {1}\n", v.x, v.y));
 			}
 			meshString.Append("\n");
 
 			foreach (Vector2 v in m.uv2) {
 			
-				meshString.Append(string.Format("vt2 {0} {1}\n", v.x, v.y));
+				meshString.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "vt2 {0} {1}\n", v.x, v.y));
 			}
 			meshString.Append("\n");
 
 			foreach (Color v in m.colors) {
 			
-				meshString.Append(string.Format("vc {0} {1} {2} {3}\n",v.r, v.g, v.b,v.a));
+				meshString.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "vc {0} {1} {2} {3}\n",v.r, v.g, v.b,v.a));
 			}
 		for(int sub = 0; sub < m.subMeshCount; sub ++) 
 			{
