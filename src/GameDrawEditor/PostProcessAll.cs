@@ -108,18 +108,18 @@ namespace GameDrawEditor
 		
 		
 		/// <summary>
-		/// The path built from the parents is passed down, but the recursion returns only the
-		/// root's name.
+		/// Each name is put in front of the path and handed to the parent, so the root returns the
+		/// whole path, e.g. "root/child/grandchild".
 		/// </summary>
 		public static string getChildPath(Transform go, string path)
 		{
 			if(go.transform.parent != null)
 			{			
-				return getChildPath(go.transform.parent, path+"/"+go.name);
+				return getChildPath(go.transform.parent, "/"+go.name+path);
 			}
 			else
 			{
-				return go.name;
+				return go.name+path;
 			}
 			
 		}
