@@ -692,10 +692,9 @@ namespace GameDrawEditor {
 		public static void HighlightEdge(int index) {
 			if (index != -1) {
 
-				// An index above the edge count means the edge data is stale, so the mesh is
-				// rebuilt and the selection cleared before indexing. An index equal to the count
-				// does not trigger a rebuild.
-				if (index > Controller.GDMesh.edges.Count) {
+				// An index past the last edge means the edge data is stale, so the mesh is
+				// rebuilt and the selection cleared before indexing.
+				if (index >= Controller.GDMesh.edges.Count) {
 					Controller.built = false;
 					Controller.selection.Clear();
 					Controller.CheckAndBuild(false);
