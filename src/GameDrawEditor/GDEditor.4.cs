@@ -208,9 +208,8 @@ namespace GameDrawEditor
 			var bo = UnityEditor.EditorGUILayout.Toggle("Show Manager", GameDraw.GDManager.showGDManager);
 			if (bo != GameDraw.GDManager.showGDManager)
 			{
-				// Assumes a GDManager is in the scene; without one the cast result is null and the
-				// gameObject access throws.
-				var m = ((GameDraw.GDManager)GameObject.FindObjectOfType(typeof(GameDraw.GDManager))).gameObject;
+				// The manager in the scene, made anew when there is none.
+				var m = GameDraw.GDManager.forceGetManager().gameObject;
 
 				GameDraw.GDManager.showGDManager = bo;
 				if (GameDraw.GDManager.showGDManager)

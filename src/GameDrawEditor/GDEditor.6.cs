@@ -261,9 +261,8 @@ namespace GameDrawEditor{
 			EditorGUIUtility.LookLikeControls();
 			bool showControllers = EditorGUILayout.Toggle("Show Manager", GDManager.showGDManager);
 			if(showControllers != GDManager.showGDManager){
-				// Assumes a GDManager exists in the scene; the cast target is dereferenced without
-				// a check.
-				GameObject manager = ((GDManager)MonoBehaviour.FindObjectOfType(typeof(GDManager))).gameObject;
+				// The manager in the scene, made anew when there is none.
+				GameObject manager = GDManager.forceGetManager().gameObject;
 				GDManager.showGDManager = showControllers;
 				if(GDManager.showGDManager){
 		            // The object is deactivated around the hideFlags change and reactivated after,
