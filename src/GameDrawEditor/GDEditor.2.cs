@@ -216,10 +216,8 @@ namespace GameDrawEditor
             }
             else
             {
-                // Membership is read before the clear. With no modifier and no drag, clicking an
-                // element that was already selected therefore leaves the selection empty instead
-                // of reselecting it.
-                contains = Controller.selection.selectedElements.Contains(index);
+                // Membership is read after the clear, so a plain click selects the element alone
+                // and a drag adds each element it sweeps over once.
                 if (!isDragSelection)
                 {
                     lock (elementLocker)
@@ -227,6 +225,7 @@ namespace GameDrawEditor
                         Controller.selection.selectedElements.Clear();
                     }
                 }
+                contains = Controller.selection.selectedElements.Contains(index);
                 if (!contains)
                 {
                     lock (elementLocker)
