@@ -67,10 +67,10 @@ namespace GameDrawEditor
 				
 				RaycastHit[] hits;
 				hits = UnityEngine.Physics.RaycastAll(new Ray(controller.transform.TransformPoint(v.Traits.position), direction));
+				// RaycastAll gives no order guarantee, so the hits are sorted nearest first.
+				System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
 				
 				if(hits.Length > 0) {
-					// RaycastAll gives no order guarantee, so hits[0] is not surely the nearest
-					// hit.
 					RaycastHit hit = hits[0];
 					bool doHit = false;
 					
