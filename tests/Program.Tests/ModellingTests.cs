@@ -45,6 +45,29 @@ namespace Program.Tests
 			Assert.Contains("vertices 0 triangles 0", Cube("menu GameDraw/Modelling/Selection/Element", "click 400 300", "menu GameDraw/Modelling/Delete Selection", "frame", "dump"));
 		}
 
+		// Two triangles, each its own submesh (element): one right of the origin and one left (after the importer's x flip).
+		const string Two = "o two\nv 1 0 0\nv 2 0 0\nv 1 1 0\nv -1 0 0\nv -2 0 0\nv -1 1 0\nusemtl a\nf 1 3 2\nusemtl b\nf 4 5 6\n";
+
+		[Fact]
+		public void ClickingASelectedElementAgainKeepsItSelected()
+		{
+			Assert.Contains("element vertices [] edges [] triangles [] elements [1]", Run("two", Two, "menu GameDraw/Modelling/Selection/Element", "click 468 284", "click 468 284", "dump"));
+		}
+
+		[Fact]
+		public void UndoStateRegisteredAfterAnUndoTakesTheUndoneOnesPlace()
+		{
+			GameDrawEditor.GDUndo.states.Clear();
+			GameDrawEditor.GDUndo.current = 0;
+			GameDrawEditor.UndoState.path = Directory.CreateTempSubdirectory("gdundo").FullName + "/Assets";
+			GameDrawEditor.GDUndo.RegisterUndo("move");
+			GameDrawEditor.GDUndo.RegisterUndo("extrude");
+			GameDrawEditor.GDUndo.PerformUndo();
+			GameDrawEditor.GDUndo.RegisterUndo("weld");
+			Assert.Equal(new[] { "move", "weld" }, GameDrawEditor.GDUndo.states.Select(s => s.name));
+			Assert.Equal(1, GameDrawEditor.GDUndo.states[1].index);
+		}
+
 		[Fact]
 		public void EditUndoAndRedoPutTheMeshBack()
 		{
@@ -201,6 +224,16 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void SavingAfterRemovingDuplicatesShowsTheSavedCopy()
+		{
+			// The variant saved as Assets/v.mesh belongs to an asset that is not a .asset, so the save after removing duplicates makes a copy.
+			string output = Run("two", Two, "press \"Add to List\"", "frame", "press two", "frame", "press \"General information about your mesh\"", "frame",
+				"file Assets/v.mesh", "press \"Save Mesh\"", "frame", "press \"Optimize your mesh\"", "frame",
+				"answer yes", "file Assets/copy.asset", "press \"Remove duplicate materials\"", "frame", "frame", "dump");
+			Assert.Contains("mesh 'copy' vertices 6 triangles 2", output);
+		}
+
+		[Fact]
 		public void VariantsKeepTheOriginalAndRemoveShowsItAgain()
 		{
 			string output = Cube("press \"Add to List\"", "frame", "press cube", "frame",
@@ -305,6 +338,33 @@ namespace Program.Tests
 			float sum = 0f;
 			for (int i = 0; i < t.Length; i += 3) sum += Vector3.Dot(v[t[i]], Vector3.Cross(v[t[i + 2]], v[t[i + 1]])) / 6f;
 			return sum;
+		}
+
+		[Fact]
+		public void ChildPathRunsFromTheRootDown()
+		{
+			GameObject root = new GameObject("root"), child = new GameObject("child"), leaf = new GameObject("leaf");
+			child.transform.parent = root.transform;
+			leaf.transform.parent = child.transform;
+			Assert.Equal("root/child/leaf", GameDrawEditor.PostProcessAll.getChildPath(leaf.transform, ""));
+			Assert.Equal("root", GameDrawEditor.PostProcessAll.getChildPath(root.transform, ""));
+			Object.DestroyImmediate(root);
+		}
+
+		[Fact]
+		public void ObjTextUsesPointsWhateverTheLocale()
+		{
+			System.Globalization.CultureInfo was = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				Mesh m = Make(new[] { new Vector3(0.5f, 0, 0), new Vector3(0, 1.5f, 0), new Vector3(0, 0, 2.5f) }, new[] { 0, 1, 2 });
+				m.uv = new[] { new Vector2(0.25f, 0), Vector2.zero, Vector2.one };
+				string text = GameDrawEditor.ObjExporter.MeshToString(m, new[] { new Material(Shader.Find("Diffuse")) });
+				Assert.Contains("v -0.5 0 0", text);
+				Assert.Contains("vt 0.25 0", text);
+			}
+			finally { System.Globalization.CultureInfo.CurrentCulture = was; }
 		}
 
 		[Fact]
