@@ -303,6 +303,32 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void BrushWeightIsReadAtTheBrushPixelUnderTheVertex()
+		{
+			// A 4 x 4 white brush, black at (2, 2); at radius 10 it covers 40 x 40 screen pixels, and the vertex at the origin falls on (2, 2).
+			GDController c = Controller(TwoTriangles(0.5f));
+			GameDrawEditor.GDEditor.Controller = c;
+			Texture2D brush = new Texture2D(4, 4);
+			brush.SetPixels(Enumerable.Repeat(Color.white, 16).ToArray());
+			brush.SetPixel(2, 2, Color.black);
+			float[] weights = GameDrawEditor.GDEditor.SelectionByBrush(brush, new Vector3(400, 300, 0), new[] { 0 }, 10f, c.transform);
+			GameDrawEditor.GDEditor.Controller = null;
+			Assert.Equal(1f, weights[0]);
+		}
+
+		[Fact]
+		public void HighlightingAnEdgePastStaleEdgeDataRebuildsFirst()
+		{
+			GDController c = Controller(TwoTriangles(0.5f));
+			int stale = c.GDMesh.edges.Count;
+			c.mesh.triangles = new[] { 0, 1, 2, 3, 4, 5, 1, 4, 2 };
+			GameDrawEditor.GDEditor.Controller = c;
+			GameDrawEditor.GDEditor.HighlightEdge(stale);
+			GameDrawEditor.GDEditor.Controller = null;
+			Assert.Equal(stale + 2, c.GDMesh.edges.Count);
+		}
+
+		[Fact]
 		public void DeletingFacesLeavesTheHoleOpenAndDropsLooseVertices()
 		{
 			GDController c = Controller(MeshUtil.CloneMesh(PrimitiveMeshForCube()));
