@@ -66,9 +66,9 @@ public class SOLRABEXUpdateElement : MonoBehaviour
 					meshes.Add(newMesh);
 					CombineInstance combineInstance = new CombineInstance();
 					combineInstance.mesh = newMesh;
-					// Default placement is this object's local-to-world matrix; a layer with
-					// applyTransitions uses its own TRS instead.
-					combineInstance.transform  = transform.localToWorldMatrix;
+					// The result is this object's own mesh, so layers stay in its local space; a
+					// layer with applyTransitions uses its own TRS instead.
+					combineInstance.transform  = Matrix4x4.identity;
 					count ++;
 					if(d.applyTransitions)
 					{
@@ -132,8 +132,9 @@ public class SOLRABEXUpdateElement : MonoBehaviour
 			int[] triFaceTris = triangulateBorder(bEdges,bEdges2,newMesh.vertexCount);//triangulation
 			triangles.AddRange(triFaceTris);
 		
-			// Vertices are assigned before triangles so every index is in range when triangles are
-			// set.
+			// The old triangles are cleared and vertices assigned before triangles, so every index is
+			// in range when each array is set.
+			m.Clear();
 			m.vertices = vertices;
 			m.triangles = triangles.ToArray();
 			m.RecalculateBounds();
@@ -183,9 +184,11 @@ public class SOLRABEXUpdateElement : MonoBehaviour
 			BoundingEdge[] bEdges2 = GetBoundingEdges(layerMesh.triangles);
 		
 			int[] triFaceTris = triangulateBorder(bEdges,bEdges2,offset);//triangulation
-			triangles.AddRange(triFaceTris);
+			// Outlines with different edge counts cannot be paired, so that layer gets no walls.
+			if(triFaceTris != null) triangles.AddRange(triFaceTris);
 			}
 			
+			m.Clear();
 			m.vertices = vertices.ToArray();
 			m.triangles = triangles.ToArray();
 			m.RecalculateBounds();
