@@ -207,10 +207,9 @@ namespace GameDrawEditor
 								
 								CombineInstance c = new CombineInstance();
 								c.mesh = msh;
-								// Each layer is placed with the target's world matrix unless it
-								// has its own transform, and that transform then replaces the
-								// world matrix rather than adding to it.
-								c.transform = ((Transform)target).localToWorldMatrix;
+								// The result is the target's own mesh, so each layer stays in its
+								// local space unless it has its own transform.
+								c.transform = Matrix4x4.identity;
 								
 								counter++;
 								if (layer.applyTransitions) {
@@ -251,7 +250,8 @@ namespace GameDrawEditor
 				ArrayList vertices = new ArrayList();
 				List<Mesh> meshes = new List<Mesh>();
 				List<CombineInstance> cmb = new List<CombineInstance>();
-				if (obj.layers.Count == 1 && !overrideCurrentMesh) {
+				// A single layer with no depth is one two-sided cap; with depth it is built as a solid below.
+				if (obj.layers.Count == 1 && !overrideCurrentMesh && obj.extrudeAmount == 0) {
 					if (generateAsChildObjects) {
 						vertices = new ArrayList(obj.layers[0].points);
 						for (int i=0; i<vertices.Count; i++) {
@@ -419,7 +419,7 @@ namespace GameDrawEditor
 								meshes.Add(msh);
 								CombineInstance c = new CombineInstance();
 								c.mesh = msh;
-								c.transform = ((Transform)target).localToWorldMatrix;
+								c.transform = Matrix4x4.identity;
 								
 								counter++;
 								if (layer.applyTransitions) {
