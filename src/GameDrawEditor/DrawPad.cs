@@ -107,9 +107,8 @@ namespace GameDrawEditor
 
             if (!GeneralUtilities.IsEventHandlerRegistered(OnSceneGUI, SceneView.onSceneGUIDelegate))
             {
-                // Clearing the delegate before adding drops every other scene GUI handler, so
-                // OnSceneGUI is the only one registered.
-                SceneView.onSceneGUIDelegate = null;
+                // Other scene GUI handlers stay registered; OnSceneGUI is added once.
+                SceneView.onSceneGUIDelegate -= (OnSceneGUI);
                 SceneView.onSceneGUIDelegate += (OnSceneGUI);
                 SceneView view = SceneView.currentDrawingSceneView;
 
@@ -136,8 +135,7 @@ namespace GameDrawEditor
                     UnityEngine.Object.DestroyImmediate(viewpoint);
 
                 }
-                // Start needs currentDrawingSceneView for the canvas size, so it runs after the
-                // view is set up.
+                // Start takes the canvas size from position, so it runs after the view is set up.
                 Start();
             }
             else
@@ -287,10 +285,10 @@ namespace GameDrawEditor
             // A large count means the sleep-based lock in Update does not trigger during a normal
             // session.
             drawCount = 1000;
-            baseTex = new Texture2D((int)SceneView.currentDrawingSceneView.position.width,
-                    (int)SceneView.currentDrawingSceneView.position.height);
-            baseTex2 = new Texture2D((int)SceneView.currentDrawingSceneView.position.width,
-                    (int)SceneView.currentDrawingSceneView.position.height);
+            baseTex = new Texture2D((int)position.width,
+                    (int)position.height);
+            baseTex2 = new Texture2D((int)position.width,
+                    (int)position.height);
             originalSize = new Vector2(baseTex.width, baseTex.height);
 
             col = Color.blue;
