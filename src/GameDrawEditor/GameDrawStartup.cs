@@ -43,7 +43,9 @@ namespace GameDrawEditor
             if (Event.current.rawType == EventType.DragExited) {
                 int dropIndex = 0;                
                 foreach (UnityEngine.Object obj in DragAndDrop.objectReferences) {
-                    UnityEngine.Texture2D tex = (UnityEngine.Texture2D)obj;                    
+                    UnityEngine.Texture2D tex = obj as UnityEngine.Texture2D;                    
+                    // Only textures become sprites; other assets are passed over.
+                    if (tex == null) { dropIndex++; continue; }
                     // Pairs each dragged object with the path at the same index in
                     // DragAndDrop.paths.
                     TextureImporter texImporter = (TextureImporter)AssetImporter.GetAtPath (DragAndDrop.paths[dropIndex]);
