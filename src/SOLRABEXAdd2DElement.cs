@@ -9,14 +9,14 @@ public class SOLRABEXAdd2DElement : MonoBehaviour
 
 	public void AddNewElement(Vector3 pos)
 	{
-		// The filter and the collider share one mesh instance, so filling it afterwards updates
-		// both.
+		// The filter and the collider share one mesh instance; the collider takes the mesh's shape
+		// when it is assigned, so it is assigned once the mesh is filled.
 		GameObject obj = (GameObject) new GameObject("New",typeof(Transform),typeof(MeshFilter),typeof(MeshRenderer),typeof(MeshCollider));
 		obj.transform.position = pos;
 		Mesh mesh = new Mesh();
 		obj.GetComponent<MeshFilter>().sharedMesh = mesh;
-		obj.GetComponent<MeshCollider>().sharedMesh = mesh;
 		CreateMesh(this.detailObj, ref mesh);
+		obj.GetComponent<MeshCollider>().sharedMesh = mesh;
 	}
 	
 	/// <summary>
