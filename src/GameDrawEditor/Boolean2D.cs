@@ -34,7 +34,8 @@ namespace GameDrawEditor
             //convert back to nice list of Vector2
             var points = new List<Vector2>();
             // Only the outer ring of the first result polygon is returned. Holes and other pieces
-            // are dropped, and an empty result throws.
+            // are dropped, and an empty result gives an empty list.
+            if (combined.Count == 0) return points;
             foreach (var point in combined[0].outer)
             {
                 points.Add(new Vector2(point.X, point.Y));
