@@ -137,6 +137,7 @@ public class DetailDataEditorWindow : EditorWindow {
                         curves.TrimToSize();
                         // Replaces every existing layer with the traced result.
                         updatePoints();
+                        EditorUtility.SetDirty(data);
                     }
 
                     color = EditorGUI.ColorField(new Rect(Screen.width - 200, 400, 190, 20), "Color", color);
@@ -191,6 +192,7 @@ public class DetailDataEditorWindow : EditorWindow {
             }
 
             EndWindows ();
+            if (hasChanged) { EditorUtility.SetDirty(data); }
         }
     }
 
