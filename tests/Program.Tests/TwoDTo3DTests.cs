@@ -59,6 +59,33 @@ namespace Program.Tests
 			Assert.Contains("windows: \n", dumps[4].Replace("\r", ""));
 		}
 
+		// From the menu no scene view is being drawn, and the host always has one, so the menu item runs here
+		// with none; the statics it sets are put back after.
+		[Fact]
+		public void PaintModeStartsWithoutADrawnViewAndKeepsOtherHandlers()
+		{
+			SceneView current = SceneView.currentDrawingSceneView;
+			Color col = DrawPad.col;
+			SceneView.OnSceneFunc other = v => { };
+			MethodInfo toggle = typeof(DrawPad).GetMethod("EnablePaint", BindingFlags.Static | BindingFlags.NonPublic);
+			try
+			{
+				SceneView.onSceneGUIDelegate += other;
+				SceneView.currentDrawingSceneView = null;
+				toggle.Invoke(null, null);
+				Assert.Equal(new Vector2(800, 600), DrawPad.originalSize);
+				toggle.Invoke(null, null);
+				Assert.True(GeneralUtilities.IsEventHandlerRegistered(other, SceneView.onSceneGUIDelegate));
+			}
+			finally
+			{
+				SceneView.currentDrawingSceneView = current;
+				if (GeneralUtilities.IsEventHandlerRegistered((SceneView.OnSceneFunc)DrawPad.OnSceneGUI, SceneView.onSceneGUIDelegate)) toggle.Invoke(null, null);
+				SceneView.onSceneGUIDelegate -= other;
+				DrawPad.col = col;
+			}
+		}
+
 		// The dump shows neither the material nor the static and convex flags, so the options are handed to
 		// GenerateMesh here, as DrawPad hands them on (its statics are put back after).
 		[Fact]
@@ -103,7 +130,9 @@ namespace Program.Tests
 		public void DragModeDropsATextureAsASprite()
 		{
 			var host = Host("L");
-			string output = host.Run("load Assets/shape.png", "menu GameDraw/GameDraw 2D/Enable-Disable Drag", "drop Assets/shape.png", "dump",
+			host.Write("Assets/unit.asset", SquareAsset(SOLRABEXDetailData.ConstructionType.Plane3D, 1, 0));
+			// An asset that is no texture, dropped with the texture, is passed over.
+			string output = host.Run("load Assets/shape.png", "menu GameDraw/GameDraw 2D/Enable-Disable Drag", "drop Assets/unit.asset Assets/shape.png", "dump",
 				"menu GameDraw/GameDraw 2D/Enable-Disable Drag", "drop Assets/shape.png", "dump");
 			Assert.True(host.ExitCode == 0, output);
 			string[] dumps = output.Split("scene:");
@@ -127,14 +156,18 @@ namespace Program.Tests
 		public void CreateTwoDObjectTracesMovesAPointAndBuildsTheMesh()
 		{
 			var host = Host("ring");
+			File.WriteAllBytes(Path.Combine(host.Folder, "Assets/square.png"), Png("square"));
 			string output = host.Run("load Assets/shape.png", "file Assets/Element.asset", "menu GameDraw/GameDraw 2D/Trace 2D to 3D/Create 2D Object", "frame",
 				"set Texture2D Assets/shape.png", "press Trace", "frame",
-				"set \"Window 0\" 5,5", "frame", "press \"Create Mesh\"", "frame", "dump");
+				"set \"Window 0\" 5,5", "frame", "press \"Create Mesh\"", "frame", "dump",
+				"load Assets/square.png", "set Texture2D Assets/square.png", "press Trace", "frame", "press \"Create Mesh\"", "frame", "dump");
 			Assert.True(host.ExitCode == 0, output);
 			Assert.Contains("Assets/Element.asset", output);
 			// The ring gives two layers: its outline (32 px, one corner dragged out to 5,5) and its hole (12 px), at scale 0.01.
 			Assert.Contains("mesh 'Layer_0' vertices 72 triangles 24 submeshes 1 bounds (-0.168, -0.5, -0.183)..(0.168, 0.5, 0.183)", output);
 			Assert.Contains("mesh 'Layer_1' vertices 72 triangles 24 submeshes 1 bounds (-0.06, -0.5, -0.06)..(0.06, 0.5, 0.06)", output);
+			// The square gives one layer, built as a solid 1 deep as well.
+			Assert.Contains("mesh 'Layer_0' vertices 72 triangles 24 submeshes 1 bounds (-0.16, -0.5, -0.16)..(0.16, 0.5, 0.16)", output.Split("scene:")[2]);
 		}
 
 		static SOLRABEXDetailData Square(float size, params float[] heights)
@@ -168,7 +201,7 @@ namespace Program.Tests
 			host.Write("Assets/square.asset", SquareAsset(SOLRABEXDetailData.ConstructionType.Layers2D, 2, 0, 3, 5));
 			var script = new List<string> { "load Assets/element.obj", "select element", "add SOLRABEXUpdateElement", "set \"Detail Obj\" Assets/square.asset",
 				"press Update", "frame 2", "dump" };
-			foreach (string type in new[] { "Layers3D", "LayersMultiple2D3D" })
+			foreach (string type in new[] { "Layers3D", "LayersMultiple2D3D", "Layers3D" })
 				script.AddRange(new[] { "select Assets/square.asset", "set \"Construction Type\" " + type, "frame", "select element", "press Update", "frame 2", "dump" });
 			string output = host.Run(script.ToArray());
 			Assert.True(host.ExitCode == 0, output);
@@ -178,6 +211,41 @@ namespace Program.Tests
 			Assert.Contains("mesh 'square' vertices 12 triangles 6 submeshes 3 bounds (0, 0, 0)..(2, 0, 2)", dumps[1]);
 			Assert.Contains("mesh 'square' vertices 8 triangles 24 submeshes 1 bounds (0, 0, 0)..(2, 1, 2)", dumps[2]);
 			Assert.Contains("mesh 'square' vertices 12 triangles 44 submeshes 1 bounds (0, 0, 0)..(2, 5, 2)", dumps[3]);
+			// Rebuilt with fewer vertices than the stacked mesh, the solid comes out whole.
+			Assert.Contains("mesh 'square' vertices 8 triangles 24 submeshes 1 bounds (0, 0, 0)..(2, 1, 2)", dumps[4]);
+		}
+
+		[Fact]
+		public void UpdateElementKeepsLayersInItsOwnSpace()
+		{
+			var go = new GameObject("element", typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider));
+			try
+			{
+				go.transform.position = new Vector3(10, 0, 5);
+				go.transform.rotation = Quaternion.Euler(0, 90, 0);
+				var element = go.AddComponent<SOLRABEXUpdateElement>();
+				Mesh m = new Mesh();
+				SOLRABEXDetailData data = Square(2, 0, 3, 5);
+				data.constructionType = SOLRABEXDetailData.ConstructionType.Layers2D;
+				element.CreateMesh(data, ref m);
+				Assert.Equal(new Vector3(1, 0, 1), m.bounds.center);
+				// A stacked layer with a triangle outline cannot be walled to the square, yet both layers are built.
+				data = Square(2, 0, 3);
+				data.constructionType = SOLRABEXDetailData.ConstructionType.LayersMultiple2D3D;
+				data.layers[1].points.RemoveAt(3);
+				element.CreateMesh(data, ref m);
+				Assert.Equal(7, m.vertexCount);
+				Assert.Equal(4 + 2, m.triangles.Length / 3);
+			}
+			finally { UnityEngine.Object.DestroyImmediate(go); }
+		}
+
+		[Fact]
+		public void BooleanOfDisjointLayersIsEmpty()
+		{
+			SOLRABEXDetailData a = Square(2, 0), b = Square(2, 0);
+			for (int i = 0; i < 4; i++) b.layers[0].points[i] += new Vector2(10, 10);
+			Assert.Empty(Boolean2D.ApplyBoolean(a.layers[0], b.layers[0], ClipperLib.ClipType.ctIntersection));
 		}
 
 		// A rule of the mesh building on plain data (the dump does not show edges).
@@ -215,14 +283,17 @@ namespace Program.Tests
 		public void Add2DElementPlacesANewObjectWhereTheClickHits()
 		{
 			var host = new HostRun();
-			// A 10 x 10 wall facing the camera at z = -5, and a cube (behind it) that holds the element adder.
-			host.Write("Assets/ground.obj", "o ground\nv 5 -5 -5\nv -5 -5 -5\nv -5 5 -5\nv 5 5 -5\nf 1 2 3 4\n");
+			// A 10 x 10 wall facing the camera through (0, 0, -5), leaning back (z = y - 5), and a cube (behind it)
+			// that holds the element adder.
+			host.Write("Assets/ground.obj", "o ground\nv 5 -5 -10\nv -5 -5 -10\nv -5 5 0\nv 5 5 0\nf 1 2 3 4\n");
 			host.Write("Assets/adder.obj", HostRun.CubeObj(1, "adder"));
 			host.Write("Assets/unit.asset", SquareAsset(SOLRABEXDetailData.ConstructionType.Plane3D, 1, 0));
 			string output = host.Run("load Assets/ground.obj", "select ground", "add MeshCollider", "load Assets/adder.obj", "select adder",
-				"add SOLRABEXAdd2DElement", "set \"Detail Obj\" Assets/unit.asset", "frame", "click 400 300", "dump");
+				"add SOLRABEXAdd2DElement", "set \"Detail Obj\" Assets/unit.asset", "frame", "click 400 300", "click 452 248", "dump");
 			Assert.True(host.ExitCode == 0, output);
 			Assert.Contains("  New pos (0, 0, -5)", output);
+			// The second click lands on the front of the first new object, which stands out of the wall.
+			Assert.Contains("  New pos (0.5, 0.5, -5)", output);
 			Assert.Contains("vertices 8 triangles 24 submeshes 1 bounds (0, 0, 0)..(1, 1, 1)", output.Split("  New pos")[1]);
 		}
 
