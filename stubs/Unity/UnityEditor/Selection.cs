@@ -145,7 +145,10 @@ namespace UnityEditor
 	{
 		public static Object[] objectReferences = new Object[0];
 		public static string[] paths = new string[0];
+		public static DragAndDropVisualMode visualMode = DragAndDropVisualMode.None;
 	}
+
+	public enum DragAndDropVisualMode { None = 0, Copy = 1, Link = 2, Generic = 4, Move = 16, Rejected = 32 }
 
 	public enum Tool { View = 0, Move = 1, Rotate = 2, Scale = 3, None = -1 }
 
