@@ -38,9 +38,15 @@ namespace GameDrawEditor
         }
 
         private static void HandleTextureDrag() {
+            // A drag that holds a texture is claimed, so its drop arrives as DragPerform; leaving
+            // the view or cancelling ends it with DragExited only.
+            if (Event.current.type == EventType.DragUpdated && Array.Exists(DragAndDrop.objectReferences, o => o is Texture2D)) {
+                DragAndDrop.visualMode = DragAndDropVisualMode.Copy;
+                Event.current.Use();
+            }
             // rawType keeps the original event type even after another control has marked the
             // event used.
-            if (Event.current.rawType == EventType.DragExited) {
+            if (Event.current.rawType == EventType.DragPerform) {
                 int dropIndex = 0;                
                 foreach (UnityEngine.Object obj in DragAndDrop.objectReferences) {
                     UnityEngine.Texture2D tex = obj as UnityEngine.Texture2D;                    

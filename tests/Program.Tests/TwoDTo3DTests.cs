@@ -141,6 +141,36 @@ namespace Program.Tests
 			Assert.Equal(1, Count(dumps[2], "Parent pos"));
 		}
 
+		// The host's drop always ends in DragPerform, so a drag that leaves the view is played here; the statics are put back after.
+		[Fact]
+		public void DragModeClaimsATextureDragAndIgnoresOneThatLeaves()
+		{
+			Event oldEvent = Event.current;
+			bool enabled = GameDrawStartup.dragEnabled;
+			Texture2D texture = DrawPad.texture;
+			try
+			{
+				GameDrawStartup.dragEnabled = true;
+				DragAndDrop.objectReferences = new UnityEngine.Object[] { new Texture2D(4, 4) };
+				DragAndDrop.paths = new[] { "Assets/shape.png" };
+				Event.current = new Event { type = EventType.DragUpdated };
+				GameDrawStartup.HandleSceneGUI(SceneView.lastActiveSceneView);
+				Assert.Equal(DragAndDropVisualMode.Copy, DragAndDrop.visualMode);
+				Event.current = new Event { type = EventType.DragExited };
+				GameDrawStartup.HandleSceneGUI(SceneView.lastActiveSceneView);
+				Assert.Same(texture, DrawPad.texture);
+			}
+			finally
+			{
+				Event.current = oldEvent;
+				GameDrawStartup.dragEnabled = enabled;
+				DrawPad.texture = texture;
+				DragAndDrop.objectReferences = new UnityEngine.Object[0];
+				DragAndDrop.paths = new string[0];
+				DragAndDrop.visualMode = DragAndDropVisualMode.None;
+			}
+		}
+
 		[Fact]
 		public void DragModeGivesEachOfSeveralOutlinesItsChild()
 		{
