@@ -329,6 +329,9 @@ namespace GameDrawEditor
             int tw = front.width;
 
             int rw = right.width;
+            int rh = right.height;
+            int bw = bottom.width;
+            int bh = bottom.height;
 
             for (var i = 0; i < th; i++)
             {
@@ -340,9 +343,9 @@ namespace GameDrawEditor
                     { //plane 2d
                         for (var r2 = 0; r2 < rw; r2++)
                         {
-                            // The top image is indexed with the side width as its row stride. This
-                            // only lines up when top and side widths match.
-                            if (r[(i * rw) + r2].a > 0 && (b[(r2 * rw) + r1].a > 0 || isBottomEmptry))
+                            // Side and top images of another size are read at the same fraction
+                            // of their height and width, so a 16-pixel side serves a 32-pixel front.
+                            if (r[(i * rh / th * rw) + r2].a > 0 && (isBottomEmptry || b[(r2 * bh / rw * bw) + (r1 * bw / tw)].a > 0))
                             {//plane y
                                 voxels[r1, i, r2] = 1;
                             }

@@ -30,6 +30,7 @@ namespace Program.Tests
 			File.WriteAllBytes(Path.Combine(folder, "Assets/disc.png"), Png("disc"));
 			File.WriteAllBytes(Path.Combine(folder, "Assets/square.png"), Png("square"));
 			File.WriteAllBytes(Path.Combine(folder, "Assets/wide.png"), Png("square", 32, 16));
+			File.WriteAllBytes(Path.Combine(folder, "Assets/disc16.png"), Png("disc", 16, 16));
 		}
 
 		[Fact]
@@ -58,11 +59,19 @@ namespace Program.Tests
 			host.Write("Assets/Holder.obj", HostRun.CubeObj(1, "Holder"));
 			WritePngs(host.Folder);
 			string output = host.Run("load Assets/disc.png", "load Assets/square.png", "load Assets/Holder.obj", "select Holder", "add Visualizer", "frame",
-				"press inst3D", "frame", "set Front Assets/square.png", "set Side Assets/disc.png", "frame", "press Execute", "frame", "dump");
+				"press inst3D", "frame", "set Front Assets/square.png", "set Side Assets/disc.png", "frame", "press Execute", "frame", "dump",
+				// Images of different sizes: a smaller side, a smaller top, then no top and a side wider than the front.
+				"set Side Assets/disc16.png", "frame", "press Execute", "frame", "set Side Assets/square.png", "set Top Assets/disc16.png", "frame",
+				"press Execute", "frame", "press C#3", "set Front Assets/disc16.png", "frame", "press Execute", "frame", "dump");
 			Assert.True(host.ExitCode == 0, output);
 			Assert.Contains("Visualizer]", output);
 			string model = output.Split("    Model pos")[1];
 			Assert.Contains("bounds (-12, -12, -14)..(12, 12, 14)", model.Split('\n')[1]);
+			// Each smaller image is read scaled to the front's size: a 24-unit column, disc or block each time.
+			string[] models = output.Split("scene:")[2].Split("    Model pos");
+			Assert.Equal(5, models.Length);
+			for (int i = 2; i < 5; i++)
+				Assert.Contains("bounds (-12, -12, -12)..(12, 12, 12)", models[i].Split('\n')[1]);
 		}
 
 		// Every directed edge is matched by its reverse once (closed, consistently wound); returns the enclosed volume.
