@@ -140,11 +140,13 @@ public class SOLRABEXAddNewPart : EditorWindow
                     EditorUtility.DisplayDialog("Warnning", "You should first select the part on the current mesh", "Ok");
                 }
             }
-            // Moves the selection to the part just added. After the warning nothing was added, so the
-            // selection stays.
+            // Moves the selection to the part just added and closes. After the warning nothing was
+            // added, so the selection stays and the window stays open for another try.
             if (controller.characterCustomizer.selected.Child.Count > partsBefore)
+            {
                 controller.characterCustomizer.selected = controller.characterCustomizer.selected.Child[controller.characterCustomizer.selected.Child.Count - 1];
-            this.Close();
+                this.Close();
+            }
         }
     }
 }

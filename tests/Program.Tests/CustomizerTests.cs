@@ -77,12 +77,17 @@ namespace Program.Tests
 		[Fact]
 		public void AddedPartAppearsInTheTreeAndClickingItSelectsItsVertices()
 		{
-			string[] dumps = Dumps(Run(Host("tree"), Open("tree"), AddPart("Head", true), new[] { "dump",
-				"drag 320 335 480 380", "press Root", "frame", "dump", "press Head", "frame", "dump" }));
-			string top = SubSelection(dumps[0]);
+			// Add with nothing selected warns and keeps the window open; the part is then added from it.
+			string output = Run(Host("tree"), Open("tree"), new[] { "press + Add New Part", "frame", "press Add", "frame", "dump" }, AddPart("Head", true),
+				new[] { "dump", "drag 320 335 480 380", "press Root", "frame", "dump", "press Head", "frame", "dump" });
+			Assert.Contains("You should first select the part", output);
+			string[] dumps = Dumps(output);
+			Assert.Contains("SOLRABEXAddNewPart", dumps[0].Split("windows:")[1].Split('\n')[0]);
+			Assert.DoesNotContain("SOLRABEXAddNewPart", dumps[1].Split("windows:")[1].Split('\n')[0]);
+			string top = SubSelection(dumps[1]);
 			Assert.Equal(4, top.Split("vertices [")[1].Split(']')[0].Split(',').Length);
-			Assert.NotEqual(top, SubSelection(dumps[1]));
-			Assert.Equal(top, SubSelection(dumps[2]));
+			Assert.NotEqual(top, SubSelection(dumps[2]));
+			Assert.Equal(top, SubSelection(dumps[3]));
 		}
 
 		[Fact]
