@@ -68,6 +68,7 @@ namespace UnityEditor
 		public static Color ColorField(string label, Color value, params GUILayoutOption[] options) { return ControlInput.Field(label, value); }
 		public static Vector2 Vector2Field(string label, Vector2 value, params GUILayoutOption[] options) { return ControlInput.Field(label, value); }
 		public static Vector3 Vector3Field(string label, Vector3 value, params GUILayoutOption[] options) { return ControlInput.Field(label, value); }
+		public static Vector4 Vector4Field(string label, Vector4 value, params GUILayoutOption[] options) { return ControlInput.Field(label, value); }
 		public static Rect RectField(string label, Rect value, params GUILayoutOption[] options) { return ControlInput.Field(label, value); }
 		public static Bounds BoundsField(string label, Bounds value, params GUILayoutOption[] options) { return ControlInput.Field(label, value); }
 		public static AnimationCurve CurveField(string label, AnimationCurve value, params GUILayoutOption[] options) { ControlInput.lastLabel = null; return value; }
