@@ -154,7 +154,7 @@ namespace GameDrawEditor{
 						);
 					continue;
 				case "Vector4":
-					vari.value=(Vector4)EditorGUILayout.Vector2Field(
+					vari.value=EditorGUILayout.Vector4Field(
 						vari.name,
 						(Vector4)vari.value
 						);
@@ -261,7 +261,7 @@ namespace GameDrawEditor{
 			scaleVar.type=typeof(Vector3);
 			scaleVar.name="Scale";
 			scaleVar.desription="Scale";
-			scaleVar.value=Vector3.zero;
+			scaleVar.value=Vector3.one;
 			
 			this.vars.Add(scaleVar);
             
@@ -324,8 +324,9 @@ namespace GameDrawEditor{
 				return;
 			}
 			
-			// This writes into the upstream Mesh object itself, so the upstream output now holds
-			// the transformed vertices too.
+			// The result goes into a copy, so the upstream output keeps its own vertices and a
+			// second run starts from them again.
+			m=(Mesh)UnityEngine.Object.Instantiate(m);
 			m.vertices=vertices;
 			
 			this.outputs[0].value=m;
