@@ -125,7 +125,7 @@ namespace GameDrawEditor
 			var mesh_filter=goCurTarget.GetComponent<MeshFilter>();
 
 			// With no buffer, the preview mesh is swapped back for the stored original by name;
-			// execution then still reaches the buffer access below.
+			// otherwise the buffer's source mesh is restored.
 			if(script==null)
 			{
 				if (mesh_filter.sharedMesh.name == previewMeshName) {
@@ -134,26 +134,24 @@ namespace GameDrawEditor
 
 				ClearMeshes ();
 			}
-			script.isPreview=false;
-			// Leaving the tool always restores the source mesh on the filter, whether or not a
-			// preview was showing.
-			mesh_filter.sharedMesh=script.sMesh;
+			else
+			{
+				script.isPreview=false;
+				// Leaving the tool always restores the source mesh on the filter, whether or not a
+				// preview was showing.
+				mesh_filter.sharedMesh=script.sMesh;
 
-			// Temporary meshes are found by name across all loaded meshes, so any other mesh
-			// sharing that name is destroyed as well.
-			UnityEngine.Object[] allMeshes = GameObject.FindObjectsOfType(typeof(Mesh));
-			foreach (UnityEngine.Object m in allMeshes) {
-				Mesh aMesh=(Mesh)m;
-				if(aMesh.name==script.tmpMeshName)
-				{
-					MonoBehaviour.DestroyImmediate(aMesh);
+				// Temporary meshes are found by name across all loaded meshes, so any other mesh
+				// sharing that name is destroyed as well.
+				UnityEngine.Object[] allMeshes = GameObject.FindObjectsOfType(typeof(Mesh));
+				foreach (UnityEngine.Object m in allMeshes) {
+					Mesh aMesh=(Mesh)m;
+					if(aMesh.name==script.tmpMeshName)
+					{
+						MonoBehaviour.DestroyImmediate(aMesh);
+					}
 				}
 			}
-			// These editor callbacks are cleared by overwriting them, which also drops handlers
-			// registered by anything else.
-			EditorApplication.update=null;
-			EditorApplication.modifierKeysChanged=null;
-			EditorApplication.playmodeStateChanged=null;
 			previewMeshName=null;
 			originalMesh=null;
 			goCurTarget=null;
