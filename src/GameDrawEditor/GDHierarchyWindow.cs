@@ -32,7 +32,6 @@ namespace GameDrawEditor
 		{
 			if(!GeneralUtilities.IsEventHandlerRegistered(OnSceneGUI,SceneView.onSceneGUIDelegate))
 			{
-				SceneView.onSceneGUIDelegate = null;
 				SceneView.onSceneGUIDelegate += OnSceneGUI;
 			}
 			showHierarchy = !showHierarchy;
@@ -185,7 +184,7 @@ namespace GameDrawEditor
 							}
 							else if(vertexCount != Vector2.zero && matrialCount != Vector2.zero)
 							{
-								if(r.materials.Length >= matrialCount.x && r.materials.Length < matrialCount.y)
+								if(r.sharedMaterials.Length >= matrialCount.x && r.sharedMaterials.Length < matrialCount.y)
 								{
 									if(r is SkinnedMeshRenderer)
 									{
@@ -226,7 +225,7 @@ namespace GameDrawEditor
 							}
 							else if(matrialCount != Vector2.zero)
 							{
-								if(r.materials.Length >= matrialCount.x && r.materials.Length < matrialCount.y)
+								if(r.sharedMaterials.Length >= matrialCount.x && r.sharedMaterials.Length < matrialCount.y)
 								{
 									DrawChilds(r.transform,0);
 								}
@@ -258,7 +257,7 @@ namespace GameDrawEditor
 		private static void DrawChilds(Transform tr,float offset = 0)
 		{
 			Rect label = new Rect(offset,num*15,190,15);
-			toggles[tr] = EditorGUI.Foldout(label,toggles[tr],tr.gameObject.name);
+			toggles[tr] = EditorGUI.Foldout(label,toggles.ContainsKey(tr) && toggles[tr],tr.gameObject.name);
 
 			if(Event.current.type == EventType.mouseDown)
 			{
