@@ -209,10 +209,10 @@ namespace GameDrawEditor
 				uvs=new Vector2[mesh.vertexCount];
 			}
 			
-			// Unlike rotate and translate, this takes the stored set with no length check. Scale
-			// multiplies each component, so (2,1) doubles u only. It is copied, so the base stays
-			// untouched.
-			if(UVUntransformed!=null)
+			// As in rotate and translate, the stored set is taken only when it covers every vertex.
+			// Scale multiplies each component, so (2,1) doubles u only. It is copied, so the base
+			// stays untouched.
+			if(UVUntransformed!=null&&UVUntransformed.Length>=mesh.vertexCount)
 			{
 				uvs=(Vector2[])UVUntransformed.Clone();
 			}
