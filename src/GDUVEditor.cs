@@ -579,8 +579,9 @@ public class GDUVEditor : EditorWindow {
 
 	void OnDestroy ()
 	{
-		// Clears the whole scene GUI callback chain, not only this window's handler.
-		SceneView.onSceneGUIDelegate = null;
+		// Takes every copy of this window's handler off the scene GUI callback chain, and only those.
+		SceneView.onSceneGUIDelegate = (SceneView.OnSceneFunc)System.Delegate.RemoveAll(SceneView.onSceneGUIDelegate,
+			new SceneView.OnSceneFunc(OnSceneGUI));
 	}
 
 	void DrawMaterialSettings(){

@@ -554,14 +554,14 @@ namespace GameDrawEditor
         #region destructors
         private void OnDisable()
         {
-            // Assigning null drops every handler on the shared delegate, not only OnSceneGUI.
-            // Update adds this window's handler back while it runs.
-            SceneView.onSceneGUIDelegate = null;
+            // Only this window's handler is taken off the shared delegate. Update adds it back
+            // while it runs.
+            SceneView.onSceneGUIDelegate -= OnSceneGUI;
         }
 
         private void OnDestroy()
         {
-            SceneView.onSceneGUIDelegate = null;
+            SceneView.onSceneGUIDelegate -= OnSceneGUI;
         }
         #endregion
     }

@@ -31,5 +31,29 @@ namespace Program.Tests
 				foreach (EditorWindow w in HostEditors.Windows.ToArray()) w.Close();
 			}
 		}
+
+		[Fact]
+		public void ClosingTheUVEditorsLeavesOtherSceneHandlers()
+		{
+			System.IO.Directory.CreateDirectory("Assets");
+			Selection.activeGameObject = null;
+			SceneView.OnSceneFunc other = view => { };
+			SceneView.onSceneGUIDelegate += other;
+			try
+			{
+				// Opened twice, the GameDraw UV Editor hooks its handler twice beside the other one.
+				GDUVEditor.Init();
+				GDUVEditor.Init();
+				GameDrawEditor.UVEditor.Init();
+				foreach (EditorWindow w in HostEditors.Windows.ToArray()) HostEditors.Invoke(w, "Update");
+				foreach (EditorWindow w in HostEditors.Windows.ToArray()) w.Close();
+				Assert.Equal(new System.Delegate[] { other }, SceneView.onSceneGUIDelegate?.GetInvocationList());
+			}
+			finally
+			{
+				foreach (EditorWindow w in HostEditors.Windows.ToArray()) w.Close();
+				SceneView.onSceneGUIDelegate -= other;
+			}
+		}
 	}
 }
