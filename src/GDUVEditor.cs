@@ -80,9 +80,22 @@ public class GDUVEditor : EditorWindow {
 	private bool isAdvanced;
 
 	void OnSelectionChange () {
-		if(Selection.activeGameObject != null){
+		if(Selection.activeGameObject != null && Selection.activeGameObject != referencedGO){
 			filter = Selection.activeGameObject.GetComponent<MeshFilter>();
 			renderer = Selection.activeGameObject.GetComponent<Renderer>();
+			// The selection lists, material settings and undo steps belong to the object edited so
+			// far. They are dropped here, and internalInit builds them again for the new object.
+			vertices = null;
+			activeTri = activeVertex = activeEdge = -1;
+			undoVerts.Clear();
+			undoTris.Clear();
+			undoEdges.Clear();
+			undoMesh.Clear();
+			redoVerts.Clear();
+			redoTris.Clear();
+			redoEdges.Clear();
+			redoMesh.Clear();
+			internalInit();
 		}
 		Repaint();
 	}
@@ -254,8 +267,8 @@ public class GDUVEditor : EditorWindow {
         activeWindow = (GDUVEditor) this;
 
         // Hooks OnSceneGUI into the scene view so that the selection and checker can also be drawn
-        // in 3D.
-        if (SceneView.onSceneGUIDelegate != new SceneView.OnSceneFunc(OnSceneGUI))
+        // in 3D, once however often this runs.
+        if (!GeneralUtilities.IsEventHandlerRegistered(new SceneView.OnSceneFunc(OnSceneGUI), SceneView.onSceneGUIDelegate))
 		{
 			SceneView.onSceneGUIDelegate = (SceneView.OnSceneFunc)System.Delegate.Combine(SceneView.onSceneGUIDelegate,
 				new SceneView.OnSceneFunc(OnSceneGUI));

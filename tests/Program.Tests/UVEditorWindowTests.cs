@@ -32,6 +32,47 @@ namespace Program.Tests
 			}
 		}
 
+		static GameObject Fan(string name, int corners)
+		{
+			var mesh = new Mesh();
+			var v = new Vector3[corners];
+			for (int i = 0; i < corners; i++) v[i] = new Vector3(Mathf.Cos(i * 2 * Mathf.PI / corners), Mathf.Sin(i * 2 * Mathf.PI / corners), 0);
+			mesh.vertices = v;
+			mesh.uv = new Vector2[corners];
+			mesh.triangles = Enumerable.Range(1, corners - 2).SelectMany(i => new[] { 0, i, i + 1 }).ToArray();
+			var go = new GameObject(name);
+			go.AddComponent<MeshFilter>().sharedMesh = mesh;
+			go.AddComponent<MeshRenderer>();
+			return go;
+		}
+
+		[Fact]
+		public void GameDrawUVEditorFollowsANewlySelectedObject()
+		{
+			// An undo step taken on the triangle must not be undone into the square selected after it.
+			System.IO.Directory.CreateDirectory("Assets");
+			GameObject a = Fan("a", 3), b = Fan("b", 4);
+			try
+			{
+				Selection.activeGameObject = a;
+				GDUVEditor.Init();
+				GDUVEditor window = GDUVEditor.activeWindow;
+				window.RegisterUndoUV();
+				Selection.activeGameObject = b;
+				typeof(GDUVEditor).GetMethod("OnSelectionChange", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(window, null);
+				window.UndoUV();
+				Assert.Same(b, window.referencedGO);
+				Assert.Equal(4, b.GetComponent<MeshFilter>().sharedMesh.vertexCount);
+			}
+			finally
+			{
+				foreach (EditorWindow w in HostEditors.Windows.ToArray()) w.Close();
+				Selection.activeGameObject = null;
+				Object.DestroyImmediate(a);
+				Object.DestroyImmediate(b);
+			}
+		}
+
 		[Fact]
 		public void ClosingTheUVEditorsLeavesOtherSceneHandlers()
 		{
