@@ -57,9 +57,12 @@ public class GDUVEditor : EditorWindow {
 	public int activeVertex = -1;
 	public int activeEdge = -1;
 
+	/// <summary>
+	/// The edited mesh: the MeshFilter's, or the skinned renderer's when there is no filter.
+	/// </summary>
 	public Mesh referencedMesh{
 		get{
-			return filter.sharedMesh;
+			return filter != null ? filter.sharedMesh : ((SkinnedMeshRenderer)renderer).sharedMesh;
 		}
 	}
 
@@ -409,10 +412,10 @@ public class GDUVEditor : EditorWindow {
 	/// </summary>
 	int GetSubmeshIndex(int index){
 
-		List<int> counts = new List<int>(filter.sharedMesh.subMeshCount);
+		List<int> counts = new List<int>(referencedMesh.subMeshCount);
 
-		for(int i = 0; i < filter.sharedMesh.subMeshCount; i++){
-			counts.Add(filter.sharedMesh.GetTriangles(i).Length);
+		for(int i = 0; i < referencedMesh.subMeshCount; i++){
+			counts.Add(referencedMesh.GetTriangles(i).Length);
 		}
 
 		int val = 0;
@@ -455,12 +458,12 @@ public class GDUVEditor : EditorWindow {
 			}
 			sceneDebugMat.SetPass(0);
 			// Redraws the mesh with a checker material on top of the normal scene render.
-			Graphics.DrawMeshNow(filter.sharedMesh, referencedGO.transform.localToWorldMatrix);			
+			Graphics.DrawMeshNow(referencedMesh, referencedGO.transform.localToWorldMatrix);			
 		}
 
 		if(drawInScene){
-			int[] tris = filter.sharedMesh.triangles;
-			Vector3[] normals = filter.sharedMesh.normals;
+			int[] tris = referencedMesh.triangles;
+			Vector3[] normals = referencedMesh.normals;
 
 			if(!selectedMat){
 				selectedMat = new Material(Shader.Find("GameDraw/HighlightPlusNoCull"));
@@ -479,12 +482,12 @@ public class GDUVEditor : EditorWindow {
 			}
 
 			var transform = referencedGO.transform;
-			var verts = filter.sharedMesh.vertices;
+			var verts = referencedMesh.vertices;
 
 			if(selectedType == 0){
 				Handles.color = Color.red;
 				foreach(var i in vertices){
-					Vector3 position = transform.TransformPoint(filter.sharedMesh.vertices[i]);
+					Vector3 position = transform.TransformPoint(referencedMesh.vertices[i]);
 					// A dot product of zero or less means the normal faces the camera, so only
 					// front-facing selected vertices get a dot.
 					float result = Vector3.Dot(transform.TransformDirection(normals[i]), Camera.current.transform.forward);
@@ -493,7 +496,7 @@ public class GDUVEditor : EditorWindow {
 					}
 				}
 				if(activeVertex != -1){
-					Vector3 position = transform.TransformPoint(filter.sharedMesh.vertices[activeVertex]);
+					Vector3 position = transform.TransformPoint(referencedMesh.vertices[activeVertex]);
 					float result = Vector3.Dot(transform.TransformDirection(normals[activeVertex]), Camera.current.transform.forward);
 					if(result <= 0){
 						Handles.DotCap(0, position, Quaternion.identity, HandleUtility.GetHandleSize(position) * 0.03f);
@@ -552,9 +555,9 @@ public class GDUVEditor : EditorWindow {
 				GL.Begin(GL.TRIANGLES);
 
 				GL.Color(Color.red);
-				List<int[]> triList = new List<int[]>(filter.sharedMesh.subMeshCount);
-				for(int x = 0; x < filter.sharedMesh.subMeshCount; x++){
-					triList.Add(filter.sharedMesh.GetTriangles(x));
+				List<int[]> triList = new List<int[]>(referencedMesh.subMeshCount);
+				for(int x = 0; x < referencedMesh.subMeshCount; x++){
+					triList.Add(referencedMesh.GetTriangles(x));
 				}
 				int offset2 = 0;
 				for(int x = 0; x < triList.Count; x++){
@@ -628,7 +631,7 @@ public class GDUVEditor : EditorWindow {
 					tex = setting.material.mainTexture as Texture2D;
 				}
 
-				SOLRABEXTexturePainterWindow.Init(tex, SaveUVTexture.buildUVTexture((int)saveSettings.size.x, (int)saveSettings.size.y, setting.uvColor, filter.sharedMesh.uv, filter.sharedMesh.triangles, saveSettings.isAlpha), true);
+				SOLRABEXTexturePainterWindow.Init(tex, SaveUVTexture.buildUVTexture((int)saveSettings.size.x, (int)saveSettings.size.y, setting.uvColor, referencedMesh.uv, referencedMesh.triangles, saveSettings.isAlpha), true);
 			}
 			GUILayout.EndVertical();
 			setting.material.mainTexture = EditorGUILayout.ObjectField(setting.material.mainTexture, typeof(Texture), GUILayout.Width(60), GUILayout.Height(60)) as Texture;
@@ -655,7 +658,7 @@ public class GDUVEditor : EditorWindow {
 		GUILayout.BeginHorizontal();
 		saveSettings.isAlpha = GUILayout.Toggle(saveSettings.isAlpha, "Use Alpha");
 		if(GUILayout.Button("Save PNG", GUILayout.MaxWidth(100))){
-			SaveUVTexture.Save(filter.sharedMesh, saveSettings);
+			SaveUVTexture.Save(referencedMesh, saveSettings);
 		}
 		GUILayout.EndHorizontal();
 	}
@@ -952,19 +955,19 @@ public class GDUVEditor : EditorWindow {
 
 		uvMat.SetPass(0);
 
-		List<int[]> matTris = new List<int[]>(filter.sharedMesh.subMeshCount);
+		List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
 		int i;
-		for(i = 0; i < filter.sharedMesh.subMeshCount; i++){
-			matTris.Add(filter.sharedMesh.GetTriangles(i));
+		for(i = 0; i < referencedMesh.subMeshCount; i++){
+			matTris.Add(referencedMesh.GetTriangles(i));
 		}
 
-		var uVs = filter.sharedMesh.uv;
+		var uVs = referencedMesh.uv;
 		if(uv2){
-			uVs = filter.sharedMesh.uv2;
+			uVs = referencedMesh.uv2;
 		}
 		
 
-		for(int x = 0; x < filter.sharedMesh.subMeshCount; x++){
+		for(int x = 0; x < referencedMesh.subMeshCount; x++){
 			if(matSettings != null && matSettings.Count > x){
 				if(matSettings[x].showUV){
 					var tris = matTris[x];
@@ -1008,8 +1011,8 @@ public class GDUVEditor : EditorWindow {
 
 	void UpdatePosition(){
 
-		Vector2[] uv = filter.sharedMesh.uv;
-		int[] tris = filter.sharedMesh.triangles;
+		Vector2[] uv = referencedMesh.uv;
+		int[] tris = referencedMesh.triangles;
 
 		// visitedUV makes sure a UV shared by several selected edges or triangles is moved only
 		// once per drag event. Without it, a corner shared by two selected triangles would move
@@ -1226,7 +1229,7 @@ public class GDUVEditor : EditorWindow {
 
 		// uv is a copy of the mesh data, so the edits only take effect once the array is assigned
 		// back.
-		filter.sharedMesh.uv = uv;
+		referencedMesh.uv = uv;
 		
 	}
 
@@ -1265,14 +1268,14 @@ public class GDUVEditor : EditorWindow {
 		uvMat.SetPass(0);
 
 
-		List<int[]> matTris = new List<int[]>(filter.sharedMesh.subMeshCount);
+		List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
 		int i4;
-		for(i4 = 0; i4 < filter.sharedMesh.subMeshCount; i4++){
-			matTris.Add(filter.sharedMesh.GetTriangles(i4));
+		for(i4 = 0; i4 < referencedMesh.subMeshCount; i4++){
+			matTris.Add(referencedMesh.GetTriangles(i4));
 		}
-		var uVs = filter.sharedMesh.uv;
+		var uVs = referencedMesh.uv;
 		if(uv2){
-			uVs = filter.sharedMesh.uv2;
+			uVs = referencedMesh.uv2;
 		}
 		Event currentEvent = UnityEngine.Event.current;
 
@@ -1338,7 +1341,7 @@ public class GDUVEditor : EditorWindow {
 
 		int offset = 0;
 
-		for(int x = 0; x < filter.sharedMesh.subMeshCount; x++){
+		for(int x = 0; x < referencedMesh.subMeshCount; x++){
 			var tris = matTris[x];
 			if(matSettings[x].showUV){
 				matSettings[x].uvMaterial.SetColor("_Color", matSettings[x].uvColor);
@@ -1762,10 +1765,10 @@ public class GDUVEditor : EditorWindow {
 		GL.Begin (GL.LINES);
 		GL.Color(Color.green);
 		// This full index list is replaced by each submesh's own array inside the loop below.
-		int[] tris = filter.sharedMesh.triangles;
-		var uVs = filter.sharedMesh.uv;
+		int[] tris = referencedMesh.triangles;
+		var uVs = referencedMesh.uv;
 		if(uv2){
-			uVs = filter.sharedMesh.uv2;
+			uVs = referencedMesh.uv2;
 		}
 		Event currentEvent = UnityEngine.Event.current;
 		if(!currentEvent.shift && !currentEvent.control){
@@ -1786,15 +1789,15 @@ public class GDUVEditor : EditorWindow {
 
 		bool hasVert = false;
 
-		List<int[]> matTris = new List<int[]>(filter.sharedMesh.subMeshCount);
+		List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
 		int i;
-		for(i = 0; i < filter.sharedMesh.subMeshCount; i++){
-			matTris.Add(filter.sharedMesh.GetTriangles(i));
+		for(i = 0; i < referencedMesh.subMeshCount; i++){
+			matTris.Add(referencedMesh.GetTriangles(i));
 		}
 
 		int offset = 0;
 
-		for(int x = 0; x < filter.sharedMesh.subMeshCount; x++){
+		for(int x = 0; x < referencedMesh.subMeshCount; x++){
 			tris = matTris[x];
 			if(matSettings[x].showUV){
 				for(int i2 = 0; i2 < tris.Length; i2+=3){
@@ -2051,11 +2054,11 @@ public class GDUVEditor : EditorWindow {
 
 	void DrawSelection(bool uv2 = false){
 
-		Vector2[] uVs = filter.sharedMesh.uv;
+		Vector2[] uVs = referencedMesh.uv;
 		if(uv2){
-			uVs = filter.sharedMesh.uv2;
+			uVs = referencedMesh.uv2;
 		}
-		int[] tris = filter.sharedMesh.triangles;
+		int[] tris = referencedMesh.triangles;
 
 		if(!selectedMat){
 			selectedMat = new Material(Shader.Find("GameDraw/HighlightPlusNoCull"));
@@ -2121,14 +2124,14 @@ public class GDUVEditor : EditorWindow {
 	}
 
 	void DrawDebug(bool uv2 = false){
-		var uVs = filter.sharedMesh.uv;
+		var uVs = referencedMesh.uv;
 		if(uv2){
-			uVs = filter.sharedMesh.uv2;
+			uVs = referencedMesh.uv2;
 		}
 
-		List<int[]> matTris = new List<int[]>(filter.sharedMesh.subMeshCount);
-		for(int i = 0; i < filter.sharedMesh.subMeshCount; i++){
-			matTris.Add(filter.sharedMesh.GetTriangles(i));
+		List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
+		for(int i = 0; i < referencedMesh.subMeshCount; i++){
+			matTris.Add(referencedMesh.GetTriangles(i));
 		}
 
 		if(!debugMat){
@@ -2139,7 +2142,7 @@ public class GDUVEditor : EditorWindow {
 			debugMat.SetColor("_Ambient", debugMat.color);
 		}
 		debugMat.SetPass(0);
-		for(int y = 0; y < filter.sharedMesh.subMeshCount; y++){
+		for(int y = 0; y < referencedMesh.subMeshCount; y++){
 			var triangles = matTris[y];
 			matSettings[y].debugMaterial.SetColor("_Color", matSettings[y].debugColor);
 			matSettings[y].debugMaterial.SetColor("_Emission", matSettings[y].debugColor);
@@ -2284,7 +2287,7 @@ public class GDUVEditor : EditorWindow {
 
 		if(GUI.Button(new Rect(425,525,90,20), "Unwrap")){
 			RegisterUndoUV();
-			Unwrap(filter.sharedMesh);
+			Unwrap(referencedMesh);
 		}
 
 		isDebug = GUI.Toggle(new Rect(540,525,60,20), isDebug, "Debug");
@@ -2447,11 +2450,11 @@ public class GDUVEditor : EditorWindow {
 	}
 
 	void HighlightVertex(bool uv2 = false){
-		var uVs = filter.sharedMesh.uv;
+		var uVs = referencedMesh.uv;
 		if(uv2){
-			uVs = filter.sharedMesh.uv2;
+			uVs = referencedMesh.uv2;
 		}
-		var tris = filter.sharedMesh.triangles;
+		var tris = referencedMesh.triangles;
 
 		Vector2 MP = new Vector2(Event.current.mousePosition.x, Event.current.mousePosition.y);
 		// These shifts scale with zoom so the hit-test follows the enlarged canvas. They must stay
@@ -2472,9 +2475,9 @@ public class GDUVEditor : EditorWindow {
 			int hasTriangle = -1;
 			activeVertex = -1;
 
-			List<int[]> matTris = new List<int[]>(filter.sharedMesh.subMeshCount);
-			for(int i = 0; i < filter.sharedMesh.subMeshCount; i++){
-				matTris.Add(filter.sharedMesh.GetTriangles(i));
+			List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
+			for(int i = 0; i < referencedMesh.subMeshCount; i++){
+				matTris.Add(referencedMesh.GetTriangles(i));
 			}
 
 			for(int x = 0; x < matTris.Count; x++){
@@ -2498,11 +2501,11 @@ public class GDUVEditor : EditorWindow {
 	}
 
 	void HighlightEdge(bool uv2 = false){
-		var uVs = filter.sharedMesh.uv;
+		var uVs = referencedMesh.uv;
 		if(uv2){
-			uVs = filter.sharedMesh.uv2;
+			uVs = referencedMesh.uv2;
 		}
-		int[] tris = filter.sharedMesh.triangles;
+		int[] tris = referencedMesh.triangles;
 
 		if(!selectedMat){
 			selectedMat = new Material(Shader.Find("GameDraw/HighlightPlusNoCull"));
@@ -2535,9 +2538,9 @@ public class GDUVEditor : EditorWindow {
 			activeEdge = -1;
 
 			int offset = 0;
-			List<int[]> matTris = new List<int[]>(filter.sharedMesh.subMeshCount);
-			for(int i = 0; i < filter.sharedMesh.subMeshCount; i++){
-				matTris.Add(filter.sharedMesh.GetTriangles(i));
+			List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
+			for(int i = 0; i < referencedMesh.subMeshCount; i++){
+				matTris.Add(referencedMesh.GetTriangles(i));
 			}
 
 			for(int x = 0; x < matTris.Count; x++){
@@ -2594,11 +2597,11 @@ public class GDUVEditor : EditorWindow {
 	}
 
 	void HighlightTriangle(bool uv2 = false){
-		var uVs = filter.sharedMesh.uv;
+		var uVs = referencedMesh.uv;
 		if(uv2){
-			uVs = filter.sharedMesh.uv2;
+			uVs = referencedMesh.uv2;
 		}
-		int[] tris = filter.sharedMesh.triangles;
+		int[] tris = referencedMesh.triangles;
 
 		if(!selectedMat){
 			selectedMat = new Material(Shader.Find("GameDraw/HighlightPlusNoCull"));
@@ -2631,9 +2634,9 @@ public class GDUVEditor : EditorWindow {
 			activeTri = -1;
 
 			int offset = 0;
-			List<int[]> matTris = new List<int[]>(filter.sharedMesh.subMeshCount);
-			for(int i = 0; i < filter.sharedMesh.subMeshCount; i++){
-				matTris.Add(filter.sharedMesh.GetTriangles(i));
+			List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
+			for(int i = 0; i < referencedMesh.subMeshCount; i++){
+				matTris.Add(referencedMesh.GetTriangles(i));
 			}
 
 			for(int x = 0; x < matTris.Count; x++){
@@ -2670,11 +2673,11 @@ public class GDUVEditor : EditorWindow {
 	}
 
 	public void RecalculateBounds(bool uv2=false){
-		var uVs = filter.sharedMesh.uv;
+		var uVs = referencedMesh.uv;
 		if(uv2){
-			uVs = filter.sharedMesh.uv2;
+			uVs = referencedMesh.uv2;
 		}
-		int[] tris = filter.sharedMesh.triangles;
+		int[] tris = referencedMesh.triangles;
 
 		bool hasFirst = false;
 
@@ -2799,11 +2802,11 @@ public class GDUVEditor : EditorWindow {
 
 	void SelectVertex(bool uv2 = false){
 		Event currentEvent = UnityEngine.Event.current;
-		var uVs = filter.sharedMesh.uv;
+		var uVs = referencedMesh.uv;
 		if(uv2){
-			uVs = filter.sharedMesh.uv2;
+			uVs = referencedMesh.uv2;
 		}
-		var tris = filter.sharedMesh.triangles;
+		var tris = referencedMesh.triangles;
 		Vector2 MP = new Vector2(Event.current.mousePosition.x, Event.current.mousePosition.y);
 		MP.x = MP.x + 498*scale;
 		MP.y = MP.y + 249*scale;
@@ -2814,9 +2817,9 @@ public class GDUVEditor : EditorWindow {
 		if(selectedType == 0){
 			int hasTriangle = -1;
 
-			List<int[]> matTris = new List<int[]>(filter.sharedMesh.subMeshCount);
-			for(int i = 0; i < filter.sharedMesh.subMeshCount; i++){
-				matTris.Add(filter.sharedMesh.GetTriangles(i));
+			List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
+			for(int i = 0; i < referencedMesh.subMeshCount; i++){
+				matTris.Add(referencedMesh.GetTriangles(i));
 			}
 
 			for(int x = 0; x < matTris.Count; x++){
@@ -2828,9 +2831,9 @@ public class GDUVEditor : EditorWindow {
 							hasTriangle = tris[i+res];
 							
 							if(vertices == null)
-								vertices = new List<int>(filter.sharedMesh.vertexCount);
+								vertices = new List<int>(referencedMesh.vertexCount);
 							if(vertCheck == null)
-								vertCheck = new Dictionary<int, bool>(filter.sharedMesh.vertexCount);
+								vertCheck = new Dictionary<int, bool>(referencedMesh.vertexCount);
 
 							// A plain click replaces the selection, and modifiers change it as
 							// described in DrawUVandCheckSelection.
@@ -2840,7 +2843,7 @@ public class GDUVEditor : EditorWindow {
 							}
 
 							if(vertCheck == null)
-								vertCheck = new Dictionary<int, bool>(filter.sharedMesh.vertexCount);
+								vertCheck = new Dictionary<int, bool>(referencedMesh.vertexCount);
 
 							if(currentEvent.shift && currentEvent.control || !currentEvent.control && !currentEvent.shift){
 								if(!vertCheck.ContainsKey(hasTriangle)){
@@ -2875,11 +2878,11 @@ public class GDUVEditor : EditorWindow {
 	void SelectEdge(bool uv2 = false){
 		Event currentEvent = UnityEngine.Event.current;
 		
-		var uVs = filter.sharedMesh.uv;
+		var uVs = referencedMesh.uv;
 		if(uv2){
-			uVs = filter.sharedMesh.uv2;
+			uVs = referencedMesh.uv2;
 		}
-		var tris = filter.sharedMesh.triangles;
+		var tris = referencedMesh.triangles;
 
 		Vector2 MP = new Vector2(Event.current.mousePosition.x, Event.current.mousePosition.y);
 		MP.x = MP.x + 498*scale;
@@ -2893,10 +2896,10 @@ public class GDUVEditor : EditorWindow {
 			int start = -1;
 
 			int offset = 0;
-			List<int[]> matTris = new List<int[]>(filter.sharedMesh.subMeshCount);
+			List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
 			int i2;
-			for(i2 = 0; i2 < filter.sharedMesh.subMeshCount; i2++){
-				matTris.Add(filter.sharedMesh.GetTriangles(i2));
+			for(i2 = 0; i2 < referencedMesh.subMeshCount; i2++){
+				matTris.Add(referencedMesh.GetTriangles(i2));
 			}
 
 			for(int x = 0; x < matTris.Count; x++){
@@ -2954,11 +2957,11 @@ public class GDUVEditor : EditorWindow {
 
 	void SelectTriangle(bool uv2 = false){
 		Event currentEvent = UnityEngine.Event.current;
-		var uVs = filter.sharedMesh.uv;
+		var uVs = referencedMesh.uv;
 		if(uv2){
-			uVs = filter.sharedMesh.uv2;
+			uVs = referencedMesh.uv2;
 		}
-		var tris = filter.sharedMesh.triangles;
+		var tris = referencedMesh.triangles;
 		Vector2 MP = new Vector2(Event.current.mousePosition.x, Event.current.mousePosition.y);
 		MP.x = MP.x + 498*scale;
 		MP.y = MP.y + 249*scale;
@@ -2969,10 +2972,10 @@ public class GDUVEditor : EditorWindow {
 		if(selectedType == 2){
 			int hasTriangle = -1;
 
-			List<int[]> matTris = new List<int[]>(filter.sharedMesh.subMeshCount);
+			List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
 			int k;
-			for(k = 0; k < filter.sharedMesh.subMeshCount; k++){
-				matTris.Add(filter.sharedMesh.GetTriangles(k));
+			for(k = 0; k < referencedMesh.subMeshCount; k++){
+				matTris.Add(referencedMesh.GetTriangles(k));
 			}
 
 			int offset = 0;
@@ -3046,9 +3049,9 @@ public class GDUVEditor : EditorWindow {
 			// The snapshot comes first so that an unwrap can be undone.
 			RegisterUndoUV();
 			if(!useDefault){
-				Unwrap(filter.sharedMesh, LMparam);
+				Unwrap(referencedMesh, LMparam);
 			}else{
-				Unwrap(filter.sharedMesh);
+				Unwrap(referencedMesh);
 			}
 		}
 		GUILayout.EndHorizontal();

@@ -74,6 +74,33 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void GameDrawUVEditorDrawsASkinnedMesh()
+		{
+			System.IO.Directory.CreateDirectory("Assets");
+			GameObject fan = Fan("fan", 4), skinned = new GameObject("skinned");
+			var renderer = skinned.AddComponent<SkinnedMeshRenderer>();
+			renderer.sharedMesh = fan.GetComponent<MeshFilter>().sharedMesh;
+			renderer.sharedMaterial = new Material(Shader.Find("Diffuse"));
+			try
+			{
+				Selection.activeGameObject = skinned;
+				GDUVEditor.Init();
+				foreach (EventType type in new[] { EventType.Layout, EventType.Repaint })
+				{
+					Event.current = new Event { type = type };
+					typeof(GDUVEditor).GetMethod("OnGUI", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(GDUVEditor.activeWindow, null);
+				}
+			}
+			finally
+			{
+				foreach (EditorWindow w in HostEditors.Windows.ToArray()) w.Close();
+				Selection.activeGameObject = null;
+				Object.DestroyImmediate(fan);
+				Object.DestroyImmediate(skinned);
+			}
+		}
+
+		[Fact]
 		public void ClosingTheUVEditorsLeavesOtherSceneHandlers()
 		{
 			System.IO.Directory.CreateDirectory("Assets");
