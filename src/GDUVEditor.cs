@@ -327,7 +327,7 @@ public class GDUVEditor : EditorWindow {
 					edges = new List<int>(filter.sharedMesh.triangles.Length);
 					edgeCheck = new Dictionary<int, bool>(filter.sharedMesh.triangles.Length);
 					visited = new Dictionary<int, bool>(filter.sharedMesh.triangles.Length);
-				}else if(renderer != null){
+				}else if(renderer is SkinnedMeshRenderer){
 					vertices = new List<int>(((SkinnedMeshRenderer)renderer).sharedMesh.vertexCount);
 					vertCheck = new Dictionary<int, bool>(((SkinnedMeshRenderer)renderer).sharedMesh.vertexCount);
 					triangles = new List<int>(((SkinnedMeshRenderer)renderer).sharedMesh.triangles.Length / 3);

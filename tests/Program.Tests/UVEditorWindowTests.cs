@@ -51,7 +51,8 @@ namespace Program.Tests
 		{
 			// An undo step taken on the triangle must not be undone into the square selected after it.
 			System.IO.Directory.CreateDirectory("Assets");
-			GameObject a = Fan("a", 3), b = Fan("b", 4);
+			GameObject a = Fan("a", 3), b = Fan("b", 4), c = new GameObject("c");
+			c.AddComponent<MeshRenderer>();
 			try
 			{
 				Selection.activeGameObject = a;
@@ -63,6 +64,13 @@ namespace Program.Tests
 				window.UndoUV();
 				Assert.Same(b, window.referencedGO);
 				Assert.Equal(4, b.GetComponent<MeshFilter>().sharedMesh.vertexCount);
+				// A renderer with no mesh to edit gets the prompt.
+				Selection.activeGameObject = c;
+				typeof(GDUVEditor).GetMethod("OnSelectionChange", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(window, null);
+				Event.current = new Event { type = EventType.Layout };
+				typeof(GDUVEditor).GetMethod("OnGUI", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(window, null);
+				FieldInfo last = typeof(GUI).Assembly.GetType("UnityEngine.ControlInput").GetField("lastLabel", BindingFlags.Static | BindingFlags.NonPublic);
+				Assert.Equal("Please select a GameObject holding a mesh.", last.GetValue(null));
 			}
 			finally
 			{
@@ -70,6 +78,7 @@ namespace Program.Tests
 				Selection.activeGameObject = null;
 				Object.DestroyImmediate(a);
 				Object.DestroyImmediate(b);
+				Object.DestroyImmediate(c);
 			}
 		}
 
