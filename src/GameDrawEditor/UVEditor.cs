@@ -422,8 +422,8 @@ namespace GameDrawEditor
                 Vector3[] vertices = mesh.vertices;
                 for(int i=0; i<selection.Count; i++)
                 {
-                    // Skips indices beyond this mesh, such as a selection left over from another
-                    // object.
+                    // Skips indices beyond this mesh, such as a selection left over from before
+                    // the mesh lost vertices.
                     if (selection[i] >= vertices.Length)
                         continue;
                     Vector3 t = go.transform.TransformPoint(vertices[selection[i]]);
@@ -549,6 +549,15 @@ namespace GameDrawEditor
                 }
             }
             return new Rect(x, y, w, h);
+        }
+
+        /// <summary>
+        /// The selection holds UV indices of the object selected so far, so another object starts
+        /// with none.
+        /// </summary>
+        private void OnSelectionChange()
+        {
+            selection = new List<int>();
         }
 
         #region destructors

@@ -110,6 +110,42 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void BetaUVEditorForgetsTheBoxedPointsOfTheObjectSelectedBefore()
+		{
+			// All six points of a (at window 0, 800) are boxed; then point 0 of the triangle b is dragged to (100, 0).
+			System.IO.Directory.CreateDirectory("Assets");
+			GameObject a = Fan("a", 6), b = Fan("b", 3);
+			MethodInfo onGUI = typeof(GameDrawEditor.UVEditor).GetMethod("OnGUI", BindingFlags.Instance | BindingFlags.NonPublic);
+			try
+			{
+				Selection.activeGameObject = a;
+				GameDrawEditor.UVEditor.Init();
+				EditorWindow window = HostEditors.Windows.Last();
+				foreach (var e in new[] { new Event { type = EventType.MouseDown, mousePosition = new Vector2(0, 820) },
+					new Event { type = EventType.MouseDrag, mousePosition = new Vector2(10, 840) }, new Event { type = EventType.MouseUp, mousePosition = new Vector2(10, 840) } })
+				{
+					Event.current = e;
+					onGUI.Invoke(window, null);
+				}
+				Selection.activeGameObject = b;
+				HostEditors.Invoke(window, "OnSelectionChange");
+				HostScript.Sets["Window 0"] = "100,0";
+				Event.current = new Event { type = EventType.Repaint };
+				onGUI.Invoke(window, null);
+				Vector2[] uv = b.GetComponent<MeshFilter>().sharedMesh.uv;
+				Assert.Equal(new[] { new Vector2(0.125f, 1), Vector2.zero, Vector2.zero }, uv);
+			}
+			finally
+			{
+				HostScript.EndFrame();
+				foreach (EditorWindow w in HostEditors.Windows.ToArray()) w.Close();
+				Selection.activeGameObject = null;
+				Object.DestroyImmediate(a);
+				Object.DestroyImmediate(b);
+			}
+		}
+
+		[Fact]
 		public void ClosingTheUVEditorsLeavesOtherSceneHandlers()
 		{
 			System.IO.Directory.CreateDirectory("Assets");
