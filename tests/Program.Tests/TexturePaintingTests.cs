@@ -173,7 +173,7 @@ namespace Program.Tests
 				SOLRABEXTexturePainterWindow.Init();
 				SOLRABEXTexturePainterWindow.Init();
 				EditorWindow.GetWindow<SOLRABEXTexturePainterWindow>().Close();
-				Assert.Equal(new Delegate[] { other }, SceneView.onSceneGUIDelegate.GetInvocationList().Where(d => d == other || d.Target is SOLRABEXTexturePainterWindow));
+				Assert.Equal(new Delegate[] { other }, SceneView.onSceneGUIDelegate.GetInvocationList().Where(d => d.Equals(other) || d.Target is SOLRABEXTexturePainterWindow));
 			}
 			finally
 			{
