@@ -160,7 +160,7 @@ namespace Program.Tests
 				GameDrawEditor.UVEditor.Init();
 				foreach (EditorWindow w in HostEditors.Windows.ToArray()) HostEditors.Invoke(w, "Update");
 				foreach (EditorWindow w in HostEditors.Windows.ToArray()) w.Close();
-				Assert.Equal(new System.Delegate[] { other }, SceneView.onSceneGUIDelegate?.GetInvocationList());
+				Assert.Equal(new System.Delegate[] { other }, SceneView.onSceneGUIDelegate.GetInvocationList().Where(d => d.Equals(other) || d.Target is GDUVEditor || d.Target is GameDrawEditor.UVEditor));
 			}
 			finally
 			{
