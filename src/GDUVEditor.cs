@@ -595,8 +595,8 @@ public class GDUVEditor : EditorWindow {
 
 	void OnDestroy ()
 	{
-		// Takes every copy of this window's handler off the scene GUI callback chain, and only those.
-		SceneView.onSceneGUIDelegate = (SceneView.OnSceneFunc)System.Delegate.RemoveAll(SceneView.onSceneGUIDelegate,
+		// Takes this window's handler, which internalInit adds once, off the scene GUI callback chain.
+		SceneView.onSceneGUIDelegate = (SceneView.OnSceneFunc)System.Delegate.Remove(SceneView.onSceneGUIDelegate,
 			new SceneView.OnSceneFunc(OnSceneGUI));
 	}
 

@@ -108,7 +108,6 @@ namespace GameDrawEditor
             if (!GeneralUtilities.IsEventHandlerRegistered(OnSceneGUI, SceneView.onSceneGUIDelegate))
             {
                 // Other scene GUI handlers stay registered; OnSceneGUI is added once.
-                SceneView.onSceneGUIDelegate -= (OnSceneGUI);
                 SceneView.onSceneGUIDelegate += (OnSceneGUI);
                 SceneView view = SceneView.currentDrawingSceneView;
 
