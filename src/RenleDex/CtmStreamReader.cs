@@ -36,10 +36,9 @@ namespace RenleDex
         {
             // The four bytes are read as an integer and reinterpreted bit for bit as an IEEE
             // float, with no numeric conversion.
-            IntFloat num;
-            num = new IntFloat();
-            num.IntValue = this.ReadUint();
-            return num.FloatValue;
+            IntFloat converter = new IntFloat();
+            converter.IntValue = this.ReadUint();
+            return converter.FloatValue;
         }
 
         // Reads a string (4 bytes, string length and its data)
@@ -64,11 +63,11 @@ namespace RenleDex
             // Stream layout: compressed size, 5 LZMA property bytes, then the compressed data.
             CheckCount(data, count, size);
             byte[] buffer = new byte[5];
-            uint sizeIndex = this.ReadUint();
+            uint packedSize = this.ReadUint();
             this.CtmStreamRead(buffer, 5);
-            this.CheckRemaining(sizeIndex);
-            byte[] inputBuffer = new byte[sizeIndex];
-            this.CtmStreamRead(inputBuffer, sizeIndex);
+            this.CheckRemaining(packedSize);
+            byte[] inputBuffer = new byte[packedSize];
+            this.CtmStreamRead(inputBuffer, packedSize);
             // Unpacked size is count*size 32-bit values; with count 3 and size 2 that is 24 bytes.
             byte[] outputBuffer = new byte[(count * size) * 4];
 
@@ -89,17 +88,17 @@ namespace RenleDex
                     // Data is stored byte-plane by byte-plane: the top bytes of all values first,
                     // then the next bytes, and so on. Within each plane, component j of every
                     // element is grouped together, so element i, component j sits at i + j*count.
-                    int num5 = (int) (outputBuffer[(i + (j * count)) + (3 * (count * size))] | (outputBuffer[(i + (j * count)) + (2 * (count * size))] << 8));
-                    num5 = num5 | (outputBuffer[(i + (j * count)) + (count * size)] << 0x10);
-                    num5 |= outputBuffer[i + (j * count)] << 0x18;
+                    int value = (int) (outputBuffer[(i + (j * count)) + (3 * (count * size))] | (outputBuffer[(i + (j * count)) + (2 * (count * size))] << 8));
+                    value = value | (outputBuffer[(i + (j * count)) + (count * size)] << 0x10);
+                    value |= outputBuffer[i + (j * count)] << 0x18;
                     // Zigzag decoding: even raw values map to raw/2, odd ones to -(raw+1)/2, so
                     // 0,1,2,3 become 0,-1,1,-2.
                     if (signedints >= 1)
                     {
-                        uint num6 = (uint) num5;
-                        num5 = (int) (((num6 & 1) < 1) ? (num6 >> 1) : ((uint) -(num6 + 1 >> 1)));
+                        uint zigzag = (uint) value;
+                        value = (int) (((zigzag & 1) < 1) ? (zigzag >> 1) : ((uint) -(zigzag + 1 >> 1)));
                     }
-                    data[(i * size) + j] = num5;
+                    data[(i * size) + j] = value;
                 }
             }
         }
@@ -107,15 +106,14 @@ namespace RenleDex
         //Reads Packed Floats (same layout as Packed Integers, read as floats)
         public void ReadPackedFloats(float[] data, uint count, uint size)
         {
-            IntsFloat num3;
-            num3 = new IntsFloat();
+            IntsFloat converter = new IntsFloat();
             CheckCount(data, count, size);
             byte[] buffer = new byte[5];
-            uint sizeIndex = this.ReadUint();
+            uint packedSize = this.ReadUint();
             this.CtmStreamRead(buffer, 5);
-            this.CheckRemaining(sizeIndex);
-            byte[] inputBuffer = new byte[sizeIndex];
-            this.CtmStreamRead(inputBuffer, sizeIndex);
+            this.CheckRemaining(packedSize);
+            byte[] inputBuffer = new byte[packedSize];
+            this.CtmStreamRead(inputBuffer, packedSize);
             byte[] outputBuffer = new byte[(count * size) * 4];
 
             //decompress
@@ -132,10 +130,10 @@ namespace RenleDex
                 {
                     // Same byte-plane layout as the packed integers, but the 32 bits are
                     // reinterpreted as a float.
-                    num3.IntValue = (outputBuffer[(i + (j * count)) + (3 * (count * size))] | (outputBuffer[(i + (j * count)) + (2 * (count * size))] << 8));
-                    num3.IntValue |= (outputBuffer[(i + (j * count)) + (count * size)] << 0x10);
-                    num3.IntValue |= outputBuffer[i + (j * count)] << 0x18;
-                    data[(i * size) + j] = num3.FloatValue;
+                    converter.IntValue = (outputBuffer[(i + (j * count)) + (3 * (count * size))] | (outputBuffer[(i + (j * count)) + (2 * (count * size))] << 8));
+                    converter.IntValue |= (outputBuffer[(i + (j * count)) + (count * size)] << 0x10);
+                    converter.IntValue |= outputBuffer[i + (j * count)] << 0x18;
+                    data[(i * size) + j] = converter.FloatValue;
                 }
             }
         }
