@@ -88,7 +88,7 @@ namespace RenleDex
                     // Data is stored byte-plane by byte-plane: the top bytes of all values first,
                     // then the next bytes, and so on. Within each plane, component j of every
                     // element is grouped together, so element i, component j sits at i + j*count.
-                    int value = (int) (outputBuffer[(i + (j * count)) + (3 * (count * size))] | (outputBuffer[(i + (j * count)) + (2 * (count * size))] << 8));
+                    int value = outputBuffer[(i + (j * count)) + (3 * (count * size))] | (outputBuffer[(i + (j * count)) + (2 * (count * size))] << 8);
                     value = value | (outputBuffer[(i + (j * count)) + (count * size)] << 0x10);
                     value |= outputBuffer[i + (j * count)] << 0x18;
                     // Zigzag decoding: even raw values map to raw/2, odd ones to -(raw+1)/2, so
