@@ -98,8 +98,8 @@ namespace RenleDex
             {
                 case "MG2":
                     {
-                        MG2 MG2_ = new MG2(streamreader, this);
-                        MG2_.Decompress();
+                        MG2 decoder = new MG2(streamreader, this);
+                        decoder.Decompress();
                     }
                     break;
                 default:
