@@ -11,7 +11,7 @@ namespace RenleDex
 		/// </summary>
 		public virtual void encode (ExporterMesh m, CtmOutputStream output)
 		{
-			int vertexCount = m.getVertexCount();;			
+			int vertexCount = m.getVertexCount();			
 			
 			output.writeLittleInt(MeshDecoder.INDX);
 			this.writeIndicies(m.indices, output);
