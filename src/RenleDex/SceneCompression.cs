@@ -31,24 +31,24 @@ namespace RenleDex
 
 		public void Load()
 		{
-			int I = 0;
+			int group = 0;
 			foreach( string fileName in FileNames )
 			{
 				MeshFilter mf = null;
-				for( int i = 0; i < SceneGameObjects[I].Count; i++ )
+				for( int i = 0; i < SceneGameObjects[group].Count; i++ )
 				{
 					if( i == 0 )
 					{
-						mf = SceneGameObjects[I][i].GetComponent<MeshFilter>();
+						mf = SceneGameObjects[group][i].GetComponent<MeshFilter>();
 						// Only the first object reads the file; the rest reuse its shared mesh.
 						CompressionManager.LoadMesh( fileName, mf );
 					}
 					else
 					{
-						SceneGameObjects[I][i].GetComponent<MeshFilter>().sharedMesh = mf.sharedMesh;
+						SceneGameObjects[group][i].GetComponent<MeshFilter>().sharedMesh = mf.sharedMesh;
 					}
 				}
-				I++;
+				group++;
 			}
 		}
 
