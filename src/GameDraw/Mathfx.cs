@@ -10,9 +10,9 @@ namespace GameDraw
 		public static Vector3 NearestPoint(Vector3 lineStart, Vector3 lineEnd, Vector3 point)
 		{
 			Vector3 line = lineEnd - lineStart;
-			float length = line.sqrMagnitude;
-			if (length == 0f) return lineStart;
-			float t = Mathf.Clamp(Vector3.Dot(point - lineStart, line) / length, 0f, 1f);
+			float sqrLength = line.sqrMagnitude;
+			if (sqrLength == 0f) return lineStart;
+			float t = Mathf.Clamp(Vector3.Dot(point - lineStart, line) / sqrLength, 0f, 1f);
 			return lineStart + line * t;
 		}
 
