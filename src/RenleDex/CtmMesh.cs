@@ -111,7 +111,7 @@ namespace RenleDex
 
         UInt32 FOURCC(string str)
         {
-            return (uint)(str[0] | (uint)(str[1] << 8) | (uint)(str[2] << 16) | (uint)(str[3] << 24));
+            return str[0] | (uint)(str[1] << 8) | (uint)(str[2] << 16) | (uint)(str[3] << 24);
         }
     }
 }
