@@ -98,8 +98,8 @@ namespace RenleDex
             {
                 case "MG2":
                     {
-                        MG2 MG2_ = new MG2(streamreader, this);
-                        MG2_.Decompress();
+                        MG2 decoder = new MG2(streamreader, this);
+                        decoder.Decompress();
                     }
                     break;
                 default:
@@ -111,7 +111,7 @@ namespace RenleDex
 
         UInt32 FOURCC(string str)
         {
-            return (uint)(str[0] | (uint)(str[1] << 8) | (uint)(str[2] << 16) | (uint)(str[3] << 24));
+            return str[0] | (uint)(str[1] << 8) | (uint)(str[2] << 16) | (uint)(str[3] << 24);
         }
     }
 }
