@@ -3,7 +3,7 @@ using System;
 namespace RenleDex
 {
 	/// <summary>
-	/// Indicates a file doesn't comply with the SOLRABEX standard.
+	/// Indicates a file doesn't comply with the OpenCTM standard.
 	/// </summary>
 	public class BadFormatException : Exception
 	{	/// <summary>
