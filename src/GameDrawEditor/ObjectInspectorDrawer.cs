@@ -13,26 +13,26 @@
             public static void DrawInspector(object obj)
             {
                 // iterate over all elements
-                System.Type type1 = obj.GetType();
-                FieldInfo[] myField = type1.GetFields();
+                System.Type type = obj.GetType();
+                FieldInfo[] fields = type.GetFields();
                 
-                foreach (FieldInfo childObj in myField)
+                foreach (FieldInfo field in fields)
                 {
                     // Matches the short type name only, so any type called String, Boolean, Int32
                     // or Single from any namespace takes these branches.
-                    switch (childObj.FieldType.Name)
+                    switch (field.FieldType.Name)
                     {
                         case "String":
-                            childObj.SetValue(obj, EditorGUILayout.TextField(childObj.Name, (string)childObj.GetValue(obj)));
+                            field.SetValue(obj, EditorGUILayout.TextField(field.Name, (string)field.GetValue(obj)));
                             break;
                         case "Boolean":
-                            childObj.SetValue(obj, EditorGUILayout.Toggle(childObj.Name, (bool)childObj.GetValue(obj)));
+                            field.SetValue(obj, EditorGUILayout.Toggle(field.Name, (bool)field.GetValue(obj)));
                             break;
                         case "Int32":
-                            childObj.SetValue(obj, EditorGUILayout.IntField(childObj.Name, (int)childObj.GetValue(obj)));
+                            field.SetValue(obj, EditorGUILayout.IntField(field.Name, (int)field.GetValue(obj)));
                             break;
                         case "Single":
-                            childObj.SetValue(obj, EditorGUILayout.FloatField(childObj.Name, (float)childObj.GetValue(obj)));
+                            field.SetValue(obj, EditorGUILayout.FloatField(field.Name, (float)field.GetValue(obj)));
                             break;
                         case "object":
                             GUILayout.BeginHorizontal();
@@ -40,7 +40,7 @@
                                 GUILayout.BeginVertical();
                                     // Nested value is drawn 5 pixels in, recursing into its own
                                     // fields.
-                                    DrawInspector(childObj.GetValue(obj));
+                                    DrawInspector(field.GetValue(obj));
                                 GUILayout.EndVertical();
                             GUILayout.EndHorizontal();
                             break;
