@@ -11,11 +11,11 @@ namespace GameDrawEditor
 		{
 			bool saveAssets = false;
 			
-			foreach(string str in importedAssets)
+			foreach(string assetPath in importedAssets)
 			{
 				// Any imported path containing ".prefab" triggers this. The meshes saved come from
 				// the current editor selection, not from the asset that was imported.
-				if(str.Contains(".prefab"))
+				if(assetPath.Contains(".prefab"))
 				{
 					
 					List<Object> roots = new List<Object>();
@@ -44,7 +44,7 @@ namespace GameDrawEditor
 								{
 									Mesh mesh = gof.sharedMesh;
 									
-									string assetDir = str;
+									string assetDir = assetPath;
 									int index = assetDir.LastIndexOf("/");
 									// Keeps the folder part of the path up to its trailing slash;
 									// "Assets/A/b.prefab" becomes "Assets/A/".
