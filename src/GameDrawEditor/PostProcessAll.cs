@@ -39,10 +39,10 @@ namespace GameDrawEditor
 	                        if (Selection.activeGameObject != null) 
 							{
 								GDManager mgr = GDManager.manager;
-								MeshFilter gof = go.GetComponent<MeshFilter>();
-	                            if(mgr != null && gof != null && gof.gameObject != null)
+								MeshFilter meshFilter = go.GetComponent<MeshFilter>();
+	                            if(mgr != null && meshFilter != null && meshFilter.gameObject != null)
 								{
-									Mesh mesh = gof.sharedMesh;
+									Mesh mesh = meshFilter.sharedMesh;
 									
 									string assetDir = assetPath;
 									int index = assetDir.LastIndexOf("/");
