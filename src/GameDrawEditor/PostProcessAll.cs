@@ -111,15 +111,15 @@ namespace GameDrawEditor
 		/// Each name is put in front of the path and handed to the parent, so the root returns the
 		/// whole path, e.g. "root/child/grandchild".
 		/// </summary>
-		public static string getChildPath(Transform go, string path)
+		public static string getChildPath(Transform t, string path)
 		{
-			if(go.transform.parent != null)
+			if(t.transform.parent != null)
 			{			
-				return getChildPath(go.transform.parent, "/"+go.name+path);
+				return getChildPath(t.transform.parent, "/"+t.name+path);
 			}
 			else
 			{
-				return go.name+path;
+				return t.name+path;
 			}
 			
 		}
