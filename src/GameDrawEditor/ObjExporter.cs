@@ -7,12 +7,12 @@ namespace GameDrawEditor
 {
 	public class ObjExporter
 	{
-		public static string MeshToString(Mesh m1,Material[] mats)
+		public static string MeshToString(Mesh sourceMesh,Material[] mats)
 		{
 			
 			// X is mirrored before writing, which converts Unity's left-handed coordinates for the
 			// OBJ output.
-			Mesh m = MeshUtil.FlipMesh (m1,new Vector3(-1, 1, 1));
+			Mesh m = MeshUtil.FlipMesh (sourceMesh,new Vector3(-1, 1, 1));
 			
 			
 			System.Text.StringBuilder meshString = new System.Text.StringBuilder();
