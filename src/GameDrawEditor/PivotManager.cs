@@ -21,12 +21,12 @@ namespace GameDrawEditor
 			mesh.vertices = vertices;
 			mesh.RecalculateBounds();
 			Transform t = go.transform;
-			Vector3[] children = new Vector3[t.childCount];
-			for (int i = 0; i < children.Length; i++)
-				children[i] = t.GetChild(i).position;
+			Vector3[] childPositions = new Vector3[t.childCount];
+			for (int i = 0; i < childPositions.Length; i++)
+				childPositions[i] = t.GetChild(i).position;
 			t.position = t.TransformPoint(-localOffset);
-			for (int i = 0; i < children.Length; i++)
-				t.GetChild(i).position = children[i];
+			for (int i = 0; i < childPositions.Length; i++)
+				t.GetChild(i).position = childPositions[i];
 			Rebuild(go);
 		}
 
