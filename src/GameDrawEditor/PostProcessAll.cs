@@ -11,11 +11,11 @@ namespace GameDrawEditor
 		{
 			bool saveAssets = false;
 			
-			foreach(string str in importedAssets)
+			foreach(string assetPath in importedAssets)
 			{
 				// Any imported path containing ".prefab" triggers this. The meshes saved come from
 				// the current editor selection, not from the asset that was imported.
-				if(str.Contains(".prefab"))
+				if(assetPath.Contains(".prefab"))
 				{
 					
 					List<Object> roots = new List<Object>();
@@ -39,12 +39,12 @@ namespace GameDrawEditor
 	                        if (Selection.activeGameObject != null) 
 							{
 								GDManager mgr = GDManager.manager;
-								MeshFilter gof = go.GetComponent<MeshFilter>();
-	                            if(mgr != null && gof != null && gof.gameObject != null)
+								MeshFilter meshFilter = go.GetComponent<MeshFilter>();
+	                            if(mgr != null && meshFilter != null && meshFilter.gameObject != null)
 								{
-									Mesh mesh = gof.sharedMesh;
+									Mesh mesh = meshFilter.sharedMesh;
 									
-									string assetDir = str;
+									string assetDir = assetPath;
 									int index = assetDir.LastIndexOf("/");
 									// Keeps the folder part of the path up to its trailing slash;
 									// "Assets/A/b.prefab" becomes "Assets/A/".
@@ -111,15 +111,15 @@ namespace GameDrawEditor
 		/// Each name is put in front of the path and handed to the parent, so the root returns the
 		/// whole path, e.g. "root/child/grandchild".
 		/// </summary>
-		public static string getChildPath(Transform go, string path)
+		public static string getChildPath(Transform t, string path)
 		{
-			if(go.transform.parent != null)
+			if(t.transform.parent != null)
 			{			
-				return getChildPath(go.transform.parent, "/"+go.name+path);
+				return getChildPath(t.transform.parent, "/"+t.name+path);
 			}
 			else
 			{
-				return go.name+path;
+				return t.name+path;
 			}
 			
 		}
