@@ -87,8 +87,8 @@ namespace GameDrawEditor {
 		/// Worker for the vertex range [start, end) of one ThreadData slice. It reads the fields
 		/// that DeformMesh sets.
 		/// </summary>
-		void DeformVertices(object num) {
-			GDEditor.ThreadData data = num as GDEditor.ThreadData;
+		void DeformVertices(object slice) {
+			GDEditor.ThreadData data = slice as GDEditor.ThreadData;
 			
 			for (int i = data.start; i < data.end; i++) {
 				float sqrMagnitude = (vertices[i] - this.pos).sqrMagnitude;
@@ -138,8 +138,8 @@ namespace GameDrawEditor {
 		/// <summary>
 		/// Worker for one vertex slice that adds linearly weighted normals into averageNormal.
 		/// </summary>
-		void CalculateAverageNormal(object num) {
-			GDEditor.ThreadData data = num as GDEditor.ThreadData;
+		void CalculateAverageNormal(object slice) {
+			GDEditor.ThreadData data = slice as GDEditor.ThreadData;
 				
 			for (int i = data.start; i < data.end; i++) {
 				float sqrMagnitude = (vertices[i] - this.pos).sqrMagnitude;
