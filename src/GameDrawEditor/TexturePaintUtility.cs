@@ -21,11 +21,11 @@ namespace GameDrawEditor
                 Color[] overlayImage = Image.GetPixels();
                 Color inv_color = overlayImage[0].grayscale == 0 ? Color.black : Color.white;
 
-                for (int y = (int)pixelUV.x - Image.width / 2; y < pixelUV.x + Image.width / 2 - 1; y++)
+                for (int x = (int)pixelUV.x - Image.width / 2; x < pixelUV.x + Image.width / 2 - 1; x++)
                 {
-                    for (int x = (int)pixelUV.y - Image.height / 2; x < pixelUV.y + Image.height / 2; x++)
+                    for (int y = (int)pixelUV.y - Image.height / 2; y < pixelUV.y + Image.height / 2; y++)
                     {
-                        int MainPixelLocation = x * tex.width + y;
+                        int MainPixelLocation = y * tex.width + x;
                         if (MainPixelLocation >= 0 && MainPixelLocation < mainImage.Length)
                             if (overlayImage.Length > ya * Image.width + xa)
                                 overlayImage[ya * Image.width + xa] = mainImage[MainPixelLocation] + overlayImage[ya * Image.width + xa] - inv_color;
