@@ -95,7 +95,7 @@ namespace GameDrawEditor {
 			float d = -r;
 			
 			// This is the octant boundary, where the slope of the arc reaches 45°.
-			float i = Mathf.Ceil((float)r/Mathf.Sqrt(2));
+			float i = Mathf.Ceil(r/Mathf.Sqrt(2));
 			
 			for(int p = 0;p <= i; p++)
 			{
@@ -122,7 +122,7 @@ namespace GameDrawEditor {
 		/// gives n = 100.
 		/// </summary>
 		public void DrawCircle(Texture2D tex, int cx, int cy, int r, Color col)	{
-		int n = (int) (10 * Mathf.Sqrt((float) r));
+		int n = (int) (10 * Mathf.Sqrt(r));
 		DrawCircle(tex,cx, cy, r, n, col);
 		}
 		
@@ -160,7 +160,7 @@ namespace GameDrawEditor {
 		/// </summary>
 		public void FilledCircle(Texture2D tex, int cx, int cy, int r, Color col, Color fill)
 		{
-			int n = (int) (30 * Mathf.Sqrt((float) r));
+			int n = (int) (30 * Mathf.Sqrt(r));
 
 			float theta =(float) (6.28318531/n);
 			float c = Mathf.Cos(theta);
@@ -217,7 +217,7 @@ namespace GameDrawEditor {
 		/// </summary>
 		void FilledCircle2(Texture2D tex, int cx, int cy, int r, Color col, Color fill, Color[] colors)
 		{
-			int n = (int) (30 * Mathf.Sqrt((float) r));
+			int n = (int) (30 * Mathf.Sqrt(r));
 			
 			float theta = 6.283185f / n;
 			float c = Mathf.Cos(theta);
@@ -298,12 +298,12 @@ namespace GameDrawEditor {
 			// All stamps go into one pixel array that is written back once at the end, which keeps
 			// long strokes from paying for a SetPixels and an Apply per step.
 			Color [] colors = Image.GetPixels();
-			FilledCircle2(Image,(int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),(int)size,color,color,colors);
+			FilledCircle2(Image,(int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),size,color,color,colors);
 			for (k=1;k<=steps;k++)
 			{
 				x+=a;
 				y+=yy;
-				FilledCircle2(Image,(int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),(int)size,color,color,colors);
+				FilledCircle2(Image,(int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),size,color,color,colors);
 			}
 			Image.SetPixels(colors);
 			Image.Apply();
@@ -339,7 +339,7 @@ namespace GameDrawEditor {
 			Color oldColor = colors[aX + aY * w];
 			
 			Queue queue = new Queue(); // create a queue
-			queue.Enqueue(new Vector3((float)aX, (float)aY, 0)); // and enqueue the first node
+			queue.Enqueue(new Vector3(aX, aY, 0)); // and enqueue the first node
 			
 			// while there is another node on the queue process it
 			while (queue.Count > 0)
@@ -359,14 +359,14 @@ namespace GameDrawEditor {
 					{
 						nextColor = colors[i + (int)n.y * w + w];
 						if (nextColor == oldColor && nextColor != aFillColor)
-							queue.Enqueue(new Vector3((float)i, n.y + 1 ));
+							queue.Enqueue(new Vector3(i, n.y + 1 ));
 					}				
 					//process node below
 					if (n.y - 1 >= 0)
 					{
 						nextColor = colors[i + (int)n.y * w - w];
 						if (nextColor == oldColor && nextColor != aFillColor)
-							queue.Enqueue(new Vector3((float)i, n.y - 1));
+							queue.Enqueue(new Vector3(i, n.y - 1));
 					}
 				}
 				//now recheck for nodes to the left
@@ -380,14 +380,14 @@ namespace GameDrawEditor {
 					{
 						nextColor = colors[i + (int)n.y * w + w];
 						if (nextColor == oldColor && nextColor != aFillColor)
-							queue.Enqueue(new Vector3((float)i, n.y + 1));
+							queue.Enqueue(new Vector3(i, n.y + 1));
 					}			
 					//process node below
 					if (n.y - 1 >= 0)
 					{
 						nextColor = colors[i + (int)n.y * w - w];
 						if (nextColor == oldColor && nextColor != aFillColor)
-							queue.Enqueue(new Vector3((float)i, n.y - 1));
+							queue.Enqueue(new Vector3(i, n.y - 1));
 					}
 				}			
 			}
@@ -589,9 +589,9 @@ namespace GameDrawEditor {
 				// replacing them.
 				Color check = res[0].grayscale == 0.0? Color.black : Color.white;
 				
-				for(int x = (int)pixelUV.x - (int)Image.width/2;x < pixelUV.x + Image.width/2 - 1; x++)
+				for(int x = (int)pixelUV.x - Image.width/2;x < pixelUV.x + Image.width/2 - 1; x++)
 				{
-					for(int y = (int)pixelUV.y - (int)Image.height/2; y < pixelUV.y + Image.height/2;y++)
+					for(int y = (int)pixelUV.y - Image.height/2; y < pixelUV.y + Image.height/2;y++)
 					{
 						int Index = y*tex2D.width + x;
 						

@@ -49,7 +49,7 @@ namespace GameDrawEditor {
 				int ox = brushTexture.width/2;
 				int oy = brushTexture.height/2;
 				if(distance < inRadius) {
-					float ratio = ((float)brushTexture.width/2.0f)/inRadius;
+					float ratio = (brushTexture.width/2.0f)/inRadius;
 					float bcolor = brushTexture.GetPixel (ox+(int)(offset.x*ratio), oy+(int)(offset.z*ratio)).grayscale;
 					
 					return Mathf.Clamp01(1.0f  - bcolor);

@@ -156,8 +156,8 @@ namespace GameDrawEditor
             else
                 step = (int)Mathf.Abs(dy);
 
-            float Xincrement = dx / (float)step;
-            float Yincrement = dy / (float)step;
+            float Xincrement = dx / step;
+            float Yincrement = dy / step;
 
             x = x1;
             y = y1;
@@ -187,8 +187,8 @@ namespace GameDrawEditor
             else
                 step = (int)Mathf.Abs(dy);
 
-            float Xincrement = dx / (float)step;
-            float Yincrement = dy / (float)step;
+            float Xincrement = dx / step;
+            float Yincrement = dy / step;
 
             x = x1;
             y = y1;
@@ -217,8 +217,8 @@ namespace GameDrawEditor
             else
                 step = (int)Mathf.Abs(dy);
 
-            float Xincrement = dx / (float)step;
-            float Yincrement = dy / (float)step;
+            float Xincrement = dx / step;
+            float Yincrement = dy / step;
 
             x = x1;
             y = y1;
@@ -260,7 +260,7 @@ namespace GameDrawEditor
 
         public static void DrawCircle(float cx, float cy, float r, int num_segments, Texture2D image, Color cc)
         {
-            float theta = 2 * 3.1415926f / (float)num_segments;
+            float theta = 2 * 3.1415926f / num_segments;
             float c = Mathf.Cos(theta);
             float s = Mathf.Sin(theta);
             float t;
@@ -282,7 +282,7 @@ namespace GameDrawEditor
 
         public static void DrawCircle(float cx, float cy, float r, int num_segments, Texture2D image, Color FillColour, Color BorderColor)
         {
-            float theta = 2 * 3.1415926f / (float)num_segments;
+            float theta = 2 * 3.1415926f / num_segments;
             float c = Mathf.Cos(theta);
             float s = Mathf.Sin(theta);
             float t;
