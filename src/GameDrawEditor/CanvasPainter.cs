@@ -187,7 +187,7 @@ namespace GameDrawEditor {
 		/// Array version of DrawCircle: it writes into colors, laid out row-major with the texture
 		/// width. Points outside the texture are skipped.
 		/// </summary>
-		void DrawCircle2(Texture2D tex, int cx, int cy, int r,int num_segments, Color col, Color[] colors)
+		void DrawCircleToArray(Texture2D tex, int cx, int cy, int r,int num_segments, Color col, Color[] colors)
 		{
 			float theta = 6.283185f / num_segments;
 			float c = Mathf.Cos(theta);
@@ -215,7 +215,7 @@ namespace GameDrawEditor {
 		/// Array version of FilledCircle: the caller reads and writes the pixels once and Applies
 		/// once, instead of calling SetPixel for each point.
 		/// </summary>
-		void FilledCircle2(Texture2D tex, int cx, int cy, int r, Color col, Color fill, Color[] colors)
+		void FilledCircleToArray(Texture2D tex, int cx, int cy, int r, Color col, Color fill, Color[] colors)
 		{
 			int n = (int) (30 * Mathf.Sqrt(r));
 			
@@ -230,13 +230,13 @@ namespace GameDrawEditor {
 			
 			for(int ii = 0; ii < n; ii++) 
 			{
-				Line2(cx,cy,(int)(x + cx), (int)(y + cy),fill,tex, colors);
+				LineToArray(cx,cy,(int)(x + cx), (int)(y + cy),fill,tex, colors);
 				
 				temp = x;
 				x = c * x - s * y;
 				y = s * temp + c * y;
 			}
-			DrawCircle2(tex,cx,cy,r,n,col,colors);
+			DrawCircleToArray(tex,cx,cy,r,n,col,colors);
 		}
 		
 		
@@ -298,12 +298,12 @@ namespace GameDrawEditor {
 			// All stamps go into one pixel array that is written back once at the end, which keeps
 			// long strokes from paying for a SetPixels and an Apply per step.
 			Color [] colors = Image.GetPixels();
-			FilledCircle2(Image,(int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),size,color,color,colors);
+			FilledCircleToArray(Image,(int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),size,color,color,colors);
 			for (k=1;k<=steps;k++)
 			{
 				x+=a;
 				y+=yy;
-				FilledCircle2(Image,(int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),size,color,color,colors);
+				FilledCircleToArray(Image,(int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),size,color,color,colors);
 			}
 			Image.SetPixels(colors);
 			Image.Apply();
@@ -424,7 +424,7 @@ namespace GameDrawEditor {
 		/// Same copy as PaintTexture, but it works on caller-owned arrays and returns colors, so
 		/// several stamps can share one SetPixels.
 		/// </summary>
-		public Color[] PaintTexture2(Color [] colors, Color [] brushColors, Texture2D Image, Texture2D tex, Vector2 MousePosition, float size)
+		public Color[] PaintTextureToArray(Color [] colors, Color [] brushColors, Texture2D Image, Texture2D tex, Vector2 MousePosition, float size)
 		{
 			int X1 = (int)MousePosition.x;
 			int Y1 = (int)MousePosition.y;
@@ -466,12 +466,12 @@ namespace GameDrawEditor {
 			Color[] colors = tex.GetPixels();
 			Color[] Imagecolors = Image.GetPixels();
 
-			colors = PaintTexture2(colors, Imagecolors,Image,tex,new Vector2(x-texRect.xMin,texture.height-(y-texRect.yMin)),size);
+			colors = PaintTextureToArray(colors, Imagecolors,Image,tex,new Vector2(x-texRect.xMin,texture.height-(y-texRect.yMin)),size);
 			for (k=1;k<=steps;k++)
 			{
 				x+=a;
 				y+=yy;
-				colors = PaintTexture2(colors, Imagecolors,Image,tex,new Vector2(x-texRect.xMin,texture.height-(y-texRect.yMin)),size);
+				colors = PaintTextureToArray(colors, Imagecolors,Image,tex,new Vector2(x-texRect.xMin,texture.height-(y-texRect.yMin)),size);
 			}
 			tex.SetPixels(colors);
 			tex.Apply();
@@ -785,7 +785,7 @@ namespace GameDrawEditor {
 		/// <summary>
 		/// Array DDA: points outside the texture are skipped rather than thrown on.
 		/// </summary>
-		private static void Line2(int x1,int y1,int x2,int y2,Color color,Texture2D Image, Color[] colors)
+		private static void LineToArray(int x1,int y1,int x2,int y2,Color color,Texture2D Image, Color[] colors)
 		{
 			float x,y,a,yy;
 			float dx = x2-x1;
