@@ -243,13 +243,13 @@ namespace GameDrawEditor {
 		
 		/// <summary>
 		/// DDA line: steps is the larger of |dx| and |dy|, so each step moves at most one pixel on
-		/// either axis. With dx = 6 and dy = 3: steps = 6, a = 1, yy = 0.5. If both endpoints
+		/// either axis. With dx = 6 and dy = 3: steps = 6, xStep = 1, yStep = 0.5. If both endpoints
 		/// match, steps is 0, the loop is skipped and only the start pixel is written.
 		/// </summary>
 		public void DrawLine(int x1,int y1,int x2,int y2,Color color,Texture2D Image)
 		{
 			
-			float x,y,a,yy;
+			float x,y,xStep,yStep;
 			float dx = x2-x1;
 			float dy = y2-y1;
 			int k,steps;
@@ -259,8 +259,8 @@ namespace GameDrawEditor {
 			else
 				steps = (int)Mathf.Abs(dy);
 			
-			a = dx / steps;
-			yy = dy / steps;
+			xStep = dx / steps;
+			yStep = dy / steps;
 			
 			x = x1;
 			y = y1;
@@ -269,8 +269,8 @@ namespace GameDrawEditor {
 			Image.SetPixel((int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),color);
 			for (k=1;k<=steps;k++)
 			{
-				x+=a;
-				y+=yy;
+				x+=xStep;
+				y+=yStep;
 				Image.SetPixel((int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),color);
 			}
 			
@@ -279,7 +279,7 @@ namespace GameDrawEditor {
 		public void DrawBrush(int x1,int y1,int x2,int y2, Color color, Texture2D Image, int size)
 		{
 			
-			float x,y,a,yy;
+			float x,y,xStep,yStep;
 			float dx = x2-x1;
 			float dy = y2-y1;
 			int k,steps;
@@ -289,8 +289,8 @@ namespace GameDrawEditor {
 			else
 				steps = (int)Mathf.Abs(dy);
 			
-			a = dx / steps;
-			yy = dy / steps;
+			xStep = dx / steps;
+			yStep = dy / steps;
 			
 			x = x1;
 			y = y1;
@@ -301,8 +301,8 @@ namespace GameDrawEditor {
 			FilledCircleToArray(Image,(int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),size,color,color,colors);
 			for (k=1;k<=steps;k++)
 			{
-				x+=a;
-				y+=yy;
+				x+=xStep;
+				y+=yStep;
 				FilledCircleToArray(Image,(int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),size,color,color,colors);
 			}
 			Image.SetPixels(colors);
@@ -447,7 +447,7 @@ namespace GameDrawEditor {
 		public void DrawTextureBrush(int x1,int y1,int x2,int y2, Texture2D tex, Texture2D Image, int size)
 		{
 			
-			float x,y,a,yy;
+			float x,y,xStep,yStep;
 			float dx = x2-x1;
 			float dy = y2-y1;
 			int k,steps;
@@ -457,8 +457,8 @@ namespace GameDrawEditor {
 			else
 				steps = (int)Mathf.Abs(dy);
 			
-			a = dx / steps;
-			yy = dy / steps;
+			xStep = dx / steps;
+			yStep = dy / steps;
 			
 			x = x1;
 			y = y1;
@@ -469,8 +469,8 @@ namespace GameDrawEditor {
 			colors = PaintTextureToArray(colors, Imagecolors,Image,tex,new Vector2(x-texRect.xMin,texture.height-(y-texRect.yMin)),size);
 			for (k=1;k<=steps;k++)
 			{
-				x+=a;
-				y+=yy;
+				x+=xStep;
+				y+=yStep;
 				colors = PaintTextureToArray(colors, Imagecolors,Image,tex,new Vector2(x-texRect.xMin,texture.height-(y-texRect.yMin)),size);
 			}
 			tex.SetPixels(colors);
@@ -758,7 +758,7 @@ namespace GameDrawEditor {
 		/// </summary>
 		private static void Line(int x1,int y1,int x2,int y2,Color color,Texture2D Image)
 		{
-			float x,y,a,yy;
+			float x,y,xStep,yStep;
 			float dx = x2-x1;
 			float dy = y2-y1;
 			int k,steps;
@@ -768,8 +768,8 @@ namespace GameDrawEditor {
 			else
 				steps = (int)Mathf.Abs(dy);
 			
-			a = dx / steps;
-			yy = dy / steps;
+			xStep = dx / steps;
+			yStep = dy / steps;
 			
 			x = x1;
 			y = y1;
@@ -777,8 +777,8 @@ namespace GameDrawEditor {
 			Image.SetPixel((int)x,(int)y,color);
 			for (k=1;k<=steps;k++)
 			{
-				x+=a;
-				y+=yy;
+				x+=xStep;
+				y+=yStep;
 				Image.SetPixel((int)x,(int)y,color);
 			}
 		}
@@ -787,7 +787,7 @@ namespace GameDrawEditor {
 		/// </summary>
 		private static void LineToArray(int x1,int y1,int x2,int y2,Color color,Texture2D Image, Color[] colors)
 		{
-			float x,y,a,yy;
+			float x,y,xStep,yStep;
 			float dx = x2-x1;
 			float dy = y2-y1;
 			int k,steps;
@@ -797,8 +797,8 @@ namespace GameDrawEditor {
 			else
 				steps = (int)Mathf.Abs(dy);
 			
-			a = dx / steps;
-			yy = dy / steps;
+			xStep = dx / steps;
+			yStep = dy / steps;
 			
 			x = x1;
 			y = y1;
@@ -808,8 +808,8 @@ namespace GameDrawEditor {
 			colors[(int)x + (int)y * width] = color;
 			for (k=1;k<=steps;k++)
 			{
-				x+=a;
-				y+=yy;
+				x+=xStep;
+				y+=yStep;
 				int j = (int)x + (int)y * width;
 				if(j < colors.Length && j >= 0 && (int)x >= 0 && (int)x < width)
 				colors[j] = color;
@@ -821,7 +821,7 @@ namespace GameDrawEditor {
 		
 		private static void Line(int x1,int y1,int x2,int y2, float r, float g, float b,Texture2D Image)
 		{
-			float x,y,a,yy;
+			float x,y,xStep,yStep;
 			float dx = x2-x1;
 			float dy = y2-y1;
 			int k,steps;
@@ -831,8 +831,8 @@ namespace GameDrawEditor {
 			else
 				steps = (int)Mathf.Abs(dy);
 			
-			a = dx / steps;
-			yy = dy / steps;
+			xStep = dx / steps;
+			yStep = dy / steps;
 			
 			x = x1;
 			y = y1;
@@ -840,15 +840,15 @@ namespace GameDrawEditor {
 			Image.SetPixel((int)x,(int)y,new Color(r,g,b));
 			for (k=1;k<=steps;k++)
 			{
-				x+=a;
-				y+=yy;
+				x+=xStep;
+				y+=yStep;
 				Image.SetPixel((int)x,(int)y,new Color(r,g,b));
 			}
 		}
 		
 		private static void Line(int x1,int y1,int x2,int y2, float r, float g, float b, float a,Texture2D Image)
 		{
-			float x,y,w,yy;
+			float x,y,xStep,yStep;
 			float dx = x2-x1;
 			float dy = y2-y1;
 			int k,steps;
@@ -858,8 +858,8 @@ namespace GameDrawEditor {
 			else
 				steps = (int)Mathf.Abs(dy);
 			
-			w = dx / steps;
-			yy = dy / steps;
+			xStep = dx / steps;
+			yStep = dy / steps;
 			
 			x = x1;
 			y = y1;
@@ -867,8 +867,8 @@ namespace GameDrawEditor {
 			Image.SetPixel((int)x,(int)y,new Color(r,g,b,a));
 			for (k=1;k<=steps;k++)
 			{
-				x+=w;
-				y+=yy;
+				x+=xStep;
+				y+=yStep;
 				Image.SetPixel((int)x,(int)y,new Color(r,g,b,a));
 			}
 		}
