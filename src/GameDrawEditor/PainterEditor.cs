@@ -735,12 +735,12 @@ namespace GameDrawEditor
                                 // The radius is measured between the two clicks in screen pixels
                                 // and then divided by zoom. For example, clicks 30 px right and 40
                                 // px down are 50 px apart, which at zoom 2 gives a 25 px radius.
-                                float f = Mathf.Sqrt(Mathf.Pow(painter.x2 - painter.x1, 2) + Mathf.Pow(painter.y2 - painter.y1, 2));
+                                float clickDistance = Mathf.Sqrt(Mathf.Pow(painter.x2 - painter.x1, 2) + Mathf.Pow(painter.y2 - painter.y1, 2));
                                 Vector2 newCurPos = getRelativePoint(new Vector2(painter.x1, painter.y1));
                                 if (painter.filled == false)
-                                    painter.Circle(painter.texture, (int)newCurPos.x - (int)painter.texRect.xMin, (int)painter.texRect.yMax - 1 - (int)newCurPos.y, (int)(f/zoom), painter.color);
+                                    painter.Circle(painter.texture, (int)newCurPos.x - (int)painter.texRect.xMin, (int)painter.texRect.yMax - 1 - (int)newCurPos.y, (int)(clickDistance/zoom), painter.color);
                                 else
-                                    painter.FilledCircle(painter.texture, (int)newCurPos.x - (int)painter.texRect.xMin, (int)painter.texRect.yMax - 1 - (int)newCurPos.y, (int)(f / zoom), painter.color, painter.color);
+                                    painter.FilledCircle(painter.texture, (int)newCurPos.x - (int)painter.texRect.xMin, (int)painter.texRect.yMax - 1 - (int)newCurPos.y, (int)(clickDistance / zoom), painter.color, painter.color);
                                 painter.circle = false;
                                 painter.drag = false;
                                 painter.count = 0;
