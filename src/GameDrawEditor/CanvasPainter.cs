@@ -95,7 +95,7 @@ namespace GameDrawEditor {
 			float d = -r;
 			
 			// This is the octant boundary, where the slope of the arc reaches 45°.
-			float i = Mathf.Ceil((float)r/Mathf.Sqrt(2));
+			float i = Mathf.Ceil(r/Mathf.Sqrt(2));
 			
 			for(int p = 0;p <= i; p++)
 			{
@@ -122,7 +122,7 @@ namespace GameDrawEditor {
 		/// gives n = 100.
 		/// </summary>
 		public void DrawCircle(Texture2D tex, int cx, int cy, int r, Color col)	{
-		int n = (int) (10 * Mathf.Sqrt((float) r));
+		int n = (int) (10 * Mathf.Sqrt(r));
 		DrawCircle(tex,cx, cy, r, n, col);
 		}
 		
@@ -160,7 +160,7 @@ namespace GameDrawEditor {
 		/// </summary>
 		public void FilledCircle(Texture2D tex, int cx, int cy, int r, Color col, Color fill)
 		{
-			int n = (int) (30 * Mathf.Sqrt((float) r));
+			int n = (int) (30 * Mathf.Sqrt(r));
 
 			float theta =(float) (6.28318531/n);
 			float c = Mathf.Cos(theta);
@@ -187,7 +187,7 @@ namespace GameDrawEditor {
 		/// Array version of DrawCircle: it writes into colors, laid out row-major with the texture
 		/// width. Points outside the texture are skipped.
 		/// </summary>
-		void DrawCircle2(Texture2D tex, int cx, int cy, int r,int num_segments, Color col, Color[] colors)
+		void DrawCircleToArray(Texture2D tex, int cx, int cy, int r,int num_segments, Color col, Color[] colors)
 		{
 			float theta = 6.283185f / num_segments;
 			float c = Mathf.Cos(theta);
@@ -215,9 +215,9 @@ namespace GameDrawEditor {
 		/// Array version of FilledCircle: the caller reads and writes the pixels once and Applies
 		/// once, instead of calling SetPixel for each point.
 		/// </summary>
-		void FilledCircle2(Texture2D tex, int cx, int cy, int r, Color col, Color fill, Color[] colors)
+		void FilledCircleToArray(Texture2D tex, int cx, int cy, int r, Color col, Color fill, Color[] colors)
 		{
-			int n = (int) (30 * Mathf.Sqrt((float) r));
+			int n = (int) (30 * Mathf.Sqrt(r));
 			
 			float theta = 6.283185f / n;
 			float c = Mathf.Cos(theta);
@@ -230,26 +230,26 @@ namespace GameDrawEditor {
 			
 			for(int ii = 0; ii < n; ii++) 
 			{
-				Line2(cx,cy,(int)(x + cx), (int)(y + cy),fill,tex, colors);
+				LineToArray(cx,cy,(int)(x + cx), (int)(y + cy),fill,tex, colors);
 				
 				temp = x;
 				x = c * x - s * y;
 				y = s * temp + c * y;
 			}
-			DrawCircle2(tex,cx,cy,r,n,col,colors);
+			DrawCircleToArray(tex,cx,cy,r,n,col,colors);
 		}
 		
 		
 		
 		/// <summary>
 		/// DDA line: steps is the larger of |dx| and |dy|, so each step moves at most one pixel on
-		/// either axis. With dx = 6 and dy = 3: steps = 6, a = 1, yy = 0.5. If both endpoints
+		/// either axis. With dx = 6 and dy = 3: steps = 6, xStep = 1, yStep = 0.5. If both endpoints
 		/// match, steps is 0, the loop is skipped and only the start pixel is written.
 		/// </summary>
 		public void DrawLine(int x1,int y1,int x2,int y2,Color color,Texture2D Image)
 		{
 			
-			float x,y,a,yy;
+			float x,y,xStep,yStep;
 			float dx = x2-x1;
 			float dy = y2-y1;
 			int k,steps;
@@ -259,8 +259,8 @@ namespace GameDrawEditor {
 			else
 				steps = (int)Mathf.Abs(dy);
 			
-			a = dx / steps;
-			yy = dy / steps;
+			xStep = dx / steps;
+			yStep = dy / steps;
 			
 			x = x1;
 			y = y1;
@@ -269,8 +269,8 @@ namespace GameDrawEditor {
 			Image.SetPixel((int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),color);
 			for (k=1;k<=steps;k++)
 			{
-				x+=a;
-				y+=yy;
+				x+=xStep;
+				y+=yStep;
 				Image.SetPixel((int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),color);
 			}
 			
@@ -279,7 +279,7 @@ namespace GameDrawEditor {
 		public void DrawBrush(int x1,int y1,int x2,int y2, Color color, Texture2D Image, int size)
 		{
 			
-			float x,y,a,yy;
+			float x,y,xStep,yStep;
 			float dx = x2-x1;
 			float dy = y2-y1;
 			int k,steps;
@@ -289,8 +289,8 @@ namespace GameDrawEditor {
 			else
 				steps = (int)Mathf.Abs(dy);
 			
-			a = dx / steps;
-			yy = dy / steps;
+			xStep = dx / steps;
+			yStep = dy / steps;
 			
 			x = x1;
 			y = y1;
@@ -298,12 +298,12 @@ namespace GameDrawEditor {
 			// All stamps go into one pixel array that is written back once at the end, which keeps
 			// long strokes from paying for a SetPixels and an Apply per step.
 			Color [] colors = Image.GetPixels();
-			FilledCircle2(Image,(int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),(int)size,color,color,colors);
+			FilledCircleToArray(Image,(int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),size,color,color,colors);
 			for (k=1;k<=steps;k++)
 			{
-				x+=a;
-				y+=yy;
-				FilledCircle2(Image,(int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),(int)size,color,color,colors);
+				x+=xStep;
+				y+=yStep;
+				FilledCircleToArray(Image,(int)(x-texRect.xMin),texture.height-1-(int)(y-texRect.yMin),size,color,color,colors);
 			}
 			Image.SetPixels(colors);
 			Image.Apply();
@@ -339,7 +339,7 @@ namespace GameDrawEditor {
 			Color oldColor = colors[aX + aY * w];
 			
 			Queue queue = new Queue(); // create a queue
-			queue.Enqueue(new Vector3((float)aX, (float)aY, 0)); // and enqueue the first node
+			queue.Enqueue(new Vector3(aX, aY, 0)); // and enqueue the first node
 			
 			// while there is another node on the queue process it
 			while (queue.Count > 0)
@@ -359,14 +359,14 @@ namespace GameDrawEditor {
 					{
 						nextColor = colors[i + (int)n.y * w + w];
 						if (nextColor == oldColor && nextColor != aFillColor)
-							queue.Enqueue(new Vector3((float)i, n.y + 1 ));
+							queue.Enqueue(new Vector3(i, n.y + 1 ));
 					}				
 					//process node below
 					if (n.y - 1 >= 0)
 					{
 						nextColor = colors[i + (int)n.y * w - w];
 						if (nextColor == oldColor && nextColor != aFillColor)
-							queue.Enqueue(new Vector3((float)i, n.y - 1));
+							queue.Enqueue(new Vector3(i, n.y - 1));
 					}
 				}
 				//now recheck for nodes to the left
@@ -380,14 +380,14 @@ namespace GameDrawEditor {
 					{
 						nextColor = colors[i + (int)n.y * w + w];
 						if (nextColor == oldColor && nextColor != aFillColor)
-							queue.Enqueue(new Vector3((float)i, n.y + 1));
+							queue.Enqueue(new Vector3(i, n.y + 1));
 					}			
 					//process node below
 					if (n.y - 1 >= 0)
 					{
 						nextColor = colors[i + (int)n.y * w - w];
 						if (nextColor == oldColor && nextColor != aFillColor)
-							queue.Enqueue(new Vector3((float)i, n.y - 1));
+							queue.Enqueue(new Vector3(i, n.y - 1));
 					}
 				}			
 			}
@@ -424,7 +424,7 @@ namespace GameDrawEditor {
 		/// Same copy as PaintTexture, but it works on caller-owned arrays and returns colors, so
 		/// several stamps can share one SetPixels.
 		/// </summary>
-		public Color[] PaintTexture2(Color [] colors, Color [] brushColors, Texture2D Image, Texture2D tex, Vector2 MousePosition, float size)
+		public Color[] PaintTextureToArray(Color [] colors, Color [] brushColors, Texture2D Image, Texture2D tex, Vector2 MousePosition, float size)
 		{
 			int X1 = (int)MousePosition.x;
 			int Y1 = (int)MousePosition.y;
@@ -447,7 +447,7 @@ namespace GameDrawEditor {
 		public void DrawTextureBrush(int x1,int y1,int x2,int y2, Texture2D tex, Texture2D Image, int size)
 		{
 			
-			float x,y,a,yy;
+			float x,y,xStep,yStep;
 			float dx = x2-x1;
 			float dy = y2-y1;
 			int k,steps;
@@ -457,8 +457,8 @@ namespace GameDrawEditor {
 			else
 				steps = (int)Mathf.Abs(dy);
 			
-			a = dx / steps;
-			yy = dy / steps;
+			xStep = dx / steps;
+			yStep = dy / steps;
 			
 			x = x1;
 			y = y1;
@@ -466,12 +466,12 @@ namespace GameDrawEditor {
 			Color[] colors = tex.GetPixels();
 			Color[] Imagecolors = Image.GetPixels();
 
-			colors = PaintTexture2(colors, Imagecolors,Image,tex,new Vector2(x-texRect.xMin,texture.height-(y-texRect.yMin)),size);
+			colors = PaintTextureToArray(colors, Imagecolors,Image,tex,new Vector2(x-texRect.xMin,texture.height-(y-texRect.yMin)),size);
 			for (k=1;k<=steps;k++)
 			{
-				x+=a;
-				y+=yy;
-				colors = PaintTexture2(colors, Imagecolors,Image,tex,new Vector2(x-texRect.xMin,texture.height-(y-texRect.yMin)),size);
+				x+=xStep;
+				y+=yStep;
+				colors = PaintTextureToArray(colors, Imagecolors,Image,tex,new Vector2(x-texRect.xMin,texture.height-(y-texRect.yMin)),size);
 			}
 			tex.SetPixels(colors);
 			tex.Apply();
@@ -589,9 +589,9 @@ namespace GameDrawEditor {
 				// replacing them.
 				Color check = res[0].grayscale == 0.0? Color.black : Color.white;
 				
-				for(int x = (int)pixelUV.x - (int)Image.width/2;x < pixelUV.x + Image.width/2 - 1; x++)
+				for(int x = (int)pixelUV.x - Image.width/2;x < pixelUV.x + Image.width/2 - 1; x++)
 				{
-					for(int y = (int)pixelUV.y - (int)Image.height/2; y < pixelUV.y + Image.height/2;y++)
+					for(int y = (int)pixelUV.y - Image.height/2; y < pixelUV.y + Image.height/2;y++)
 					{
 						int Index = y*tex2D.width + x;
 						
@@ -758,7 +758,7 @@ namespace GameDrawEditor {
 		/// </summary>
 		private static void Line(int x1,int y1,int x2,int y2,Color color,Texture2D Image)
 		{
-			float x,y,a,yy;
+			float x,y,xStep,yStep;
 			float dx = x2-x1;
 			float dy = y2-y1;
 			int k,steps;
@@ -768,8 +768,8 @@ namespace GameDrawEditor {
 			else
 				steps = (int)Mathf.Abs(dy);
 			
-			a = dx / steps;
-			yy = dy / steps;
+			xStep = dx / steps;
+			yStep = dy / steps;
 			
 			x = x1;
 			y = y1;
@@ -777,17 +777,17 @@ namespace GameDrawEditor {
 			Image.SetPixel((int)x,(int)y,color);
 			for (k=1;k<=steps;k++)
 			{
-				x+=a;
-				y+=yy;
+				x+=xStep;
+				y+=yStep;
 				Image.SetPixel((int)x,(int)y,color);
 			}
 		}
 		/// <summary>
 		/// Array DDA: points outside the texture are skipped rather than thrown on.
 		/// </summary>
-		private static void Line2(int x1,int y1,int x2,int y2,Color color,Texture2D Image, Color[] colors)
+		private static void LineToArray(int x1,int y1,int x2,int y2,Color color,Texture2D Image, Color[] colors)
 		{
-			float x,y,a,yy;
+			float x,y,xStep,yStep;
 			float dx = x2-x1;
 			float dy = y2-y1;
 			int k,steps;
@@ -797,8 +797,8 @@ namespace GameDrawEditor {
 			else
 				steps = (int)Mathf.Abs(dy);
 			
-			a = dx / steps;
-			yy = dy / steps;
+			xStep = dx / steps;
+			yStep = dy / steps;
 			
 			x = x1;
 			y = y1;
@@ -808,8 +808,8 @@ namespace GameDrawEditor {
 			colors[(int)x + (int)y * width] = color;
 			for (k=1;k<=steps;k++)
 			{
-				x+=a;
-				y+=yy;
+				x+=xStep;
+				y+=yStep;
 				int j = (int)x + (int)y * width;
 				if(j < colors.Length && j >= 0 && (int)x >= 0 && (int)x < width)
 				colors[j] = color;
@@ -821,7 +821,7 @@ namespace GameDrawEditor {
 		
 		private static void Line(int x1,int y1,int x2,int y2, float r, float g, float b,Texture2D Image)
 		{
-			float x,y,a,yy;
+			float x,y,xStep,yStep;
 			float dx = x2-x1;
 			float dy = y2-y1;
 			int k,steps;
@@ -831,8 +831,8 @@ namespace GameDrawEditor {
 			else
 				steps = (int)Mathf.Abs(dy);
 			
-			a = dx / steps;
-			yy = dy / steps;
+			xStep = dx / steps;
+			yStep = dy / steps;
 			
 			x = x1;
 			y = y1;
@@ -840,15 +840,15 @@ namespace GameDrawEditor {
 			Image.SetPixel((int)x,(int)y,new Color(r,g,b));
 			for (k=1;k<=steps;k++)
 			{
-				x+=a;
-				y+=yy;
+				x+=xStep;
+				y+=yStep;
 				Image.SetPixel((int)x,(int)y,new Color(r,g,b));
 			}
 		}
 		
 		private static void Line(int x1,int y1,int x2,int y2, float r, float g, float b, float a,Texture2D Image)
 		{
-			float x,y,w,yy;
+			float x,y,xStep,yStep;
 			float dx = x2-x1;
 			float dy = y2-y1;
 			int k,steps;
@@ -858,8 +858,8 @@ namespace GameDrawEditor {
 			else
 				steps = (int)Mathf.Abs(dy);
 			
-			w = dx / steps;
-			yy = dy / steps;
+			xStep = dx / steps;
+			yStep = dy / steps;
 			
 			x = x1;
 			y = y1;
@@ -867,8 +867,8 @@ namespace GameDrawEditor {
 			Image.SetPixel((int)x,(int)y,new Color(r,g,b,a));
 			for (k=1;k<=steps;k++)
 			{
-				x+=w;
-				y+=yy;
+				x+=xStep;
+				y+=yStep;
 				Image.SetPixel((int)x,(int)y,new Color(r,g,b,a));
 			}
 		}

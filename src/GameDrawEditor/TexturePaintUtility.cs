@@ -21,11 +21,11 @@ namespace GameDrawEditor
                 Color[] overlayImage = Image.GetPixels();
                 Color inv_color = overlayImage[0].grayscale == 0 ? Color.black : Color.white;
 
-                for (int y = (int)pixelUV.x - Image.width / 2; y < pixelUV.x + Image.width / 2 - 1; y++)
+                for (int x = (int)pixelUV.x - Image.width / 2; x < pixelUV.x + Image.width / 2 - 1; x++)
                 {
-                    for (int x = (int)pixelUV.y - Image.height / 2; x < pixelUV.y + Image.height / 2; x++)
+                    for (int y = (int)pixelUV.y - Image.height / 2; y < pixelUV.y + Image.height / 2; y++)
                     {
-                        int MainPixelLocation = x * tex.width + y;
+                        int MainPixelLocation = y * tex.width + x;
                         if (MainPixelLocation >= 0 && MainPixelLocation < mainImage.Length)
                             if (overlayImage.Length > ya * Image.width + xa)
                                 overlayImage[ya * Image.width + xa] = mainImage[MainPixelLocation] + overlayImage[ya * Image.width + xa] - inv_color;
@@ -156,8 +156,8 @@ namespace GameDrawEditor
             else
                 step = (int)Mathf.Abs(dy);
 
-            float Xincrement = dx / (float)step;
-            float Yincrement = dy / (float)step;
+            float Xincrement = dx / step;
+            float Yincrement = dy / step;
 
             x = x1;
             y = y1;
@@ -187,8 +187,8 @@ namespace GameDrawEditor
             else
                 step = (int)Mathf.Abs(dy);
 
-            float Xincrement = dx / (float)step;
-            float Yincrement = dy / (float)step;
+            float Xincrement = dx / step;
+            float Yincrement = dy / step;
 
             x = x1;
             y = y1;
@@ -217,8 +217,8 @@ namespace GameDrawEditor
             else
                 step = (int)Mathf.Abs(dy);
 
-            float Xincrement = dx / (float)step;
-            float Yincrement = dy / (float)step;
+            float Xincrement = dx / step;
+            float Yincrement = dy / step;
 
             x = x1;
             y = y1;
@@ -260,7 +260,7 @@ namespace GameDrawEditor
 
         public static void DrawCircle(float cx, float cy, float r, int num_segments, Texture2D image, Color cc)
         {
-            float theta = 2 * 3.1415926f / (float)num_segments;
+            float theta = 2 * 3.1415926f / num_segments;
             float c = Mathf.Cos(theta);
             float s = Mathf.Sin(theta);
             float t;
@@ -282,7 +282,7 @@ namespace GameDrawEditor
 
         public static void DrawCircle(float cx, float cy, float r, int num_segments, Texture2D image, Color FillColour, Color BorderColor)
         {
-            float theta = 2 * 3.1415926f / (float)num_segments;
+            float theta = 2 * 3.1415926f / num_segments;
             float c = Mathf.Cos(theta);
             float s = Mathf.Sin(theta);
             float t;
