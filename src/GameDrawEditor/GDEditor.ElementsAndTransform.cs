@@ -18,15 +18,15 @@ namespace GameDrawEditor
             var relatedVertices = Controller.GDMesh.relatedVertices;
 
             GL.PushMatrix();
-            if (emat2 == null)
+            if (edgeSelectionMat == null)
             {
-                emat2 = new Material(Shader.Find("GameDraw/HighlightEdge"));
-                emat2.color = Color.red;
-                emat2.SetColor("_Color", Color.red);
-                emat2.SetColor("_Emission", Color.red);
-                emat2.SetColor("_Ambient", Color.red);
+                edgeSelectionMat = new Material(Shader.Find("GameDraw/HighlightEdge"));
+                edgeSelectionMat.color = Color.red;
+                edgeSelectionMat.SetColor("_Color", Color.red);
+                edgeSelectionMat.SetColor("_Emission", Color.red);
+                edgeSelectionMat.SetColor("_Ambient", Color.red);
             }
-            emat2.SetPass(0);
+            edgeSelectionMat.SetPass(0);
 
             Matrix4x4 localMatrix = Controller.referencedGO.transform.localToWorldMatrix;
             Transform localTransform = Controller.referencedGO.transform;
@@ -253,16 +253,16 @@ namespace GameDrawEditor
         /// </summary>
         public static void HighlightElement(int index)
         {
-            if (elmat == null)
+            if (elementHighlightMat == null)
             {
                 Color c = new Color(0, 1, 0, 0.6f);
-                elmat = new Material(Shader.Find("GameDraw/Highlight"));
-                elmat.color = c;
-                elmat.SetColor("_Color", c);
-                elmat.SetColor("_Emission", c);
-                elmat.SetColor("_Ambient", c);
+                elementHighlightMat = new Material(Shader.Find("GameDraw/Highlight"));
+                elementHighlightMat.color = c;
+                elementHighlightMat.SetColor("_Color", c);
+                elementHighlightMat.SetColor("_Emission", c);
+                elementHighlightMat.SetColor("_Ambient", c);
             }
-            elmat.SetPass(0);
+            elementHighlightMat.SetPass(0);
 
             // This check uses the stored hit from the last raycast, not the index argument.
             if (Controller.GDMesh.faces.Count <= hit.triangleIndex)

@@ -120,12 +120,12 @@ namespace GameDrawEditor
         static List<int> selectedEdges, selectedVertices, selectedTriangles, selectedElements;
         public static PointIn3D slicer; static Vector3 movePivotOffset, pivotPosition;
 
-        static Material emat = new Material(GPools.Shaders["Plugins/MeshSculptor/GLSL/SelectionEdges"]);
-        static Material emat2 = new Material(GPools.Shaders["Plugins/MeshSculptor/GLSL/SelectionElement"]);
-        static Vector3 etemp;
+        static Material edgeHighlightMat = new Material(GPools.Shaders["Plugins/MeshSculptor/GLSL/SelectionEdges"]);
+        static Material edgeSelectionMat = new Material(GPools.Shaders["Plugins/MeshSculptor/GLSL/SelectionElement"]);
+        static Vector3 edgeEnd;
 
         static Material quadMat = new Material(GPools.Shaders["Plugins/MeshSculptor/GLSL/SelectionQuad"]);
-        static Material elmat = new Material(GPools.Shaders["Plugins/MeshSculptor/GLSL/SelectionElement"]);
+        static Material elementHighlightMat = new Material(GPools.Shaders["Plugins/MeshSculptor/GLSL/SelectionElement"]);
 
         static Vector3 mirrorOffset;
 

@@ -704,23 +704,23 @@ namespace GameDrawEditor {
 				edge = Controller.GDMesh.Edges[index];
 
 				GL.PushMatrix();
-				if (emat == null) {
-					emat = new Material(Shader.Find("GameDraw/Highlight"));
-					emat.color = Color.green;
-					emat.SetColor("_Color", Color.green);
-					emat.SetColor("_Emission", Color.green);
-					emat.SetColor("_Ambient", Color.green);
+				if (edgeHighlightMat == null) {
+					edgeHighlightMat = new Material(Shader.Find("GameDraw/Highlight"));
+					edgeHighlightMat.color = Color.green;
+					edgeHighlightMat.SetColor("_Color", Color.green);
+					edgeHighlightMat.SetColor("_Emission", Color.green);
+					edgeHighlightMat.SetColor("_Ambient", Color.green);
 				}
-				emat.SetPass(0);
+				edgeHighlightMat.SetPass(0);
 				GL.Begin(GL.LINES);
-				etemp = Controller.referencedGO.transform.TransformPoint(
+				edgeEnd = Controller.referencedGO.transform.TransformPoint(
 					Controller.mesh.vertices[
 						Controller.GDMesh.relatedVertices[edge.Vertex0.Traits.hashCode][0]]);
-				GL.Vertex3(etemp.x, etemp.y, etemp.z);
-				etemp = Controller.referencedGO.transform.TransformPoint(
+				GL.Vertex3(edgeEnd.x, edgeEnd.y, edgeEnd.z);
+				edgeEnd = Controller.referencedGO.transform.TransformPoint(
 					Controller.mesh.vertices[
 						Controller.GDMesh.relatedVertices[edge.Vertex1.Traits.hashCode][0]]);
-				GL.Vertex3(etemp.x, etemp.y, etemp.z);
+				GL.Vertex3(edgeEnd.x, edgeEnd.y, edgeEnd.z);
 				GL.End();
 				GL.PopMatrix();
 				GL.InvalidateState();
