@@ -73,14 +73,14 @@ namespace GameDrawEditor
 		{
 			// The highlight style is built once, from a 1x1 translucent green texture, and reused
 			// on later repaints.
-			if (selecedBG == null)
+			if (selectedBG == null)
 			{
-				selecedBG = new UnityEngine.GUIStyle();
+				selectedBG = new UnityEngine.GUIStyle();
 				var texture = new UnityEngine.Texture2D(1, 1);
 				texture.SetPixel(0, 0, new UnityEngine.Color(0, 1, 0, 0.25F));
 				texture.Apply();
-				selecedBG.normal.background = texture;
-				selecedBG.alignment = UnityEngine.TextAnchor.MiddleCenter;
+				selectedBG.normal.background = texture;
+				selectedBG.alignment = UnityEngine.TextAnchor.MiddleCenter;
 				
 			}
 			
@@ -106,7 +106,7 @@ namespace GameDrawEditor
 						Controller.selectedMesh = 0;
 					}
 				}
-				UnityEngine.GUIStyle styleName = i == Controller.selectedMesh ? selecedBG : UnityEditor.EditorStyles.miniButtonMid;
+				UnityEngine.GUIStyle styleName = i == Controller.selectedMesh ? selectedBG : UnityEditor.EditorStyles.miniButtonMid;
 				if (i == 0)
 				{
 					if (

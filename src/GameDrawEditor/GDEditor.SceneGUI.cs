@@ -62,7 +62,7 @@ namespace GameDrawEditor{
 			}				
 			
 			GUILayout.BeginArea(new Rect(5, Screen.height - 110, Screen.width + 10, 70));
-				copySelection = GUILayout.BeginScrollView(copySelection, false, false);
+				meshSelectorScroll = GUILayout.BeginScrollView(meshSelectorScroll, false, false);
 				
 					DrawMeshSelector();
 				

@@ -67,7 +67,7 @@ namespace GameDrawEditor
 
         static string path;
         static Vector3 tempAngles;
-        static Vector2 position2, scale2;
+        static Vector2 tempPosition, tempScale;
         static Bounds bounds;
         static float max;
         static Vector3[] tempVerts;
@@ -129,7 +129,7 @@ namespace GameDrawEditor
 
         static Vector3 mirrorOffset;
 
-        static GUIStyle selecedBG;
+        static GUIStyle selectedBG;
 
         static UnwrapParam LMparam;
 

@@ -94,10 +94,10 @@ namespace GameDrawEditor
             EditorGUILayout.Space();
             EditorGUILayout.BeginHorizontal();
 
-	                position2=EditorGUILayout.Vector2Field("Translate UV",UV.position,GUILayout.MinWidth(250));
-	                if(position2.x!=UV.position.x || position2.y!=UV.position.y)
+	                tempPosition=EditorGUILayout.Vector2Field("Translate UV",UV.position,GUILayout.MinWidth(250));
+	                if(tempPosition.x!=UV.position.x || tempPosition.y!=UV.position.y)
 	                {
-						UV.position=position2;
+						UV.position=tempPosition;
 
 						if(UV.instantChange  && GUIUtility.hotControl!=0)
 						{
@@ -131,10 +131,10 @@ namespace GameDrawEditor
 			EditorGUILayout.Space();
             EditorGUILayout.BeginHorizontal();
 
-	                scale2=EditorGUILayout.Vector2Field("Scale UV",UV.scale,GUILayout.MinWidth(250));
-	                if(scale2.x!=UV.scale.x || scale2.y!=UV.scale.y)
+	                tempScale=EditorGUILayout.Vector2Field("Scale UV",UV.scale,GUILayout.MinWidth(250));
+	                if(tempScale.x!=UV.scale.x || tempScale.y!=UV.scale.y)
 	                {
-						UV.scale=scale2;
+						UV.scale=tempScale;
 
 						if(UV.instantChange  && GUIUtility.hotControl!=0)
 						{
@@ -712,7 +712,7 @@ namespace GameDrawEditor
 			filter=null;
 			matsArr=null;
 			tempAngles=Vector3.zero;
-			position2=scale2=Vector2.zero;
+			tempPosition=tempScale=Vector2.zero;
 			max=0;
 		}
 

@@ -33,7 +33,7 @@ namespace GameDrawEditor {
 						lock (vertexLocker) {
 							Controller.selection.selectedVertices.Add(vertex);
 						}
-						lock (vertexLocker2) {
+						lock (vertexIDLocker) {
 							Controller.selection.selectedVerticesIDs.Add(vert.Traits.ID);
 						}
 						// Soft selection weight is set only when a vertex newly enters the
@@ -47,7 +47,7 @@ namespace GameDrawEditor {
 						lock (vertexLocker) {
 							Controller.selection.selectedVertices.Add(vertex);
 						}
-						lock (vertexLocker2) {
+						lock (vertexIDLocker) {
 							Controller.selection.selectedVerticesIDs.Add(vert.Traits.ID);
 						}
 						if (gui.softSelectionOnChange) {
@@ -57,7 +57,7 @@ namespace GameDrawEditor {
 						lock (vertexLocker) {
 							Controller.selection.selectedVertices.Remove(vertex);
 						}
-						lock (vertexLocker2) {
+						lock (vertexIDLocker) {
 							Controller.selection.selectedVerticesIDs.Remove(vert.Traits.ID);
 						}
 					}
@@ -67,7 +67,7 @@ namespace GameDrawEditor {
 						lock (vertexLocker) {
 							Controller.selection.selectedVertices.Remove(vertex);
 						}
-						lock (vertexLocker2) {
+						lock (vertexIDLocker) {
 							Controller.selection.selectedVerticesIDs.Remove(vert.Traits.ID);
 						}
 					}
@@ -82,7 +82,7 @@ namespace GameDrawEditor {
 							// through the list.
 							Controller.selection.vertCheck.Clear();
 						}
-						lock (vertexLocker2) { Controller.selection.selectedVerticesIDs.Clear(); }
+						lock (vertexIDLocker) { Controller.selection.selectedVerticesIDs.Clear(); }
 					}
 					// During a drag selection the lists are not cleared, so this check stops a
 					// vertex swept over twice from being added twice.
@@ -91,7 +91,7 @@ namespace GameDrawEditor {
 							Controller.selection.selectedVertices.Add(vertex);
 							Controller.selection.vertCheck.Add(vertex, true);
 						}
-						lock (vertexLocker2) { Controller.selection.selectedVerticesIDs.Add(vert.Traits.ID);
+						lock (vertexIDLocker) { Controller.selection.selectedVerticesIDs.Add(vert.Traits.ID);
 						}
 						if (gui.softSelectionOnChange) {
 							vert.Traits.selectionWeight = gui.softSelectionAmount;

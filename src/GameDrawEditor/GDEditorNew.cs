@@ -46,7 +46,7 @@ namespace GameDrawEditor {
 		
 		static object trianglesLocker = new object();
 		static object vertexLocker = new object();
-		static object vertexLocker2 = new object();
+		static object vertexIDLocker = new object();
 		static object edgeLocker = new object();
 		static object elementLocker = new object();
 		
@@ -516,7 +516,7 @@ namespace GameDrawEditor {
 		
 		static GDDecimator decimator = new GDDecimator();
 
-		static Vector2 copySelection = Vector2.zero;
+		static Vector2 meshSelectorScroll = Vector2.zero;
 
 		public static Rect hierarchyWindowRect = new Rect(Screen.width - 200, 50, 200, 400);
 	}
