@@ -844,11 +844,11 @@ public class MeshFilterEditor : Editor
                         {
                             // No built mesh yet: the controller is requested again so a later
                             // event can edit it. The result is not stored.
-                            MeshFilter currMesh = (MeshFilter)target;
+                            MeshFilter currFilter = (MeshFilter)target;
 
-                            if (currMesh.sharedMesh != null)
+                            if (currFilter.sharedMesh != null)
                             {
-                                manager.getController(currMesh.gameObject, false);
+                                manager.getController(currFilter.gameObject, false);
                             }
 
                         }

@@ -10,7 +10,7 @@ namespace GameDrawEditor
 	{
 		public static void DrawMainToolbar()
 		{
-			int _num = UnityEngine.GUILayout.SelectionGrid(
+			int mainSelection = UnityEngine.GUILayout.SelectionGrid(
 				gui.mainSelectionNum,
 				GUIHelper.mainContent,
 				9,
@@ -19,34 +19,34 @@ namespace GameDrawEditor
 			
 			// The second grid draws the text captions under the icon grid and feeds on the icon
 			// grid's result, so a click on either row changes the page.
-			_num = UnityEngine.GUILayout.SelectionGrid(
-				_num,
+			mainSelection = UnityEngine.GUILayout.SelectionGrid(
+				mainSelection,
 				GUIHelper.toolbarText,
 				9,
 				GUILayout.MinWidth(250)
 				);
 			
 			// Analytics are logged only when the page actually changes, not on every repaint.
-			if (_num != gui.mainSelectionNum)
+			if (mainSelection != gui.mainSelectionNum)
 			{
-				gui.mainSelectionNum = _num;
+				gui.mainSelectionNum = mainSelection;
 				// Pages past 5 are switched to without being logged.
-				if (_num == 0)
+				if (mainSelection == 0)
 				{
 					GameDrawAnalytics.LogPage("General");
-				} else if (_num == 1)
+				} else if (mainSelection == 1)
 				{
 					GameDrawAnalytics.LogPage("Edit");
-				} else if (_num == 2)
+				} else if (mainSelection == 2)
 				{
 					GameDrawAnalytics.LogPage("Optimize");
-				} else if (_num == 3)
+				} else if (mainSelection == 3)
 				{
 					GameDrawAnalytics.LogPage("UV");
-				} else if (_num == 4)
+				} else if (mainSelection == 4)
 				{
 					GameDrawAnalytics.LogPage("Create");
-				} else if (_num == 5)
+				} else if (mainSelection == 5)
 				{
 					GameDrawAnalytics.LogPage("Sculpt");
 				}
@@ -205,13 +205,13 @@ namespace GameDrawEditor
 			
 			UnityEngine.GUILayout.Space(10);
 			
-			var bo = UnityEditor.EditorGUILayout.Toggle("Show Manager", GameDraw.GDManager.showGDManager);
-			if (bo != GameDraw.GDManager.showGDManager)
+			var showManager = UnityEditor.EditorGUILayout.Toggle("Show Manager", GameDraw.GDManager.showGDManager);
+			if (showManager != GameDraw.GDManager.showGDManager)
 			{
 				// The manager in the scene, made anew when there is none.
 				var m = GameDraw.GDManager.forceGetManager().gameObject;
 
-				GameDraw.GDManager.showGDManager = bo;
+				GameDraw.GDManager.showGDManager = showManager;
 				if (GameDraw.GDManager.showGDManager)
 				{
 					// The object is deactivated and reactivated around the hideFlags change so the
@@ -631,10 +631,10 @@ namespace GameDrawEditor
 						}
 					}
 					
-					var mp = UnityEditor.EditorGUILayout.Toggle("Move pivot", movePivot);
-					if (movePivot != mp)
+					var newMovePivot = UnityEditor.EditorGUILayout.Toggle("Move pivot", movePivot);
+					if (movePivot != newMovePivot)
 					{
-						movePivot = mp;
+						movePivot = newMovePivot;
 						// Toggling pivot mode either way puts the pivot back at the origin.
 						pivotPosition = UnityEngine.Vector3.zero;
 					}

@@ -783,9 +783,9 @@ namespace GameDrawEditor
 						}
 					}
 				}
-				foreach(int tile in tobeRemoved)
+				foreach(int removedID in tobeRemoved)
 				{
-					newSelection.Remove(tile);
+					newSelection.Remove(removedID);
 				}
 				Controller.selection.selectedVertices = newSelection;
 				Controller.selection.selectedVerticesIDs = newSelection.ConvertAll(h => Controller.GDMesh.relatedVertices[h].vert.Traits.ID);
@@ -811,9 +811,9 @@ namespace GameDrawEditor
                         }
                     }
                 }
-                foreach (int tile in tobeRemoved)
+                foreach (int removedID in tobeRemoved)
                 {
-                    newSelection.Remove(tile);
+                    newSelection.Remove(removedID);
                 }
                 Controller.selection.selectedTriangles = newSelection;
             }
@@ -841,9 +841,9 @@ namespace GameDrawEditor
                         }
                     }
                 }
-                foreach (int tile in tobeRemoved)
+                foreach (int removedID in tobeRemoved)
                 {
-                    newSelection.Remove(tile);
+                    newSelection.Remove(removedID);
                 }
                 Controller.selection.selectedElements = newSelection;
             }
@@ -870,9 +870,9 @@ namespace GameDrawEditor
                         }
                     }
                 }
-                foreach (int tile in tobeRemoved)
+                foreach (int removedID in tobeRemoved)
                 {
-                    newSelection.Remove(tile);
+                    newSelection.Remove(removedID);
                 }
                 Controller.selection.selectedEdges = newSelection;
             }

@@ -593,7 +593,7 @@ namespace GameDrawEditor
 
                     var threadCount = 1;
 
-                    var vertsPerThread = Controller.GDMesh.faces.Count / threadCount;
+                    var facesPerThread = Controller.GDMesh.faces.Count / threadCount;
                     threads = new List<Thread>();
                     if (threadCount >= 1)
                     {
@@ -601,10 +601,10 @@ namespace GameDrawEditor
                         FrustumUtil.localmatrix = localMatrix;
                         for (int i = 0; i < threadCount - 1; i++)
                         {
-                            var data = new ThreadData(vertsPerThread * i, vertsPerThread * (i + 1));
+                            var data = new ThreadData(facesPerThread * i, facesPerThread * (i + 1));
                             CheckTriangleDragSelection(data);
                         }
-                        var last = new ThreadData(vertsPerThread * (threadCount - 1), Controller.GDMesh.faces.Count);
+                        var last = new ThreadData(facesPerThread * (threadCount - 1), Controller.GDMesh.faces.Count);
                         CheckTriangleDragSelection(last);
                     }
                 }
@@ -612,7 +612,7 @@ namespace GameDrawEditor
                 {
                     var threadCount = 1;
 
-                    var vertsPerThread = Controller.GDMesh.edges.Count / threadCount;
+                    var edgesPerThread = Controller.GDMesh.edges.Count / threadCount;
                     threads = new List<Thread>();
                     if (threadCount >= 1)
                     {
@@ -620,10 +620,10 @@ namespace GameDrawEditor
                         FrustumUtil.localmatrix = localMatrix;
                         for (int i = 0; i < threadCount - 1; i++)
                         {
-                            var data = new ThreadData(vertsPerThread * i, vertsPerThread * (i + 1));
+                            var data = new ThreadData(edgesPerThread * i, edgesPerThread * (i + 1));
                             CheckEdgeDragSelection(data);
                         }
-                        var last = new ThreadData(vertsPerThread * (threadCount - 1), Controller.GDMesh.edges.Count);
+                        var last = new ThreadData(edgesPerThread * (threadCount - 1), Controller.GDMesh.edges.Count);
                         CheckEdgeDragSelection(last);
                     }
                 }

@@ -574,9 +574,9 @@ namespace GameDrawEditor
 							var save=sculpter.savePeriod;
 							// TimeSpan.Seconds is the seconds component (0 to 59), not the total
 							// elapsed time. Gaps longer than a minute wrap around.
-							var now=System.DateTime.Now-sculpter.lastSave;
+							var sinceSave=System.DateTime.Now-sculpter.lastSave;
 							
-							if(now.Seconds>sculpter.savePeriod)
+							if(sinceSave.Seconds>sculpter.savePeriod)
 							{
 								sculpter.lastSave=System.DateTime.Now;
 							}
@@ -616,9 +616,9 @@ namespace GameDrawEditor
 							
 							
 							var save=sculpter.savePeriod;
-							var now=System.DateTime.Now-sculpter.lastSave;
+							var sinceSave=System.DateTime.Now-sculpter.lastSave;
 							
-							if(now.Seconds>sculpter.savePeriod)
+							if(sinceSave.Seconds>sculpter.savePeriod)
 							{
 								sculpter.lastSave=System.DateTime.Now;
 							}
@@ -769,16 +769,16 @@ namespace GameDrawEditor
 		/// </summary>
 		public static void RefreshUV()
 		{	
-			var temp=Controller.mesh.uv;
+			var uvs=Controller.mesh.uv;
 
-			for(int i=0;i<temp.Length;i++)
+			for(int i=0;i<uvs.Length;i++)
 			{
 				
-				temp[i]+=Vector2.zero;
+				uvs[i]+=Vector2.zero;
 			}
 			
 			SceneView.RepaintAll();
-			Controller.mesh.uv=temp;	
+			Controller.mesh.uv=uvs;	
 
 		}
 
@@ -809,7 +809,7 @@ namespace GameDrawEditor
 		{
 			// One weight is returned per entry in vertexes. When no brush is given, every weight
 			// stays 0.
-			float[] faceWeights=new float[vertexes.Length];
+			float[] weights=new float[vertexes.Length];
 
 			if(brush!=null)
 			{
@@ -831,14 +831,14 @@ namespace GameDrawEditor
 
 					// Weight is the inverse of brightness, so black gives 1 and white gives 0. The
 					// weight is also written to the vertex's selectionWeight.
-					faceWeights[i]=1-brush.GetPixel((int)brushPixel.x,(int)brushPixel.y).grayscale;
+					weights[i]=1-brush.GetPixel((int)brushPixel.x,(int)brushPixel.y).grayscale;
 
-					Controller.GDMesh.vertices[vertexes[i]].Traits.selectionWeight=faceWeights[i];
+					Controller.GDMesh.vertices[vertexes[i]].Traits.selectionWeight=weights[i];
 
 				}
 			}
 
-			return faceWeights;
+			return weights;
 			
 		}
 	}

@@ -112,10 +112,10 @@ namespace GameDrawEditor {
 				GUILayout.Space(10);
 				
 				if(Controller.selection.selectionType == MeshSelection.SelectionType.Triangles) {
-					bool tempBool = GUILayout.Toggle(Controller.useQuads, "Detect Quads (Alpha)");
-					if(tempBool != Controller.useQuads) {
-						Controller.useQuads = tempBool;
-						if(tempBool) {
+					bool useQuads = GUILayout.Toggle(Controller.useQuads, "Detect Quads (Alpha)");
+					if(useQuads != Controller.useQuads) {
+						Controller.useQuads = useQuads;
+						if(useQuads) {
 							// Quads are only rebuilt when the toggle goes from off to on.
 							// Switching it off leaves the quad data as it was.
 							MeshBuildUtil.Quadrangulate(Controller.GDMesh, 60, 10, 10, true, false);
