@@ -514,7 +514,6 @@ namespace GameDrawEditor
         public static void UpdateVertices(object d)
         {
             ThreadData data = (ThreadData)d;
-            int vCount = Controller.GDMesh.vertices.Count;
             for (int i = data.start; i < data.end; i++)
             {
                 index = Controller.selection.selectedVertices[i];
@@ -588,7 +587,6 @@ namespace GameDrawEditor
         public static void UpdateEdges(object d)
         {
             ThreadData data = (ThreadData)d;
-            int eLen = Controller.GDMesh.edges.Count;
 
             int j = 0;
             for (int k = data.start; k < data.end; k++)
@@ -628,7 +626,6 @@ namespace GameDrawEditor
         public static void UpdateElements(object d)
         {
             ThreadData data = (ThreadData)d;
-            int eLen = Controller.GDMesh.elements.Count;
 
 
             int j = 0;

@@ -267,11 +267,8 @@ namespace GameDrawEditor
                             // loop forever.
                             var visited = new List<int>();
                             var current = Controller.GDMesh.Faces[triIDs[triIDs.Count - 1]];
-                            var lastWorldPoint = Controller.referencedGO.transform.InverseTransformPoint(hit.point);
                             while (current.Traits.ID != hit.triangleIndex && visited.Count != Controller.GDMesh.faces.Count)
                             {
-                                var currentWorldPoint = Controller.referencedGO.transform.InverseTransformPoint(highlightPos[highlightPos.Count - 1]);
-
                                 visited.Add(current.Traits.ID);
                                 var e = Controller.GDMesh.faces[current.Traits.ID].NearestEdge(Controller.referencedGO.transform.InverseTransformPoint(hit.point));
 
@@ -420,9 +417,8 @@ namespace GameDrawEditor
                             // length gives the lerp factor. Example: a 4-unit edge that crosses
                             // the plane 1 unit from _v1 gives 0.25.
                             var point = Vector3.Lerp(_v1, _v0, _distance / distance);
-                            var _point = point;
                             slicePoints.Add(Controller.transform.InverseTransformPoint(point));
-                            spoints.Add(_point);
+                            spoints.Add(point);
 
 
 

@@ -546,7 +546,6 @@ namespace GameDrawEditor
 				if(Controller.referencedCollider.Raycast(HandleUtility.GUIPointToWorldRay(Event.current.mousePosition),out hit,Mathf.Infinity))
 				{
 					Handles.color = new Color(1, 0, 0, 0.3f);
-				    var dir=Controller.transform.TransformDirection(hit.normal);
 				    Handles.DrawSolidDisc(hit.point, hit.normal, sculpter.radius);
 					SceneView.RepaintAll();
 				}
@@ -571,7 +570,6 @@ namespace GameDrawEditor
 						{
 							sculpter.unappliedMesh=Controller.workingMesh;
 							
-							var save=sculpter.savePeriod;
 							// TimeSpan.Seconds is the seconds component (0 to 59), not the total
 							// elapsed time. Gaps longer than a minute wrap around.
 							var sinceSave=System.DateTime.Now-sculpter.lastSave;
@@ -615,7 +613,6 @@ namespace GameDrawEditor
 							sculpter.unappliedMesh=Controller.workingMesh;
 							
 							
-							var save=sculpter.savePeriod;
 							var sinceSave=System.DateTime.Now-sculpter.lastSave;
 							
 							if(sinceSave.Seconds>sculpter.savePeriod)
