@@ -100,7 +100,7 @@ namespace GameDrawEditor
                             }
                             // This division only rescales the sum. A zero sum, for example from
                             // opposing normals, stays zero and the previous rotation is kept.
-                            normal /= (float)Controller.selection.selectedElements.Count;
+                            normal /= Controller.selection.selectedElements.Count;
                             if (normal != Vector3.zero)
                             {
                                 rotation = Quaternion.LookRotation(normal);
