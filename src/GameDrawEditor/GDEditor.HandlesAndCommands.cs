@@ -827,12 +827,12 @@ namespace GameDrawEditor
                     {
                         foreach (Vertex v in f.Vertices)
                         {
-                            foreach (Face f1 in v.Faces)
+                            foreach (Face neighbour in v.Faces)
                             {
                                 // The element test compares the indices of neighbouring elements
                                 // with the selected element IDs, so any other element touching it
                                 // causes its removal.
-                                if (!newSelection.Contains(f1.element.Index) || f.OnBoundary)
+                                if (!newSelection.Contains(neighbour.element.Index) || f.OnBoundary)
                                 {
                                     tobeRemoved.Add(elementID);
                                     break;

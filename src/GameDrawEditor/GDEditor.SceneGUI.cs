@@ -115,11 +115,11 @@ namespace GameDrawEditor{
 				
 					// The selection grid sits centred, but never left of x=400, so it does not
 					// overlap the 380-pixel-wide main tab grid.
-					int newSelection = GUI.SelectionGrid(Screen.width/2-100 > 400 ? new Rect(Screen.width/2-100,5,190,30) : new Rect(400,5,190,30), gui.selectionNum, GUIHelper.selectionContent, 4);
+					int newSelectionNum = GUI.SelectionGrid(Screen.width/2-100 > 400 ? new Rect(Screen.width/2-100,5,190,30) : new Rect(400,5,190,30), gui.selectionNum, GUIHelper.selectionContent, 4);
 					// Display flags are only changed when the selection mode actually changes, not
 					// on every repaint.
-					if(newSelection!=gui.selectionNum){
-						gui.selectionNum = newSelection;
+					if(newSelectionNum!=gui.selectionNum){
+						gui.selectionNum = newSelectionNum;
 						switch(gui.selectionNum){
 							case 0:
 						
@@ -259,11 +259,11 @@ namespace GameDrawEditor{
 			GUILayout.Space(10);
 			
 			EditorGUIUtility.LookLikeControls();
-			bool showControllers = EditorGUILayout.Toggle("Show Manager", GDManager.showGDManager);
-			if(showControllers != GDManager.showGDManager){
+			bool showManager = EditorGUILayout.Toggle("Show Manager", GDManager.showGDManager);
+			if(showManager != GDManager.showGDManager){
 				// The manager in the scene, made anew when there is none.
 				GameObject manager = GDManager.forceGetManager().gameObject;
-				GDManager.showGDManager = showControllers;
+				GDManager.showGDManager = showManager;
 				if(GDManager.showGDManager){
 		            // The object is deactivated around the hideFlags change and reactivated after,
 		            // so the hierarchy picks up the new visibility.

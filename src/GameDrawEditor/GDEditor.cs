@@ -466,9 +466,9 @@ namespace GameDrawEditor {
 					HighlightTriangle(hit.triangleIndex);
 
 					if (Controller.useQuads) {
-						var same = Controller.GDMesh.Faces[hit.triangleIndex].quadMatch;
-						if (same != -1) {
-							HighlightTriangle(same);
+						var quadPartner = Controller.GDMesh.Faces[hit.triangleIndex].quadMatch;
+						if (quadPartner != -1) {
+							HighlightTriangle(quadPartner);
 
 						}
 					}
@@ -482,9 +482,9 @@ namespace GameDrawEditor {
 						HighlightTriangle(hit.triangleIndex);
 
 						if (Controller.useQuads) {
-							var same = Controller.GDMesh.Faces[hit.triangleIndex].quadMatch;
-							if (same != -1) {
-								HighlightTriangle(same);
+							var quadPartner = Controller.GDMesh.Faces[hit.triangleIndex].quadMatch;
+							if (quadPartner != -1) {
+								HighlightTriangle(quadPartner);
 
 							}
 						}

@@ -219,14 +219,14 @@ namespace GameDrawEditor {
 				if(Controller.selection.selectionType == MeshSelection.SelectionType.Triangles || Controller.selection.selectionType == MeshSelection.SelectionType.Surface) {
 					GUILayout.Space(10);
 					
-					bool flipBool = GUILayout.Toggle(Manager.drawFlipped, "Work on Flipped faces");
-					Manager.drawFlipped = flipBool;
+					bool drawFlipped = GUILayout.Toggle(Manager.drawFlipped, "Work on Flipped faces");
+					Manager.drawFlipped = drawFlipped;
 					
 					// When flipped faces are in use, the collider is pointed at the flipped mesh
 					// so picking hits the reversed faces. Otherwise it goes back to the live mesh.
 					MeshCollider thisCollider = Manager.GetComponent<Collider>() as MeshCollider;
 					if(thisCollider) {
-						if(flipBool) {
+						if(drawFlipped) {
 							Manager.buildFlippedMesh(Controller.mesh);
 							thisCollider.sharedMesh = Manager.flippedMesh;
 						} else {
@@ -289,9 +289,9 @@ namespace GameDrawEditor {
 				}
 				
 				GUILayout.Space(5);
-				bool moveP = GUILayout.Toggle(movePivot, "Move pivot");
-				if(movePivot != moveP) {
-					movePivot = moveP;
+				bool newMovePivot = GUILayout.Toggle(movePivot, "Move pivot");
+				if(movePivot != newMovePivot) {
+					movePivot = newMovePivot;
 					// The pivot offset is reset every time pivot mode is toggled, in either
 					// direction.
 					pivotPosition = Vector3.zero;
