@@ -67,7 +67,7 @@ namespace GameDrawEditor
 
         static string path;
         static Vector3 tempAngles;
-        static Vector2 position2, scale2;
+        static Vector2 tempPosition, tempScale;
         static Bounds bounds;
         static float max;
         static Vector3[] tempVerts;
@@ -120,16 +120,16 @@ namespace GameDrawEditor
         static List<int> selectedEdges, selectedVertices, selectedTriangles, selectedElements;
         public static PointIn3D slicer; static Vector3 movePivotOffset, pivotPosition;
 
-        static Material emat = new Material(GPools.Shaders["Plugins/MeshSculptor/GLSL/SelectionEdges"]);
-        static Material emat2 = new Material(GPools.Shaders["Plugins/MeshSculptor/GLSL/SelectionElement"]);
-        static Vector3 etemp;
+        static Material edgeHighlightMat = new Material(GPools.Shaders["Plugins/MeshSculptor/GLSL/SelectionEdges"]);
+        static Material edgeSelectionMat = new Material(GPools.Shaders["Plugins/MeshSculptor/GLSL/SelectionElement"]);
+        static Vector3 edgeEnd;
 
         static Material quadMat = new Material(GPools.Shaders["Plugins/MeshSculptor/GLSL/SelectionQuad"]);
-        static Material elmat = new Material(GPools.Shaders["Plugins/MeshSculptor/GLSL/SelectionElement"]);
+        static Material elementHighlightMat = new Material(GPools.Shaders["Plugins/MeshSculptor/GLSL/SelectionElement"]);
 
         static Vector3 mirrorOffset;
 
-        static GUIStyle selecedBG;
+        static GUIStyle selectedBG;
 
         static UnwrapParam LMparam;
 
@@ -267,11 +267,8 @@ namespace GameDrawEditor
                             // loop forever.
                             var visited = new List<int>();
                             var current = Controller.GDMesh.Faces[triIDs[triIDs.Count - 1]];
-                            var lastWorldPoint = Controller.referencedGO.transform.InverseTransformPoint(hit.point);
                             while (current.Traits.ID != hit.triangleIndex && visited.Count != Controller.GDMesh.faces.Count)
                             {
-                                var currentWorldPoint = Controller.referencedGO.transform.InverseTransformPoint(highlightPos[highlightPos.Count - 1]);
-
                                 visited.Add(current.Traits.ID);
                                 var e = Controller.GDMesh.faces[current.Traits.ID].NearestEdge(Controller.referencedGO.transform.InverseTransformPoint(hit.point));
 
@@ -420,9 +417,8 @@ namespace GameDrawEditor
                             // length gives the lerp factor. Example: a 4-unit edge that crosses
                             // the plane 1 unit from _v1 gives 0.25.
                             var point = Vector3.Lerp(_v1, _v0, _distance / distance);
-                            var _point = point;
                             slicePoints.Add(Controller.transform.InverseTransformPoint(point));
-                            spoints.Add(_point);
+                            spoints.Add(point);
 
 
 
@@ -593,7 +589,7 @@ namespace GameDrawEditor
 
                     var threadCount = 1;
 
-                    var vertsPerThread = Controller.GDMesh.faces.Count / threadCount;
+                    var facesPerThread = Controller.GDMesh.faces.Count / threadCount;
                     threads = new List<Thread>();
                     if (threadCount >= 1)
                     {
@@ -601,10 +597,10 @@ namespace GameDrawEditor
                         FrustumUtil.localmatrix = localMatrix;
                         for (int i = 0; i < threadCount - 1; i++)
                         {
-                            var data = new ThreadData(vertsPerThread * i, vertsPerThread * (i + 1));
+                            var data = new ThreadData(facesPerThread * i, facesPerThread * (i + 1));
                             CheckTriangleDragSelection(data);
                         }
-                        var last = new ThreadData(vertsPerThread * (threadCount - 1), Controller.GDMesh.faces.Count);
+                        var last = new ThreadData(facesPerThread * (threadCount - 1), Controller.GDMesh.faces.Count);
                         CheckTriangleDragSelection(last);
                     }
                 }
@@ -612,7 +608,7 @@ namespace GameDrawEditor
                 {
                     var threadCount = 1;
 
-                    var vertsPerThread = Controller.GDMesh.edges.Count / threadCount;
+                    var edgesPerThread = Controller.GDMesh.edges.Count / threadCount;
                     threads = new List<Thread>();
                     if (threadCount >= 1)
                     {
@@ -620,10 +616,10 @@ namespace GameDrawEditor
                         FrustumUtil.localmatrix = localMatrix;
                         for (int i = 0; i < threadCount - 1; i++)
                         {
-                            var data = new ThreadData(vertsPerThread * i, vertsPerThread * (i + 1));
+                            var data = new ThreadData(edgesPerThread * i, edgesPerThread * (i + 1));
                             CheckEdgeDragSelection(data);
                         }
-                        var last = new ThreadData(vertsPerThread * (threadCount - 1), Controller.GDMesh.edges.Count);
+                        var last = new ThreadData(edgesPerThread * (threadCount - 1), Controller.GDMesh.edges.Count);
                         CheckEdgeDragSelection(last);
                     }
                 }

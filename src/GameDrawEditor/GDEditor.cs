@@ -33,7 +33,7 @@ namespace GameDrawEditor {
 						lock (vertexLocker) {
 							Controller.selection.selectedVertices.Add(vertex);
 						}
-						lock (vertexLocker2) {
+						lock (vertexIDLocker) {
 							Controller.selection.selectedVerticesIDs.Add(vert.Traits.ID);
 						}
 						// Soft selection weight is set only when a vertex newly enters the
@@ -47,7 +47,7 @@ namespace GameDrawEditor {
 						lock (vertexLocker) {
 							Controller.selection.selectedVertices.Add(vertex);
 						}
-						lock (vertexLocker2) {
+						lock (vertexIDLocker) {
 							Controller.selection.selectedVerticesIDs.Add(vert.Traits.ID);
 						}
 						if (gui.softSelectionOnChange) {
@@ -57,7 +57,7 @@ namespace GameDrawEditor {
 						lock (vertexLocker) {
 							Controller.selection.selectedVertices.Remove(vertex);
 						}
-						lock (vertexLocker2) {
+						lock (vertexIDLocker) {
 							Controller.selection.selectedVerticesIDs.Remove(vert.Traits.ID);
 						}
 					}
@@ -67,7 +67,7 @@ namespace GameDrawEditor {
 						lock (vertexLocker) {
 							Controller.selection.selectedVertices.Remove(vertex);
 						}
-						lock (vertexLocker2) {
+						lock (vertexIDLocker) {
 							Controller.selection.selectedVerticesIDs.Remove(vert.Traits.ID);
 						}
 					}
@@ -82,7 +82,7 @@ namespace GameDrawEditor {
 							// through the list.
 							Controller.selection.vertCheck.Clear();
 						}
-						lock (vertexLocker2) { Controller.selection.selectedVerticesIDs.Clear(); }
+						lock (vertexIDLocker) { Controller.selection.selectedVerticesIDs.Clear(); }
 					}
 					// During a drag selection the lists are not cleared, so this check stops a
 					// vertex swept over twice from being added twice.
@@ -91,7 +91,7 @@ namespace GameDrawEditor {
 							Controller.selection.selectedVertices.Add(vertex);
 							Controller.selection.vertCheck.Add(vertex, true);
 						}
-						lock (vertexLocker2) { Controller.selection.selectedVerticesIDs.Add(vert.Traits.ID);
+						lock (vertexIDLocker) { Controller.selection.selectedVerticesIDs.Add(vert.Traits.ID);
 						}
 						if (gui.softSelectionOnChange) {
 							vert.Traits.selectionWeight = gui.softSelectionAmount;
@@ -466,9 +466,9 @@ namespace GameDrawEditor {
 					HighlightTriangle(hit.triangleIndex);
 
 					if (Controller.useQuads) {
-						var same = Controller.GDMesh.Faces[hit.triangleIndex].quadMatch;
-						if (same != -1) {
-							HighlightTriangle(same);
+						var quadPartner = Controller.GDMesh.Faces[hit.triangleIndex].quadMatch;
+						if (quadPartner != -1) {
+							HighlightTriangle(quadPartner);
 
 						}
 					}
@@ -482,9 +482,9 @@ namespace GameDrawEditor {
 						HighlightTriangle(hit.triangleIndex);
 
 						if (Controller.useQuads) {
-							var same = Controller.GDMesh.Faces[hit.triangleIndex].quadMatch;
-							if (same != -1) {
-								HighlightTriangle(same);
+							var quadPartner = Controller.GDMesh.Faces[hit.triangleIndex].quadMatch;
+							if (quadPartner != -1) {
+								HighlightTriangle(quadPartner);
 
 							}
 						}
@@ -704,23 +704,23 @@ namespace GameDrawEditor {
 				edge = Controller.GDMesh.Edges[index];
 
 				GL.PushMatrix();
-				if (emat == null) {
-					emat = new Material(Shader.Find("GameDraw/Highlight"));
-					emat.color = Color.green;
-					emat.SetColor("_Color", Color.green);
-					emat.SetColor("_Emission", Color.green);
-					emat.SetColor("_Ambient", Color.green);
+				if (edgeHighlightMat == null) {
+					edgeHighlightMat = new Material(Shader.Find("GameDraw/Highlight"));
+					edgeHighlightMat.color = Color.green;
+					edgeHighlightMat.SetColor("_Color", Color.green);
+					edgeHighlightMat.SetColor("_Emission", Color.green);
+					edgeHighlightMat.SetColor("_Ambient", Color.green);
 				}
-				emat.SetPass(0);
+				edgeHighlightMat.SetPass(0);
 				GL.Begin(GL.LINES);
-				etemp = Controller.referencedGO.transform.TransformPoint(
+				edgeEnd = Controller.referencedGO.transform.TransformPoint(
 					Controller.mesh.vertices[
 						Controller.GDMesh.relatedVertices[edge.Vertex0.Traits.hashCode][0]]);
-				GL.Vertex3(etemp.x, etemp.y, etemp.z);
-				etemp = Controller.referencedGO.transform.TransformPoint(
+				GL.Vertex3(edgeEnd.x, edgeEnd.y, edgeEnd.z);
+				edgeEnd = Controller.referencedGO.transform.TransformPoint(
 					Controller.mesh.vertices[
 						Controller.GDMesh.relatedVertices[edge.Vertex1.Traits.hashCode][0]]);
-				GL.Vertex3(etemp.x, etemp.y, etemp.z);
+				GL.Vertex3(edgeEnd.x, edgeEnd.y, edgeEnd.z);
 				GL.End();
 				GL.PopMatrix();
 				GL.InvalidateState();

@@ -46,7 +46,7 @@ namespace GameDrawEditor {
 		
 		static object trianglesLocker = new object();
 		static object vertexLocker = new object();
-		static object vertexLocker2 = new object();
+		static object vertexIDLocker = new object();
 		static object edgeLocker = new object();
 		static object elementLocker = new object();
 		
@@ -112,10 +112,10 @@ namespace GameDrawEditor {
 				GUILayout.Space(10);
 				
 				if(Controller.selection.selectionType == MeshSelection.SelectionType.Triangles) {
-					bool tempBool = GUILayout.Toggle(Controller.useQuads, "Detect Quads (Alpha)");
-					if(tempBool != Controller.useQuads) {
-						Controller.useQuads = tempBool;
-						if(tempBool) {
+					bool useQuads = GUILayout.Toggle(Controller.useQuads, "Detect Quads (Alpha)");
+					if(useQuads != Controller.useQuads) {
+						Controller.useQuads = useQuads;
+						if(useQuads) {
 							// Quads are only rebuilt when the toggle goes from off to on.
 							// Switching it off leaves the quad data as it was.
 							MeshBuildUtil.Quadrangulate(Controller.GDMesh, 60, 10, 10, true, false);
@@ -219,14 +219,14 @@ namespace GameDrawEditor {
 				if(Controller.selection.selectionType == MeshSelection.SelectionType.Triangles || Controller.selection.selectionType == MeshSelection.SelectionType.Surface) {
 					GUILayout.Space(10);
 					
-					bool flipBool = GUILayout.Toggle(Manager.drawFlipped, "Work on Flipped faces");
-					Manager.drawFlipped = flipBool;
+					bool drawFlipped = GUILayout.Toggle(Manager.drawFlipped, "Work on Flipped faces");
+					Manager.drawFlipped = drawFlipped;
 					
 					// When flipped faces are in use, the collider is pointed at the flipped mesh
 					// so picking hits the reversed faces. Otherwise it goes back to the live mesh.
 					MeshCollider thisCollider = Manager.GetComponent<Collider>() as MeshCollider;
 					if(thisCollider) {
-						if(flipBool) {
+						if(drawFlipped) {
 							Manager.buildFlippedMesh(Controller.mesh);
 							thisCollider.sharedMesh = Manager.flippedMesh;
 						} else {
@@ -289,9 +289,9 @@ namespace GameDrawEditor {
 				}
 				
 				GUILayout.Space(5);
-				bool moveP = GUILayout.Toggle(movePivot, "Move pivot");
-				if(movePivot != moveP) {
-					movePivot = moveP;
+				bool newMovePivot = GUILayout.Toggle(movePivot, "Move pivot");
+				if(movePivot != newMovePivot) {
+					movePivot = newMovePivot;
 					// The pivot offset is reset every time pivot mode is toggled, in either
 					// direction.
 					pivotPosition = Vector3.zero;
@@ -516,7 +516,7 @@ namespace GameDrawEditor {
 		
 		static GDDecimator decimator = new GDDecimator();
 
-		static Vector2 copySelection = Vector2.zero;
+		static Vector2 meshSelectorScroll = Vector2.zero;
 
 		public static Rect hierarchyWindowRect = new Rect(Screen.width - 200, 50, 200, 400);
 	}

@@ -100,7 +100,7 @@ namespace GameDrawEditor
                             }
                             // This division only rescales the sum. A zero sum, for example from
                             // opposing normals, stays zero and the previous rotation is kept.
-                            normal /= (float)Controller.selection.selectedElements.Count;
+                            normal /= Controller.selection.selectedElements.Count;
                             if (normal != Vector3.zero)
                             {
                                 rotation = Quaternion.LookRotation(normal);
@@ -783,9 +783,9 @@ namespace GameDrawEditor
 						}
 					}
 				}
-				foreach(int tile in tobeRemoved)
+				foreach(int removedID in tobeRemoved)
 				{
-					newSelection.Remove(tile);
+					newSelection.Remove(removedID);
 				}
 				Controller.selection.selectedVertices = newSelection;
 				Controller.selection.selectedVerticesIDs = newSelection.ConvertAll(h => Controller.GDMesh.relatedVertices[h].vert.Traits.ID);
@@ -811,9 +811,9 @@ namespace GameDrawEditor
                         }
                     }
                 }
-                foreach (int tile in tobeRemoved)
+                foreach (int removedID in tobeRemoved)
                 {
-                    newSelection.Remove(tile);
+                    newSelection.Remove(removedID);
                 }
                 Controller.selection.selectedTriangles = newSelection;
             }
@@ -827,12 +827,12 @@ namespace GameDrawEditor
                     {
                         foreach (Vertex v in f.Vertices)
                         {
-                            foreach (Face f1 in v.Faces)
+                            foreach (Face neighbour in v.Faces)
                             {
                                 // The element test compares the indices of neighbouring elements
                                 // with the selected element IDs, so any other element touching it
                                 // causes its removal.
-                                if (!newSelection.Contains(f1.element.Index) || f.OnBoundary)
+                                if (!newSelection.Contains(neighbour.element.Index) || f.OnBoundary)
                                 {
                                     tobeRemoved.Add(elementID);
                                     break;
@@ -841,9 +841,9 @@ namespace GameDrawEditor
                         }
                     }
                 }
-                foreach (int tile in tobeRemoved)
+                foreach (int removedID in tobeRemoved)
                 {
-                    newSelection.Remove(tile);
+                    newSelection.Remove(removedID);
                 }
                 Controller.selection.selectedElements = newSelection;
             }
@@ -870,9 +870,9 @@ namespace GameDrawEditor
                         }
                     }
                 }
-                foreach (int tile in tobeRemoved)
+                foreach (int removedID in tobeRemoved)
                 {
-                    newSelection.Remove(tile);
+                    newSelection.Remove(removedID);
                 }
                 Controller.selection.selectedEdges = newSelection;
             }

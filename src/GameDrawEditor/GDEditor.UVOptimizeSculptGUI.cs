@@ -94,10 +94,10 @@ namespace GameDrawEditor
             EditorGUILayout.Space();
             EditorGUILayout.BeginHorizontal();
 
-	                position2=EditorGUILayout.Vector2Field("Translate UV",UV.position,GUILayout.MinWidth(250));
-	                if(position2.x!=UV.position.x || position2.y!=UV.position.y)
+	                tempPosition=EditorGUILayout.Vector2Field("Translate UV",UV.position,GUILayout.MinWidth(250));
+	                if(tempPosition.x!=UV.position.x || tempPosition.y!=UV.position.y)
 	                {
-						UV.position=position2;
+						UV.position=tempPosition;
 
 						if(UV.instantChange  && GUIUtility.hotControl!=0)
 						{
@@ -131,10 +131,10 @@ namespace GameDrawEditor
 			EditorGUILayout.Space();
             EditorGUILayout.BeginHorizontal();
 
-	                scale2=EditorGUILayout.Vector2Field("Scale UV",UV.scale,GUILayout.MinWidth(250));
-	                if(scale2.x!=UV.scale.x || scale2.y!=UV.scale.y)
+	                tempScale=EditorGUILayout.Vector2Field("Scale UV",UV.scale,GUILayout.MinWidth(250));
+	                if(tempScale.x!=UV.scale.x || tempScale.y!=UV.scale.y)
 	                {
-						UV.scale=scale2;
+						UV.scale=tempScale;
 
 						if(UV.instantChange  && GUIUtility.hotControl!=0)
 						{
@@ -546,7 +546,6 @@ namespace GameDrawEditor
 				if(Controller.referencedCollider.Raycast(HandleUtility.GUIPointToWorldRay(Event.current.mousePosition),out hit,Mathf.Infinity))
 				{
 					Handles.color = new Color(1, 0, 0, 0.3f);
-				    var dir=Controller.transform.TransformDirection(hit.normal);
 				    Handles.DrawSolidDisc(hit.point, hit.normal, sculpter.radius);
 					SceneView.RepaintAll();
 				}
@@ -571,12 +570,11 @@ namespace GameDrawEditor
 						{
 							sculpter.unappliedMesh=Controller.workingMesh;
 							
-							var save=sculpter.savePeriod;
 							// TimeSpan.Seconds is the seconds component (0 to 59), not the total
 							// elapsed time. Gaps longer than a minute wrap around.
-							var now=System.DateTime.Now-sculpter.lastSave;
+							var sinceSave=System.DateTime.Now-sculpter.lastSave;
 							
-							if(now.Seconds>sculpter.savePeriod)
+							if(sinceSave.Seconds>sculpter.savePeriod)
 							{
 								sculpter.lastSave=System.DateTime.Now;
 							}
@@ -615,10 +613,9 @@ namespace GameDrawEditor
 							sculpter.unappliedMesh=Controller.workingMesh;
 							
 							
-							var save=sculpter.savePeriod;
-							var now=System.DateTime.Now-sculpter.lastSave;
+							var sinceSave=System.DateTime.Now-sculpter.lastSave;
 							
-							if(now.Seconds>sculpter.savePeriod)
+							if(sinceSave.Seconds>sculpter.savePeriod)
 							{
 								sculpter.lastSave=System.DateTime.Now;
 							}
@@ -712,7 +709,7 @@ namespace GameDrawEditor
 			filter=null;
 			matsArr=null;
 			tempAngles=Vector3.zero;
-			position2=scale2=Vector2.zero;
+			tempPosition=tempScale=Vector2.zero;
 			max=0;
 		}
 
@@ -769,16 +766,16 @@ namespace GameDrawEditor
 		/// </summary>
 		public static void RefreshUV()
 		{	
-			var temp=Controller.mesh.uv;
+			var uvs=Controller.mesh.uv;
 
-			for(int i=0;i<temp.Length;i++)
+			for(int i=0;i<uvs.Length;i++)
 			{
 				
-				temp[i]+=Vector2.zero;
+				uvs[i]+=Vector2.zero;
 			}
 			
 			SceneView.RepaintAll();
-			Controller.mesh.uv=temp;	
+			Controller.mesh.uv=uvs;	
 
 		}
 
@@ -809,7 +806,7 @@ namespace GameDrawEditor
 		{
 			// One weight is returned per entry in vertexes. When no brush is given, every weight
 			// stays 0.
-			float[] faceWeights=new float[vertexes.Length];
+			float[] weights=new float[vertexes.Length];
 
 			if(brush!=null)
 			{
@@ -831,14 +828,14 @@ namespace GameDrawEditor
 
 					// Weight is the inverse of brightness, so black gives 1 and white gives 0. The
 					// weight is also written to the vertex's selectionWeight.
-					faceWeights[i]=1-brush.GetPixel((int)brushPixel.x,(int)brushPixel.y).grayscale;
+					weights[i]=1-brush.GetPixel((int)brushPixel.x,(int)brushPixel.y).grayscale;
 
-					Controller.GDMesh.vertices[vertexes[i]].Traits.selectionWeight=faceWeights[i];
+					Controller.GDMesh.vertices[vertexes[i]].Traits.selectionWeight=weights[i];
 
 				}
 			}
 
-			return faceWeights;
+			return weights;
 			
 		}
 	}
