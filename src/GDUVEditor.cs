@@ -267,7 +267,7 @@ public class GDUVEditor : EditorWindow {
 
 	void internalInit(){
 
-        activeWindow = (GDUVEditor) this;
+        activeWindow = this;
 
         // Hooks OnSceneGUI into the scene view so that the selection and checker can also be drawn
         // in 3D, once however often this runs.
@@ -3200,7 +3200,7 @@ public class GDUVEditor : EditorWindow {
 	Vector3 RotateVector2(Vector2 pivot, Vector2 point,Quaternion angle) {
 		// The point is turned about the pivot in the XY plane, which only makes sense for a
 		// rotation around z.
-		return (Vector2)(angle * (Vector3)(point - pivot)) + pivot;
+		return (Vector2)(angle * (point - pivot)) + pivot;
 	}
 
 	/// <summary>

@@ -244,7 +244,7 @@ namespace GameDrawEditor
                                 Vector2 rotationCenter = getCenter();
                                 for(int i=0; i<selection.Count; i++)
                                 {
-                                    Vector2 nv = (Vector2)(q * ((Vector2)new Vector2(windowRects[selection[i]].x, windowRects[selection[i]].y) - rotationCenter)) + rotationCenter;
+                                    Vector2 nv = (Vector2)(q * (new Vector2(windowRects[selection[i]].x, windowRects[selection[i]].y) - rotationCenter)) + rotationCenter;
                                     Vector2 delta2 = new Vector2(nv.x, 1f - nv.y) - new Vector2(windowRects[idx].x, 1f - windowRects[idx].y);
                                     int j = selection[i];
                                     nuv[j] = new Vector2(uv[j].x, uv[j].y) + (delta2 / scale);
