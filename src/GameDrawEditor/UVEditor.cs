@@ -19,7 +19,6 @@ namespace GameDrawEditor
 
         //used to determine window rect position on screen.
         public Rect[] windowRects;
-        private Vector2 tempVec;
         private Vector2 scrollPos;
         public int index = 0;
         public int tool =0;
@@ -220,7 +219,6 @@ namespace GameDrawEditor
                     Dictionary<int, bool> temp = new Dictionary<int, bool>();
                     for (idx=0; idx<uv.Length; idx++)
                     {
-                        tempVec = (Vector2)uv[idx];
                         // With scale 400, UV (0.25, 0.75) gives a 5x5 rect at (100, 100).
                         windowRects[idx] = new Rect(uv[idx].x * scale, (1f - uv[idx].y) * scale, 5f, 5f);
                         // GUILayout.Window returns the rect after any drag this event, so
@@ -316,7 +314,6 @@ namespace GameDrawEditor
                     selectionRect.SetPixel(0,0,new Color(.3f, .3f, .5f, .5f));
                     selectionRect.Apply();
                     GUI.DrawTexture(getSelectionBox(), selectionRect);
-                    int t = selection.Count;
                     
                     //draw edges
 
@@ -394,7 +391,6 @@ namespace GameDrawEditor
         public static Vector2[] UnwrapUVs(ref Mesh mesh)
         {
             //unwraps mesh and returns uvs.
-            var unused = Unwrapping.GeneratePerTriangleUV(mesh);
             // Returns three UVs per triangle, so its length equals the triangle index count. They
             // are stored as uv2 and read back. Unwrap then copies them into uv, so both channels
             // end up with the generated layout.
