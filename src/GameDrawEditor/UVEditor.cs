@@ -216,7 +216,7 @@ namespace GameDrawEditor
                     BeginWindows();
                     bool dirty = false;
                     int idx = 0;
-                    Dictionary<int, bool> temp = new Dictionary<int, bool>();
+                    Dictionary<int, bool> written = new Dictionary<int, bool>();
                     for (idx=0; idx<uv.Length; idx++)
                     {
                         // With scale 400, UV (0.25, 0.75) gives a 5x5 rect at (100, 100).
@@ -246,7 +246,7 @@ namespace GameDrawEditor
                                     Vector2 delta2 = new Vector2(nv.x, 1f - nv.y) - new Vector2(windowRects[idx].x, 1f - windowRects[idx].y);
                                     int j = selection[i];
                                     nuv[j] = new Vector2(uv[j].x, uv[j].y) + (delta2 / scale);
-                                    temp.Add(j, true);
+                                    written.Add(j, true);
                                     windowRects[j] = new Rect(uv[j].x * scale, (1f - uv[j].y) * scale, 5f, 5f); //update within cycle, or wrong calculations
                                 }
                             }
@@ -262,9 +262,9 @@ namespace GameDrawEditor
                                 {
                                     int i = selection[j];
                                     nuv[i] = new Vector2(uv[i].x, uv[i].y) + (delta / scale);
-                                    // temp marks indices already written so the copy branch below
+                                    // written marks indices already set so the copy branch below
                                     // does not overwrite them on later iterations.
-                                    temp.Add(i, true);
+                                    written.Add(i, true);
                                     windowRects[i] = new Rect(uv[i].x * scale, (1f - uv[i].y) * scale, 5f, 5f);
                                 }
                             }
@@ -274,7 +274,7 @@ namespace GameDrawEditor
                         {
                             // Every point not moved this event is copied so nuv is complete before
                             // it replaces the whole channel.
-                            if (!temp.ContainsKey(idx))
+                            if (!written.ContainsKey(idx))
                             {
                                 nuv[idx] = uv[idx];
                             }
