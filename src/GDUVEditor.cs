@@ -2472,7 +2472,7 @@ public class GDUVEditor : EditorWindow {
 		MP.y = 1 - ((MP.y - (gridCanvas.y + gridCanvas.height/2))/(gridCanvas.height/2));
 
 		if(selectedType == 0){
-			int hasTriangle = -1;
+			int hoveredVertex = -1;
 			activeVertex = -1;
 
 			List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
@@ -2486,14 +2486,13 @@ public class GDUVEditor : EditorWindow {
 					for(int i = 0; i < tris.Length; i+=3){
 						if(IsPointIn(MP, uVs[tris[i]],uVs[tris[i+1]],uVs[tris[i+2]])){
 							int res = NearestPoint(MP, uVs[tris[i]], uVs[tris[i+1]], uVs[tris[i+2]])[0];
-							// hasTriangle holds a vertex index here, not a triangle index.
-							hasTriangle = tris[i+res];
-							activeVertex = hasTriangle;
+							hoveredVertex = tris[i+res];
+							activeVertex = hoveredVertex;
 							break;
 						}
 					}
-					if(hasTriangle != -1){
-						GUI.DrawTexture(new Rect(uVs[hasTriangle].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2 - 4,(1-uVs[hasTriangle].y)*gridCanvas.height/2+gridCanvas.y - 4, 8,8), highlightTex2, ScaleMode.StretchToFill, false);
+					if(hoveredVertex != -1){
+						GUI.DrawTexture(new Rect(uVs[hoveredVertex].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2 - 4,(1-uVs[hoveredVertex].y)*gridCanvas.height/2+gridCanvas.y - 4, 8,8), highlightTex2, ScaleMode.StretchToFill, false);
 					}
 				}
 			}
@@ -2815,7 +2814,7 @@ public class GDUVEditor : EditorWindow {
 		MP.y = 1 - ((MP.y - (gridCanvas.y + gridCanvas.height/2))/(gridCanvas.height/2));
 
 		if(selectedType == 0){
-			int hasTriangle = -1;
+			int clickedVertex = -1;
 
 			List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
 			for(int i = 0; i < referencedMesh.subMeshCount; i++){
@@ -2828,7 +2827,7 @@ public class GDUVEditor : EditorWindow {
 					for(int i = 0; i < tris.Length; i+=3){
 						if(IsPointIn(MP, uVs[tris[i]],uVs[tris[i+1]],uVs[tris[i+2]])){
 							int res = NearestPoint(MP, uVs[tris[i]], uVs[tris[i+1]], uVs[tris[i+2]])[0];
-							hasTriangle = tris[i+res];
+							clickedVertex = tris[i+res];
 							
 							if(vertices == null)
 								vertices = new List<int>(referencedMesh.vertexCount);
@@ -2846,22 +2845,22 @@ public class GDUVEditor : EditorWindow {
 								vertCheck = new Dictionary<int, bool>(referencedMesh.vertexCount);
 
 							if(currentEvent.shift && currentEvent.control || !currentEvent.control && !currentEvent.shift){
-								if(!vertCheck.ContainsKey(hasTriangle)){
-									vertices.Add(hasTriangle);
-									vertCheck.Add(hasTriangle, true);
+								if(!vertCheck.ContainsKey(clickedVertex)){
+									vertices.Add(clickedVertex);
+									vertCheck.Add(clickedVertex, true);
 								}
 							}else if(currentEvent.shift){
-								if(vertCheck.ContainsKey(hasTriangle)){
-									vertices.Remove(hasTriangle);
-									vertCheck.Remove(hasTriangle);
+								if(vertCheck.ContainsKey(clickedVertex)){
+									vertices.Remove(clickedVertex);
+									vertCheck.Remove(clickedVertex);
 								}else{
-									vertices.Add(hasTriangle);
-									vertCheck.Add(hasTriangle, true);
+									vertices.Add(clickedVertex);
+									vertCheck.Add(clickedVertex, true);
 								}
 							}else if(currentEvent.control){
-								if(vertCheck.ContainsKey(hasTriangle)){
-									vertices.Remove(hasTriangle);
-									vertCheck.Remove(hasTriangle);
+								if(vertCheck.ContainsKey(clickedVertex)){
+									vertices.Remove(clickedVertex);
+									vertCheck.Remove(clickedVertex);
 								}
 							}
 							// centerBounds has to follow the new selection so the move handle
