@@ -2682,40 +2682,39 @@ public class GDUVEditor : EditorWindow {
 
 		if(selectedType == 0){
 			float p1x, p1y;
-			float oX = 0;
-			float oY = 0;
-			float eX = 0;
-			float eY = 0;
+			float minX = 0;
+			float maxY = 0;
+			float maxX = 0;
+			float minY = 0;
 
 			for(int i = 0; i < vertices.Count; i++){
 				p1x = uVs[vertices[i]].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2;
 				p1y = (1-uVs[vertices[i]].y)*gridCanvas.height/2+gridCanvas.y;
 				if(!hasFirst){
-					eX = p1x;
-					oX = p1x;
-					eY = p1y;
-					oY = p1y;
+					maxX = p1x;
+					minX = p1x;
+					minY = p1y;
+					maxY = p1y;
 					hasFirst = true;
 				}
-				if(oX > p1x)
-					oX = p1x;
-				if(eX < p1x)
-					eX = p1x;
-				if(eY > p1y)
-					eY = p1y;
-				if(oY < p1y)
-					oY = p1y;
+				if(minX > p1x)
+					minX = p1x;
+				if(maxX < p1x)
+					maxX = p1x;
+				if(minY > p1y)
+					minY = p1y;
+				if(maxY < p1y)
+					maxY = p1y;
 			}
-			// Builds the pixel bounding box of the current selection. oX and eX are the smallest
-			// and largest x, eY the top and oY the bottom. An empty selection gives a zero rect at
-			// the origin.
-			centerBounds = new Rect(oX,eY,eX-oX, oY-eY);
+			// Builds the pixel bounding box of the current selection, minY being the top and maxY the
+			// bottom. An empty selection gives a zero rect at the origin.
+			centerBounds = new Rect(minX,minY,maxX-minX, maxY-minY);
 		}else if(selectedType == 1){
 			float p1x, p1y, p2x, p2y;
-			float oX = 0;
-			float oY = 0;
-			float eX = 0;
-			float eY = 0;
+			float minX = 0;
+			float maxY = 0;
+			float maxX = 0;
+			float minY = 0;
 
 			for(int i = 0; i < edges.Count; i++){
 				p1x = uVs[tris[edges[i]]].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2;
@@ -2725,36 +2724,36 @@ public class GDUVEditor : EditorWindow {
 				p2x = uVs[tris[end]].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2;
 				p2y = (1-uVs[tris[end]].y)*gridCanvas.height/2+gridCanvas.y;
 				if(!hasFirst){
-					oX = p1x;
-					eX = p1x;
-					eY = p1y;
-					oY = p1y;
+					minX = p1x;
+					maxX = p1x;
+					minY = p1y;
+					maxY = p1y;
 					hasFirst = true;
 				}
-				if(oX > p1x)
-					oX = p1x;
-				if(eX < p1x)
-					eX = p1x;
-				if(eY > p1y)
-					eY = p1y;
-				if(oY < p1y)
-					oY = p1y;
-				if(oX > p2x)
-					oX = p2x;
-				if(eX < p2x)
-					eX = p2x;
-				if(eY > p2y)
-					eY = p2y;
-				if(oY < p2y)
-					oY = p2y;
+				if(minX > p1x)
+					minX = p1x;
+				if(maxX < p1x)
+					maxX = p1x;
+				if(minY > p1y)
+					minY = p1y;
+				if(maxY < p1y)
+					maxY = p1y;
+				if(minX > p2x)
+					minX = p2x;
+				if(maxX < p2x)
+					maxX = p2x;
+				if(minY > p2y)
+					minY = p2y;
+				if(maxY < p2y)
+					maxY = p2y;
 			}
-			centerBounds = new Rect(oX,eY,eX-oX, oY-eY);
+			centerBounds = new Rect(minX,minY,maxX-minX, maxY-minY);
 		}else if(selectedType == 2){
 			float p1x, p1y, p2x, p2y, p3x, p3y;
-			float oX = 0;
-			float oY = 0;
-			float eX = 0;
-			float eY = 0;
+			float minX = 0;
+			float maxY = 0;
+			float maxX = 0;
+			float minY = 0;
 
 			for(int i = 0; i < triangles.Count; i++){
 				p1x = uVs[tris[triangles[i]]].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2;
@@ -2764,38 +2763,38 @@ public class GDUVEditor : EditorWindow {
 				p3x = uVs[tris[triangles[i]+2]].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2;
 				p3y = (1-uVs[tris[triangles[i]+2]].y)*gridCanvas.height/2+gridCanvas.y;
 				if(!hasFirst){
-					eX = p1x;
-					oX = p1x;
-					eY = p1y;
-					oY = p1y;
+					maxX = p1x;
+					minX = p1x;
+					minY = p1y;
+					maxY = p1y;
 					hasFirst = true;
 				}
-				if(oX > p1x)
-					oX = p1x;
-				if(eX < p1x)
-					eX = p1x;
-				if(eY > p1y)
-					eY = p1y;
-				if(oY < p1y)
-					oY = p1y;
-				if(oX > p2x)
-					oX = p2x;
-				if(eX < p2x)
-					eX = p2x;
-				if(eY > p2y)
-					eY = p2y;
-				if(oY < p2y)
-					oY = p2y;
-				if(oX > p3x)
-					oX = p3x;
-				if(eX < p3x)
-					eX = p3x;
-				if(eY > p3y)
-					eY = p3y;
-				if(oY < p3y)
-					oY = p3y;
+				if(minX > p1x)
+					minX = p1x;
+				if(maxX < p1x)
+					maxX = p1x;
+				if(minY > p1y)
+					minY = p1y;
+				if(maxY < p1y)
+					maxY = p1y;
+				if(minX > p2x)
+					minX = p2x;
+				if(maxX < p2x)
+					maxX = p2x;
+				if(minY > p2y)
+					minY = p2y;
+				if(maxY < p2y)
+					maxY = p2y;
+				if(minX > p3x)
+					minX = p3x;
+				if(maxX < p3x)
+					maxX = p3x;
+				if(minY > p3y)
+					minY = p3y;
+				if(maxY < p3y)
+					maxY = p3y;
 			}
-			centerBounds = new Rect(oX,eY,eX-oX, oY-eY);
+			centerBounds = new Rect(minX,minY,maxX-minX, maxY-minY);
 		}
 	}
 
