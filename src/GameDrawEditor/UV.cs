@@ -87,9 +87,9 @@ namespace GameDrawEditor
 				foreach(int id in GDManager.activeController.selection.selectedTriangles)
 				{
 					
-					GDMesh.Face f0 = GDManager.activeController.GDMesh.faces[id];
+					GDMesh.Face face = GDManager.activeController.GDMesh.faces[id];
 					
-					foreach(GDMesh.Vertex v in f0.Vertices)
+					foreach(GDMesh.Vertex v in face.Vertices)
 					{
 						foreach(int v2  in GDManager.activeController.GDMesh.relatedVertices[v.Traits.hashCode].buffer)
 						{
@@ -105,10 +105,10 @@ namespace GameDrawEditor
 				foreach(int id in GDManager.activeController.selection.selectedElements)
 				{
 					
-					GDMesh.Element ElementT = GDManager.activeController.GDMesh.elements[id];
-					foreach(GDMesh.Face f0 in ElementT.Faces)
+					GDMesh.Element element = GDManager.activeController.GDMesh.elements[id];
+					foreach(GDMesh.Face face in element.Faces)
 					{
-						foreach(GDMesh.Vertex v in f0.Vertices)
+						foreach(GDMesh.Vertex v in face.Vertices)
 						{
 							
 							foreach(int v2  in GDManager.activeController.GDMesh.relatedVertices[v.Traits.hashCode].buffer)
