@@ -1269,9 +1269,9 @@ public class GDUVEditor : EditorWindow {
 
 
 		List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
-		int i4;
-		for(i4 = 0; i4 < referencedMesh.subMeshCount; i4++){
-			matTris.Add(referencedMesh.GetTriangles(i4));
+		int subMesh;
+		for(subMesh = 0; subMesh < referencedMesh.subMeshCount; subMesh++){
+			matTris.Add(referencedMesh.GetTriangles(subMesh));
 		}
 		var uVs = referencedMesh.uv;
 		if(uv2){
@@ -2895,9 +2895,9 @@ public class GDUVEditor : EditorWindow {
 
 			int offset = 0;
 			List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
-			int i2;
-			for(i2 = 0; i2 < referencedMesh.subMeshCount; i2++){
-				matTris.Add(referencedMesh.GetTriangles(i2));
+			int subMesh;
+			for(subMesh = 0; subMesh < referencedMesh.subMeshCount; subMesh++){
+				matTris.Add(referencedMesh.GetTriangles(subMesh));
 			}
 
 			for(int x = 0; x < matTris.Count; x++){
