@@ -267,7 +267,7 @@ public class GDUVEditor : EditorWindow {
 
 	void internalInit(){
 
-        activeWindow = (GDUVEditor) this;
+        activeWindow = this;
 
         // Hooks OnSceneGUI into the scene view so that the selection and checker can also be drawn
         // in 3D, once however often this runs.
@@ -1269,9 +1269,9 @@ public class GDUVEditor : EditorWindow {
 
 
 		List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
-		int i4;
-		for(i4 = 0; i4 < referencedMesh.subMeshCount; i4++){
-			matTris.Add(referencedMesh.GetTriangles(i4));
+		int subMesh;
+		for(subMesh = 0; subMesh < referencedMesh.subMeshCount; subMesh++){
+			matTris.Add(referencedMesh.GetTriangles(subMesh));
 		}
 		var uVs = referencedMesh.uv;
 		if(uv2){
@@ -2472,7 +2472,7 @@ public class GDUVEditor : EditorWindow {
 		MP.y = 1 - ((MP.y - (gridCanvas.y + gridCanvas.height/2))/(gridCanvas.height/2));
 
 		if(selectedType == 0){
-			int hasTriangle = -1;
+			int hoveredVertex = -1;
 			activeVertex = -1;
 
 			List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
@@ -2486,14 +2486,13 @@ public class GDUVEditor : EditorWindow {
 					for(int i = 0; i < tris.Length; i+=3){
 						if(IsPointIn(MP, uVs[tris[i]],uVs[tris[i+1]],uVs[tris[i+2]])){
 							int res = NearestPoint(MP, uVs[tris[i]], uVs[tris[i+1]], uVs[tris[i+2]])[0];
-							// hasTriangle holds a vertex index here, not a triangle index.
-							hasTriangle = tris[i+res];
-							activeVertex = hasTriangle;
+							hoveredVertex = tris[i+res];
+							activeVertex = hoveredVertex;
 							break;
 						}
 					}
-					if(hasTriangle != -1){
-						GUI.DrawTexture(new Rect(uVs[hasTriangle].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2 - 4,(1-uVs[hasTriangle].y)*gridCanvas.height/2+gridCanvas.y - 4, 8,8), highlightTex2, ScaleMode.StretchToFill, false);
+					if(hoveredVertex != -1){
+						GUI.DrawTexture(new Rect(uVs[hoveredVertex].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2 - 4,(1-uVs[hoveredVertex].y)*gridCanvas.height/2+gridCanvas.y - 4, 8,8), highlightTex2, ScaleMode.StretchToFill, false);
 					}
 				}
 			}
@@ -2683,40 +2682,39 @@ public class GDUVEditor : EditorWindow {
 
 		if(selectedType == 0){
 			float p1x, p1y;
-			float oX = 0;
-			float oY = 0;
-			float eX = 0;
-			float eY = 0;
+			float minX = 0;
+			float maxY = 0;
+			float maxX = 0;
+			float minY = 0;
 
 			for(int i = 0; i < vertices.Count; i++){
 				p1x = uVs[vertices[i]].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2;
 				p1y = (1-uVs[vertices[i]].y)*gridCanvas.height/2+gridCanvas.y;
 				if(!hasFirst){
-					eX = p1x;
-					oX = p1x;
-					eY = p1y;
-					oY = p1y;
+					maxX = p1x;
+					minX = p1x;
+					minY = p1y;
+					maxY = p1y;
 					hasFirst = true;
 				}
-				if(oX > p1x)
-					oX = p1x;
-				if(eX < p1x)
-					eX = p1x;
-				if(eY > p1y)
-					eY = p1y;
-				if(oY < p1y)
-					oY = p1y;
+				if(minX > p1x)
+					minX = p1x;
+				if(maxX < p1x)
+					maxX = p1x;
+				if(minY > p1y)
+					minY = p1y;
+				if(maxY < p1y)
+					maxY = p1y;
 			}
-			// Builds the pixel bounding box of the current selection. oX and eX are the smallest
-			// and largest x, eY the top and oY the bottom. An empty selection gives a zero rect at
-			// the origin.
-			centerBounds = new Rect(oX,eY,eX-oX, oY-eY);
+			// Builds the pixel bounding box of the current selection, minY being the top and maxY the
+			// bottom. An empty selection gives a zero rect at the origin.
+			centerBounds = new Rect(minX,minY,maxX-minX, maxY-minY);
 		}else if(selectedType == 1){
 			float p1x, p1y, p2x, p2y;
-			float oX = 0;
-			float oY = 0;
-			float eX = 0;
-			float eY = 0;
+			float minX = 0;
+			float maxY = 0;
+			float maxX = 0;
+			float minY = 0;
 
 			for(int i = 0; i < edges.Count; i++){
 				p1x = uVs[tris[edges[i]]].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2;
@@ -2726,36 +2724,36 @@ public class GDUVEditor : EditorWindow {
 				p2x = uVs[tris[end]].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2;
 				p2y = (1-uVs[tris[end]].y)*gridCanvas.height/2+gridCanvas.y;
 				if(!hasFirst){
-					oX = p1x;
-					eX = p1x;
-					eY = p1y;
-					oY = p1y;
+					minX = p1x;
+					maxX = p1x;
+					minY = p1y;
+					maxY = p1y;
 					hasFirst = true;
 				}
-				if(oX > p1x)
-					oX = p1x;
-				if(eX < p1x)
-					eX = p1x;
-				if(eY > p1y)
-					eY = p1y;
-				if(oY < p1y)
-					oY = p1y;
-				if(oX > p2x)
-					oX = p2x;
-				if(eX < p2x)
-					eX = p2x;
-				if(eY > p2y)
-					eY = p2y;
-				if(oY < p2y)
-					oY = p2y;
+				if(minX > p1x)
+					minX = p1x;
+				if(maxX < p1x)
+					maxX = p1x;
+				if(minY > p1y)
+					minY = p1y;
+				if(maxY < p1y)
+					maxY = p1y;
+				if(minX > p2x)
+					minX = p2x;
+				if(maxX < p2x)
+					maxX = p2x;
+				if(minY > p2y)
+					minY = p2y;
+				if(maxY < p2y)
+					maxY = p2y;
 			}
-			centerBounds = new Rect(oX,eY,eX-oX, oY-eY);
+			centerBounds = new Rect(minX,minY,maxX-minX, maxY-minY);
 		}else if(selectedType == 2){
 			float p1x, p1y, p2x, p2y, p3x, p3y;
-			float oX = 0;
-			float oY = 0;
-			float eX = 0;
-			float eY = 0;
+			float minX = 0;
+			float maxY = 0;
+			float maxX = 0;
+			float minY = 0;
 
 			for(int i = 0; i < triangles.Count; i++){
 				p1x = uVs[tris[triangles[i]]].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2;
@@ -2765,38 +2763,38 @@ public class GDUVEditor : EditorWindow {
 				p3x = uVs[tris[triangles[i]+2]].x*gridCanvas.width/2+gridCanvas.x + gridCanvas.width/2;
 				p3y = (1-uVs[tris[triangles[i]+2]].y)*gridCanvas.height/2+gridCanvas.y;
 				if(!hasFirst){
-					eX = p1x;
-					oX = p1x;
-					eY = p1y;
-					oY = p1y;
+					maxX = p1x;
+					minX = p1x;
+					minY = p1y;
+					maxY = p1y;
 					hasFirst = true;
 				}
-				if(oX > p1x)
-					oX = p1x;
-				if(eX < p1x)
-					eX = p1x;
-				if(eY > p1y)
-					eY = p1y;
-				if(oY < p1y)
-					oY = p1y;
-				if(oX > p2x)
-					oX = p2x;
-				if(eX < p2x)
-					eX = p2x;
-				if(eY > p2y)
-					eY = p2y;
-				if(oY < p2y)
-					oY = p2y;
-				if(oX > p3x)
-					oX = p3x;
-				if(eX < p3x)
-					eX = p3x;
-				if(eY > p3y)
-					eY = p3y;
-				if(oY < p3y)
-					oY = p3y;
+				if(minX > p1x)
+					minX = p1x;
+				if(maxX < p1x)
+					maxX = p1x;
+				if(minY > p1y)
+					minY = p1y;
+				if(maxY < p1y)
+					maxY = p1y;
+				if(minX > p2x)
+					minX = p2x;
+				if(maxX < p2x)
+					maxX = p2x;
+				if(minY > p2y)
+					minY = p2y;
+				if(maxY < p2y)
+					maxY = p2y;
+				if(minX > p3x)
+					minX = p3x;
+				if(maxX < p3x)
+					maxX = p3x;
+				if(minY > p3y)
+					minY = p3y;
+				if(maxY < p3y)
+					maxY = p3y;
 			}
-			centerBounds = new Rect(oX,eY,eX-oX, oY-eY);
+			centerBounds = new Rect(minX,minY,maxX-minX, maxY-minY);
 		}
 	}
 
@@ -2815,7 +2813,7 @@ public class GDUVEditor : EditorWindow {
 		MP.y = 1 - ((MP.y - (gridCanvas.y + gridCanvas.height/2))/(gridCanvas.height/2));
 
 		if(selectedType == 0){
-			int hasTriangle = -1;
+			int clickedVertex = -1;
 
 			List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
 			for(int i = 0; i < referencedMesh.subMeshCount; i++){
@@ -2828,7 +2826,7 @@ public class GDUVEditor : EditorWindow {
 					for(int i = 0; i < tris.Length; i+=3){
 						if(IsPointIn(MP, uVs[tris[i]],uVs[tris[i+1]],uVs[tris[i+2]])){
 							int res = NearestPoint(MP, uVs[tris[i]], uVs[tris[i+1]], uVs[tris[i+2]])[0];
-							hasTriangle = tris[i+res];
+							clickedVertex = tris[i+res];
 							
 							if(vertices == null)
 								vertices = new List<int>(referencedMesh.vertexCount);
@@ -2846,22 +2844,22 @@ public class GDUVEditor : EditorWindow {
 								vertCheck = new Dictionary<int, bool>(referencedMesh.vertexCount);
 
 							if(currentEvent.shift && currentEvent.control || !currentEvent.control && !currentEvent.shift){
-								if(!vertCheck.ContainsKey(hasTriangle)){
-									vertices.Add(hasTriangle);
-									vertCheck.Add(hasTriangle, true);
+								if(!vertCheck.ContainsKey(clickedVertex)){
+									vertices.Add(clickedVertex);
+									vertCheck.Add(clickedVertex, true);
 								}
 							}else if(currentEvent.shift){
-								if(vertCheck.ContainsKey(hasTriangle)){
-									vertices.Remove(hasTriangle);
-									vertCheck.Remove(hasTriangle);
+								if(vertCheck.ContainsKey(clickedVertex)){
+									vertices.Remove(clickedVertex);
+									vertCheck.Remove(clickedVertex);
 								}else{
-									vertices.Add(hasTriangle);
-									vertCheck.Add(hasTriangle, true);
+									vertices.Add(clickedVertex);
+									vertCheck.Add(clickedVertex, true);
 								}
 							}else if(currentEvent.control){
-								if(vertCheck.ContainsKey(hasTriangle)){
-									vertices.Remove(hasTriangle);
-									vertCheck.Remove(hasTriangle);
+								if(vertCheck.ContainsKey(clickedVertex)){
+									vertices.Remove(clickedVertex);
+									vertCheck.Remove(clickedVertex);
 								}
 							}
 							// centerBounds has to follow the new selection so the move handle
@@ -2897,9 +2895,9 @@ public class GDUVEditor : EditorWindow {
 
 			int offset = 0;
 			List<int[]> matTris = new List<int[]>(referencedMesh.subMeshCount);
-			int i2;
-			for(i2 = 0; i2 < referencedMesh.subMeshCount; i2++){
-				matTris.Add(referencedMesh.GetTriangles(i2));
+			int subMesh;
+			for(subMesh = 0; subMesh < referencedMesh.subMeshCount; subMesh++){
+				matTris.Add(referencedMesh.GetTriangles(subMesh));
 			}
 
 			for(int x = 0; x < matTris.Count; x++){
@@ -3200,7 +3198,7 @@ public class GDUVEditor : EditorWindow {
 	Vector3 RotateVector2(Vector2 pivot, Vector2 point,Quaternion angle) {
 		// The point is turned about the pivot in the XY plane, which only makes sense for a
 		// rotation around z.
-		return (Vector2)(angle * (Vector3)(point - pivot)) + pivot;
+		return (Vector2)(angle * (point - pivot)) + pivot;
 	}
 
 	/// <summary>

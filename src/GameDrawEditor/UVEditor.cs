@@ -19,7 +19,6 @@ namespace GameDrawEditor
 
         //used to determine window rect position on screen.
         public Rect[] windowRects;
-        private Vector2 tempVec;
         private Vector2 scrollPos;
         public int index = 0;
         public int tool =0;
@@ -217,10 +216,9 @@ namespace GameDrawEditor
                     BeginWindows();
                     bool dirty = false;
                     int idx = 0;
-                    Dictionary<int, bool> temp = new Dictionary<int, bool>();
+                    Dictionary<int, bool> written = new Dictionary<int, bool>();
                     for (idx=0; idx<uv.Length; idx++)
                     {
-                        tempVec = (Vector2)uv[idx];
                         // With scale 400, UV (0.25, 0.75) gives a 5x5 rect at (100, 100).
                         windowRects[idx] = new Rect(uv[idx].x * scale, (1f - uv[idx].y) * scale, 5f, 5f);
                         // GUILayout.Window returns the rect after any drag this event, so
@@ -244,11 +242,11 @@ namespace GameDrawEditor
                                 Vector2 rotationCenter = getCenter();
                                 for(int i=0; i<selection.Count; i++)
                                 {
-                                    Vector2 nv = (Vector2)(q * ((Vector2)new Vector2(windowRects[selection[i]].x, windowRects[selection[i]].y) - rotationCenter)) + rotationCenter;
+                                    Vector2 nv = (Vector2)(q * (new Vector2(windowRects[selection[i]].x, windowRects[selection[i]].y) - rotationCenter)) + rotationCenter;
                                     Vector2 delta2 = new Vector2(nv.x, 1f - nv.y) - new Vector2(windowRects[idx].x, 1f - windowRects[idx].y);
                                     int j = selection[i];
                                     nuv[j] = new Vector2(uv[j].x, uv[j].y) + (delta2 / scale);
-                                    temp.Add(j, true);
+                                    written.Add(j, true);
                                     windowRects[j] = new Rect(uv[j].x * scale, (1f - uv[j].y) * scale, 5f, 5f); //update within cycle, or wrong calculations
                                 }
                             }
@@ -264,9 +262,9 @@ namespace GameDrawEditor
                                 {
                                     int i = selection[j];
                                     nuv[i] = new Vector2(uv[i].x, uv[i].y) + (delta / scale);
-                                    // temp marks indices already written so the copy branch below
+                                    // written marks indices already set so the copy branch below
                                     // does not overwrite them on later iterations.
-                                    temp.Add(i, true);
+                                    written.Add(i, true);
                                     windowRects[i] = new Rect(uv[i].x * scale, (1f - uv[i].y) * scale, 5f, 5f);
                                 }
                             }
@@ -276,7 +274,7 @@ namespace GameDrawEditor
                         {
                             // Every point not moved this event is copied so nuv is complete before
                             // it replaces the whole channel.
-                            if (!temp.ContainsKey(idx))
+                            if (!written.ContainsKey(idx))
                             {
                                 nuv[idx] = uv[idx];
                             }
@@ -316,7 +314,6 @@ namespace GameDrawEditor
                     selectionRect.SetPixel(0,0,new Color(.3f, .3f, .5f, .5f));
                     selectionRect.Apply();
                     GUI.DrawTexture(getSelectionBox(), selectionRect);
-                    int t = selection.Count;
                     
                     //draw edges
 
@@ -394,7 +391,6 @@ namespace GameDrawEditor
         public static Vector2[] UnwrapUVs(ref Mesh mesh)
         {
             //unwraps mesh and returns uvs.
-            var unused = Unwrapping.GeneratePerTriangleUV(mesh);
             // Returns three UVs per triangle, so its length equals the triangle index count. They
             // are stored as uv2 and read back. Unwrap then copies them into uv, so both channels
             // end up with the generated layout.
