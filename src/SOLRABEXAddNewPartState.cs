@@ -18,7 +18,7 @@ public class SOLRABEXAddNewPartState : EditorWindow
 	/// </summary>
 	public static SOLRABEXAddNewPartState init(GDController controller) 
 	{
-		SOLRABEXAddNewPartState window = (SOLRABEXAddNewPartState) EditorWindow.GetWindow <SOLRABEXAddNewPartState>();
+		SOLRABEXAddNewPartState window = EditorWindow.GetWindow <SOLRABEXAddNewPartState>();
 		Rect rect = new Rect(Screen.width / 4, Screen.height / 4, 300, 250);
 		window.controller = controller;
 		window.position = rect;

@@ -78,7 +78,7 @@ namespace GameDrawEditor
 
 			if (GUI.Button (new Rect (width / 60*5, height / 17, width /6, 30), "+ Add New Part")) {
 
-				SOLRABEXAddNewPart wnd = (SOLRABEXAddNewPart)SOLRABEXAddNewPart.init(controller);
+				SOLRABEXAddNewPart wnd = SOLRABEXAddNewPart.init(controller);
 				wnd.Show();
 			}
 
@@ -124,7 +124,7 @@ namespace GameDrawEditor
 
 				if( controller.selection.selectedVertices.Count>0)
 				{
-				SOLRABEXAddNewPartState wnd = (SOLRABEXAddNewPartState)SOLRABEXAddNewPartState.init( controller);
+				SOLRABEXAddNewPartState wnd = SOLRABEXAddNewPartState.init( controller);
 				wnd.Show();
 				}
 				else

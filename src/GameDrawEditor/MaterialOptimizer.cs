@@ -243,7 +243,7 @@ namespace GameDrawEditor
                     // A cancelled format dialog aborts all remaining work; submeshes and renderer
                     // materials are then left unchanged.
                     if(atlas == null) return null;
-                    mat2.SetTexture(o.Key, (Texture)atlas);
+                    mat2.SetTexture(o.Key, atlas);
                     // The material asset path is derived from the atlas path by text replacement;
                     // an unsaved atlas has no path, and its material stays in memory.
                     string assetPath = AssetDatabase.GetAssetPath(atlas).Replace("png", "asset");

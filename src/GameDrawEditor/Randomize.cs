@@ -131,7 +131,7 @@ private static void RandomizeState(Part P, GDController controller)
 					{
 						// Blends from the current mesh position toward the state target: a value
 						// of 50 means halfway.
-						vertices[i] = Vector3.Lerp(controller.mesh.vertices[i], s.VERTEX_VALUES[x], (float)s.PartStateValue/100);
+						vertices[i] = Vector3.Lerp(controller.mesh.vertices[i], s.VERTEX_VALUES[x], s.PartStateValue/100);
 						vert.Traits.position = vertices[i];
 					}
 					
@@ -170,7 +170,7 @@ private static void RandomizeState(Part P, GDController controller)
 							
 							foreach(int i in controller.GDMesh.relatedVertices[vert.Traits.hashCode].buffer)
 							{
-								vertices[i] = Vector3.Lerp(controller.mesh.vertices[i], s.VERTEX_VALUES[x], (float)s.PartStateValue/100);
+								vertices[i] = Vector3.Lerp(controller.mesh.vertices[i], s.VERTEX_VALUES[x], s.PartStateValue/100);
 								vert.Traits.position = vertices[i];
 							}
 							
@@ -205,7 +205,7 @@ public static void RandomizeSinglePartState(Part P, GDController controller)
 					
 					foreach(int i in controller.GDMesh.relatedVertices[vert.Traits.hashCode].buffer)
 					{
-						vertices[i] = Vector3.Lerp(controller.mesh.vertices[i], s.VERTEX_VALUES[x], (float)s.PartStateValue/100);
+						vertices[i] = Vector3.Lerp(controller.mesh.vertices[i], s.VERTEX_VALUES[x], s.PartStateValue/100);
 						vert.Traits.position = vertices[i];
 					}
 					

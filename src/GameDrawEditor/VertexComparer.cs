@@ -21,7 +21,7 @@ namespace GameDrawEditor
 			
 			// The comparison is by reference; it returns 0 only when both arguments are the same
 			// object.
-			if((object)vx == (object)vy)
+			if(vx == vy)
 				return 0;
 			
 			if(vx.cost < vy.cost)

@@ -83,7 +83,7 @@ namespace GameDrawEditor
             if (layers.Count > 0)
             for (var i = 0; i < layers[selectedLayer].sideTextures.Length; i++)
             {
-                var text = (Texture2D)layers[selectedLayer].sideTextures[i];
+                var text = layers[selectedLayer].sideTextures[i];
                 GUILayout.BeginHorizontal();
                 GUILayout.Label(((TraceSides)i).ToString(), GUILayout.Width(75));
                 EditorGUIUtility.LookLikeControls();
