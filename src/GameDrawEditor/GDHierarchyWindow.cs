@@ -12,7 +12,7 @@ namespace GameDrawEditor
 	public class GDHierarchyWindow 
 	{
 		public static Rect hierarchyWindowRect = new Rect(Screen.width-200,50,200,400);
-		private static int num = 0;
+		private static int row = 0;
 		private static Rect CheckRect = new Rect();
 		private static bool isMeshFilter = true;
 		private static bool isSkinnedRenderer = true;
@@ -167,7 +167,7 @@ namespace GameDrawEditor
 			}
 
 			EditorGUIUtility.LookLikeInspector();
-			num = 0;
+			row = 0;
 			scrollPosition = GUI.BeginScrollView(new Rect(0, 120, 190, 280), scrollPosition, new Rect(0,120,190, sceneObjects.Length*15));
 			foreach(var ro in sceneObjects)
 			{
@@ -230,14 +230,14 @@ namespace GameDrawEditor
 									DrawChilds(r.transform,0);
 								}
 							}
-							num++;
+							row++;
 						}
 						else if(isMeshFilter)
 						{
 							if(r.GetComponent<MeshFilter>() != null)
 							{
 								DrawChilds(r.transform,0);
-								num++;
+								row++;
 							}
 						}
 						else if(isSkinnedRenderer)
@@ -245,7 +245,7 @@ namespace GameDrawEditor
 							if(r is SkinnedMeshRenderer)
 							{
 								DrawChilds(r.transform,0);
-								num++;
+								row++;
 							}
 						}
 					}
@@ -256,7 +256,7 @@ namespace GameDrawEditor
 		
 		private static void DrawChilds(Transform tr,float offset = 0)
 		{
-			Rect label = new Rect(offset,num*15,190,15);
+			Rect label = new Rect(offset,row*15,190,15);
 			toggles[tr] = EditorGUI.Foldout(label,toggles.ContainsKey(tr) && toggles[tr],tr.gameObject.name);
 
 			if(Event.current.type == EventType.mouseDown)
@@ -281,14 +281,14 @@ namespace GameDrawEditor
 						{
 							if(isSkinnedRenderer && isMeshFilter)
 							{
-								num++;
+								row++;
 								DrawChilds(t,offset+10);
 							}
 							else if(isMeshFilter)
 							{
 								if(t.GetComponent<MeshFilter>() != null)
 								{
-									num++;
+									row++;
 									DrawChilds(t,offset+10);
 								}
 							}
@@ -296,7 +296,7 @@ namespace GameDrawEditor
 							{
 								if(t.GetComponent<Renderer>() is SkinnedMeshRenderer)
 								{
-									num++;
+									row++;
 									DrawChilds(t,offset+10);
 								}
 							}
