@@ -88,7 +88,7 @@ public class SOLRABEXVisualizerEditor : Editor
 
 		if (showOptions)
 		{
-			windowRect = GUI.Window(0, windowRect, DrawWindw, "");
+			windowRect = GUI.Window(0, windowRect, DrawWindow, "");
 		}
 		Handles.EndGUI();
 	}
@@ -115,25 +115,25 @@ public class SOLRABEXVisualizerEditor : Editor
 
 	Vector2 sidesScroll;
 
-	public void DrawWindw(int id)
+	public void DrawWindow(int id)
 	{
-		Visualizer ok = target as Visualizer;
+		Visualizer visualizer = target as Visualizer;
 		GUILayout.Label("Layers");
 
 		GUILayout.BeginHorizontal();
 		// The float slider value is truncated, giving a layer index from 0 to Count - 1.
-		selectedLayer = (int)GUILayout.HorizontalSlider(selectedLayer, 0, ok.layers.Count - 1);
+		selectedLayer = (int)GUILayout.HorizontalSlider(selectedLayer, 0, visualizer.layers.Count - 1);
 		if (GUILayout.Button("+", GUILayout.Width(20)))
 		{
-			ok.layers.Add(new TraceLayer());
+			visualizer.layers.Add(new TraceLayer());
 		}
 
 		if (GUILayout.Button("-", GUILayout.Width(20)))
 		{
-			ok.layers.RemoveAt(selectedLayer);
+			visualizer.layers.RemoveAt(selectedLayer);
 			// After removing the last layer, step back so the index stays in range; it is then
 			// clamped to 0 when the list is empty.
-			if (selectedLayer == ok.layers.Count)
+			if (selectedLayer == visualizer.layers.Count)
 			{
 				selectedLayer--;
 			}
@@ -146,27 +146,27 @@ public class SOLRABEXVisualizerEditor : Editor
 		GUILayout.EndHorizontal();
 
 		sidesScroll = GUILayout.BeginScrollView(sidesScroll, GUILayout.Height(250));
-		for (int i = 0; i < ok.layers[selectedLayer].sideTextures.Length; i++)
+		for (int i = 0; i < visualizer.layers[selectedLayer].sideTextures.Length; i++)
 		{
-			Texture2D tex2 = ok.layers[selectedLayer].sideTextures[i];
+			Texture2D texture = visualizer.layers[selectedLayer].sideTextures[i];
 			GUILayout.BeginHorizontal();
 			// Each texture slot is labelled by casting its index to TraceSides, so the array order
 			// follows that enum.
 			GUILayout.Label(((TraceSides)i).ToString(), GUILayout.Width(75));
 			EditorGUIUtility.LookLikeControls();
-			ok.layers[selectedLayer].sideTextures[i] = EditorGUILayout.ObjectField(tex2, typeof(Texture2D), GUILayout.Height(75), GUILayout.Width(75)) as Texture2D;
+			visualizer.layers[selectedLayer].sideTextures[i] = EditorGUILayout.ObjectField(texture, typeof(Texture2D), GUILayout.Height(75), GUILayout.Width(75)) as Texture2D;
 			GUILayout.EndHorizontal();
 		}
 		GUILayout.EndScrollView();
 
 		GUILayout.Space(10);
 
-		ok.layers[selectedLayer].bounds = EditorGUILayout.BoundsField("Bounds", ok.layers[selectedLayer].bounds);
+		visualizer.layers[selectedLayer].bounds = EditorGUILayout.BoundsField("Bounds", visualizer.layers[selectedLayer].bounds);
 		// Resolution is kept between 8 and 64.
-		ok.layers[selectedLayer].resolution = EditorGUILayout.IntSlider("Resolution", ok.layers[selectedLayer].resolution, 8, 64);
+		visualizer.layers[selectedLayer].resolution = EditorGUILayout.IntSlider("Resolution", visualizer.layers[selectedLayer].resolution, 8, 64);
 		if (GUILayout.Button("Execute"))
 		{
-			ok.execute();
+			visualizer.execute();
 		}
 		GUI.DragWindow();
 	}

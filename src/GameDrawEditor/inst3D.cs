@@ -83,11 +83,11 @@ namespace GameDrawEditor
             if (layers.Count > 0)
             for (var i = 0; i < layers[selectedLayer].sideTextures.Length; i++)
             {
-                var text = layers[selectedLayer].sideTextures[i];
+                var texture = layers[selectedLayer].sideTextures[i];
                 GUILayout.BeginHorizontal();
                 GUILayout.Label(((TraceSides)i).ToString(), GUILayout.Width(75));
                 EditorGUIUtility.LookLikeControls();
-                layers[selectedLayer].sideTextures[i] = EditorGUILayout.ObjectField(text, typeof(Texture2D), GUILayout.Height(75), GUILayout.Width(75)) as Texture2D;
+                layers[selectedLayer].sideTextures[i] = EditorGUILayout.ObjectField(texture, typeof(Texture2D), GUILayout.Height(75), GUILayout.Width(75)) as Texture2D;
 
                 GUILayout.BeginVertical();
 
