@@ -13,8 +13,8 @@ namespace GameDrawEditor
 	public class BooleanEditor
 	{
 		public Transform obj1;
-		public List<Transform> objsA;
-		public List<BooleanType> objsB;
+		public List<Transform> operands;
+		public List<BooleanType> operations;
 		public Transform obj2;
 
 		public int count = 2;
@@ -63,14 +63,14 @@ namespace GameDrawEditor
 
 			EditorGUIUtility.LookLikeControls();
 			// On first draw, creates count empty operand slots, each defaulting to Union.
-			if (objsA == null || objsB == null)
+			if (operands == null || operations == null)
 			{
-				objsA = new List<Transform>();
-				objsB = new List<BooleanType>();
+				operands = new List<Transform>();
+				operations = new List<BooleanType>();
 				for (int i = 0; i < count; i++)
 				{
-					objsA.Add(null);
-					objsB.Add(BooleanType.Union);
+					operands.Add(null);
+					operations.Add(BooleanType.Union);
 				}
 			}
 
@@ -89,18 +89,18 @@ namespace GameDrawEditor
 				{
 					count = 2;
 				}
-				int dif = objsA.Count - count;
+				int dif = operands.Count - count;
 				if (dif > 0)
 				{
-					objsA.RemoveRange(objsA.Count - dif, dif);
-					objsB.RemoveRange(objsB.Count - dif, dif);
+					operands.RemoveRange(operands.Count - dif, dif);
+					operations.RemoveRange(operations.Count - dif, dif);
 				}
 				else if (dif < 0)
 				{
 					for (int i = 0; i < Mathf.Abs(dif); i++)
 					{
-						objsA.Add(null);
-						objsB.Add(BooleanType.Union);
+						operands.Add(null);
+						operations.Add(BooleanType.Union);
 					}
 				}
 
@@ -109,25 +109,25 @@ namespace GameDrawEditor
 			GUILayout.Space(10);
 
 			scrollPos = EditorGUILayout.BeginScrollView(scrollPos);
-			for (int i = 0; i < objsA.Count; i++)
+			for (int i = 0; i < operands.Count; i++)
 			{
-				objsA[i] = EditorGUILayout.ObjectField("operand (" + i + ")", objsA[i], typeof(Transform)) as Transform;
+				operands[i] = EditorGUILayout.ObjectField("operand (" + i + ")", operands[i], typeof(Transform)) as Transform;
 
 				// Operation i joins operand i with operand i + 1, so the last operand has none.
 				// With ApplyFirst, operand 0's operation is copied to every slot.
-				if (i != objsA.Count - 1 && ApplyFirst == false)
+				if (i != operands.Count - 1 && ApplyFirst == false)
 				{
-					objsB[i] = (BooleanType)EditorGUILayout.EnumPopup("Operation", objsB[i]);
+					operations[i] = (BooleanType)EditorGUILayout.EnumPopup("Operation", operations[i]);
 				}
 				else if (ApplyFirst)
 				{
 					if (i == 0)
 					{
-						objsB[i] = (BooleanType)EditorGUILayout.EnumPopup("Operation", objsB[i]);
+						operations[i] = (BooleanType)EditorGUILayout.EnumPopup("Operation", operations[i]);
 					}
 					else
 					{
-						objsB[i] = objsB[0];
+						operations[i] = operations[0];
 					}
 				}
 			}
@@ -142,38 +142,38 @@ namespace GameDrawEditor
 
 				List<Material> mats = new List<Material>();
 
-				for (int i = 1; i < objsA.Count; i++)
+				for (int i = 1; i < operands.Count; i++)
 				{
 					// Pairs where either operand is unset or has no mesh are skipped.
-					if (objsA[i] != null && objsA[i - 1] != null)
+					if (operands[i] != null && operands[i - 1] != null)
 					{
-						MeshFilter mf = objsA[i - 1].GetComponent<MeshFilter>();
-						MeshFilter mf2 = objsA[i].GetComponent<MeshFilter>();
+						MeshFilter mf = operands[i - 1].GetComponent<MeshFilter>();
+						MeshFilter mf2 = operands[i].GetComponent<MeshFilter>();
 
 						if (mf != null&& mf2 != null && mf.sharedMesh != null && mf2.sharedMesh != null)
 						{
 
 							if (firstVersion == null)
 							{
-								firstVersion = BSP.fromMesh(mf.sharedMesh, objsA[i-1],i-1,0);
-								mats.AddRange(objsA[i - 1].GetComponent<Renderer>().sharedMaterials);
+								firstVersion = BSP.fromMesh(mf.sharedMesh, operands[i-1],i-1,0);
+								mats.AddRange(operands[i - 1].GetComponent<Renderer>().sharedMaterials);
 							}
 							// Material IDs are offset by the material count of the earlier
 							// operands taken in. For example, if the first object has 2 materials
 							// and the second has 3, the second starts at ID 2 and a third object
 							// starts at 5.
 							materialID = mats.Count;
-							BSP secondVersion = BSP.fromMesh(mf2.sharedMesh, objsA[i],i,materialID);
-							mats.AddRange(objsA[i].GetComponent<Renderer>().sharedMaterials);
-							if (objsB[i - 1] == BooleanType.Intersection)
+							BSP secondVersion = BSP.fromMesh(mf2.sharedMesh, operands[i],i,materialID);
+							mats.AddRange(operands[i].GetComponent<Renderer>().sharedMaterials);
+							if (operations[i - 1] == BooleanType.Intersection)
 							{
 								firstVersion.Intersect(secondVersion);
 							}
-							else if (objsB[i - 1] == BooleanType.Subtract)
+							else if (operations[i - 1] == BooleanType.Subtract)
 							{
 								firstVersion.Subtract(secondVersion);
 							}
-							else if (objsB[i - 1] == BooleanType.Union)
+							else if (operations[i - 1] == BooleanType.Union)
 							{
 								firstVersion.Union(secondVersion);
 							}
@@ -186,13 +186,13 @@ namespace GameDrawEditor
 				{
 
 					GameObject go = new GameObject(name, new System.Type[] { typeof(MeshFilter), typeof(MeshRenderer) });
-					MeshFilter g1 = go.GetComponent<MeshFilter>();
+					MeshFilter resultFilter = go.GetComponent<MeshFilter>();
 
-					g1.sharedMesh = new Mesh();
+					resultFilter.sharedMesh = new Mesh();
 					if (name == "")
 						name = "Result";
 
-					g1.sharedMesh.name = name;
+					resultFilter.sharedMesh.name = name;
 
 					List<Vector3> vertices = new List<Vector3>();
 					List<Vector2> uvs = new List<Vector2>();
@@ -224,42 +224,42 @@ namespace GameDrawEditor
 
 					// Vertices go in before triangles, because Unity checks triangle indices
 					// against the vertex array.
-					g1.sharedMesh.vertices = vertices.ToArray();
+					resultFilter.sharedMesh.vertices = vertices.ToArray();
 
-					Mesh mesh = g1.sharedMesh;
+					Mesh mesh = resultFilter.sharedMesh;
 
                     // Empty material buckets are dropped, so submesh indices are packed from 0.
-                    int counter = 0;
+                    int submeshCount = 0;
                     for (int i = 0; i < submeshes.Length; i++)
                     {
                         List<int> subm = submeshes[i];
                         if (subm != null && subm.Count > 0)
                         {
-                            counter ++;
+                            submeshCount ++;
                         }
                     }
 
-                    int counter2 = 0;
+                    int submeshIndex = 0;
                     // Each kept submesh takes the material of its material ID.
                     List<Material> usedMats = new List<Material>();
                     // Set before SetTriangles, since each submesh index must be below
                     // subMeshCount.
-                    g1.sharedMesh.subMeshCount = counter;
+                    resultFilter.sharedMesh.subMeshCount = submeshCount;
                     for (int i = 0; i < submeshes.Length; i++)
                     {
                         List<int> subm = submeshes[i];
                         if (subm != null && subm.Count > 0)
                         {
-                            mesh.SetTriangles(subm.ToArray(), counter2);
+                            mesh.SetTriangles(subm.ToArray(), submeshIndex);
                             usedMats.Add(mats[i]);
-                            counter2++;
+                            submeshIndex++;
                         }
                     }
 
 					// Holds exactly one UV per vertex, because both lists grow together.
-					g1.sharedMesh.uv = uvs.ToArray();
-					g1.sharedMesh.RecalculateNormals();
-					g1.sharedMesh.RecalculateBounds();
+					resultFilter.sharedMesh.uv = uvs.ToArray();
+					resultFilter.sharedMesh.RecalculateNormals();
+					resultFilter.sharedMesh.RecalculateBounds();
 
 					go.GetComponent<Renderer>().sharedMaterials = usedMats.ToArray();
 
