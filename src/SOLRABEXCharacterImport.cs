@@ -18,8 +18,8 @@ public class SOLRABEXCharacterImport : Editor
             {
                 // Left pointing at the last child once the loop ends.
                 controller.characterCustomizer.selected = child;
-                bool[] keepChecking = new bool[child.VERTEX_INDEXES.Length];
-                bool[] sameStates = new bool[child.PART_STATES.Count];
+                bool[] differingVertices = new bool[child.VERTEX_INDEXES.Length];
+                bool[] differingStates = new bool[child.PART_STATES.Count];
                 bool generateState = true;
                 int stateCounter = 0;
                 int indexCounter = 0;
@@ -28,7 +28,7 @@ public class SOLRABEXCharacterImport : Editor
                 {
                     indexCounter = 0;
                     // Each state is compared on its own, so the per-vertex flags start clear.
-                    System.Array.Clear(keepChecking, 0, keepChecking.Length);
+                    System.Array.Clear(differingVertices, 0, differingVertices.Length);
                     foreach (var index in child.VERTEX_INDEXES)
                     {
                         // buffer[0] is the first imported vertex related to this part vertex
@@ -37,18 +37,17 @@ public class SOLRABEXCharacterImport : Editor
                         Vector3 stateVertex = s.VERTEX_VALUES[indexCounter];
                         if (stateVertex != importedVertex)
                         {
-                            keepChecking[indexCounter] = true;
+                            differingVertices[indexCounter] = true;
                         }
                         indexCounter++;
                     }
 
-                    foreach (var b in keepChecking)
+                    foreach (var b in differingVertices)
                     {
                         if (b == true)
                         {
-                            // Despite the name, true here means this state differs from the import
-                            // in at least one vertex.
-                            sameStates[stateCounter] = true;
+                            // This state differs from the import in at least one vertex.
+                            differingStates[stateCounter] = true;
                             break;
                         }
                     }
@@ -57,7 +56,7 @@ public class SOLRABEXCharacterImport : Editor
 
                 // generateState stays true only if no state matched. A child with no states always
                 // gets a new one.
-                foreach (var b in sameStates)
+                foreach (var b in differingStates)
                 {
                     if (!b)
                     {
