@@ -44,7 +44,7 @@ namespace GameDrawEditor
 
 			string AssetPath = GUIHelper.GetGameDrawPath ();
 
-			var BoxText = (Texture2D)AssetDatabase.LoadAssetAtPath(AssetPath + "/BrushTextures/Box.png", typeof(Texture2D)) ;
+			var boxTexture = (Texture2D)AssetDatabase.LoadAssetAtPath(AssetPath + "/BrushTextures/Box.png", typeof(Texture2D)) ;
 			var randomIcon = (Texture2D)AssetDatabase.LoadAssetAtPath(AssetPath + "/BrushTextures/random-icon.png", typeof(Texture2D)) ;
 
 			int width = Screen.width;
@@ -54,7 +54,7 @@ namespace GameDrawEditor
 			GUIStyle settings4 = new GUIStyle();
 			settings4.normal.textColor = Color.black;
 			GUIStyle TitlebarStyle1 = new GUIStyle();
-			TitlebarStyle1.normal.background = BoxText;
+			TitlebarStyle1.normal.background = boxTexture;
 			TitlebarStyle1.normal.textColor = Color.gray;
 			TitlebarStyle1.fontStyle = FontStyle.Bold;
 			Handles.BeginGUI();
@@ -139,7 +139,7 @@ namespace GameDrawEditor
 			foreach (State ps in customizer.selected.PART_STATES) {
 
 
-				float temp = ps.PartStateValue;
+				float previousValue = ps.PartStateValue;
 
 
 				GUI.Label (new Rect (10,(15)+offset,60,20),ps.Name,settings4);
@@ -157,7 +157,7 @@ namespace GameDrawEditor
 
 					// Vertices are rebuilt only when the value actually changed, which avoids
 					// reassigning the mesh every repaint.
-					if(temp!=ps.PartStateValue)
+					if(previousValue!=ps.PartStateValue)
 					{
 					controller.gui.selectionNum=-1;
 					Vector3[] verts = controller.mesh.vertices;
@@ -166,11 +166,11 @@ namespace GameDrawEditor
 
 					// VERTEX_INDEXES and VERTEX_VALUES are read in parallel. index advances even
 					// for skipped out-of-range entries, so the two lists stay aligned.
-					foreach(int Index  in customizer.selected.VERTEX_INDEXES)
+					foreach(int vertexID  in customizer.selected.VERTEX_INDEXES)
 					{	
-					if(Index <controller.GDMesh.vertices.Count)
+					if(vertexID <controller.GDMesh.vertices.Count)
 						{
-						GDMesh.Vertex vert = controller.GDMesh.vertices[Index];
+						GDMesh.Vertex vert = controller.GDMesh.vertices[vertexID];
 						// Every vertex that relatedVertices groups under this one gets the same
 						// blend, so split copies of a position move together. Example: a value of
 						// 50 places each vertex halfway between the base pose and the state
