@@ -6,7 +6,6 @@ using UnityEditorInternal;
 using Poly2Tri;
 using ClipperLib;
 using System.Linq;
-using WCell = ClipperLib.Clipper;
 namespace GameDrawEditor
 {
     /// <summary>
