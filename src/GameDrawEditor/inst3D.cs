@@ -148,7 +148,7 @@ namespace GameDrawEditor
 
             // selectedLayer is borrowed as the layer being built, because UpdateMeshBySurfaceNets
             // reads it. It is restored after the loop.
-            int temp = selectedLayer;
+            int shownLayer = selectedLayer;
             for (var i = 0; i < layers.Count; i++)
             {
                 // A layer is only built when it has both a front and a side image. The top image
@@ -182,13 +182,13 @@ namespace GameDrawEditor
                     UpdateMeshBySurfaceNets();
                 }
             }
-            selectedLayer = temp;
+            selectedLayer = shownLayer;
         }
 
         public void UpdateMeshBySurfaceNets()
         {
             var surfaceNet = new NaiveSurfaceNets();
-            var meshz = new Mesh();
+            var mesh = new Mesh();
 
             var res = layers[selectedLayer].resolution;
             Vector3 resolution = new Vector3(res, res, res);
@@ -198,25 +198,25 @@ namespace GameDrawEditor
                 // The closing filter can change the grid size, and it returns the new size through
                 // resolution. The mesh and its bounds then use that size.
                 var voxSample = ClosingFilter.Apply(voxels, new Vector3(res, res, res), out resolution);
-                surfaceNet.UpdateMesh(resolution, voxSample, new Bounds(Vector3.zero, resolution), meshz, (int)layers[selectedLayer].corners);
+                surfaceNet.UpdateMesh(resolution, voxSample, new Bounds(Vector3.zero, resolution), mesh, (int)layers[selectedLayer].corners);
             }
             else
             {
-                surfaceNet.UpdateMesh(resolution, voxels, new Bounds(Vector3.zero, resolution), meshz, (int)layers[selectedLayer].corners);
+                surfaceNet.UpdateMesh(resolution, voxels, new Bounds(Vector3.zero, resolution), mesh, (int)layers[selectedLayer].corners);
 
             }
             // Gives one zero UV per vertex, because the generated mesh has no texture mapping.
-            meshz.uv = new Vector2[meshz.vertexCount];
-            meshz.RecalculateBounds();
-            meshz.RecalculateNormals();
+            mesh.uv = new Vector2[mesh.vertexCount];
+            mesh.RecalculateBounds();
+            mesh.RecalculateNormals();
 
 
-            GameObject go2 = new GameObject("Model", new System.Type[] { typeof(MeshFilter), typeof(MeshRenderer) });
+            GameObject model = new GameObject("Model", new System.Type[] { typeof(MeshFilter), typeof(MeshRenderer) });
             // With a null target the model is created at the scene root.
-            go2.transform.parent = target;
-            go2.transform.localPosition = Vector3.zero;
-            go2.GetComponent<MeshFilter>().sharedMesh = meshz;
-            go2.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+            model.transform.parent = target;
+            model.transform.localPosition = Vector3.zero;
+            model.GetComponent<MeshFilter>().sharedMesh = mesh;
+            model.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
         }
 
         public bool GetFromSides(int layer = 0)
@@ -292,17 +292,17 @@ namespace GameDrawEditor
                 }
             }
             {
-                Mesh mesh2 = new Mesh();
-                mesh2.vertices = vertices.ToArray();
-                mesh2.triangles = indices.ToArray();
-                mesh2.uv = new Vector2[mesh2.vertexCount];
-                mesh2.RecalculateBounds();
-                mesh2.RecalculateNormals();
+                Mesh mesh = new Mesh();
+                mesh.vertices = vertices.ToArray();
+                mesh.triangles = indices.ToArray();
+                mesh.uv = new Vector2[mesh.vertexCount];
+                mesh.RecalculateBounds();
+                mesh.RecalculateNormals();
                 {
-                    GameObject go2 = new GameObject(Name + "_" + max.ToString(), new System.Type[] { typeof(MeshFilter), typeof(MeshRenderer) });
-                    go2.transform.parent = target;
-                    go2.GetComponent<MeshFilter>().sharedMesh = mesh2;
-                    go2.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+                    GameObject go = new GameObject(Name + "_" + max.ToString(), new System.Type[] { typeof(MeshFilter), typeof(MeshRenderer) });
+                    go.transform.parent = target;
+                    go.GetComponent<MeshFilter>().sharedMesh = mesh;
+                    go.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
                     indices.Clear();
                     vertices.Clear();
                 }
@@ -332,25 +332,25 @@ namespace GameDrawEditor
             int bw = bottom.width;
             int bh = bottom.height;
 
-            for (var i = 0; i < th; i++)
+            for (var y = 0; y < th; y++)
             {
-                for (var r1 = 0; r1 < tw; r1++)
+                for (var x = 0; x < tw; x++)
                 {
                     // Cells behind a transparent front pixel are never written, so they keep their
                     // current value (0 in a new grid).
-                    if (f[(i * tw) + r1].a > 0)
+                    if (f[(y * tw) + x].a > 0)
                     { //plane 2d
-                        for (var r2 = 0; r2 < rw; r2++)
+                        for (var z = 0; z < rw; z++)
                         {
                             // Side and top images of another size are read at the same fraction
                             // of their height and width, so a 16-pixel side serves a 32-pixel front.
-                            if (r[(i * rh / th * rw) + r2].a > 0 && (isBottomEmptry || b[(r2 * bh / rw * bw) + (r1 * bw / tw)].a > 0))
+                            if (r[(y * rh / th * rw) + z].a > 0 && (isBottomEmptry || b[(z * bh / rw * bw) + (x * bw / tw)].a > 0))
                             {//plane y
-                                voxels[r1, i, r2] = 1;
+                                voxels[x, y, z] = 1;
                             }
                             else
                             {
-                                voxels[r1, i, r2] = 0;
+                                voxels[x, y, z] = 0;
                             }
                         }
                     }
