@@ -139,12 +139,12 @@ namespace GameDrawEditor
                 {
                     
                     indexedShaders.Add(mat.shader);
-                    List<Material> temp = new List<Material>();
-                    List<int> temp2 = new List<int>();
-                    temp2.Add(sub);
-                    allocations.Add(temp2);
-                    temp.Add(mat);
-                    filteredMaterials.Add(temp);
+                    List<Material> shaderMaterials = new List<Material>();
+                    List<int> submeshIndices = new List<int>();
+                    submeshIndices.Add(sub);
+                    allocations.Add(submeshIndices);
+                    shaderMaterials.Add(mat);
+                    filteredMaterials.Add(shaderMaterials);
                 }
                 else
                 {
@@ -164,12 +164,12 @@ namespace GameDrawEditor
                    {
                     
                     indexedShaders.Add(mat.shader);
-                    List<Material> temp = new List<Material>();
-                    List<int> temp2 = new List<int>();
-                    temp2.Add(sub);
-                    allocations.Add(temp2);
-                    temp.Add(mat);
-                    filteredMaterials.Add(temp);
+                    List<Material> shaderMaterials = new List<Material>();
+                    List<int> submeshIndices = new List<int>();
+                    submeshIndices.Add(sub);
+                    allocations.Add(submeshIndices);
+                    shaderMaterials.Add(mat);
+                    filteredMaterials.Add(shaderMaterials);
                     }
                     else if(targetShaders.Contains(mat.shader))
                     {
@@ -187,7 +187,7 @@ namespace GameDrawEditor
             {
                 Shader shader = indexedShaders[j];
                 List<Material> sMaterials = filteredMaterials[j];
-                Material mat2 = new Material(shader);
+                Material combinedMaterial = new Material(shader);
 
 
                 Dictionary<string, List<TextureInfo>> allTextures = new Dictionary<string, List<TextureInfo>>();
@@ -239,11 +239,11 @@ namespace GameDrawEditor
                     // Runs once per texture property, each call remapping the mesh UVs as they were
                     // before the first.
                     m.uv = uvs;
-                    Texture2D atlas = PackTextures(o.Value, m, size, mat2);
+                    Texture2D atlas = PackTextures(o.Value, m, size, combinedMaterial);
                     // A cancelled format dialog aborts all remaining work; submeshes and renderer
                     // materials are then left unchanged.
                     if(atlas == null) return null;
-                    mat2.SetTexture(o.Key, atlas);
+                    combinedMaterial.SetTexture(o.Key, atlas);
                     // The material asset path is derived from the atlas path by text replacement;
                     // an unsaved atlas has no path, and its material stays in memory.
                     string assetPath = AssetDatabase.GetAssetPath(atlas).Replace("png", "asset");
@@ -256,13 +256,13 @@ namespace GameDrawEditor
                     }
                     // The material object is created as an asset for the first saved atlas; any
                     // existing asset at that path is deleted first.
-                    if (!AssetDatabase.Contains(mat2))
-                        AssetDatabase.CreateAsset(mat2, assetPath);
+                    if (!AssetDatabase.Contains(combinedMaterial))
+                        AssetDatabase.CreateAsset(combinedMaterial, assetPath);
                     AssetDatabase.Refresh();
                     AssetDatabase.SaveAssets();
 
                 }
-                newMaterials.Add(mat2);
+                newMaterials.Add(combinedMaterial);
             }
 
 
