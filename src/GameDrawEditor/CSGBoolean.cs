@@ -39,11 +39,11 @@ namespace GameDrawEditor
             i2.description = "Input Mesh (B)";
             inputs.Add(i2);
 
-            NodeInputOutput v1 = new NodeInputOutput();
-            v1.type = typeof(Mesh);
-            v1.name = "Mesh";
-            v1.description = "The resulted mesh";
-            outputs.Add(v1);
+            NodeInputOutput output = new NodeInputOutput();
+            output.type = typeof(Mesh);
+            output.name = "Mesh";
+            output.description = "The resulted mesh";
+            outputs.Add(output);
 
             
 
@@ -86,7 +86,7 @@ namespace GameDrawEditor
 
 
             GameObject result = new GameObject("Result", typeof(MeshFilter), typeof(MeshRenderer));
-            MeshFilter results = result.GetComponent<MeshFilter>();
+            MeshFilter resultFilter = result.GetComponent<MeshFilter>();
 
 
             System.Collections.Generic.List<Vector3> vertices = new System.Collections.Generic.List<Vector3>();
@@ -101,7 +101,7 @@ namespace GameDrawEditor
             newmesh.triangles = triangles.ToArray();
 
 
-            results.mesh = newmesh;
+            resultFilter.mesh = newmesh;
             outputs[0].value = newmesh;
 
 

@@ -115,10 +115,10 @@ namespace GameDrawEditor {
 				filter.sharedMesh.vertices = verts.ToArray();
 				filter.sharedMesh.uv = uvs.ToArray();
 				filter.sharedMesh.subMeshCount = subMeshCount;
-				int c2 = 0;
+				int submeshIndex = 0;
 				foreach(var a in submeshes) {
-					filter.sharedMesh.SetTriangles(a.ToArray(),c2);
-					c2++;
+					filter.sharedMesh.SetTriangles(a.ToArray(),submeshIndex);
+					submeshIndex++;
 				}
 				filter.sharedMesh.RecalculateBounds();
 				// Materials are added in the same order as the submeshes, so each submesh keeps
