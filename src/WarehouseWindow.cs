@@ -177,13 +177,13 @@ public class WarehouseWindow : EditorWindow {
 
 		if(GameDraw.GDManager.getManager().email == null||GameDraw.GDManager.getManager().email == string.Empty)
 		{	
-			Texture2D tx = new Texture2D(1,1);
-			tx.SetPixel(0,0,new Color(0.6f,0.6f,0.6f,0.3f));
-			tx.Apply();
+			Texture2D background = new Texture2D(1,1);
+			background.SetPixel(0,0,new Color(0.6f,0.6f,0.6f,0.3f));
+			background.Apply();
 			selectedOption = GUI.SelectionGrid(new Rect(Screen.width/2-125,Screen.height/2-130 ,190,25), selectedOption, options, 2);
 			if(selectedOption == 0)
 			{
-				GUI.DrawTexture(new Rect(Screen.width/2-125,Screen.height/2-100,190,250),tx);
+				GUI.DrawTexture(new Rect(Screen.width/2-125,Screen.height/2-100,190,250),background);
 				GUI.Label(new Rect(Screen.width/2-125,Screen.height/2-100,190,30),"Login",registerStyle);
 				GUI.TextArea(new Rect(Screen.width/2-125,Screen.height/2-70,190,60),"Login with your registered email address to get access to FREE assets.",registerBodyStyle);
 				if(registering)
@@ -199,7 +199,7 @@ public class WarehouseWindow : EditorWindow {
 			}
 			else if(selectedOption == 1)
 			{
-				GUI.DrawTexture(new Rect(Screen.width/2-125,Screen.height/2-100,190,250),tx);
+				GUI.DrawTexture(new Rect(Screen.width/2-125,Screen.height/2-100,190,250),background);
 				GUI.Label(new Rect(Screen.width/2-125,Screen.height/2-100,190,30),"Not Registered?",registerStyle);
 				GUI.TextArea(new Rect(Screen.width/2-125,Screen.height/2-70,190,60),"Get access to FREE assets provided by Northwind Studio for all GameDraw users.",registerBodyStyle);
 				if(registering)
@@ -252,14 +252,14 @@ public class WarehouseWindow : EditorWindow {
 			if(node.HasChildNodes)
 			{
 				previews = new Texture2D[node.ChildNodes.Count];
-				foreach(System.Xml.XmlNode node2 in node.ChildNodes)
+				foreach(System.Xml.XmlNode item in node.ChildNodes)
 				{
-					if(node2.FirstChild.HasChildNodes && node2.FirstChild.FirstChild.InnerText.Contains(".unitypackage"))
+					if(item.FirstChild.HasChildNodes && item.FirstChild.FirstChild.InnerText.Contains(".unitypackage"))
 					{
-						WWW www2 = new WWW("http://www.warehouse-host.example/AssetWarehouse/Default.aspx?File="+node2.FirstChild.FirstChild.InnerText.Replace(".unitypackage",".jpg"));
+						WWW previewRequest = new WWW("http://www.warehouse-host.example/AssetWarehouse/Default.aspx?File="+item.FirstChild.FirstChild.InnerText.Replace(".unitypackage",".jpg"));
 						int localIteration = k;
-						ContinuationManager.Add(()=>{return www2.isDone;}, ()=>{
-							previews[localIteration] = www2.texture;
+						ContinuationManager.Add(()=>{return previewRequest.isDone;}, ()=>{
+							previews[localIteration] = previewRequest.texture;
 						});
 						k++;
 					}
@@ -301,25 +301,25 @@ public class WarehouseWindow : EditorWindow {
 				{
 					scrollPos = GUI.BeginScrollView(new Rect(0,0,Screen.width,Screen.height),scrollPos,new Rect(0,0,Screen.width,Screen.height+120*node.ChildNodes.Count));
 					GUI.Label(new Rect(10,10,Screen.width,15),"Click on a package below to download it,note that all packages comes with high resoultion textures and all necessary files for modifications.");
-					foreach(System.Xml.XmlNode node2 in node.ChildNodes)
+					foreach(System.Xml.XmlNode item in node.ChildNodes)
 					{
-						if(node2.FirstChild.HasChildNodes && node2.FirstChild.FirstChild.InnerText.Contains(".unitypackage"))
+						if(item.FirstChild.HasChildNodes && item.FirstChild.FirstChild.InnerText.Contains(".unitypackage"))
 						{
 							if(previews[index] != null)
 							{
 								if(GUI.Button(new Rect(10+index%column*(width+20),40+(Mathf.CeilToInt(index/(column))*(width+20)),width,width),previews[index]))
 								{
-									DownloadPackage(node2.FirstChild.FirstChild.InnerText);
+									DownloadPackage(item.FirstChild.FirstChild.InnerText);
 								}
 							}
 							else
 							{
 								if(GUI.Button(new Rect(10+index%column*(width+20),40+(Mathf.CeilToInt(index/(column))*(width+20)),width,width),"Loading.."))
 								{
-									DownloadPackage(node2.FirstChild.FirstChild.InnerText);
+									DownloadPackage(item.FirstChild.FirstChild.InnerText);
 								}
 							}
-							GUI.Label(new Rect(10+index%column*(width+20),160+(Mathf.CeilToInt(index/(column))*(width+20)),width,20),node2.FirstChild.FirstChild.InnerText.Replace(".unitypackage",""),style);
+							GUI.Label(new Rect(10+index%column*(width+20),160+(Mathf.CeilToInt(index/(column))*(width+20)),width,20),item.FirstChild.FirstChild.InnerText.Replace(".unitypackage",""),style);
 							index++;
 						}
 					}
