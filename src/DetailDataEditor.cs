@@ -10,9 +10,9 @@ public class DetailDataEditor:Editor {
 	/// The Edit button opens the window on this asset; default fields still draw below it.
 	/// </summary>
 	public override void OnInspectorGUI() {
-		SOLRABEXDetailData i= (SOLRABEXDetailData)target;
+		SOLRABEXDetailData data= (SOLRABEXDetailData)target;
 		if( GUILayout.Button("Edit")){
-			DetailDataEditorWindow.Init(ref i);
+			DetailDataEditorWindow.Init(ref data);
 		}
 		base.DrawDefaultInspector();
 	}

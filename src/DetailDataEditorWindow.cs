@@ -173,18 +173,18 @@ public class DetailDataEditorWindow : EditorWindow {
                 if (position.x != uvs[i].x || position.y != uvs[i].y) {
                     var diff = new Vector2(position.x, position.y) - new Vector2(windowRects[i].x, windowRects[i].y); 
                     uvs[i] = new Vector2(uvs[i].x, uvs[i].y) + diff;
-                    int val = 0;
-                    int val1 = 0;
-                    // val counts points through layer j and val1 counts points before layer j, so
-                    // i - val1 is the index inside the layer. With layers of 3 and 4 points, i = 5
-                    // lands in layer 1 at index 2.
+                    int layerEnd = 0;
+                    int layerStart = 0;
+                    // layerEnd counts points through layer j and layerStart counts points before
+                    // layer j, so i - layerStart is the index inside the layer. With layers of 3 and
+                    // 4 points, i = 5 lands in layer 1 at index 2.
                     for (int j = 0; j < data.layers.Count; j++) {
-                        val += data.layers[j].points.Count;
-                        if (i < val) {
-                            data.layers[j].points[(i - val1)] = uvs[i];
+                        layerEnd += data.layers[j].points.Count;
+                        if (i < layerEnd) {
+                            data.layers[j].points[(i - layerStart)] = uvs[i];
                             break;
                         } else {
-                            val1 = val;
+                            layerStart = layerEnd;
                         }
                     }
                     hasChanged = true;
