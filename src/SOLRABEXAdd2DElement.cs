@@ -11,7 +11,7 @@ public class SOLRABEXAdd2DElement : MonoBehaviour
 	{
 		// The filter and the collider share one mesh instance; the collider takes the mesh's shape
 		// when it is assigned, so it is assigned once the mesh is filled.
-		GameObject obj = (GameObject) new GameObject("New",typeof(Transform),typeof(MeshFilter),typeof(MeshRenderer),typeof(MeshCollider));
+		GameObject obj = new GameObject("New",typeof(Transform),typeof(MeshFilter),typeof(MeshRenderer),typeof(MeshCollider));
 		obj.transform.position = pos;
 		Mesh mesh = new Mesh();
 		obj.GetComponent<MeshFilter>().sharedMesh = mesh;

@@ -40,7 +40,7 @@ public class SOLRABEXSpriteSpline : MonoBehaviour {
 				List<Vector2> newList = new List<Vector2>();
 				for(int k = 0; k < curr.Length; k++) {
 					total++;
-					Vector2 tempV = new Vector2((float)(curr[k].A.x * mScale - 1.5), (float)texture.height - (float)(curr[k].A.y * mScale - 1.5));
+					Vector2 tempV = new Vector2((float)(curr[k].A.x * mScale - 1.5), texture.height - (float)(curr[k].A.y * mScale - 1.5));
 					newList.Add(tempV);
 				}
 				vert.Add(newList);

@@ -698,7 +698,7 @@ namespace GameDrawEditor
                         // Moves each traced point 1.5 pixels and flips y, so the trace's y axis
                         // runs opposite to the texture's. E.g. with height 100, point (10, 20)
                         // becomes (8.5, 81.5).
-                        Vector2 point = new Vector2((float)((float)curve[k].A.x  * scale - 1.5f), (float)(texture.height - ((float)curve[k].A.y  * scale - 1.5f)));
+                        Vector2 point = new Vector2((float)curve[k].A.x  * scale - 1.5f, texture.height - ((float)curve[k].A.y  * scale - 1.5f));
                         polygon.Add(point);
                     }
                     allpolygons.Add(polygon);
