@@ -85,8 +85,6 @@ public class SOLRABEXAdd2DElement : MonoBehaviour
 			m.vertices = vertices;
 			m.triangles = triangles.ToArray();
 			m.RecalculateBounds();
-			
-			Mesh m_ = m;
 		}
 	}
 	

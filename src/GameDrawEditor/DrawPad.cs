@@ -546,8 +546,7 @@ namespace GameDrawEditor
                     // The shape is placed at the screen corner of its pixel bounds, pushed into
                     // the scene by the depth at which one world unit spans one screen pixel. This
                     // makes the extruded shape appear roughly where it was drawn.
-                    var spawnPosition = SceneView.currentDrawingSceneView.camera.ScreenToWorldPoint(new Vector3(bounds.x + 10, bounds.y + bounds.height - 30, getSpawnTranslation()));
-                    spawnLocation = spawnPosition;
+                    spawnLocation = SceneView.currentDrawingSceneView.camera.ScreenToWorldPoint(new Vector3(bounds.x + 10, bounds.y + bounds.height - 30, getSpawnTranslation()));
                     if (obj != null)
                     {
                         obj.transform.position = spawnLocation;

@@ -163,8 +163,7 @@ namespace GameDrawEditor
 						MeshFilter mF = ((Transform)target).gameObject.GetComponent<MeshFilter>();
 						if (mF!=null) {
 							if (mF.sharedMesh!=null) {
-								Mesh _m = mF.sharedMesh;
-								meshes.Add(_m);
+								meshes.Add(mF.sharedMesh);
 							}
 						}
 					}
@@ -283,8 +282,7 @@ namespace GameDrawEditor
 						MeshFilter mF = ((Transform)target).gameObject.GetComponent<MeshFilter>();
 						if (mF!=null) {
 							if (mF.sharedMesh!=null) {
-								Mesh _m = mF.sharedMesh;
-								meshes.Add(_m);
+								meshes.Add(mF.sharedMesh);
 							}
 						}
 					}

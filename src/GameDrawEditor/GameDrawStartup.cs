@@ -76,9 +76,8 @@ namespace GameDrawEditor
             Rect rect;
             GameObject createdObj = GenerateMesh.generateObjectSprite (tex, out rect);
             Vector3 pos = SceneView.currentDrawingSceneView.camera.ScreenToWorldPoint (new Vector3(rect.x + 10, rect.y + rect.height - 30, getSpawnTranslation()));
-            Vector3 npos = pos;
             if (createdObj != null) {
-				createdObj.transform.position = npos;
+				createdObj.transform.position = pos;
                 createdObj.transform.rotation = Quaternion.identity;
                 createdObj.transform.Rotate (90, 0, 0, Space.World);
             }
