@@ -35,50 +35,50 @@ public class SOLRABEXAdd2DElement : MonoBehaviour
 		{
 			m.subMeshCount = 2;
 			
-			var mesh_1 = new UnityEngine.Mesh();
+			var capMesh = new UnityEngine.Mesh();
 			var list = new System.Collections.ArrayList(obj.layers[0].points.ToArray());
-			GameDraw.MeshUtil.Triangulate(list,ref mesh_1,false,true);
+			GameDraw.MeshUtil.Triangulate(list,ref capMesh,false,true);
 			
-			var mesh_2 = new UnityEngine.Mesh();
+			var extrudedMesh = new UnityEngine.Mesh();
 			
-			GameDraw.MeshUtil.Triangulate(list,ref mesh_2,false,true, obj.extrudeAmount);
+			GameDraw.MeshUtil.Triangulate(list,ref extrudedMesh,false,true, obj.extrudeAmount);
 			
-			Vector3[] vertices = new Vector3[mesh_1.vertexCount + mesh_2.vertexCount];
+			Vector3[] vertices = new Vector3[capMesh.vertexCount + extrudedMesh.vertexCount];
 			List<int> triangles = new List<int>();
 			
 			int x = 0;
 			
-			foreach(Vector3 v in mesh_1.vertices)
+			foreach(Vector3 v in capMesh.vertices)
 			{
 				vertices[x] = v;
 				x++;
 			}
-			foreach(Vector3 v in mesh_2.vertices)
+			foreach(Vector3 v in extrudedMesh.vertices)
 			{
 				vertices[x] = v;
 				x++;
 			}
 			
 			x = 0;
-			foreach(int v in mesh_1.triangles)
+			foreach(int v in capMesh.triangles)
 			{
 				triangles.Add(v);
 				x++;
 			}
 			
-			foreach(int v in mesh_2.triangles)
+			foreach(int v in extrudedMesh.triangles)
 			{
 				// The second mesh's vertices come after the first, so its indices shift by the
 				// first mesh's vertex count. With 10 vertices, its index 3 becomes 13.
-				triangles.Add(v + mesh_1.vertexCount);
+				triangles.Add(v + capMesh.vertexCount);
 				x++;
 			}
 			
-			BoundingEdge[] edge1 = GetBoundingEdges(mesh_1.triangles);
-			BoundingEdge[] edge2 = GetBoundingEdges(mesh_2.triangles);
+			BoundingEdge[] edge1 = GetBoundingEdges(capMesh.triangles);
+			BoundingEdge[] edge2 = GetBoundingEdges(extrudedMesh.triangles);
 			// The walls pair the i-th border edge of each cap. If the border counts differ, this
 			// returns null and AddRange throws.
-			int[] triangulatedEdges = triangulateBorder(edge1, edge2, mesh_1.vertexCount);
+			int[] triangulatedEdges = triangulateBorder(edge1, edge2, capMesh.vertexCount);
 			
 			triangles.AddRange(triangulatedEdges);
 			
