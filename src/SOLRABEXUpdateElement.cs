@@ -208,32 +208,32 @@ public class SOLRABEXUpdateElement : MonoBehaviour
 		Dictionary<int ,BoundingEdge>  keep = new Dictionary<int, BoundingEdge>();
 		for(int i=0; i < selection.Length; i+=3)
 		{
-			int t1 = BoundingEdge.GetHashCode(selection[i],selection[i + 1]);
-			if(keep.ContainsKey(t1))
+			int hash1 = BoundingEdge.GetHashCode(selection[i],selection[i + 1]);
+			if(keep.ContainsKey(hash1))
 			{
-				keep[t1].count += 1;
+				keep[hash1].count += 1;
 			}else
 			{
-				keep.Add(t1,new BoundingEdge(selection[i],selection[i + 1]));
+				keep.Add(hash1,new BoundingEdge(selection[i],selection[i + 1]));
 			}
 
 
-			int t2 = BoundingEdge.GetHashCode(selection[i + 1],selection[i +2]);
-			if(keep.ContainsKey(t2))
+			int hash2 = BoundingEdge.GetHashCode(selection[i + 1],selection[i +2]);
+			if(keep.ContainsKey(hash2))
 			{
-				keep[t2].count += 1;
+				keep[hash2].count += 1;
 			}else
 			{
-				keep.Add(t2,new BoundingEdge(selection[i + 1],selection[i +2]));
+				keep.Add(hash2,new BoundingEdge(selection[i + 1],selection[i +2]));
 			}
 			
-			int t3 = BoundingEdge.GetHashCode(selection[i +2],selection[i]);
-			if(keep.ContainsKey(t3))
+			int hash3 = BoundingEdge.GetHashCode(selection[i +2],selection[i]);
+			if(keep.ContainsKey(hash3))
 			{
-				keep[t3].count += 1;
+				keep[hash3].count += 1;
 			}else
 			{
-				keep.Add(t3,new BoundingEdge(selection[i +2],selection[i]));
+				keep.Add(hash3,new BoundingEdge(selection[i +2],selection[i]));
 			}
 		}
 		
