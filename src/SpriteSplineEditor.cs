@@ -12,11 +12,11 @@ public class SpriteSplineEditor : Editor
 	/// </summary>
 	void OnSceneGUI()
 	{
-		SOLRABEXSpriteSpline testLogic = (SOLRABEXSpriteSpline) target;
+		SOLRABEXSpriteSpline spline = (SOLRABEXSpriteSpline) target;
 		
-		for(int k =0; k < testLogic.curves.Count; k++)
+		for(int k =0; k < spline.curves.Count; k++)
 		{
-			List<CurveContainerList> crvList = testLogic.curves[k].curveList;
+			List<CurveContainerList> crvList = spline.curves[k].curveList;
 			
 			for(int i = 0; i < crvList.Count; i++)
 			{
@@ -27,15 +27,15 @@ public class SpriteSplineEditor : Editor
 				{
 					// Curve x maps to world x and curve y to world z, offset from the object's
 					// position; rotation and scale are not applied.
-					Vector3 p1Test = testLogic.transform.position;
-					p1Test.y += 0;
-					p1Test.x += crvs[j].A.x;
-					p1Test.z += crvs[j].A.y;
+					Vector3 pointA = spline.transform.position;
+					pointA.y += 0;
+					pointA.x += crvs[j].A.x;
+					pointA.z += crvs[j].A.y;
 					
-					Vector3 p2Test = testLogic.transform.position;
-					p1Test.y += 0;
-					p2Test.x += crvs[j].B.x;
-					p2Test.z += crvs[j].B.y;
+					Vector3 pointB = spline.transform.position;
+					pointA.y += 0;
+					pointB.x += crvs[j].B.x;
+					pointB.z += crvs[j].B.y;
 					
 					Vector3 v;
 								
@@ -43,27 +43,27 @@ public class SpriteSplineEditor : Editor
 					{
 						Handles.color = Color.green;
 						// GetHandleSize keeps the dot a constant size on screen at any zoom.
-						v = Handles.FreeMoveHandle(p1Test, Quaternion.identity, HandleUtility.GetHandleSize(p1Test) * .03f, Vector3.one, Handles.DotCap);
+						v = Handles.FreeMoveHandle(pointA, Quaternion.identity, HandleUtility.GetHandleSize(pointA) * .03f, Vector3.one, Handles.DotCap);
 						// Stored relative to the object, e.g. object at (10,0,5) and handle at
 						// (12,0,8) gives A = (2,3).
-						crvs[j].A.x = (v - testLogic.transform.position).x;
-						crvs[j].A.y = (v - testLogic.transform.position).z ;
+						crvs[j].A.x = (v - spline.transform.position).x;
+						crvs[j].A.y = (v - spline.transform.position).z ;
 						
-						v = Handles.FreeMoveHandle(p2Test, Quaternion.identity, HandleUtility.GetHandleSize(p2Test) * .03f, Vector3.one, Handles.DotCap);
-						crvs[j].B.x = (v - testLogic.transform.position).x;	
-						crvs[j].B.y = (v - testLogic.transform.position).z;
+						v = Handles.FreeMoveHandle(pointB, Quaternion.identity, HandleUtility.GetHandleSize(pointB) * .03f, Vector3.one, Handles.DotCap);
+						crvs[j].B.x = (v - spline.transform.position).x;	
+						crvs[j].B.y = (v - spline.transform.position).z;
 					}
 					else if(crvs[j].Kind == GameDrawEditor.CurveKind.Bezier)
 					{
 						Handles.color = Color.red;
-						v = Handles.FreeMoveHandle(p1Test, Quaternion.identity, HandleUtility.GetHandleSize(p1Test) * .03f, Vector3.one, Handles.DotCap);
-						crvs[j].A.x = (v - testLogic.transform.position).x;
-						crvs[j].A.y = (v - testLogic.transform.position).z;
+						v = Handles.FreeMoveHandle(pointA, Quaternion.identity, HandleUtility.GetHandleSize(pointA) * .03f, Vector3.one, Handles.DotCap);
+						crvs[j].A.x = (v - spline.transform.position).x;
+						crvs[j].A.y = (v - spline.transform.position).z;
 						
 						
-						v = Handles.FreeMoveHandle(p2Test, Quaternion.identity, HandleUtility.GetHandleSize(p2Test) * .03f, Vector3.one, Handles.DotCap);
-						crvs[j].B.x = (v - testLogic.transform.position).x;
-						crvs[j].B.y = (v - testLogic.transform.position).z;
+						v = Handles.FreeMoveHandle(pointB, Quaternion.identity, HandleUtility.GetHandleSize(pointB) * .03f, Vector3.one, Handles.DotCap);
+						crvs[j].B.x = (v - spline.transform.position).x;
+						crvs[j].B.y = (v - spline.transform.position).z;
 					}
 					
 				}
