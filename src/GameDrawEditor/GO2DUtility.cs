@@ -168,16 +168,16 @@ namespace GameDrawEditor
 						}
 					}
 					int counter = 0;
-					int counter2 = 0;
+					int layerIndex = 0;
 					foreach(DetailDataLayer layer in obj.layers) {
-						// The skipped layer still advances counter2, so later layers keep their
+						// The skipped layer still advances layerIndex, so later layers keep their
 						// original index in names and lookups.
-						if (counter2 == 0 && skipFirstLayer == true) {
-							counter2++;
+						if (layerIndex == 0 && skipFirstLayer == true) {
+							layerIndex++;
 						}
 						else {
 							if (generateAsChildObjects) {
-								vertices = new ArrayList(obj.layers[counter2].points);
+								vertices = new ArrayList(obj.layers[layerIndex].points);
 								for (int i=0; i<vertices.Count; i++) {
 									vertices[i] = (Vector2)vertices[i] * scale;
 								}
@@ -185,13 +185,13 @@ namespace GameDrawEditor
 								// In child mode, layer names are overwritten with their index on
 								// every rebuild, unlike the single-layer path, which renames only
 								// empty names.
-								obj.layers[counter2].name = "Layer_"+counter2.ToString();
-								GameObject go = new GameObject(obj.layers[counter2].name,typeof(MeshFilter),typeof(MeshRenderer));
+								obj.layers[layerIndex].name = "Layer_"+layerIndex.ToString();
+								GameObject go = new GameObject(obj.layers[layerIndex].name,typeof(MeshFilter),typeof(MeshRenderer));
 								go.transform.parent = (Transform)target;
 								go.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
 								
 								Mesh mesh = new Mesh();
-								mesh.name = obj.layers[counter2].name;
+								mesh.name = obj.layers[layerIndex].name;
 								go.GetComponent<MeshFilter>().sharedMesh = mesh;
 								MeshUtil.Triangulate(vertices,ref mesh,false);
 							}
@@ -216,7 +216,7 @@ namespace GameDrawEditor
 								}
 								cmb.Add(c);
 							}
-							counter2++;
+							layerIndex++;
 						}
 					}
 					if (!generateAsChildObjects) {
@@ -287,25 +287,25 @@ namespace GameDrawEditor
 						}
 					}
 					int counter = 0;
-					int counter2 = 0;
+					int layerIndex = 0;
 					foreach(DetailDataLayer layer in obj.layers) {
-						if (counter2 == 0 && skipFirstLayer == true) {
-							counter2++;
+						if (layerIndex == 0 && skipFirstLayer == true) {
+							layerIndex++;
 						}
 						else {
 							if (generateAsChildObjects) {
-								vertices = new ArrayList(obj.layers[counter2].points);
+								vertices = new ArrayList(obj.layers[layerIndex].points);
 								for (int i=0; i<vertices.Count; i++) {
 									vertices[i] = (Vector2)vertices[i] * scale;
 								}
 								
-								obj.layers[counter2].name = "Layer_"+counter2.ToString();
-								GameObject go = new GameObject(obj.layers[counter2].name,typeof(MeshFilter),typeof(MeshRenderer));
+								obj.layers[layerIndex].name = "Layer_"+layerIndex.ToString();
+								GameObject go = new GameObject(obj.layers[layerIndex].name,typeof(MeshFilter),typeof(MeshRenderer));
 								go.transform.parent = (Transform)target;
 								go.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
 								
 								Mesh mesh = new Mesh();
-								mesh.name = obj.layers[counter2].name;
+								mesh.name = obj.layers[layerIndex].name;
 								go.GetComponent<MeshFilter>().sharedMesh = mesh;
 								MeshUtil.Triangulate(vertices,ref mesh,false,true);
 								
@@ -359,8 +359,8 @@ namespace GameDrawEditor
 								// Splitting shared vertices gives each triangle its own corners,
 								// so the per-triangle UV2 below has one UV per vertex to fill.
 								MeshUtil.MakeVerticesUnique(ref mesh);
-								Vector2[] uvs5 = UnityEditor.Unwrapping.GeneratePerTriangleUV(mesh);
-								UnityEditor.MeshUtility.SetPerTriangleUV2(mesh,uvs5);
+								Vector2[] uvs = UnityEditor.Unwrapping.GeneratePerTriangleUV(mesh);
+								UnityEditor.MeshUtility.SetPerTriangleUV2(mesh,uvs);
 								PivotManager.CenterObjectPivot(go);
 							}
 							else {
@@ -411,8 +411,8 @@ namespace GameDrawEditor
 								msh.RecalculateBounds();
 								// This branch does not split vertices before per-triangle UVs are
 								// generated, while the child-object branch above does.
-								Vector2[] uvs5 = UnityEditor.Unwrapping.GeneratePerTriangleUV(msh);
-								UnityEditor.MeshUtility.SetPerTriangleUV2(msh,uvs5);
+								Vector2[] uvs = UnityEditor.Unwrapping.GeneratePerTriangleUV(msh);
+								UnityEditor.MeshUtility.SetPerTriangleUV2(msh,uvs);
 								
 								meshes.Add(msh);
 								CombineInstance c = new CombineInstance();
@@ -425,7 +425,7 @@ namespace GameDrawEditor
 								}
 								cmb.Add(c);
 							}
-							counter2++;
+							layerIndex++;
 						}
 					}
 					if (!generateAsChildObjects) {
@@ -510,17 +510,17 @@ namespace GameDrawEditor
 				return null;
 			List<int> pnts = new List<int>();
 			for (int i=0;i<list1.Length;i++) {
-				BoundingEdge _b1 = list1[i];
-				BoundingEdge _b2 = list2[i];
-				pnts.Add(_b1.p1+offset);
-				pnts.Add(_b1.p2+offset);
+				BoundingEdge edge1 = list1[i];
+				BoundingEdge edge2 = list2[i];
+				pnts.Add(edge1.p1+offset);
+				pnts.Add(edge1.p2+offset);
 				// With cap count 4 and extruded count 4, an extruded index 1 maps to 1 + 8 + 4 =
 				// 13, which lies in the second extruded copy.
-				pnts.Add(_b2.p2+(offset*2)+offset2);
+				pnts.Add(edge2.p2+(offset*2)+offset2);
 				
-				pnts.Add(_b2.p2+(offset*2)+offset2);
-				pnts.Add(_b2.p1+(offset*2)+offset2);
-				pnts.Add(_b1.p1+offset);
+				pnts.Add(edge2.p2+(offset*2)+offset2);
+				pnts.Add(edge2.p1+(offset*2)+offset2);
+				pnts.Add(edge1.p1+offset);
 			}
 			return pnts.ToArray();
 		}
