@@ -355,13 +355,13 @@ namespace GameDrawEditor
             HandleUtility.AddDefaultControl(controlId);
 
 
-            Rect dontAtuhorz = new Rect(1, 1, baseTex.width * zoom, baseTex.height * zoom);
+            Rect canvasRect = new Rect(1, 1, baseTex.width * zoom, baseTex.height * zoom);
 
-            Vector2 orignalPosition = Event.current.mousePosition;
+            Vector2 flippedMouse = Event.current.mousePosition;
             // GUI mouse y grows downward, but texture pixel rows grow upward from the bottom.
             // Flipping y makes the mouse position address the same pixel that is shown under the
             // cursor.
-            orignalPosition.y = SceneView.currentDrawingSceneView.position.height - orignalPosition.y;
+            flippedMouse.y = SceneView.currentDrawingSceneView.position.height - flippedMouse.y;
 
 
             // With drawCount at zero, painting stays open until every spawned rigidbody has gone
@@ -423,7 +423,7 @@ namespace GameDrawEditor
                 // The canvas rect starts at (1,1) and is scaled by zoom, so a screen point maps to
                 // pixel (p - 1) / zoom. For example, with zoom 2, x = 201 gives pixel 100.
                 // Rounding keeps the coordinates on whole pixels.
-                dragStart = (orignalPosition - new Vector2(dontAtuhorz.x, dontAtuhorz.y));
+                dragStart = (flippedMouse - new Vector2(canvasRect.x, canvasRect.y));
                 dragStart.x = (dragStart.x / zoom);
                 dragStart.y = (dragStart.y / zoom);
 
@@ -431,11 +431,11 @@ namespace GameDrawEditor
                 dragStart.x = Mathf.Round(dragStart.x);
                 dragStart.y = Mathf.Round(dragStart.y);
 
-                dragEnd = (orignalPosition - new Vector2(dontAtuhorz.x, dontAtuhorz.y));
+                dragEnd = (flippedMouse - new Vector2(canvasRect.x, canvasRect.y));
                 // dragEnd is clamped to the canvas before scaling, so a drag leaving the view
                 // stops at the edge. dragStart is not clamped.
-                dragEnd.x = Mathf.Clamp(dragEnd.x, 0, dontAtuhorz.width);
-                dragEnd.y = Mathf.Clamp(dragEnd.y, 0, dontAtuhorz.height);
+                dragEnd.x = Mathf.Clamp(dragEnd.x, 0, canvasRect.width);
+                dragEnd.y = Mathf.Clamp(dragEnd.y, 0, canvasRect.height);
                 dragEnd.x = (dragEnd.x / zoom);
                 dragEnd.y = (dragEnd.y / zoom);
 
@@ -457,9 +457,9 @@ namespace GameDrawEditor
                 if (dragStart == Vector2.zero)
                     return;
 
-                dragEnd = (orignalPosition - new Vector2(dontAtuhorz.x, dontAtuhorz.y));
-                dragEnd.x = Mathf.Clamp(dragEnd.x, 0, dontAtuhorz.width);
-                dragEnd.y = Mathf.Clamp(dragEnd.y, 0, dontAtuhorz.height);
+                dragEnd = (flippedMouse - new Vector2(canvasRect.x, canvasRect.y));
+                dragEnd.x = Mathf.Clamp(dragEnd.x, 0, canvasRect.width);
+                dragEnd.y = Mathf.Clamp(dragEnd.y, 0, canvasRect.height);
                 dragEnd.x = (dragEnd.x / zoom);
                 dragEnd.y = (dragEnd.y / zoom);
 
@@ -495,9 +495,9 @@ namespace GameDrawEditor
 
                 if (tool == Tool.Line)
                 {
-                    dragEnd = (orignalPosition - new Vector2(dontAtuhorz.x, dontAtuhorz.y));
-                    dragEnd.x = Mathf.Clamp(dragEnd.x, 0, dontAtuhorz.width);
-                    dragEnd.y = Mathf.Clamp(dragEnd.y, 0, dontAtuhorz.height);
+                    dragEnd = (flippedMouse - new Vector2(canvasRect.x, canvasRect.y));
+                    dragEnd.x = Mathf.Clamp(dragEnd.x, 0, canvasRect.width);
+                    dragEnd.y = Mathf.Clamp(dragEnd.y, 0, canvasRect.height);
                     dragEnd.x = (dragEnd.x / zoom);
                     dragEnd.y = (dragEnd.y / zoom);
                     //Round these values off to avoid errors
