@@ -33,8 +33,8 @@ namespace GameDrawEditor
 
             // getBoundries gives max - min, so the crop takes one more row and column to keep the
             // last ones.
-            Texture2D scriptedSprite = new Texture2D((int)objectArea.width + 1, (int)objectArea.height + 1);
-            scriptedSprite.SetPixels(tex.GetPixels((int)objectArea.x, (int)objectArea.y, (int)objectArea.width + 1, (int)objectArea.height + 1));
+            Texture2D croppedTexture = new Texture2D((int)objectArea.width + 1, (int)objectArea.height + 1);
+            croppedTexture.SetPixels(tex.GetPixels((int)objectArea.x, (int)objectArea.y, (int)objectArea.width + 1, (int)objectArea.height + 1));
 
             ArrayList curves = new ArrayList();
 
@@ -43,12 +43,12 @@ namespace GameDrawEditor
 
             // Set before every trace because it is a shared static flag.
             UnityTrace.curveoptimizing = false;
-            bool[,] binaryMap = UnityTrace.BitMapToBinary(scriptedSprite, alphaThreshold);
+            bool[,] binaryMap = UnityTrace.BitMapToBinary(croppedTexture, alphaThreshold);
             UnityTrace.UnityTrace_trace(binaryMap, curves);
 
             // Releases spare capacity now that no more curves are added.
             curves.TrimToSize();
-            List<List<Vector2>> allpolygons = updatePoints(curves, scriptedSprite);
+            List<List<Vector2>> allpolygons = updatePoints(curves, croppedTexture);
 
             GameObject retObject = BuildObjects(allpolygons, DrawPad.extrudeWidth, objectArea);
 
@@ -67,19 +67,19 @@ namespace GameDrawEditor
                 return null;
 
 
-            Texture2D scriptedSprite = new Texture2D((int)objectArea.width + 1, (int)objectArea.height + 1);
-            scriptedSprite.SetPixels(tex.GetPixels((int)objectArea.x, (int)objectArea.y, (int)objectArea.width + 1, (int)objectArea.height + 1));
+            Texture2D croppedTexture = new Texture2D((int)objectArea.width + 1, (int)objectArea.height + 1);
+            croppedTexture.SetPixels(tex.GetPixels((int)objectArea.x, (int)objectArea.y, (int)objectArea.width + 1, (int)objectArea.height + 1));
 
             ArrayList curves = new ArrayList();
 
             int alphaThreshold = 230;
 
             UnityTrace.curveoptimizing = false;
-            bool[,] binaryMap = UnityTrace.BitMapToBinary(scriptedSprite, alphaThreshold);
+            bool[,] binaryMap = UnityTrace.BitMapToBinary(croppedTexture, alphaThreshold);
             UnityTrace.UnityTrace_trace(binaryMap, curves);
 
             curves.TrimToSize();
-            List<List<Vector2>> allpolygons = updatePoints(curves, scriptedSprite);
+            List<List<Vector2>> allpolygons = updatePoints(curves, croppedTexture);
             // Must happen before BuildObjects, which reads DrawPad.texture when it creates each
             // material.
             DrawPad.texture = null;
@@ -616,14 +616,14 @@ namespace GameDrawEditor
             List<int> TriangulatedPoints = new List<int>();
             for (int pointIndex = 0; pointIndex < list1.Length; pointIndex++)
             {
-                BoundingEdge orginalPoints = list1[pointIndex];
-                BoundingEdge extrudedPoints = list2[pointIndex];
-                TriangulatedPoints.Add(orginalPoints.p1 + offset);
-                TriangulatedPoints.Add(orginalPoints.p2 + offset);
-                TriangulatedPoints.Add(extrudedPoints.p2 + offset * 2 + offset2);
-                TriangulatedPoints.Add(extrudedPoints.p2 + offset * 2 + offset2);
-                TriangulatedPoints.Add(extrudedPoints.p1 + offset * 2 + offset2);
-                TriangulatedPoints.Add(orginalPoints.p1 + offset);
+                BoundingEdge originalEdge = list1[pointIndex];
+                BoundingEdge extrudedEdge = list2[pointIndex];
+                TriangulatedPoints.Add(originalEdge.p1 + offset);
+                TriangulatedPoints.Add(originalEdge.p2 + offset);
+                TriangulatedPoints.Add(extrudedEdge.p2 + offset * 2 + offset2);
+                TriangulatedPoints.Add(extrudedEdge.p2 + offset * 2 + offset2);
+                TriangulatedPoints.Add(extrudedEdge.p1 + offset * 2 + offset2);
+                TriangulatedPoints.Add(originalEdge.p1 + offset);
             }
             return TriangulatedPoints.ToArray();
         }
