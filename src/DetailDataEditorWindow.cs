@@ -212,7 +212,7 @@ public class DetailDataEditorWindow : EditorWindow {
             for(int j = 0; j < list.Count; j++)
             {
                 GameDrawEditor.Curve[] curve = (GameDrawEditor.Curve[])list[j];
-                float _s = 1f;
+                float pointScale = 1f;
 
                 DetailDataLayer layer = new DetailDataLayer();
                 layer.curves = curve;
@@ -223,7 +223,7 @@ public class DetailDataEditorWindow : EditorWindow {
                     index++;
                     // Y is flipped against the texture height to match the top-left GUI image.
                     // With height 256 and A = (10.5, 20.5), the point becomes (9, 237).
-                    Vector2 p = new Vector2((float)(curve[k].A.x * _s - 1.5), texture.height - (float)(curve[k].A.y * _s - 1.5));
+                    Vector2 p = new Vector2((float)(curve[k].A.x * pointScale - 1.5), texture.height - (float)(curve[k].A.y * pointScale - 1.5));
 
                     layer.points.Add(p);
                 }

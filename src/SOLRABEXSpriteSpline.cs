@@ -25,7 +25,7 @@ public class SOLRABEXSpriteSpline : MonoBehaviour {
 	/// texture height. For example, on a 256-high texture, A = (10, 20) becomes (8.5, 237.5).
 	/// </summary>
 	static List<List<Vector2>> updatePoints(System.Collections.ArrayList curves, Texture2D texture) {	//Used to convert the UnitySpline-like curves to NGUI-friendly UV -> requires a valid texture
-		List<List<Vector2>> vert = new List<List<Vector2>>();
+		List<List<Vector2>> polygons = new List<List<Vector2>>();
 		// A null curve list yields null rather than an empty list. A null texture is not checked
 		// and fails on its height.
 		if(curves == null) {
@@ -33,20 +33,20 @@ public class SOLRABEXSpriteSpline : MonoBehaviour {
 		}
 		int total = 1;
 		for(int i = 0; i < curves.Count; i++) {
-			System.Collections.ArrayList currentCurve = (System.Collections.ArrayList)curves[i];
-			for(int j = 0; j < currentCurve.Count; j++) {
-				Curve[] curr = (Curve[])currentCurve[j];
-				float mScale = 1f;
-				List<Vector2> newList = new List<Vector2>();
-				for(int k = 0; k < curr.Length; k++) {
+			System.Collections.ArrayList group = (System.Collections.ArrayList)curves[i];
+			for(int j = 0; j < group.Count; j++) {
+				Curve[] curve = (Curve[])group[j];
+				float scale = 1f;
+				List<Vector2> polygon = new List<Vector2>();
+				for(int k = 0; k < curve.Length; k++) {
 					total++;
-					Vector2 tempV = new Vector2((float)(curr[k].A.x * mScale - 1.5), texture.height - (float)(curr[k].A.y * mScale - 1.5));
-					newList.Add(tempV);
+					Vector2 point = new Vector2((float)(curve[k].A.x * scale - 1.5), texture.height - (float)(curve[k].A.y * scale - 1.5));
+					polygon.Add(point);
 				}
-				vert.Add(newList);
+				polygons.Add(polygon);
 			}
 		}
-		return vert;
+		return polygons;
 	}
 }
 
