@@ -43,15 +43,15 @@ public class SOLRABEXUpdateElement : MonoBehaviour
 		if(obj.constructionType == SOLRABEXDetailData.ConstructionType.Layers2D)
 		{
 			List<Vector2> points = new List<Vector2>();
-			ArrayList intersectionArray = new ArrayList();
+			ArrayList outline = new ArrayList();
 			List<Mesh> meshes = new List<Mesh>();
 			List<CombineInstance> combineInstances = new List<CombineInstance>();
 			// A single layer goes straight into m, with no combine and no transform.
 			if(obj.layers.Count == 1)
 			{
 				Debug.Log("Normal Triangulation");
-				intersectionArray = new ArrayList(obj.layers[0].points);
-				MeshUtil.Triangulate(intersectionArray, ref m,false,false);
+				outline = new ArrayList(obj.layers[0].points);
+				MeshUtil.Triangulate(outline, ref m,false,false);
 				return;
 			}else{
 				int count = 0;
@@ -59,9 +59,9 @@ public class SOLRABEXUpdateElement : MonoBehaviour
 				foreach(DetailDataLayer d in obj.layers)
 				{
 					Mesh newMesh = new Mesh();
-					intersectionArray = new ArrayList(d.points.ToArray());
+					outline = new ArrayList(d.points.ToArray());
 				
-					MeshUtil.Triangulate(intersectionArray, ref newMesh,false,false);
+					MeshUtil.Triangulate(outline, ref newMesh,false,false);
 				
 					meshes.Add(newMesh);
 					CombineInstance combineInstance = new CombineInstance();
@@ -86,11 +86,11 @@ public class SOLRABEXUpdateElement : MonoBehaviour
 		{
 			m.subMeshCount = 2;
 			Mesh newMesh = new Mesh();
-			ArrayList intersectionArray = new ArrayList(obj.layers[0].points.ToArray());
-			MeshUtil.Triangulate(intersectionArray, ref newMesh, false, true);
+			ArrayList outline = new ArrayList(obj.layers[0].points.ToArray());
+			MeshUtil.Triangulate(outline, ref newMesh, false, true);
 			
 			Mesh extruded = new Mesh();
-			MeshUtil.Triangulate(intersectionArray, ref extruded, false, true, obj.extrudeAmount);
+			MeshUtil.Triangulate(outline, ref extruded, false, true, obj.extrudeAmount);
 						
 			// Extruded vertices follow the cap's, so extruded indices are shifted by
 			// newMesh.vertexCount; e.g. with 4 cap vertices, extruded index 0 becomes 4.
@@ -144,8 +144,8 @@ public class SOLRABEXUpdateElement : MonoBehaviour
 		{
 			m.subMeshCount = obj.layers.Count+ 1;
 			Mesh newMesh = new Mesh();
-			ArrayList intersectionArray = new ArrayList(obj.layers[0].points.ToArray());
-			MeshUtil.Triangulate(intersectionArray, ref newMesh, false, true);
+			ArrayList outline = new ArrayList(obj.layers[0].points.ToArray());
+			MeshUtil.Triangulate(outline, ref newMesh, false, true);
 			
 			List<Vector3> vertices = new List<Vector3>();
 			List<int> triangles = new List<int>();
@@ -165,8 +165,8 @@ public class SOLRABEXUpdateElement : MonoBehaviour
 			{
 				DetailDataLayer layer = obj.layers[i];
 				Mesh layerMesh = new Mesh();
-				intersectionArray = new ArrayList(obj.layers[i].points.ToArray());
-				MeshUtil.Triangulate(intersectionArray, ref layerMesh, false, true, layer.height);
+				outline = new ArrayList(obj.layers[i].points.ToArray());
+				MeshUtil.Triangulate(outline, ref layerMesh, false, true, layer.height);
 				// Each layer's vertices follow all earlier layers', so its indices shift by their count.
 				int offset = vertices.Count;
 				
