@@ -173,18 +173,18 @@ public class DetailDataEditorWindow : EditorWindow {
                 if (position.x != uvs[i].x || position.y != uvs[i].y) {
                     var diff = new Vector2(position.x, position.y) - new Vector2(windowRects[i].x, windowRects[i].y); 
                     uvs[i] = new Vector2(uvs[i].x, uvs[i].y) + diff;
-                    int val = 0;
-                    int val1 = 0;
-                    // val counts points through layer j and val1 counts points before layer j, so
-                    // i - val1 is the index inside the layer. With layers of 3 and 4 points, i = 5
-                    // lands in layer 1 at index 2.
+                    int layerEnd = 0;
+                    int layerStart = 0;
+                    // layerEnd counts points through layer j and layerStart counts points before
+                    // layer j, so i - layerStart is the index inside the layer. With layers of 3 and
+                    // 4 points, i = 5 lands in layer 1 at index 2.
                     for (int j = 0; j < data.layers.Count; j++) {
-                        val += data.layers[j].points.Count;
-                        if (i < val) {
-                            data.layers[j].points[(i - val1)] = uvs[i];
+                        layerEnd += data.layers[j].points.Count;
+                        if (i < layerEnd) {
+                            data.layers[j].points[(i - layerStart)] = uvs[i];
                             break;
                         } else {
-                            val1 = val;
+                            layerStart = layerEnd;
                         }
                     }
                     hasChanged = true;
@@ -212,7 +212,7 @@ public class DetailDataEditorWindow : EditorWindow {
             for(int j = 0; j < list.Count; j++)
             {
                 GameDrawEditor.Curve[] curve = (GameDrawEditor.Curve[])list[j];
-                float _s = 1f;
+                float pointScale = 1f;
 
                 DetailDataLayer layer = new DetailDataLayer();
                 layer.curves = curve;
@@ -223,7 +223,7 @@ public class DetailDataEditorWindow : EditorWindow {
                     index++;
                     // Y is flipped against the texture height to match the top-left GUI image.
                     // With height 256 and A = (10.5, 20.5), the point becomes (9, 237).
-                    Vector2 p = new Vector2((float)(curve[k].A.x * _s - 1.5), texture.height - (float)(curve[k].A.y * _s - 1.5));
+                    Vector2 p = new Vector2((float)(curve[k].A.x * pointScale - 1.5), texture.height - (float)(curve[k].A.y * pointScale - 1.5));
 
                     layer.points.Add(p);
                 }
