@@ -1035,21 +1035,21 @@ public class GDUVEditor : EditorWindow {
 						uv[i].y-= offset.y/(gridCanvas.height/2);						
 					}else if(selectedTool == 2){
 						// angle is in degrees and comes from a single drag event, so the rotation
-						// builds up a little on each event. The pivot pC is the centre of
+						// builds up a little on each event. The pivot is the centre of
 						// centerBounds converted from pixels back into UV space.
 						Quaternion angleQ = Quaternion.Euler(0,0,angle);
-						float pC1 = centerBounds.x + centerBounds.width/2;
-						float pC2 = centerBounds.y + centerBounds.height/2;
-						Vector2 pC = new Vector2((pC1 - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pC2 - gridCanvas.y)/(gridCanvas.height/2));
-						uv[i] = (Vector2)(angleQ * (uv[i] - pC)) + pC;
+						float pivotX = centerBounds.x + centerBounds.width/2;
+						float pivotY = centerBounds.y + centerBounds.height/2;
+						Vector2 pivot = new Vector2((pivotX - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pivotY - gridCanvas.y)/(gridCanvas.height/2));
+						uv[i] = (Vector2)(angleQ * (uv[i] - pivot)) + pivot;
 					}else if(selectedTool == 3){
-						float pC1 = centerBounds.x + centerBounds.width/2;
-						float pC2 = centerBounds.y + centerBounds.height/2;
-						Vector2 pC = new Vector2((pC1 - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pC2 - gridCanvas.y)/(gridCanvas.height/2));
+						float pivotX = centerBounds.x + centerBounds.width/2;
+						float pivotY = centerBounds.y + centerBounds.height/2;
+						Vector2 pivot = new Vector2((pivotX - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pivotY - gridCanvas.y)/(gridCanvas.height/2));
 						// Scales about the same pivot. deltaX and deltaY start at 1, gain 0.001
 						// per pixel dragged, and are applied again on every drag event, so the
 						// effect compounds. Three events of +10 px give about 1.01³ ≈ 1.03.
-						uv[i] = new Vector2(deltaX * (uv[i] - pC).x, deltaY * (uv[i] - pC).y) + pC;
+						uv[i] = new Vector2(deltaX * (uv[i] - pivot).x, deltaY * (uv[i] - pivot).y) + pivot;
 					}
 					visitedUV.Add(i, true);
 				}
@@ -1076,16 +1076,16 @@ public class GDUVEditor : EditorWindow {
 							visitedUV.Add(tris[i], true);
 						}else if(selectedTool == 2){
 							Quaternion angleQ = Quaternion.Euler(0,0,angle);
-							float pC1 = centerBounds.x + centerBounds.width/2;
-							float pC2 = centerBounds.y + centerBounds.height/2;
-							Vector2 pC = new Vector2((pC1 - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pC2 - gridCanvas.y)/(gridCanvas.height/2));
-							uv[tris[i]] = (Vector2)(angleQ * (uv[tris[i]] - pC)) + pC;
+							float pivotX = centerBounds.x + centerBounds.width/2;
+							float pivotY = centerBounds.y + centerBounds.height/2;
+							Vector2 pivot = new Vector2((pivotX - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pivotY - gridCanvas.y)/(gridCanvas.height/2));
+							uv[tris[i]] = (Vector2)(angleQ * (uv[tris[i]] - pivot)) + pivot;
 							visitedUV.Add(tris[i], true);
 						}else if(selectedTool == 3){
-							float pC1 = centerBounds.x + centerBounds.width/2;
-							float pC2 = centerBounds.y + centerBounds.height/2;
-							Vector2 pC = new Vector2((pC1 - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pC2 - gridCanvas.y)/(gridCanvas.height/2));
-							uv[tris[i]] = new Vector2(deltaX * (uv[tris[i]] - pC).x, deltaY * (uv[tris[i]] - pC).y) + pC;
+							float pivotX = centerBounds.x + centerBounds.width/2;
+							float pivotY = centerBounds.y + centerBounds.height/2;
+							Vector2 pivot = new Vector2((pivotX - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pivotY - gridCanvas.y)/(gridCanvas.height/2));
+							uv[tris[i]] = new Vector2(deltaX * (uv[tris[i]] - pivot).x, deltaY * (uv[tris[i]] - pivot).y) + pivot;
 							visitedUV.Add(tris[i], true);
 						}
 					}
@@ -1096,16 +1096,16 @@ public class GDUVEditor : EditorWindow {
 							visitedUV.Add(tris[i-2], true);
 						}else if(selectedTool == 2){
 							Quaternion angleQ = Quaternion.Euler(0,0,angle);
-							float pC1 = centerBounds.x + centerBounds.width/2;
-							float pC2 = centerBounds.y + centerBounds.height/2;
-							Vector2 pC = new Vector2((pC1 - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pC2 - gridCanvas.y)/(gridCanvas.height/2));
-							uv[tris[i-2]] = (Vector2)(angleQ * (uv[tris[i-2]] - pC)) + pC;
+							float pivotX = centerBounds.x + centerBounds.width/2;
+							float pivotY = centerBounds.y + centerBounds.height/2;
+							Vector2 pivot = new Vector2((pivotX - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pivotY - gridCanvas.y)/(gridCanvas.height/2));
+							uv[tris[i-2]] = (Vector2)(angleQ * (uv[tris[i-2]] - pivot)) + pivot;
 							visitedUV.Add(tris[i-2], true);
 						}else if(selectedTool == 3){
-							float pC1 = centerBounds.x + centerBounds.width/2;
-							float pC2 = centerBounds.y + centerBounds.height/2;
-							Vector2 pC = new Vector2((pC1 - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pC2 - gridCanvas.y)/(gridCanvas.height/2));
-							uv[tris[i-2]] = new Vector2(deltaX * (uv[tris[i-2]] - pC).x, deltaY * (uv[tris[i-2]] - pC).y) + pC;
+							float pivotX = centerBounds.x + centerBounds.width/2;
+							float pivotY = centerBounds.y + centerBounds.height/2;
+							Vector2 pivot = new Vector2((pivotX - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pivotY - gridCanvas.y)/(gridCanvas.height/2));
+							uv[tris[i-2]] = new Vector2(deltaX * (uv[tris[i-2]] - pivot).x, deltaY * (uv[tris[i-2]] - pivot).y) + pivot;
 							visitedUV.Add(tris[i-2], true);
 						}
 					}
@@ -1118,16 +1118,16 @@ public class GDUVEditor : EditorWindow {
 							visitedUV.Add(tris[i], true);
 						}else if(selectedTool == 2){
 							Quaternion angleQ = Quaternion.Euler(0,0,angle);
-							float pC1 = centerBounds.x + centerBounds.width/2;
-							float pC2 = centerBounds.y + centerBounds.height/2;
-							Vector2 pC = new Vector2((pC1 - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pC2 - gridCanvas.y)/(gridCanvas.height/2));
-							uv[tris[i]] = (Vector2)(angleQ * (uv[tris[i]] - pC)) + pC;
+							float pivotX = centerBounds.x + centerBounds.width/2;
+							float pivotY = centerBounds.y + centerBounds.height/2;
+							Vector2 pivot = new Vector2((pivotX - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pivotY - gridCanvas.y)/(gridCanvas.height/2));
+							uv[tris[i]] = (Vector2)(angleQ * (uv[tris[i]] - pivot)) + pivot;
 							visitedUV.Add(tris[i], true);
 						}else if(selectedTool == 3){
-							float pC1 = centerBounds.x + centerBounds.width/2;
-							float pC2 = centerBounds.y + centerBounds.height/2;
-							Vector2 pC = new Vector2((pC1 - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pC2 - gridCanvas.y)/(gridCanvas.height/2));
-							uv[tris[i]] = new Vector2(deltaX * (uv[tris[i]] - pC).x, deltaY * (uv[tris[i]] - pC).y) + pC;
+							float pivotX = centerBounds.x + centerBounds.width/2;
+							float pivotY = centerBounds.y + centerBounds.height/2;
+							Vector2 pivot = new Vector2((pivotX - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pivotY - gridCanvas.y)/(gridCanvas.height/2));
+							uv[tris[i]] = new Vector2(deltaX * (uv[tris[i]] - pivot).x, deltaY * (uv[tris[i]] - pivot).y) + pivot;
 							visitedUV.Add(tris[i], true);
 						}
 					}
@@ -1138,16 +1138,16 @@ public class GDUVEditor : EditorWindow {
 							visitedUV.Add(tris[i+1], true);
 						}else if(selectedTool == 2){
 							Quaternion angleQ = Quaternion.Euler(0,0,angle);
-							float pC1 = centerBounds.x + centerBounds.width/2;
-							float pC2 = centerBounds.y + centerBounds.height/2;
-							Vector2 pC = new Vector2((pC1 - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pC2 - gridCanvas.y)/(gridCanvas.height/2));
-							uv[tris[i+1]] = (Vector2)(angleQ * (uv[tris[i+1]] - pC)) + pC;
+							float pivotX = centerBounds.x + centerBounds.width/2;
+							float pivotY = centerBounds.y + centerBounds.height/2;
+							Vector2 pivot = new Vector2((pivotX - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pivotY - gridCanvas.y)/(gridCanvas.height/2));
+							uv[tris[i+1]] = (Vector2)(angleQ * (uv[tris[i+1]] - pivot)) + pivot;
 							visitedUV.Add(tris[i+1], true);
 						}else if(selectedTool == 3){
-							float pC1 = centerBounds.x + centerBounds.width/2;
-							float pC2 = centerBounds.y + centerBounds.height/2;
-							Vector2 pC = new Vector2((pC1 - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pC2 - gridCanvas.y)/(gridCanvas.height/2));
-							uv[tris[i+1]] = new Vector2(deltaX * (uv[tris[i+1]] - pC).x, deltaY * (uv[tris[i+1]] - pC).y) + pC;
+							float pivotX = centerBounds.x + centerBounds.width/2;
+							float pivotY = centerBounds.y + centerBounds.height/2;
+							Vector2 pivot = new Vector2((pivotX - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pivotY - gridCanvas.y)/(gridCanvas.height/2));
+							uv[tris[i+1]] = new Vector2(deltaX * (uv[tris[i+1]] - pivot).x, deltaY * (uv[tris[i+1]] - pivot).y) + pivot;
 							visitedUV.Add(tris[i+1], true);
 						}
 					}
@@ -1167,16 +1167,16 @@ public class GDUVEditor : EditorWindow {
 						visitedUV.Add(tris[i], true);
 					}else if(selectedTool == 2){
 						Quaternion angleQ = Quaternion.Euler(0,0,angle);
-						float pC1 = centerBounds.x + centerBounds.width/2;
-						float pC2 = centerBounds.y + centerBounds.height/2;
-						Vector2 pC = new Vector2((pC1 - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pC2 - gridCanvas.y)/(gridCanvas.height/2));
-						uv[tris[i]] = (Vector2)(angleQ * (uv[tris[i]] - pC)) + pC;
+						float pivotX = centerBounds.x + centerBounds.width/2;
+						float pivotY = centerBounds.y + centerBounds.height/2;
+						Vector2 pivot = new Vector2((pivotX - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pivotY - gridCanvas.y)/(gridCanvas.height/2));
+						uv[tris[i]] = (Vector2)(angleQ * (uv[tris[i]] - pivot)) + pivot;
 						visitedUV.Add(tris[i], true);
 					}else if(selectedTool == 3){
-						float pC1 = centerBounds.x + centerBounds.width/2;
-						float pC2 = centerBounds.y + centerBounds.height/2;
-						Vector2 pC = new Vector2((pC1 - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pC2 - gridCanvas.y)/(gridCanvas.height/2));
-						uv[tris[i]] = new Vector2(deltaX * (uv[tris[i]] - pC).x, deltaY * (uv[tris[i]] - pC).y) + pC;
+						float pivotX = centerBounds.x + centerBounds.width/2;
+						float pivotY = centerBounds.y + centerBounds.height/2;
+						Vector2 pivot = new Vector2((pivotX - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pivotY - gridCanvas.y)/(gridCanvas.height/2));
+						uv[tris[i]] = new Vector2(deltaX * (uv[tris[i]] - pivot).x, deltaY * (uv[tris[i]] - pivot).y) + pivot;
 						visitedUV.Add(tris[i], true);
 					}
 				}
@@ -1187,16 +1187,16 @@ public class GDUVEditor : EditorWindow {
 						visitedUV.Add(tris[i+1], true);
 					}else if(selectedTool == 2){
 						Quaternion angleQ = Quaternion.Euler(0,0,angle);
-						float pC1 = centerBounds.x + centerBounds.width/2;
-						float pC2 = centerBounds.y + centerBounds.height/2;
-						Vector2 pC = new Vector2((pC1 - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pC2 - gridCanvas.y)/(gridCanvas.height/2));
-						uv[tris[i+1]] = (Vector2)(angleQ * (uv[tris[i+1]] - pC)) + pC;
+						float pivotX = centerBounds.x + centerBounds.width/2;
+						float pivotY = centerBounds.y + centerBounds.height/2;
+						Vector2 pivot = new Vector2((pivotX - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pivotY - gridCanvas.y)/(gridCanvas.height/2));
+						uv[tris[i+1]] = (Vector2)(angleQ * (uv[tris[i+1]] - pivot)) + pivot;
 						visitedUV.Add(tris[i+1], true);
 					}else if(selectedTool == 3){
-						float pC1 = centerBounds.x + centerBounds.width/2;
-						float pC2 = centerBounds.y + centerBounds.height/2;
-						Vector2 pC = new Vector2((pC1 - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pC2 - gridCanvas.y)/(gridCanvas.height/2));
-						uv[tris[i+1]] = new Vector2(deltaX * (uv[tris[i+1]] - pC).x, deltaY * (uv[tris[i+1]] - pC).y) + pC;
+						float pivotX = centerBounds.x + centerBounds.width/2;
+						float pivotY = centerBounds.y + centerBounds.height/2;
+						Vector2 pivot = new Vector2((pivotX - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pivotY - gridCanvas.y)/(gridCanvas.height/2));
+						uv[tris[i+1]] = new Vector2(deltaX * (uv[tris[i+1]] - pivot).x, deltaY * (uv[tris[i+1]] - pivot).y) + pivot;
 						visitedUV.Add(tris[i+1], true);
 					}
 				}
@@ -1207,16 +1207,16 @@ public class GDUVEditor : EditorWindow {
 						visitedUV.Add(tris[i+2], true);
 					}else if(selectedTool == 2){
 						Quaternion angleQ = Quaternion.Euler(0,0,angle);
-						float pC1 = centerBounds.x + centerBounds.width/2;
-						float pC2 = centerBounds.y + centerBounds.height/2;
-						Vector2 pC = new Vector2((pC1 - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pC2 - gridCanvas.y)/(gridCanvas.height/2));
-						uv[tris[i+2]] = (Vector2)(angleQ * (uv[tris[i+2]] - pC)) + pC;
+						float pivotX = centerBounds.x + centerBounds.width/2;
+						float pivotY = centerBounds.y + centerBounds.height/2;
+						Vector2 pivot = new Vector2((pivotX - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pivotY - gridCanvas.y)/(gridCanvas.height/2));
+						uv[tris[i+2]] = (Vector2)(angleQ * (uv[tris[i+2]] - pivot)) + pivot;
 						visitedUV.Add(tris[i+2], true);
 					}else if(selectedTool == 3){
-						float pC1 = centerBounds.x + centerBounds.width/2;
-						float pC2 = centerBounds.y + centerBounds.height/2;
-						Vector2 pC = new Vector2((pC1 - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pC2 - gridCanvas.y)/(gridCanvas.height/2));
-						uv[tris[i+2]] = new Vector2(deltaX * (uv[tris[i+2]] - pC).x, deltaY * (uv[tris[i+2]] - pC).y) + pC;
+						float pivotX = centerBounds.x + centerBounds.width/2;
+						float pivotY = centerBounds.y + centerBounds.height/2;
+						Vector2 pivot = new Vector2((pivotX - gridCanvas.x - gridCanvas.width/2)/(gridCanvas.width/2), 1-(pivotY - gridCanvas.y)/(gridCanvas.height/2));
+						uv[tris[i+2]] = new Vector2(deltaX * (uv[tris[i+2]] - pivot).x, deltaY * (uv[tris[i+2]] - pivot).y) + pivot;
 						visitedUV.Add(tris[i+2], true);
 					}
 				}
